@@ -1,0 +1,48 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+public class FrameRate : MonoBehaviour
+{
+	private float frameRateSum;
+	private float timeLeft;
+	private TextMeshProUGUI label;
+	public float RefreshInterval = 0.5f;
+	private int frameCount = 60;
+	private void Start()
+	{
+		label = ((Component)this).GetComponent<TextMeshProUGUI>();
+		timeLeft = RefreshInterval;
+	}
+	private void Update()
+	{
+		// Unscaled time keeps the readout correct while timeScale is slowed or zero during pause.
+		timeLeft -= Time.unscaledDeltaTime;
+		frameRateSum += 1f / Time.unscaledDeltaTime;
+		frameCount++;
+		if (!(timeLeft <= 0.0))
+		{
+			return;
+		}
+		// Mean of per-frame rates, not frames over elapsed time. For example, frames at 100 and 50
+		// FPS average to 75.
+		float num = frameRateSum / (float)frameCount;
+		string text = $"{num:N0} FPS";
+		((TMP_Text)label).text = text;
+		if (num < 10f)
+		{
+			((Graphic)label).color = Color.red;
+		}
+		else if (num < 30f)
+		{
+			((Graphic)label).color = Color.yellow;
+		}
+		else
+		{
+			((Graphic)label).color = Color.green;
+		}
+		// Resetting all three starts the next interval's average fresh.
+		timeLeft = RefreshInterval;
+		frameRateSum = 0f;
+		frameCount = 0;
+	}
+}

@@ -1,0 +1,91 @@
+using StrikeCore;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Results screen: shows ready, quit and selection states on each player's stats box.
+/// </summary>
+internal class MultiplayerResults : OnlineSettingsBase {
+    private PlayerStatsBox[] PlayerStatsBoxesMultiplayer;
+
+    public override void OnUpdate() {
+        // Boxes are looked up lazily on the first update that finds any; the lookup frame does
+        // nothing else.
+        if (PlayerStatsBoxesMultiplayer == null || PlayerStatsBoxesMultiplayer.Length == 0) {
+            PlayerStatsBoxesMultiplayer = FindObjectsOfType<PlayerStatsBox>();
+            return;
+        }
+        // Spectators disconnect once per visit; the flag is reset in OnExit so the next visit
+        // sends it again.
+        if (OnlineLobby.Instance.IsSpectator == true && hasNotifiedAllPlayersAreReady == false) {
+            hasNotifiedAllPlayersAreReady = true;
+            OnlineLobby.Instance.SendDisconnect();
+        }
+    }
+
+    public override void OnExit() {
+        hasNotifiedAllPlayersAreReady = false;
+    }
+
+    protected override void RegisterHandlers() {
+        NetworkHub.RegHandler(NetMessageType.PlayerSelection, OnPlayerSelection);
+    }
+
+    public override void OnPlayerReady(MenuEventArgs args) {
+        // These handlers iterate the box array, so they require OnUpdate to have filled it first.
+        foreach (var box in PlayerStatsBoxesMultiplayer) {
+            if (box.TestedPlayerNum == args.PlayerIndex) {
+                box.SetStatus("Ready");
+            }
+        }
+    }
+
+    private PlayerSelectionPacket packet = new PlayerSelectionPacket();
+
+    public override void OnPlayerQuit(int playerIndex) {
+        foreach (var box in PlayerStatsBoxesMultiplayer) {
+            if (box.TestedPlayerNum == playerIndex) {
+                box.SetStatus("netQuit");
+            }
+        }
+    }
+
+    private bool hasNotifiedAllPlayersAreReady = false;
+
+    public override bool HandleAction(MenuAction action) {
+        if(action == MenuAction.RetryCancel) {
+            FindObjectOfType<EndOfSong>().ReturnToSongSelect();
+            GlobalVariables.Instance.SongInfoVisible = false;
+            GlobalVariables.Instance.ShowFps = true;
+            return true;
+        }
+        if(action == MenuAction.EndShow) {
+            FindObjectOfType<EndOfSong>().ReturnToSongSelect();
+            SongLibrary.ResetSetlist();
+            // Clearing the array forces a fresh lookup on the next OnUpdate after leaving the
+            // results.
+            PlayerStatsBoxesMultiplayer = null;
+            return true;
+        }
+        if(action == MenuAction.ExitLobby) {
+            FindObjectOfType<EndOfSong>().LeaveLobby();
+            PlayerStatsBoxesMultiplayer = null;
+            return true;
+        }
+        return false;
+    }
+
+    public override void OnLeave() {
+    }
+
+    private void OnPlayerSelection() {
+        // Reuses one packet instance; its fields hold the latest selection only.
+        GetPacket().RetrieveData<PlayerSelectionPacket>(packet);
+        foreach (var box in PlayerStatsBoxesMultiplayer) {
+            if (box.TestedPlayerNum == packet.PlayerNumber) {
+                box.SetSelection(packet.Selection);
+            }
+        }
+    }
+}

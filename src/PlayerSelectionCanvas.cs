@@ -1,0 +1,113 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PlayerSelectionCanvas : MonoBehaviour
+{
+	[SerializeField]
+	private Text headerText;
+
+	public TextMeshProUGUI subtitleText;
+
+	[SerializeField]
+	private PlayerSelectionMenu[] players;
+
+	[SerializeField]
+	private GameObject songSelect;
+
+	[SerializeField]
+	private PlayerProfileMenu[] playerMenus;
+
+	private bool allowChangingControls;
+
+	public void SongMenu()
+	{
+		SongLibrary.SetSetting(SongLibrary.ShowSetlist, newValue: false);
+		((Component)this).gameObject.SetActive(false);
+		songSelect.SetActive(true);
+	}
+
+	public void StartGameplay()
+	{
+		// The song is released before the fade so the Gameplay scene begins without it held.
+		BassAudioManager.Instance.ReleaseSong();
+		FadeBehaviour.Instance.FadeToScene("Gameplay", 0f);
+		((Behaviour)this).enabled = false;
+	}
+
+	private void Update()
+	{
+		// While connected online, this screen never counts ready players or starts the song here;
+		// only a spectator's primary button press sends a packet.
+		if (allowChangingControls)
+		{
+			if (OnlineLobby.Instance.IsSpectator && GlobalVariables.Instance.PrimaryPlayer.RewiredPlayer.GetButtonDown(0))
+			{
+				OnlineLobby.Instance.SendPacket(new NetworkMessage(), DeliveryMode.ReliableOrdered, 0);
+			}
+			return;
+		}
+		int num = 0;
+		int num2 = 0;
+		// Assumes four seats: players and GlobalVariables.Instance.Players must each hold at least
+		// four entries.
+		for (int i = 0; i < 4; i++)
+		{
+			if (!((Component)players[i]).gameObject.activeInHierarchy)
+			{
+				// A hidden seat is shown once its player has a profile, but it is counted only
+				// from the next frame.
+				if (GlobalVariables.Instance.Players[i].Profile != null)
+				{
+					((Component)players[i]).gameObject.SetActive(true);
+				}
+				continue;
+			}
+			num++;
+			if (players[i].IsReady)
+			{
+				num2++;
+			}
+		}
+		// Start only when at least one seat is visible and every visible seat is ready; the zero
+		// checks stop an empty lobby from starting at once.
+		if (num != num2 || num == 0 || num2 == 0)
+		{
+			return;
+		}
+		PlayerProfileMenu[] array = playerMenus;
+		// Any profile menu still open and unfinished holds back the start even when all seats are
+		// ready.
+		foreach (PlayerProfileMenu val in array)
+		{
+			if (val.IsOpen && !val.IsFinished)
+			{
+				return;
+			}
+		}
+		StartGameplay();
+	}
+
+	private void OnEnable()
+	{
+		headerText.text = GlobalVariables.Instance.CurrentSong.Name.Value;
+		subtitleText.text = GlobalVariables.Instance.CurrentSong.GetSubtitle();
+		allowChangingControls = CHNetManager.Instance.IsConnected;
+		for (int i = 0; i < 4; i++)
+		{
+			if (!((Component)players[i]).gameObject.activeInHierarchy && GlobalVariables.Instance.Players[i].IsActive)
+			{
+				((Component)players[i]).gameObject.SetActive(true);
+			}
+		}
+		((Component)((Component)this).transform.Find("SpectatorHost")).gameObject.SetActive(false);
+		if (CHNetManager.Instance.IsConnected && OnlineLobby.Instance.IsSpectator)
+		{
+			OnlineLobby.Instance.SendDisconnect();
+			if (CHNetManager.Instance.IsReady)
+			{
+				((Component)((Component)this).transform.Find("SpectatorHost")).gameObject.SetActive(true);
+			}
+		}
+	}
+}

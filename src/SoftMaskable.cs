@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SoftMaskable : MonoBehaviour
+{
+	private void Start()
+	{
+		// Removes this component as soon as it starts.
+		Destroy(this);
+	}
+}
