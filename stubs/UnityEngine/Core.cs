@@ -792,8 +792,6 @@ namespace UnityEngine
 
 		public Vector3 up => rotation * Vector3.up;
 
-		public Vector3 right => rotation * Vector3.right;
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 s = lossyScale;

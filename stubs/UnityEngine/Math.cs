@@ -93,6 +93,10 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
+		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+		public override bool Equals(object other) => other is Vector3 v && x == v.x && y == v.y && z == v.z;
+		public override int GetHashCode() => HashCode.Combine(x, y, z);
 
 		public override string ToString()
 		{
@@ -191,6 +195,14 @@ namespace UnityEngine
 		{
 			double d = radians * Mathf.Rad2Deg % 360.0;
 			return (float)(d < 0.0 ? d + 360.0 : d);
+		}
+
+		/// <summary>The rotation that turns the z axis toward a direction, keeping the y axis up.</summary>
+		public static Quaternion LookRotation(Vector3 forward)
+		{
+			float yaw = (float)Math.Atan2(forward.x, forward.z);
+			float pitch = (float)-Math.Atan2(forward.y, Math.Sqrt(forward.x * forward.x + forward.z * forward.z));
+			return Euler(pitch * 57.29578f, yaw * 57.29578f, 0f);
 		}
 
 		public static Quaternion Inverse(Quaternion q)
