@@ -1,0 +1,20 @@
+// Stand-in for DryWetMidi's standard MIDI file reader (Melanchall.DryWetMidi.Smf, before 5.0): hands on to the
+// served NAudio.Midi package. Not the library; written from the game's calls.
+namespace Melanchall.DryWetMidi.Smf
+{
+	public sealed class MidiFile
+	{
+		readonly NAudio.Midi.MidiFile file;
+
+		MidiFile(NAudio.Midi.MidiFile file)
+		{
+			this.file = file;
+		}
+
+		/// <summary>Parses the file; throws when it is missing or is not a standard MIDI file.</summary>
+		public static MidiFile Read(string filePath)
+		{
+			return new MidiFile(new NAudio.Midi.MidiFile(filePath, false));
+		}
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for Unity's AOT.MonoPInvokeCallbackAttribute (marks a static method handed to native code as a callback).
+// Not the engine; written from the game's calls.
+using System;
+
+namespace AOT
+{
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class MonoPInvokeCallbackAttribute : Attribute
+	{
+		public MonoPInvokeCallbackAttribute(Type type)
+		{
+		}
+	}
+}
