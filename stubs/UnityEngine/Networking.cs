@@ -12,15 +12,11 @@ namespace UnityEngine.Networking
 		internal byte[] bytes = new byte[0];
 
 		public string text => System.Text.Encoding.UTF8.GetString(bytes);
-
-		public byte[] data => bytes;
 	}
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
 		internal Task task;
-
-		public UnityWebRequest webRequest { get; internal set; }
 
 		public override bool isDone
 		{
@@ -46,8 +42,6 @@ namespace UnityEngine.Networking
 
 		public string url;
 
-		public string method = "GET";
-
 		public DownloadHandler downloadHandler = new DownloadHandler();
 
 		public long responseCode { get; private set; }
@@ -60,8 +54,6 @@ namespace UnityEngine.Networking
 
 		public bool isHttpError => result == Result.ProtocolError;
 
-		public bool isDone => operation != null && operation.isDone;
-
 		public static UnityWebRequest Get(string uri)
 		{
 			return new UnityWebRequest { url = uri };
@@ -73,7 +65,7 @@ namespace UnityEngine.Networking
 			{
 				throw new InvalidOperationException("UnityWebRequest has already been sent");
 			}
-			operation = new UnityWebRequestAsyncOperation { webRequest = this };
+			operation = new UnityWebRequestAsyncOperation();
 			operation.task = Task.Run(Fetch);
 			return operation;
 		}

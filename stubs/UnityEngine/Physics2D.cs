@@ -28,7 +28,7 @@ namespace UnityEngine
 			GameObject[] live = GameObject.All.Where(g => g.activeInHierarchy).ToArray();
 			foreach (Rigidbody2D body in live.SelectMany(g => g.components.OfType<Rigidbody2D>()).ToArray())
 			{
-				if (!body.destroyed && body.velocity != Vector2.zero)
+				if (!body.destroyed && (body.velocity.x != 0f || body.velocity.y != 0f))
 				{
 					Vector3 p = body.transform.position;
 					body.transform.position = new Vector3(p.x + body.velocity.x * dt, p.y + body.velocity.y * dt, p.z);
@@ -104,7 +104,7 @@ namespace UnityEngine
 
 		public Vector2 offset;
 
-		public Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
+		internal Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
 
 		internal Vector2 Center => transform.TransformPoint(new Vector3(offset.x, offset.y, 0f));
 
@@ -124,7 +124,8 @@ namespace UnityEngine
 		static bool CircleCircle(CircleCollider2D a, CircleCollider2D b)
 		{
 			float r = a.WorldRadius + b.WorldRadius;
-			return (a.Center - b.Center).sqrMagnitude < r * r;
+			Vector2 d = a.Center - b.Center;
+			return d.x * d.x + d.y * d.y < r * r;
 		}
 
 		static bool CircleBox(CircleCollider2D c, BoxCollider2D b)
@@ -165,7 +166,7 @@ namespace UnityEngine
 
 	public sealed class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1f, 1f);
 
 		internal Vector2 WorldHalfSize
 		{
@@ -189,12 +190,10 @@ namespace UnityEngine
 
 		public Collider2D collider { get; }
 
-		public Collider2D otherCollider { get; }
+		internal Collider2D otherCollider { get; }
 
 		public Vector2 relativeVelocity { get; }
 
 		public GameObject gameObject => collider.gameObject;
-
-		public Rigidbody2D rigidbody => collider.attachedRigidbody;
 	}
 }

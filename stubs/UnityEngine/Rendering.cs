@@ -381,7 +381,7 @@ namespace UnityEngine
 	{
 		Sprite currentSprite;
 
-		Vector2 drawSize = Vector2.one;
+		Vector2 drawSize = new Vector2(1f, 1f);
 
 		public Color color = Color.white;
 
@@ -459,28 +459,19 @@ namespace UnityEngine
 	{
 		internal Color32[] pixels;
 
-		internal GraphicsFormat format;
-
-		internal bool mipChain;
-
-		object rawView;
-
 		Action syncRaw;
 
 		/// <summary>How many times Apply was called (inspection).</summary>
 		public int AppliedCount { get; private set; }
 
 		public Texture2D(int width, int height)
-			: this(width, height, GraphicsFormat.R8G8B8A8_SRGB, TextureCreationFlags.MipChain)
 		{
-		}
-
-		public Texture2D(int width, int height, GraphicsFormat format, TextureCreationFlags flags)
-		{
-			this.format = format;
-			mipChain = (flags & TextureCreationFlags.MipChain) != 0;
 			Resize(width, height);
 			name = "";
+		}
+
+		public Texture2D(int width, int height, GraphicsFormat format, TextureCreationFlags flags) : this(width, height)
+		{
 		}
 
 		internal void Resize(int width, int height)
@@ -488,7 +479,6 @@ namespace UnityEngine
 			texWidth = Math.Max(width, 1);
 			texHeight = Math.Max(height, 1);
 			pixels = new Color32[texWidth * texHeight];
-			rawView = null;
 			syncRaw = null;
 		}
 
@@ -504,28 +494,23 @@ namespace UnityEngine
 			set { throw new InvalidOperationException("Texture2D height is read-only"); }
 		}
 
-		/// <summary>The pixel data as an array of T. Writes through it reach the texture by the next Apply or pixel read.</summary>
+		/// <summary>The pixel data itself as an array of T: writes through it change the texture.</summary>
 		public NativeArray<T> GetRawTextureData<T>() where T : struct
 		{
-			SyncFromRaw();
-			Span<byte> bytes = MemoryMarshal.AsBytes(pixels.AsSpan());
-			T[] items = MemoryMarshal.Cast<byte, T>(bytes).ToArray();
-			NativeArray<T> view = new NativeArray<T>(items, Allocator.Persistent);
-			rawView = view;
-			syncRaw = () =>
+			if (typeof(T) == typeof(Color32))
 			{
-				T[] written = view.ToArray();
-				MemoryMarshal.Cast<T, byte>(written.AsSpan()).CopyTo(MemoryMarshal.AsBytes(pixels.AsSpan()));
-			};
-			return view;
+				return NativeArray<T>.View((T[])(object)pixels);
+			}
+			// Another element type reads a copy of the bytes, which is written back before the pixels are next used.
+			SyncFromRaw();
+			T[] items = MemoryMarshal.Cast<byte, T>(MemoryMarshal.AsBytes(pixels.AsSpan())).ToArray();
+			syncRaw = () => MemoryMarshal.Cast<T, byte>(items.AsSpan()).CopyTo(MemoryMarshal.AsBytes(pixels.AsSpan()));
+			return NativeArray<T>.View(items);
 		}
 
 		void SyncFromRaw()
 		{
-			if (syncRaw != null)
-			{
-				syncRaw();
-			}
+			syncRaw?.Invoke();
 		}
 
 		public Color32[] GetPixels32()
@@ -539,7 +524,8 @@ namespace UnityEngine
 			SyncFromRaw();
 			x = Math.Clamp(x, 0, texWidth - 1);
 			y = Math.Clamp(y, 0, texHeight - 1);
-			return pixels[y * texWidth + x];
+			Color32 p = pixels[y * texWidth + x];
+			return new Color(p.r / 255f, p.g / 255f, p.b / 255f, p.a / 255f);
 		}
 
 		public void Apply()
@@ -648,10 +634,10 @@ namespace UnityEngine
 			{
 				float w = spriteTexture ? spriteTexture.width : 1f;
 				float h = spriteTexture ? spriteTexture.height : 1f;
-				float x0 = spriteRect.xMin / w;
-				float x1 = spriteRect.xMax / w;
-				float y0 = spriteRect.yMin / h;
-				float y1 = spriteRect.yMax / h;
+				float x0 = spriteRect.x / w;
+				float x1 = (spriteRect.x + spriteRect.width) / w;
+				float y0 = spriteRect.y / h;
+				float y1 = (spriteRect.y + spriteRect.height) / h;
 				return new[] { new Vector2(x0, y1), new Vector2(x1, y1), new Vector2(x0, y0), new Vector2(x1, y0) };
 			}
 		}
@@ -720,7 +706,7 @@ namespace UnityEngine
 
 		public int pixelHeight => (int)((targetTexture ? targetTexture.height : Screen.height) * rect.height);
 
-		public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
+		internal float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
 
 		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
 		{
@@ -750,12 +736,7 @@ namespace UnityEngine
 			}
 			float tan = (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180.0);
 			Vector3 dir = t.forward + t.right * (nx * tan * aspect) + t.up * (ny * tan);
-			return new Ray(t.position, dir.normalized);
-		}
-
-		protected internal override void OnCloned(Object source)
-		{
-			commandBuffers = new List<KeyValuePair<CameraEvent, CommandBuffer>>(commandBuffers);
+			return new Ray(t.position, dir / dir.magnitude);
 		}
 	}
 

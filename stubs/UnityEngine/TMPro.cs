@@ -18,8 +18,6 @@ namespace TMPro
 
 		public float fontSize = 36f;
 
-		public bool richText = true;
-
 		/// <summary>How many times the mesh was forced up to date (inspection).</summary>
 		public int ForcedMeshUpdates { get; private set; }
 
@@ -51,7 +49,7 @@ namespace TMPro
 
 		string Shown(bool onlyVisible)
 		{
-			string s = richText ? tags.Replace(m_text ?? "", "") : m_text ?? "";
+			string s = tags.Replace(m_text ?? "", "");
 			return onlyVisible ? string.Join("\n", s.Split('\n').Select(l => l.TrimEnd())) : s;
 		}
 

@@ -108,6 +108,7 @@ namespace UnityEngine
 		}
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public class Canvas : Behaviour
 	{
 		public RenderMode renderMode;
@@ -115,8 +116,6 @@ namespace UnityEngine
 		public float scaleFactor = 1f;
 
 		public float referencePixelsPerUnit = 100f;
-
-		public Camera worldCamera;
 
 		/// <summary>True when no canvas sits above this one.</summary>
 		public bool isRootCanvas
@@ -144,10 +143,6 @@ namespace UnityEngine
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-
-		public bool interactable = true;
-
-		public bool blocksRaycasts = true;
 	}
 
 	public sealed class CanvasRenderer : Component
@@ -170,8 +165,6 @@ namespace UnityEngine
 		public Vector2 generationExtents;
 
 		public int fontSize;
-
-		public float lineSpacing;
 	}
 
 	/// <summary>Lays text out by the plain estimate; characterCount is how many characters fit the extents.</summary>
@@ -183,7 +176,7 @@ namespace UnityEngine
 		{
 			str = str ?? "";
 			float charWidth = Text.CharWidth(settings.fontSize);
-			float lineHeight = Text.LineHeight(settings.fontSize) * (settings.lineSpacing <= 0f ? 1f : settings.lineSpacing);
+			float lineHeight = Text.LineHeight(settings.fontSize);
 			int perLine = charWidth <= 0f ? str.Length : (int)(settings.generationExtents.x / charWidth);
 			int lines = Math.Max(1, lineHeight <= 0f ? 1 : (int)(settings.generationExtents.y / lineHeight));
 			characterCount = Math.Min(str.Length, Math.Max(0, perLine) * lines);
@@ -211,8 +204,6 @@ namespace UnityEngine.UI
 
 		protected Material m_Material;
 
-		public bool raycastTarget = true;
-
 		/// <summary>How many times the mesh was built (inspection).</summary>
 		public int MeshBuilds { get; private set; }
 
@@ -221,7 +212,7 @@ namespace UnityEngine.UI
 			get { return m_Color; }
 			set
 			{
-				if (m_Color != value)
+				if (!m_Color.Equals(value))
 				{
 					m_Color = value;
 					SetVerticesDirty();
@@ -246,9 +237,7 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public Canvas canvas => GetComponentInParent<Canvas>();
-
-		public virtual void SetVerticesDirty()
+		internal void SetVerticesDirty()
 		{
 			if (!hooked)
 			{
@@ -261,7 +250,7 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual void SetAllDirty()
+		internal void SetAllDirty()
 		{
 			SetVerticesDirty();
 		}
@@ -309,7 +298,6 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable = true;
 	}
 
 	public class Text : MaskableGraphic
@@ -317,8 +305,6 @@ namespace UnityEngine.UI
 		protected string m_Text = "";
 
 		public int fontSize = 14;
-
-		public float lineSpacing = 1f;
 
 		TextGenerator generator;
 
@@ -351,11 +337,11 @@ namespace UnityEngine.UI
 		/// <summary>The width of the text on one line per line break, by the estimate.</summary>
 		public virtual float preferredWidth => (m_Text ?? "").Split('\n').Max(l => l.Length) * CharWidth(fontSize);
 
-		public virtual float preferredHeight => (m_Text ?? "").Split('\n').Length * LineHeight(fontSize) * lineSpacing;
+		public virtual float preferredHeight => (m_Text ?? "").Split('\n').Length * LineHeight(fontSize);
 
 		public TextGenerationSettings GetGenerationSettings(Vector2 extents)
 		{
-			return new TextGenerationSettings { generationExtents = extents, fontSize = fontSize, lineSpacing = lineSpacing };
+			return new TextGenerationSettings { generationExtents = extents, fontSize = fontSize };
 		}
 
 		protected override void OnPopulateMesh(VertexHelper toFill)
@@ -371,21 +357,7 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type
-		{
-			Simple,
-			Sliced,
-			Tiled,
-			Filled
-		}
-
 		Sprite m_Sprite;
-
-		public Type type;
-
-		public float fillAmount = 1f;
-
-		public bool preserveAspect;
 
 		public Sprite sprite
 		{
@@ -404,8 +376,6 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		Texture m_Texture;
-
-		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 
 		public Texture texture
 		{
@@ -437,22 +407,14 @@ namespace UnityEngine.UI
 
 	public class ScrollRect : UIBehaviour
 	{
-		public RectTransform content;
-
 		public float verticalNormalizedPosition;
-
-		public float horizontalNormalizedPosition;
 	}
 
 	public class LayoutElement : UIBehaviour
 	{
-		public float minWidth = -1f;
-
 		public float minHeight = -1f;
 
 		public float preferredWidth = -1f;
-
-		public float preferredHeight = -1f;
 	}
 
 	public abstract class LayoutGroup : UIBehaviour
@@ -461,7 +423,6 @@ namespace UnityEngine.UI
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
-		public float spacing;
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -479,6 +440,5 @@ namespace UnityEngine.UI
 
 	public class Mask : UIBehaviour
 	{
-		public bool showMaskGraphic = true;
 	}
 }

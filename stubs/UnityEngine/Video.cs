@@ -194,7 +194,7 @@ namespace UnityEngine.Video
 
 		protected internal override void OnCloned(Object source)
 		{
-			players.Add(this);
+			// Handlers are not part of a copy.
 			prepareCompleted = null;
 			loopPointReached = null;
 		}
