@@ -792,6 +792,12 @@ namespace UnityEngine
 
 		public Vector3 up => rotation * Vector3.up;
 
+		public Vector3 right => rotation * Vector3.right;
+
+		public Matrix4x4 localToWorldMatrix => parentTransform == null ? Matrix4x4.TRS(localPosition, localRotation, localScale) : parentTransform.localToWorldMatrix * Matrix4x4.TRS(localPosition, localRotation, localScale);
+
+		public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 s = lossyScale;
@@ -803,26 +809,6 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			Vector3 l = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			localPosition += rotation * translation;
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z));
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			localRotation = localRotation * Quaternion.Euler(eulers);
-		}
-
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z));
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -861,6 +847,17 @@ namespace UnityEngine
 		{
 			get { return localPosition; }
 			set { localPosition = value; }
+		}
+
+		public enum Axis
+		{
+			Horizontal,
+			Vertical
+		}
+
+		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		{
+			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
 		}
 
 		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
