@@ -72,3 +72,13 @@ namespace UnityEngine
 		public string menuName { get; set; }
 	}
 }
+
+namespace UnityEngine.Serialization
+{
+	public class FormerlySerializedAsAttribute : System.Attribute
+	{
+		public FormerlySerializedAsAttribute(string oldName)
+		{
+		}
+	}
+}

@@ -820,9 +820,12 @@ namespace UnityEngine
 			}
 		}
 
-		public void LookAt(Transform target)
+		public void Rotate(Vector3 axis, float angle)
 		{
-			LookAt(target.position);
+			Vector3 a = axis / axis.magnitude;
+			float h = angle * 0.5f * (float)Math.PI / 180f;
+			float sin = (float)Math.Sin(h);
+			localRotation = localRotation * new Quaternion(a.x * sin, a.y * sin, a.z * sin, (float)Math.Cos(h));
 		}
 	}
 
