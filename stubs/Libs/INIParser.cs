@@ -20,6 +20,17 @@ public class INIParser
 
 	public void Open(string path)
 	{
+		Parse(path, File.Exists(path) ? File.ReadAllText(path) : null);
+	}
+
+	/// <summary>Reads INI text held in memory; Close then writes nothing.</summary>
+	public void OpenFromString(string text)
+	{
+		Parse(null, text ?? "");
+	}
+
+	void Parse(string path, string content)
+	{
 		this.path = path;
 		changed = false;
 		IniDataParser parser = new IniDataParser(new IniParserConfiguration
@@ -33,8 +44,8 @@ public class INIParser
 		});
 		// Lines that are neither a section, a key = value, a comment nor blank are left out rather than failing
 		// the whole file.
-		string text = File.Exists(path)
-			? string.Join("\n", File.ReadAllLines(path).Where(l => l.Trim().Length == 0 || "[;#".IndexOf(l.Trim()[0]) >= 0 || l.Contains("=")))
+		string text = content != null
+			? string.Join("\n", content.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Trim().Length == 0 || "[;#".IndexOf(l.Trim()[0]) >= 0 || l.Contains("=")))
 			: null;
 		data = (text != null ? parser.Parse(text) : null) ?? new IniDataCaseInsensitive();
 	}
@@ -89,7 +100,22 @@ public class INIParser
 		return text == "1" ? true : text == "0" ? false : defaultValue;
 	}
 
+	public string ReadValue(string section, string key, string defaultValue)
+	{
+		return Read(section, key) ?? defaultValue;
+	}
+
+	public void WriteValue(string section, string key, int value)
+	{
+		WriteValue(section, key, value.ToString(CultureInfo.InvariantCulture));
+	}
+
 	public void WriteValue(string section, string key, double value)
+	{
+		WriteValue(section, key, value.ToString("R", CultureInfo.InvariantCulture));
+	}
+
+	public void WriteValue(string section, string key, string value)
 	{
 		if (data == null)
 		{
@@ -99,7 +125,7 @@ public class INIParser
 		{
 			data.Sections.AddSection(section);
 		}
-		data[section][key] = value.ToString("R", CultureInfo.InvariantCulture);
+		data[section][key] = value;
 		changed = true;
 	}
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// Something config data is read from.
+/// </summary>
+public abstract class ConfigSource
+{
+}

@@ -1,0 +1,6 @@
+public enum ControlMode
+{
+	Normal,
+	Bot,
+	Pause
+}

@@ -1,0 +1,8 @@
+public enum GameMode
+{
+	Quickplay,
+	Single,
+	StandardVersus,
+	Story,
+	Hidden
+}
