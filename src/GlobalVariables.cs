@@ -419,10 +419,10 @@ public class GlobalVariables : MonoBehaviour
 	private void Awake()
 	{
 		Debug.Log(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
-		// Only the first instance survives; later copies remove this component and skip all setup.
+		// Only the first instance survives; later copies remove their whole object and skip all setup.
 		if (Instance != null)
 		{
-			UnityEngine.Object.Destroy(this);
+			UnityEngine.Object.Destroy(base.gameObject);
 			return;
 		}
 		Instance = this;
@@ -506,9 +506,8 @@ public class GlobalVariables : MonoBehaviour
 		{
 			ImageBackgroundFiles = BitOps.GetFiles(text, ".png|.jpg|.jpeg", SearchOption.AllDirectories);
 		}
-		// This adds to the thumbnail list on every call, so repeated refreshes grow the list with
-		// duplicate sources.
-		thumbnailSources.AddRange(ImageBackgroundFiles);
+		// Only sources not listed yet are added, so repeated refreshes do not grow the list.
+		thumbnailSources.AddRange((ImageBackgroundFiles ?? new string[0]).Except(thumbnailSources).ToArray());
 		if (ImageBackgroundFiles == null || ImageBackgroundFiles.Length == 0)
 		{
 			((NumericGameSetting<int>)BackgroundImage).Reset();
@@ -947,11 +946,11 @@ public class GlobalVariables : MonoBehaviour
 		LocalizationManager.Instance.SetLanguage(LanguageNames[((NumericGameSetting<int>)Language).CurrentValue]);
 		foreach (TipLanguage tipLanguage in FindObjectsOfType<TipLanguage>())
 		{
-			tipLanguage.ApplyLanguage();
+			tipLanguage.UpdateLocalizeText();
 		}
 		foreach (TranslateTextMeshPro translateText in FindObjectsOfType<TranslateTextMeshPro>())
 		{
-			translateText.ApplyLanguage();
+			translateText.UpdateLocalizeText();
 		}
 		foreach (PlayerProfileMenu profileMenu in FindObjectsOfType<PlayerProfileMenu>())
 		{

@@ -22,7 +22,7 @@ public class LocalizeCredits : UnityEngine.MonoBehaviour
             text = "en";
         }
         string languageFilePath = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, text + ".yaml");
-        languageTable.LoadResource<ResourceContent>(languageFilePath, text, text, RoutePath.FromSegments(new Pattern[] { Pattern.FromString("CREDITS") }), false);
+        languageTable.LoadResource<IniSettingsLoader>(languageFilePath, text, text, RoutePath.FromSegments(new Pattern[] { Pattern.FromString("CREDITS") }), false);
         var t2 = new System.Text.StringBuilder();
         using (var str = new System.IO.StringReader(creditsText.text))
         {
