@@ -40,6 +40,7 @@ public class AudioSyncClock
 		set
 		{
 			songTime = value;
+			pastEnd = false;
 		}
 	}
 
@@ -88,8 +89,8 @@ public class AudioSyncClock
 		audioTime = BassAudioManager.Instance.GetPlaybackPosition() / (double)playbackRate;
 		songTime += Time.deltaTime * timeScale;
 		float num = (float)(audioTime - songTime);
-		// Within the last second before the longest stem ends, syncing stops for good, so the song
-		// clock runs on frame time alone.
+		// Within the last second before the longest stem ends, syncing stops until SongTime is set
+		// again, so the song clock runs on frame time alone.
 		if (!pastEnd && songTime > BassAudioManager.Instance.maxStemSeconds / playbackRate - 1.0)
 		{
 			pastEnd = true;

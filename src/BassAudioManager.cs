@@ -999,7 +999,7 @@ public class BassAudioManager : MonoBehaviour
         CallbackContext context = (CallbackContext)handle.Target;
 
         float volume;
-        BassNative.ChannelGetAttribute(syncHandle, ChannelAttribute.Volume, out volume);
+        BassNative.ChannelGetAttribute(channel, ChannelAttribute.Volume, out volume);
 
         // Acts only when the flag bit 2 is set in data and the mixer volume has reached 0, so a
         // slide that ends at a non-zero volume leaves the sync and its handle in place.

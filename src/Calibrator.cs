@@ -49,7 +49,9 @@ public class Calibrator : MonoBehaviour
         startText.gameObject.SetActive(true);
         int offsetMs = Mathf.CeilToInt((float)DifferenceStatistics.TrimmedMeanOfDifferences(Beats) *
                                        1000);
-        GlobalVariables.Instance.VideoOffset.CurrentValue = offsetMs;
+        // A run with no tap keeps the old offset.
+        if (Beats.Exists(beat => beat.WasHit))
+            GlobalVariables.Instance.VideoOffset.CurrentValue = offsetMs;
         startText.text =
             $"Video Cal: {offsetMs} ms\npress green to return to the main menu, or red to try again!";
         phase = CalibrationPhase.VideoFinished;
@@ -188,6 +190,8 @@ public class Calibrator : MonoBehaviour
                 {
                     GlobalVariables.Instance
                         .ApplyFrameRate(true);
+                    // The offsets are written to settings.ini on the way out.
+                    StrikeCore.Settings.Commit(false);
                     SceneManager.LoadScene("Main Menu");
                 }
 
@@ -237,8 +241,9 @@ public class Calibrator : MonoBehaviour
                                        1000);
         startText.text =
             $"Audio Cal: {offsetMs} ms\npress green to calibrate video, or red to try again!";
-        // Works out the same value as offsetMs above.
-        GlobalVariables.Instance.AudioOffset.CurrentValue = Mathf.CeilToInt(
+        // Works out the same value as offsetMs above. A run with no tap keeps the old offset.
+        if (Beats.Exists(beat => beat.WasHit))
+            GlobalVariables.Instance.AudioOffset.CurrentValue = Mathf.CeilToInt(
             (float)DifferenceStatistics.TrimmedMeanOfDifferences(Beats) * 1000);
         AudioClock.Stop();
         phase = CalibrationPhase.AudioFinished;

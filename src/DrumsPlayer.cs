@@ -326,7 +326,7 @@ public class DrumsPlayer : BasePlayer {
 
 		base.OnNoteHit(hitNote);
 		int living = BassAudioManager.GetDrumStemIndex(
-			playerIndex, hitNote.IsDrumTom, hitNote.IsDrumCymbal,
+			BassAudioManager.Instance.CountActiveStems(Chart.Instrument2.Drums), hitNote.IsDrumTom, hitNote.IsDrumCymbal,
 			hitNote.ButtonMask == KickFlag,
 			hitNote.IsDrumSnare);
 		BassAudioManager.Instance.SetStemVolume(living, false);
@@ -381,7 +381,7 @@ public class DrumsPlayer : BasePlayer {
 		lastHitNote = note;
 
 		var living = BassAudioManager.GetDrumStemIndex(
-			playerIndex, note.IsDrumTom, note.IsDrumCymbal,
+			BassAudioManager.Instance.CountActiveStems(Chart.Instrument2.Drums), note.IsDrumTom, note.IsDrumCymbal,
 			note.ButtonMask == KickFlag,
 			note.IsDrumSnare);
 		BassAudioManager.Instance.SetStemVolume(living, true);

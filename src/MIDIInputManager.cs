@@ -227,8 +227,7 @@ public class MIDIInputManager : MonoBehaviour
 	private DeviceProfile LoadMappingProfile(string deviceName)
 	{
 		DeviceProfile result = default(DeviceProfile);
-		// The load path passes the name through BitOps.GetFileName, but the save path uses the raw
-		// device name. These two can name different files.
+		// Load and save both pass the name through BitOps.GetFileName, so they name the same file.
 		string path = Path.Combine(Application.persistentDataPath, "MIDI Profiles", BitOps.GetFileName(deviceName) + ".yaml");
 		if (File.Exists(path))
 		{
@@ -302,12 +301,13 @@ public class MIDIInputManager : MonoBehaviour
 						flag = true;
 						// When a kit keeps its name but moves to a different index, the player's
 						// stored index is updated and the kit is rebound through AssignDevice.
-						// Rebinding recreates the binding, so this list changes while the loop is
-						// walking it.
+						// Rebinding removes entry j and appends the new binding, so j steps back to
+						// visit the entry that moved into its place.
 						if (m_MIDIDevices[j].Player.Entity.MIDIInputDeviceIndex.CurrentValue != k)
 						{
 							m_MIDIDevices[j].Player.Entity.MIDIInputDeviceIndex.CurrentValue = k;
 							AssignDevice(m_MIDIDevices[j].Player, k);
+							j--;
 						}
 						break;
 					}
@@ -530,7 +530,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	private void SaveMappingProfile(DeviceProfile profile, string deviceName)
 	{
-		string path = Path.Combine(Application.persistentDataPath, "MIDI Profiles", deviceName + ".yaml");
+		string path = Path.Combine(Application.persistentDataPath, "MIDI Profiles", BitOps.GetFileName(deviceName) + ".yaml");
 		if (!Directory.Exists(m_ProfileDirectory))
 		{
 			Directory.CreateDirectory(m_ProfileDirectory);
@@ -659,7 +659,7 @@ public class MIDIInputManager : MonoBehaviour
 		{
 			new NoteMapping
 			{
-				NoteNumber = 48,
+				NoteNumber = 36,
 				Velocity = 10
 			}
 		});

@@ -248,8 +248,8 @@ public class MIDISetupMenu : BaseMenu
         }
         if (inMidiMenu)
         {
-            // Back stores the list through StorePlayerMapping, and secondary cancel uses
-            // ReplacePlayerMapping. Either way the working list is dropped afterwards.
+            // Back and secondary cancel both store the list through StorePlayerMapping, and the
+            // working list is dropped afterwards.
             MIDIInputManager.Instance.StorePlayerMapping(player, currentMapping, activeInputDeviceMappings);
             currentMapping = null;
             activeInputDeviceMappings = null;
@@ -286,8 +286,8 @@ public class MIDISetupMenu : BaseMenu
 
     void StoreOverHitThreshold()
     {
-        inOverHitThreshold = true;
-        activeInputDeviceMappings[selectedMappingIndex].SetOverHitThreshold(overHitThreshold);
+        inOverHitThreshold = false;
+        activeInputDeviceMappings[selectedMappingIndex].OverHitThreshold = overHitThreshold;
         ShowNoteEditMenu(true);
     }
 
@@ -477,12 +477,12 @@ public class MIDISetupMenu : BaseMenu
         }
         if (inElementMenu)
         {
-            InitializeMainMenuAlternate();
+            InitializeMainMenu();
             return;
         }
         if (inMidiMenu)
         {
-            MIDIInputManager.Instance.ReplacePlayerMapping(player, currentMapping, activeInputDeviceMappings);
+            MIDIInputManager.Instance.StorePlayerMapping(player, currentMapping, activeInputDeviceMappings);
             currentMapping = null;
             activeInputDeviceMappings = null;
             InitializeElementMenu();
@@ -639,7 +639,7 @@ public class MIDISetupMenu : BaseMenu
             }
             if (inOverHitThreshold)
             {
-                AdjustOverHitDisplay(26f);
+                IncrementHitDuration(-0.005f);
                 return;
             }
             base.OnDecrementRepeat();
@@ -730,7 +730,7 @@ public class MIDISetupMenu : BaseMenu
     {
         if (testDuration > 0f)
         {
-            MIDIInputManager.PendingHit data = MIDIInputManager.Instance.GetPendingHit(player);
+            MIDIInputManager.PendingHit data = MIDIInputManager.Instance.GetLastMIDIInput(player);
             if (data.Velocity != 0)
             {
                 if (testMode)

@@ -44,6 +44,19 @@ internal sealed class AudioFileInfo
 		}
 	}
 
+	/// <summary>Reads a file held in memory; null if unreadable.</summary>
+	public static AudioFileInfo Read(byte[] data)
+	{
+		try
+		{
+			return Read(new MemoryStream(data, false));
+		}
+		catch (Exception)
+		{
+			return null;
+		}
+	}
+
 	static AudioFileInfo Read(Stream stream)
 	{
 		byte[] head = new byte[64];

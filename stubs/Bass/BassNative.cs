@@ -165,6 +165,65 @@ public static class BassNative
 		return c.Handle;
 	}
 
+	/// <summary>A stream of a file held in memory (length bytes from offset; 0 = to the end).</summary>
+	public static int StreamCreateFile(byte[] memory, long offset, long length, StreamFlags flags)
+	{
+		if (!Device.IsInitialized)
+		{
+			Device.Fail(ErrorCode.Init);
+			return 0;
+		}
+		if (memory == null || offset < 0 || offset > memory.Length)
+		{
+			Device.Fail(ErrorCode.FileOpen);
+			return 0;
+		}
+		byte[] part = new byte[length > 0 ? Math.Min(length, memory.Length - offset) : memory.Length - offset];
+		Array.Copy(memory, offset, part, 0, part.Length);
+		AudioFileInfo info = AudioFileInfo.Read(part);
+		if (info == null || (info.IsOpus && !Device.plugins.ContainsValue("bassopus")))
+		{
+			Device.Fail(ErrorCode.FileFormat);
+			return 0;
+		}
+		Device.Ok();
+		return Device.Add(new Channel
+		{
+			Kind = Kind.Stream,
+			Frequency = info.Frequency,
+			Channels = info.Channels,
+			BytesPerSample = (flags & StreamFlags.Float) != 0 ? 4 : 2,
+			Length = info.Seconds,
+			Decode = (flags & StreamFlags.Decode) != 0,
+		}).Handle;
+	}
+
+	/// <summary>A sample of length bytes of silence (16-bit, or 32-bit with Float) for sound effects.</summary>
+	public static int SampleCreate(int length, int frequency, int channels, int max, StreamFlags flags)
+	{
+		if (!Device.IsInitialized)
+		{
+			Device.Fail(ErrorCode.Init);
+			return 0;
+		}
+		int bytesPerSample = (flags & StreamFlags.Float) != 0 ? 4 : 2;
+		if (length <= 0 || frequency <= 0 || channels <= 0 || max < 1)
+		{
+			Device.Fail(ErrorCode.IllegalParam);
+			return 0;
+		}
+		Device.Ok();
+		return Device.Add(new Channel
+		{
+			Kind = Kind.Sample,
+			Frequency = frequency,
+			Channels = channels,
+			BytesPerSample = bytesPerSample,
+			Length = length / (double)(frequency * channels * bytesPerSample),
+			Max = max,
+		}).Handle;
+	}
+
 	/// <summary>A sample of the file for sound effects; each play takes a channel from SampleGetChannel.</summary>
 	public static int SampleLoad(string file, long offset, long length, int max, StreamFlags flags)
 	{
@@ -217,6 +276,21 @@ public static class BassNative
 		channel.Syncs.Clear();
 		Device.Ok();
 		return channel.Handle;
+	}
+
+	/// <summary>Stops every channel of the sample.</summary>
+	public static bool SampleStop(int sample)
+	{
+		Channel s = Device.Get(sample);
+		if (s == null || s.Kind != Kind.Sample)
+		{
+			return Device.Fail(ErrorCode.Handle);
+		}
+		foreach (Channel c in Device.channels.Values.Where(c => c.Sample == s))
+		{
+			c.Playing = c.Paused = false;
+		}
+		return Device.Ok();
 	}
 
 	public static bool StreamFree(int handle)
