@@ -38,7 +38,7 @@ public static class AudioClock
 		{
 			trackPath = WriteClickTrack();
 		}
-		stream = BassNative.StreamCreateFile(trackPath, 0L, 0L, StreamFlags.Bytes);
+		stream = BassNative.StreamCreateFile(trackPath, 0L, 0L, (StreamFlags)0);
 		if (stream == 0 || !BassNative.ChannelPlay(stream, true))
 		{
 			Debug.LogError("Calibration click track could not play: " + BassNative.GetLastError());

@@ -52,6 +52,14 @@ public static partial class BitOps
 	}
 
 	/// <summary>
+	/// The set bits of the mask, each as a mask of its own: the same walk as GetSetBits.
+	/// </summary>
+	public static MaskEnumerable SetBits(ushort mask)
+	{
+		return GetSetBits(mask);
+	}
+
+	/// <summary>
 	/// The name made safe as a file name on every system: characters that Windows or Unix refuse in file names
 	/// become '_'. An empty name becomes "_".
 	/// </summary>
