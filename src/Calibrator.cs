@@ -191,7 +191,7 @@ public class Calibrator : MonoBehaviour
                     GlobalVariables.Instance
                         .ApplyFrameRate(true);
                     // The offsets are written to settings.ini on the way out.
-                    StrikeCore.Settings.Commit(false);
+                    GlobalVariables.Instance.StartSaveSequence();
                     SceneManager.LoadScene("Main Menu");
                 }
 
