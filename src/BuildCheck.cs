@@ -31,11 +31,7 @@ public class BuildVersion
 	{
 		string text;
 
-		// A zero part shows as empty text, so "1.05" displays as "v1.5.".
-		if (value == 0)
-			text = "";
-		else
-			text = string.Concat("", value);
+		text = string.Concat("", value);
 
 		return text;
 	}

@@ -79,7 +79,8 @@ public class CheatManager : MonoBehaviour {
 
     /// <summary>
     /// Stops every coroutine still recorded for the entry before removing it, so no pending run can
-    /// call its handler afterwards.
+    /// call its handler afterwards. The slot is emptied, not removed, so the other handles keep
+    /// their positions and AddCheat reuses it.
     /// </summary>
     public void RemoveCheat(int index) {
         if (cheats != null && index <= cheats.Count - 1 && cheats[index] != null) {
@@ -88,7 +89,7 @@ public class CheatManager : MonoBehaviour {
                     StopCoroutine(cheats[index].Coroutines[i]);
                 }
             }
-            cheats.RemoveAt(index);
+            cheats[index] = null;
         }
     }
 
@@ -99,7 +100,7 @@ public class CheatManager : MonoBehaviour {
                     StopCoroutine(cheats[index].Coroutines[i]);
                 }
             }
-            cheats.RemoveAt(index);
+            cheats[index] = null;
         }
     }
 
@@ -110,7 +111,7 @@ public class CheatManager : MonoBehaviour {
                     StopCoroutine(cheats[index].Coroutines[i]);
                 }
             }
-            cheats.RemoveAt(index);
+            cheats[index] = null;
         }
     }
 
@@ -121,7 +122,7 @@ public class CheatManager : MonoBehaviour {
                     StopCoroutine(cheats[index].Coroutines[i]);
                 }
             }
-            cheats.RemoveAt(index);
+            cheats[index] = null;
         }
     }
 
@@ -132,7 +133,7 @@ public class CheatManager : MonoBehaviour {
                     StopCoroutine(cheats[index].Coroutines[i]);
                 }
             }
-            cheats.RemoveAt(index);
+            cheats[index] = null;
         }
     }
 
@@ -143,7 +144,7 @@ public class CheatManager : MonoBehaviour {
                     StopCoroutine(cheats[index].Coroutines[i]);
                 }
             }
-            cheats.RemoveAt(index);
+            cheats[index] = null;
         }
     }
 
@@ -166,7 +167,7 @@ public class CheatManager : MonoBehaviour {
                     StopCoroutine(cheats[index].Coroutines[i]);
                 }
             }
-            cheats.RemoveAt(index);
+            cheats[index] = null;
         }
     }
 

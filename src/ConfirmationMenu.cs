@@ -7,9 +7,9 @@ public class ConfirmationMenu : BaseMenu
 	{
 		// Delegates compare equal by target and method, so this skips the default placeholder and
 		// only runs a callback the caller supplied.
-		if (this.CancelCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
+		if (this.ConfirmCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
 		{
-			this.CancelCallback.Invoke();
+			this.ConfirmCallback.Invoke();
 		}
 		this.CloseMenu(true, true);
 	}
@@ -72,7 +72,7 @@ public class ConfirmationMenu : BaseMenu
 		{
 			this.ConfirmCallback();
 		}
-		else if (this.selectedResult == 0)
+		else if (this.selectedResult == 1)
 		{
 			this.CancelCallback();
 		}
@@ -95,9 +95,9 @@ public class ConfirmationMenu : BaseMenu
 
 	public override void OnConfirmKeepOpen()
 	{
-		if (this.CancelCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
+		if (this.ConfirmCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
 		{
-			this.CancelCallback.Invoke();
+			this.ConfirmCallback.Invoke();
 		}
 		this.ExitMenu(true, false);
 	}
@@ -142,27 +142,27 @@ public class ConfirmationMenu : BaseMenu
 
 	public override void OnSecondaryConfirm()
 	{
-		if (this.CancelCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
+		if (this.ConfirmCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
 		{
-			this.CancelCallback.Invoke();
+			this.ConfirmCallback.Invoke();
 		}
 		this.ExitMenu(true, true);
 	}
 
 	public override void OnSecondaryConfirmClosed()
 	{
-		if (this.CancelCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
+		if (this.ConfirmCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
 		{
-			this.CancelCallback.Invoke();
+			this.ConfirmCallback.Invoke();
 		}
 		this.ExitMenu(true, true);
 	}
 
 	public override void OnPrimaryConfirm()
 	{
-		if (this.CancelCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
+		if (this.ConfirmCallback != new ConfirmationMenu.Callback(this.OnDefaultPressed))
 		{
-			this.CancelCallback.Invoke();
+			this.ConfirmCallback.Invoke();
 		}
 		this.CloseMenu(true, true);
 	}

@@ -1,4 +1,4 @@
-using LocalizationManager;
+using static LocalizationManager;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -947,11 +947,11 @@ public class GlobalVariables : MonoBehaviour
 		LocalizationManager.Instance.SetLanguage(LanguageNames[((NumericGameSetting<int>)Language).CurrentValue]);
 		foreach (TipLanguage tipLanguage in FindObjectsOfType<TipLanguage>())
 		{
-			tipLanguage.ApplyLanguage();
+			tipLanguage.UpdateLocalizeText();
 		}
 		foreach (TranslateTextMeshPro translateText in FindObjectsOfType<TranslateTextMeshPro>())
 		{
-			translateText.ApplyLanguage();
+			translateText.UpdateLocalizeText();
 		}
 		foreach (PlayerProfileMenu profileMenu in FindObjectsOfType<PlayerProfileMenu>())
 		{

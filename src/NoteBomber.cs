@@ -33,7 +33,8 @@ public class NoteBomber : MonoBehaviour
 	}
 	private void OnEnable()
 	{
-		((Behaviour)CheatManager.Instance).enabled = true;
+		if ((bool)CheatManager.Instance)
+			((Behaviour)CheatManager.Instance).enabled = true;
 		RegisterCheats();
 	}
 	private void LoadPongers()

@@ -57,7 +57,7 @@ public class PlayerSelectionCanvas : MonoBehaviour
 			{
 				// A hidden seat is shown once its player has a profile, but it is counted only
 				// from the next frame.
-				if (GlobalVariables.Instance.Players[i].Profile != null)
+				if (GlobalVariables.Instance.Players[i].Entity != null)
 				{
 					((Component)players[i]).gameObject.SetActive(true);
 				}

@@ -31,7 +31,7 @@ public class ScrollBar : MonoBehaviour
 		if (handleHalfHeight != 0f)
 		{
 			Vector3 vector = handleRect.anchoredPosition;
-			vector.y = topPosition - (handleHalfHeight - stepSize * (float)index);
+			vector.y = topPosition - (handleHalfHeight + stepSize * (float)index);
 			handleRect.anchoredPosition = vector;
 		}
 	}

@@ -165,6 +165,10 @@ public class ScrollingText : MonoBehaviour
         textComponent.color = color;
         SetTextAndReset(text, allowScroll);
     }
+    public void ʷʾʷʲʹˁʺʽʶʷʶ(string text, Color color, bool allowScroll = true)
+    {
+        SetColoredTextAndReset(text, color, allowScroll);
+    }
     private void ResetForForcedText()
     {
         if (!this.isScrolling)

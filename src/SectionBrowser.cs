@@ -124,8 +124,8 @@ public class SectionBrowser : BaseMenu
     public void ShowFilterMenu(bool direction)
     {
         openFromSortSelect = false;
-        openFromSeasonFiltering = true;
-        openFromSongsFiltering = false;
+        openFromSeasonFiltering = false;
+        openFromSongsFiltering = true;
         openFromOptions = direction;
         BuildMenuStrings();
         allowMultiLanguage = false;
@@ -480,8 +480,8 @@ public class SectionBrowser : BaseMenu
                 }
 
                 // Active filters other than the highlighted row get a 75%-alpha highlight
-                // background, so the cursor row keeps its own look.
-                if (i != highlightedRow && textObjects[i] != null && SongLibrary.IsFilterActive(textObjects[i].text))
+                // background, so the cursor row keeps its own look. The untranslated name is tested.
+                if (i != highlightedRow && i < visibleCount && SongLibrary.IsFilterActive(menuStrings[i + scrollOffset]))
                 {
                     Color tempColour = this.highlightColor;
                     tempColour.a = 0.75f;

@@ -20,7 +20,7 @@ public class SetlistMenu : BaseMenu
     private SetlistTipSwitcher tipSwitcher;
 
     [SerializeField]
-    private Animator animator;
+    private UnityEngine.Animator animator;
 
     private int setlistLength;
 
@@ -193,7 +193,8 @@ public class SetlistMenu : BaseMenu
     public void RemoveLastSongPercent()
     {
         // Must run before the RemoveAt calls, because it reads the last song and speed that they
-        // discard.
+        // discard; an empty list has nothing to remove.
+        if (SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.Count == 0) return;
         setlistLength -= (int)(SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ[SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.Count - 1].songLength / ((float)SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ[SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ.Count - 1] / 100f));
         SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.RemoveAt(SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.Count - 1);
         SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ.RemoveAt(SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ.Count - 1);

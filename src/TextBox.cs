@@ -6,6 +6,7 @@ using System.Text;
 public class TextBox : MonoBehaviour {
 	void OnEnable() {
 		ResetContent (null);
+		blinkCoroutine = StartCoroutine(BlinkCursor());
 	}
 
 	[SerializeField]
@@ -68,10 +69,13 @@ public class TextBox : MonoBehaviour {
 	}
 
 	private void DeleteCharacter() {
+		// A full field cannot take the character picked in its cursor slot, so there backspace
+		// only clears the pick.
+		bool clearPickOnly = content.Length >= maxCharacterCount && currentCharacter != 95;
 		ResetCurrentCharacter ();
 		// Removes the cursor slot and the character before it, or only the cursor slot when
 		// nothing has been entered yet, then puts a fresh cursor back.
-		if(content.Length == 1) content.Remove(0, 1);
+		if(content.Length == 1 || clearPickOnly) content.Remove(content.Length - 1, 1);
 		else content.Remove(content.Length - 2, 2); 
 		content.Append((char)currentCharacter);
 		displayText.text = content.ToString();

@@ -11,6 +11,7 @@ public class TextTruncExt : Text
 
     protected override void OnPopulateMesh(VertexHelper vh)
     {
+        this.truncatedText = string.Empty;
         Vector2 size = base.rectTransform.rect.size;
         TextGenerationSettings settings = base.GetGenerationSettings(size);
         base.cachedTextGenerator.Populate(this.text, settings);

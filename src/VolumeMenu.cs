@@ -83,9 +83,7 @@ public class VolumeMenu : BaseSettingMenu
 	protected override GameSetting GetSettingByName(string input)
 	{
 		GameSetting setting = null;
-		// Switches on selectedSettingName, not input, so it returns null while nothing is
-		// selected.
-		switch (this.selectedSettingName)
+		switch (input)
 		{
 		case "Master Volume":
 			setting = GlobalVariables.Instance.MasterVolume;

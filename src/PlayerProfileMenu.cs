@@ -1,0 +1,183 @@
+using System;
+using StrikeCore;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// A seat's profile menu: the player's instrument, difficulty, modifier and lefty flip, the MIDI
+/// kit setup for drums, and Done. Confirm on a row steps its value.
+/// </summary>
+public class PlayerProfileMenu : BaseMenu
+{
+	private const string InstrumentOption = "Instrument";
+
+	private const string DifficultyOption = "Difficulty";
+
+	private const string ModifierOption = "Modifiers";
+
+	private const string LeftyOption = "Lefty Flip";
+
+	private const string MidiOption = "MIDI Setup";
+
+	private const string DoneOption = "Done";
+
+	public int SlotIndex;
+
+	public TextMeshProUGUI nameText;
+
+	[SerializeField]
+	private MIDISetupMenu midiSetupMenu;
+
+	private string[] options;
+
+	public bool IsFinished { get; private set; }
+
+	public bool IsOpen => isActiveAndEnabled || (midiSetupMenu != null && midiSetupMenu.isActiveAndEnabled);
+
+	private PlayerEntity Entity => GlobalVariables.Instance.Players[SlotIndex].Entity;
+
+	/// <summary>
+	/// Opens the menu of a seat with a profile name; an empty name clears and closes the seat's
+	/// menu.
+	/// </summary>
+	public static void AssignProfile(int slotIndex, string profileName)
+	{
+		foreach (PlayerProfileMenu menu in UnityEngine.Object.FindObjectsOfType<PlayerProfileMenu>())
+		{
+			if (menu.SlotIndex != slotIndex)
+			{
+				continue;
+			}
+			menu.nameText.text = profileName;
+			if (string.IsNullOrEmpty(profileName))
+			{
+				menu.IsFinished = true;
+				menu.gameObject.SetActive(false);
+			}
+			else
+			{
+				menu.Open(GlobalVariables.Instance.Players[slotIndex]);
+			}
+		}
+	}
+
+	public static void Show(int slotIndex, string profileName)
+	{
+		AssignProfile(slotIndex, profileName);
+	}
+
+	/// <summary>
+	/// Marks the seat of this machine's player; -1 marks none.
+	/// </summary>
+	public static void HighlightLocalSlot(int slotIndex)
+	{
+		foreach (PlayerProfileMenu menu in UnityEngine.Object.FindObjectsOfType<PlayerProfileMenu>())
+		{
+			menu.nameText.color = (menu.SlotIndex == slotIndex) ? Color.green : Color.white;
+		}
+	}
+
+	public void Open(PlayerSlot slot)
+	{
+		SetPlayer(slot);
+		IsFinished = false;
+		ResetMenu();
+		enabled = true;
+		gameObject.SetActive(true);
+		Refresh(true);
+	}
+
+	/// <summary>
+	/// Writes the rows from the profile; rebuild also recounts them (the MIDI row shows for drums).
+	/// </summary>
+	public void Refresh(bool rebuild)
+	{
+		if (player == null || player.Entity == null)
+		{
+			return;
+		}
+		if (rebuild || options == null)
+		{
+			options = IsDrums ? new string[] { InstrumentOption, DifficultyOption, ModifierOption, LeftyOption, MidiOption, DoneOption } : new string[] { InstrumentOption, DifficultyOption, ModifierOption, LeftyOption, DoneOption };
+		}
+		menuStrings = new string[options.Length];
+		for (int i = 0; i < options.Length; i++)
+		{
+			menuStrings[i] = RowText(options[i]);
+		}
+		allowMultiLanguage = false;
+		CreateMenuItems();
+		UpdateSelection();
+	}
+
+	private bool IsDrums => player.Entity.instrument == Instrument.Drums || player.Entity.instrument == Instrument.ProDrums;
+
+	private string RowText(string option)
+	{
+		LocalizationManager lang = LocalizationManager.Instance;
+		PlayerEntity entity = player.Entity;
+		switch (option)
+		{
+		case InstrumentOption:
+			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(entity.instrument.ToString());
+		case DifficultyOption:
+			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(entity.difficulty.ToString());
+		case ModifierOption:
+			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(PlayerSelectionMenu.GetModifierName(entity.modifiers, entity.instrument));
+		case LeftyOption:
+			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(entity.leftyFlip.GetBoolValue ? "On" : "Off");
+		}
+		return lang.GetLanguageText(option);
+	}
+
+	public override void OnConfirm()
+	{
+		PlayerEntity entity = player.Entity;
+		switch (options[selectedIndex])
+		{
+		case InstrumentOption:
+			entity.instrument = NextValue(entity.instrument);
+			Refresh(true);
+			break;
+		case DifficultyOption:
+			entity.difficulty = NextValue(entity.difficulty);
+			Refresh(false);
+			break;
+		case ModifierOption:
+			entity.modifiers = NextValue(entity.modifiers);
+			Refresh(false);
+			break;
+		case LeftyOption:
+			entity.leftyFlip.CurrentValue = entity.leftyFlip.GetBoolValue ? 0 : 1;
+			Refresh(false);
+			break;
+		case MidiOption:
+			enabled = false;
+			midiSetupMenu.gameObject.SetActive(true);
+			midiSetupMenu.enabled = true;
+			midiSetupMenu.Open(player);
+			break;
+		case DoneOption:
+			Finish();
+			break;
+		}
+	}
+
+	public override void OnBack()
+	{
+		Finish();
+	}
+
+	private void Finish()
+	{
+		IsFinished = true;
+		gameObject.SetActive(false);
+	}
+
+	private static T NextValue<T>(T current) where T : struct, Enum
+	{
+		T[] values = (T[])Enum.GetValues(typeof(T));
+		int index = Array.IndexOf(values, current);
+		return values[(index + 1) % values.Length];
+	}
+}

@@ -1,0 +1,101 @@
+using StrikeCore;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// One seat of the player selection screen: confirm readies the seat's player, back unreadies
+/// (or, when not ready, returns to the song list), and the secondary confirm opens the seat's
+/// profile menu.
+/// </summary>
+public class PlayerSelectionMenu : MonoBehaviour
+{
+	public int PlayerIndex;
+
+	public bool IsReady;
+
+	[SerializeField]
+	private TextMeshProUGUI statusText;
+
+	[SerializeField]
+	private PlayerProfileMenu profileMenu;
+
+	private int enabledFrame = -1;
+
+	private void OnEnable()
+	{
+		IsReady = false;
+		enabledFrame = Time.frameCount;
+		RefreshStatus();
+	}
+
+	private void Update()
+	{
+		PlayerSlot slot = GlobalVariables.Instance.Players[PlayerIndex];
+		if (slot == null || slot.RewiredPlayer == null || Time.frameCount == enabledFrame)
+		{
+			return;
+		}
+		// While the profile menu is open, it has this player's input.
+		if (profileMenu != null && profileMenu.IsOpen && !profileMenu.IsFinished)
+		{
+			return;
+		}
+		if (slot.RewiredPlayer.GetButtonDown(0))
+		{
+			ApplySelection(true);
+		}
+		else if (slot.RewiredPlayer.GetButtonDown(1))
+		{
+			if (IsReady)
+			{
+				ApplySelection(false);
+			}
+			else
+			{
+				Object.FindObjectOfType<PlayerSelectionCanvas>().SongMenu();
+			}
+		}
+		else if (slot.RewiredPlayer.GetButtonDown(2) && profileMenu != null && !IsReady)
+		{
+			profileMenu.Open(slot);
+		}
+	}
+
+	/// <summary>
+	/// Sets the seat's ready state, for a local press or a peer's selection.
+	/// </summary>
+	public void ApplySelection(bool ready)
+	{
+		IsReady = ready;
+		RefreshStatus();
+	}
+
+	/// <summary>
+	/// A peer pressed in this seat's menu: the ready state flips.
+	/// </summary>
+	public void OnRemoteMenuEvent()
+	{
+		ApplySelection(!IsReady);
+	}
+
+	private void RefreshStatus()
+	{
+		if (statusText != null)
+		{
+			statusText.text = LocalizationManager.Instance.GetLanguageText(IsReady ? "Ready" : "Not Ready");
+		}
+	}
+
+	/// <summary>
+	/// The label key of a modifier: its name with spaces; with no modifier "No Modifiers". The
+	/// names are the same for every instrument.
+	/// </summary>
+	public static string GetModifierName(Modifier modifier, Instrument instrument)
+	{
+		if ((int)modifier == 0)
+		{
+			return "No Modifiers";
+		}
+		return modifier.ToString().Replace('_', ' ');
+	}
+}
