@@ -387,10 +387,15 @@ public class BaseMenu : MonoBehaviour
 
 	/// <summary>
 	/// A previous menu still on screen (a settings page beside its tabs) gets its input back while
-	/// this one stays visible; a hidden one is shown again in place of this one.
+	/// this one stays visible; a hidden one is shown again in place of this one. With none set, the
+	/// menu this one sits in is the previous one.
 	/// </summary>
 	public void ReturnToPrevious()
 	{
+		if (previousMenu == null && transform.parent != null)
+		{
+			previousMenu = transform.parent.GetComponentInParent<BaseMenu>();
+		}
 		if (previousMenu != null && previousMenu.gameObject.activeInHierarchy)
 		{
 			enabled = false;
