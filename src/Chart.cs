@@ -30,7 +30,8 @@ public class Chart
 	 	 Crowd,
 	 	 None,
 	 	 Rhythm,
-	 	 ProDrums
+	 	 ProDrums,
+	 	 Song
 	}
 	
 	
@@ -367,11 +368,11 @@ public Chart()
 
 	private void ApplyProfileOffset()
 	{
-		if (GlobalVariables.Instance.Profile.Offset == 0)
+		if (GlobalVariables.Instance.Profile.Delay == 0)
 		{
 			// The chart offset is in seconds and the profile offset is in milliseconds. For
 			// example, 0.25 becomes 250. A profile offset that is already nonzero is kept.
-			GlobalVariables.Instance.Profile.Offset = (int)(Offset * 1000f);
+			GlobalVariables.Instance.Profile.Delay = (int)(Offset * 1000f);
 		}
 	}
 

@@ -863,8 +863,8 @@ public static class ChartConverter
     }
 
     /// <summary>
-    /// The phrases must be sorted by tick. A note on or after the current phrase end moves on by
-    /// one phrase only.
+    /// The phrases must be sorted by tick. A note on or after the current phrase end moves on past
+    /// every phrase that ended before it.
     /// </summary>
     public static void ApplyStarPower(List<Note> notes, List<SpecialEvent> phrases)
     {
@@ -878,7 +878,7 @@ public static class ChartConverter
         {
             Note item2 = notes[i];
             Note next = ((notes.Count > i + 1) ? notes[i + 1] : null);
-            if (item2.Tick >= item.spEnd)
+            while (item2.Tick >= item.spEnd && item.currentStarpowerIndex < item.spPhrases.Count - 1)
             {
                 item.currentStarpowerIndex++;
                 AdvanceStarPower(ref item);
@@ -1030,7 +1030,7 @@ public static class ChartConverter
                     NoteTimingData item3 = new NoteTimingData
                     {
                         StartTime = soloStart.Start,
-                        EndTime = (int)(note.Start + note.Duration - soloStart.Start),
+                        EndTime = note.Start + note.Duration - soloStart.Start,
                         Priority = noteCount,
                         Layer = soloStart.Tick,
                         Variant = (int)((long)note.Tick + note.Index - (long)soloStart.Tick)

@@ -233,15 +233,17 @@ public static class ChartProcessor
 			// is then cleared on the copy.
 			Note copy = new Note(notes[i]);
 			copy.Flags &= ~(Note.NoteFlags)0x8;
-			// Activation moves from the original to the copy, and each moved activation fills the
-			// next player state in order, so playerStates needs at least as many entries as there
-			// are activated flams.
+			// Activation moves from the original to the copy, and the roll that ended on the
+			// original now ends on the copy.
 			if ((notes[i].Flags & Note.NoteFlags.DRUM_ACTIVATION) != 0)
 			{
 				notes[i].Flags &= ~Note.NoteFlags.DRUM_ACTIVATION;
 				copy.Flags |= Note.NoteFlags.DRUM_ACTIVATION;
-				playerStates[stateIndex].Info = copy;
-				stateIndex++;
+				stateIndex = playerStates.FindIndex(state => state.Info == notes[i]);
+				if (stateIndex != -1)
+				{
+					playerStates[stateIndex].Info = copy;
+				}
 			}
 			switch (notes[i].ButtonMask)
 			{

@@ -20,7 +20,7 @@ public class ChartSettings
 		// instead.
 		if (song.isEnc)
 		{
-			LoadEncryptedData(song.songEnc.metaEncData);
+			LoadEncryptedData(song.songEnc.Catalog);
 		}
 		else
 		{
@@ -55,7 +55,7 @@ public class ChartSettings
 	}
 
 	//Load encrypted data
-	public void LoadEncryptedData(EncryptedMetaData a)
+	public void LoadEncryptedData(ArchiveCatalog a)
 	{
 		// Only Speed comes from the encrypted data; the other settings fall back to their
 		// defaults.

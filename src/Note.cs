@@ -96,8 +96,7 @@ public class Note : ChartItem
 		}
 
 		/// <summary>
-		/// Unlike MoveNext, this returns false while a note is found. Both this and Rewind leave
-		/// previousDone false at the head, so they keep stepping back from the origin.
+		/// The same walk as MoveNext (and Rewind): true while a chord note is found.
 		/// </summary>
 		public bool Advance()
 		{
@@ -106,9 +105,9 @@ public class Note : ChartItem
 				current = current.PreviousNote;
 				if (current != null)
 				{
-					return false;
+					return true;
 				}
-				previousDone = false;
+				previousDone = true;
 				current = origin;
 			}
 			if (!nextDone && previousDone && !nextDone)
@@ -116,17 +115,16 @@ public class Note : ChartItem
 				current = current.NextNote;
 				if (current != null)
 				{
-					return false;
+					return true;
 				}
 				nextDone = true;
 				current = origin;
 			}
 			if (previousDone && nextDone && !originDone && current != null)
 			{
-				originDone = false;
-				return false;
+				return originDone = true;
 			}
-			return true;
+			return false;
 		}
 
 		public ChordEnumerator(Note note)
@@ -159,9 +157,9 @@ public class Note : ChartItem
 				current = current.PreviousNote;
 				if (current != null)
 				{
-					return false;
+					return true;
 				}
-				previousDone = false;
+				previousDone = true;
 				current = origin;
 			}
 			if (!nextDone && previousDone && !nextDone)
@@ -169,17 +167,16 @@ public class Note : ChartItem
 				current = current.NextNote;
 				if (current != null)
 				{
-					return false;
+					return true;
 				}
 				nextDone = true;
 				current = origin;
 			}
 			if (previousDone && nextDone && !originDone && current != null)
 			{
-				originDone = false;
-				return false;
+				return originDone = true;
 			}
-			return true;
+			return false;
 		}
 
 		/// <summary>

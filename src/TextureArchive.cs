@@ -88,7 +88,7 @@ public class TextureArchive : IDisposable
             throw new ArgumentOutOfRangeException(nameof(count));
         byte* pointer = null;
         accessor.SafeMemoryMappedViewHandle.AcquirePointer(ref pointer);
-        Unsafe.CopyBlockUnaligned(ref Unsafe.AsRef<byte>(buffer[0]), ref Unsafe.AsRef<byte>(pointer + offset), count);
+        Unsafe.CopyBlockUnaligned(ref buffer[0], ref Unsafe.AsRef<byte>(pointer + offset), count);
         accessor.SafeMemoryMappedViewHandle.ReleasePointer();
         offset += (long)count;
     }

@@ -1,0 +1,19 @@
+/// <summary>
+/// A named part of the song ("section X" in the events track).
+/// </summary>
+public class Section : Envelope
+{
+	public string SectionName;
+
+	public Section(string name, uint tick) : base(tick)
+	{
+		SectionName = name;
+	}
+
+	public string EventName => SectionName;
+
+	/// <summary>
+	/// The start in song seconds, the unit the song clock compares it with.
+	/// </summary>
+	public float songPositionMilliseconds => Start;
+}
