@@ -721,7 +721,7 @@ public class BassAudioManager : MonoBehaviour
                 {
                     if (_isEncrypted)
                     {
-                        foreach (StemStream es in song.songEnc.streams)
+                        foreach (StemStream es in song.songEnc.Textures)
                         {
                             if (es.stemType == i)
                             {
