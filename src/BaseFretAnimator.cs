@@ -24,6 +24,8 @@ public abstract class BaseFretAnimator : MonoBehaviour, IColorSelector
 		}
 	}
 
+	ColorPalette2 IColorSelector.Palette { get => LinkedFret; set => LinkedFret = value; }
+
 	/// <summary>
 	/// Implementations return the fret to its default look.
 	/// </summary>
@@ -35,4 +37,91 @@ public abstract class BaseFretAnimator : MonoBehaviour, IColorSelector
 	public abstract void SetPlaybackState(bool isActive, bool instant);
 
 	public abstract void RefreshVisuals();
+
+	public virtual void OnHideRequested()
+	{
+		IsHighlighted = false;
+	}
+
+	public virtual void OnShowRequested()
+	{
+		IsHighlighted = true;
+	}
+
+	public virtual void OnHideImmediate()
+	{
+		IsHighlighted = false;
+	}
+
+	public virtual void OnShowImmediateAlt()
+	{
+		IsHighlighted = true;
+	}
+
+	public virtual void OnShowImmediateAlt2()
+	{
+		IsHighlighted = true;
+	}
+
+	public virtual void RestoreState(bool isSelected, bool useAlt)
+	{
+		SetPlaybackState(isSelected, useAlt);
+	}
+
+	public virtual void ReloadState(bool isSelected, bool useAlt)
+	{
+		SetPlaybackState(isSelected, useAlt);
+	}
+
+	public virtual void UpdateRedFret()
+	{
+		OnShowRequested();
+	}
+
+	public virtual void UpdateGreenFret()
+	{
+		OnShowImmediateAlt2();
+	}
+
+	public virtual void ResetSprites()
+	{
+		RefreshVisuals();
+	}
+
+	public virtual void ClearSprites()
+	{
+		RefreshVisuals();
+	}
+
+	public virtual void ClearDisplay()
+	{
+		RefreshVisuals();
+	}
+
+	/// <summary>
+	/// Colour passes of the fret parts; frets with parts to colour override them.
+	/// </summary>
+	protected virtual void UpdateFretHidden()
+	{
+	}
+
+	protected virtual void UpdateFretHiddenLate()
+	{
+	}
+
+	protected virtual void UpdateFretVisibleLate()
+	{
+	}
+
+	protected virtual void ApplyFretColorsOnStart()
+	{
+	}
+
+	protected virtual void ApplyFretColorsOnEnable()
+	{
+	}
+
+	protected virtual void ApplyFretColorsOnUpdate()
+	{
+	}
 }

@@ -27,6 +27,8 @@ public abstract class BaseNeckController : MonoBehaviour, IColorSelector
 		}
 	}
 
+	ColorPalette2 IColorSelector.Palette { get => NeckData; set => NeckData = value; }
+
 	public virtual void BeginNeckUpdate()
 	{
 		StartCoroutine(RunNeckRoutine());
@@ -78,4 +80,56 @@ public abstract class BaseNeckController : MonoBehaviour, IColorSelector
 	public abstract void ClearNeck();
 
 	public abstract void SetVisible(bool visible);
+
+	/// <summary>
+	/// Ends the sustains of the frets in the mask; an empty mask shows the open-note flames.
+	/// </summary>
+	public virtual void ReleaseNotes(ushort releasedMask)
+	{
+	}
+
+	/// <summary>
+	/// The hit effect under the name the drum player calls it.
+	/// </summary>
+	public void ShowHit(Note note, bool showChord, bool highlighted)
+	{
+		SetNeckState(note, showChord, highlighted);
+	}
+
+	public virtual void EnableMirrorLanes()
+	{
+	}
+
+	public virtual void DisableMirrorLanes()
+	{
+	}
+
+	public virtual void ShowAllLanes()
+	{
+	}
+
+	public virtual void ApplyPrimaryLaneMask(ushort laneMask)
+	{
+		SetNeckAngle(laneMask);
+	}
+
+	public virtual void ApplySecondaryLaneMask(ushort laneMask)
+	{
+		SetNeckAngle(laneMask);
+	}
+
+	public virtual void ApplyHighLaneMask(ushort laneMask)
+	{
+		SetNeckAngle(laneMask);
+	}
+
+	public virtual void ApplyLegacyNoteChart(Note note, bool showChord, bool highlighted)
+	{
+		SetNeckState(note, showChord, highlighted);
+	}
+
+	public virtual void ApplyTertiaryNoteChart(Note note, bool showChord, bool highlighted)
+	{
+		SetNeckState(note, showChord, highlighted);
+	}
 }

@@ -48,6 +48,10 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
 
     private ColorPalette2 lc;
     public ColorPalette2 Appearance { get => lc; set => lc = value; }
+    ColorPalette2 IColorSelector.Palette { get => Appearance; set => Appearance = value; }
+
+    FadeTarget FadeListener.FadeTarget => NoteSet;
+    void FadeListener.SetFade(float near, float far, float fadeDistance, float fadeCloseDistance) => SetTimeWindow(near, far, fadeDistance, fadeCloseDistance);
 
     protected abstract int GetLaneIndex(ushort lane);
 
@@ -135,6 +139,29 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
             NoteViews[i].scale = NoteObjects[i].transform.localScale;
 
         }
+    }
+
+    /// <summary>
+    /// Rebuilding the note pool; renderers with more pools rebuild those too.
+    /// </summary>
+    protected virtual void OnMidiLagChanged()
+    {
+        CreateNoteObjects();
+    }
+
+    protected virtual void LoadNoteContainerPool()
+    {
+        CreateNoteObjects();
+    }
+
+    protected virtual void RemoveSequins()
+    {
+        CreateNoteObjects();
+    }
+
+    protected virtual int GetTappy(ushort fretNoteVal)
+    {
+        return GetLaneIndex(fretNoteVal);
     }
 
     public virtual void Reset()

@@ -36,7 +36,7 @@ public class BeatPulse : MonoBehaviour
 			{
 				return;
 			}
-			while (beatIndex + 1 < Track.beatTimes.Count)
+			while (beatIndex + 2 < Track.beatTimes.Count)
 			{
 				if (nextBeatTime <= gameManager.songTime)
 				{
@@ -44,7 +44,6 @@ public class BeatPulse : MonoBehaviour
 				}
 				else
 				{
-					nextBeatTime = currentBeatTime;
 					break;
 				}
 			}
@@ -63,6 +62,7 @@ public class BeatPulse : MonoBehaviour
 		if (Track.BeatCount < 2L)
 		{
 			base.enabled = false;
+			return;
 		}
 		AdvanceBeat();
 	}

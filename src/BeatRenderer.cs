@@ -203,7 +203,7 @@ internal class BeatRenderer : MonoBehaviour, FadeListener
 
         // The setting is read as an int and stored as a float multiplier of seconds into position.
         noteSpeed = ((StrikeCore.NumericGameSetting<int>)this.basePlayer.player.playerProfile.noteSpeed).CurrentValue;
-        this.highway = this.gameManager.highway;
+        this.highway = this.gameManager.Highway;
 
         // Needs highway and basePlayer set above, and must run before the first Update draws.
         this.UpdateLastBeatIndex();
@@ -237,6 +237,9 @@ internal class BeatRenderer : MonoBehaviour, FadeListener
     }
 
     public FadeTarget Layer => FadeTarget.Highway;
+
+    FadeTarget FadeListener.FadeTarget => Layer;
+    void FadeListener.SetFade(float near, float far, float fadeDistance, float fadeCloseDistance) => SetViewRange(near, far, fadeDistance, fadeCloseDistance);
 
     public void TickBeatlines()
     {

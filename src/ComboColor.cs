@@ -117,9 +117,8 @@ public class ComboColor : MonoBehaviour, IColorSelector
 
 	private void Start()
 	{
-		// Runs before colours are loaded, so the first frame uses the default (clear) colours.
-		SetCombo(0);
 		LoadComboColors(Palette);
+		SetCombo(0);
 	}
 
 	protected void LoadComboColors(ColorPalette2 cm)

@@ -701,27 +701,27 @@ public class DrumsNeckController : BaseNeckController
     }
 
     /// <summary>
-    /// Colors are applied in Start so that NoteColors values set after Awake are picked up.
+    /// Colors are applied in Start so that NeckData values set after Awake are picked up.
     /// </summary>
     private void Start()
     {
-        openHitAnimator.ActiveColor = NoteColors.HitColor;
-        openHitAnimator.DefaultColor = NoteColors.OpenColor;
+        openHitAnimator.ActiveColor = NeckData.HitColor;
+        openHitAnimator.DefaultColor = NeckData.OpenColor;
         foreach (var animator in secondaryAnimators)
         {
-            animator.OffColor = NoteColors.DrumColor;
-            animator.OnColor = NoteColors.HitColor;
+            animator.OffColor = NeckData.DrumColor;
+            animator.OnColor = NeckData.HitColor;
         }
 
         foreach (var animator in glowAnimators)
         {
-            animator.OffColor = NoteColors.GlowColor;
+            animator.OffColor = NeckData.GlowColor;
         }
 
         // The gradients are built once here; SetNeckState and the note-chart methods only assign
         // them, so they hold default values until Start has run.
-        highlightParticleGradient = new ParticleSystem.MinMaxGradient(NoteColors.HighlightParticleColor);
-        defaultParticleGradient = new ParticleSystem.MinMaxGradient(NoteColors.ParticleColor);
+        highlightParticleGradient = new ParticleSystem.MinMaxGradient(NeckData.HighlightParticleColor);
+        defaultParticleGradient = new ParticleSystem.MinMaxGradient(NeckData.ParticleColor);
         foreach (var noteParticle in noteParticles)
         {
             var main = noteParticle.main;

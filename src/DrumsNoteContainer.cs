@@ -82,6 +82,12 @@ public class DrumsNoteContainer : MonoBehaviour, INoteVisual, IColorSelector
 
 	private ColorPalette2 skin;
 
+	ColorPalette2 IColorSelector.Palette { get => Skin; set => Skin = value; }
+
+	Vector3 INoteVisual.scale { set => LocalScale = value; }
+
+	void INoteVisual.UpdateNote(Vector3 position, int lane, Note note, bool starPowerActive, bool extra) => RenderNoteLane4(position, lane, note, starPowerActive, extra);
+
 	public void RenderNoteLane4(Vector3 position, int lane, Note note, bool starPowerActive, bool flag = false)
 	{
 		// Every renderer's sprite and colour is cleared first because this container is reused

@@ -105,9 +105,8 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 
 	public override void Reset()
 	{
-		// Only the lane marker cursor is rewound here; ActivationCursor keeps its value across
-		// Reset.
 		LaneCursor = 0;
+		ActivationCursor = 0;
 		base.Reset();
 	}
 
@@ -172,11 +171,11 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 			Note note = basePlayer.Notes[num2];
 			// Notes are in time order, so once one is at least PixelsPerUnit ahead of the current
 			// time, none after it is visible and the scan stops.
-			if (note.Start - GameController.CurrentTime >= PixelsPerUnit)
+			if (note.Start - GameController.displayTime >= PixelsPerUnit)
 			{
 				break;
 			}
-			float num3 = BitOps.TimeToDistance(note.Start, GameController.CurrentTime, TimeOffset, NoteSpeed);
+			float num3 = BitOps.TimeToDistance(note.Start, GameController.displayTime, TimeOffset, NoteSpeed);
 			// A forced note at the head that has dropped below WindowStart is retired by advancing
 			// ActiveNoteIndex, so later frames start scanning past it.
 			if (num2 == ActiveNoteIndex && note.IsForced && num3 < WindowStart)

@@ -127,6 +127,14 @@ public class GHLFret_Animator : BaseFretAnimator
 	{
 	}
 
+	/// <summary>
+	/// Six-fret frets are lit through ApplyCutoutFrame; this only keeps the selected state.
+	/// </summary>
+	public override void SetPlaybackState(bool isActive, bool instant)
+	{
+		IsSelected = isActive;
+	}
+
 	public override void RefreshVisuals()
 	{
 		MainRenderer.sprite = null;

@@ -85,6 +85,10 @@ this.palette = value;
 }
 }
 
+Vector3 INoteVisual.scale { set => Position = value; }
+
+void INoteVisual.UpdateNote(Vector3 position, int lane, Note note, bool starPowerActive, bool extra) => ApplyNoteVisualsCompact(position, lane, note, starPowerActive, extra);
+
 public ColorPalette2 GetPalette()
 {
 return this.palette;

@@ -12,6 +12,8 @@ public class HighwayScroll : MonoBehaviour, FadeListener
     private BasePlayer player;
 
     public FadeTarget Kind => FadeTarget.Highway;
+    FadeTarget FadeListener.FadeTarget => Kind;
+    void FadeListener.SetFade(float near, float far, float fadeDistance, float fadeCloseDistance) => ResizeHighwayDefault(near, far, fadeDistance, fadeCloseDistance);
 
     [SerializeField]
     private TrackFadeManager fadeManager;
@@ -198,7 +200,7 @@ public class HighwayScroll : MonoBehaviour, FadeListener
             {
                 if (Path.GetFileNameWithoutExtension(str).ToLowerInvariant() == "highway")
                 {
-                    ApplyHighwayTexture(GlobalVariables.LoadTextureFromFile(str));
+                    ApplyHighwayTexture(GlobalVariables.LoadTexture(str));
                     return;
                 }
             }

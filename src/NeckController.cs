@@ -25,7 +25,7 @@ public class NeckController : BaseNeckController
         // The loops below assume five frets, so each per-fret array needs at least five entries.
         for (int i = 0; i < 5; i++)
         {
-            fretAnimators[i].IsHeld = false;
+            fretAnimators[i].IsSelected = false;
             sustainParticles[i].Stop();
             sustainAnimators[i].StopOnDisable();
             GlowAnimators[i].StopOnDisable();
@@ -48,11 +48,11 @@ public class NeckController : BaseNeckController
             int dir = 1 << i;
             if ((pressMask & dir) != 0) // if marked
             {
-                fretAnimators[i].Press();
+                fretAnimators[i].ResetState();
             }
-            else if (fretAnimators[i].IsPressed)
+            else if (fretAnimators[i].IsHighlighted)
             {
-                fretAnimators[i].Release();
+                fretAnimators[i].RefreshVisuals();
             }
         }
 
@@ -153,9 +153,9 @@ public class NeckController : BaseNeckController
             {
                 // Only frets that are neither pressed nor held animate for the open note, so an
                 // active press or sustain is not interrupted.
-                if (!fretAnimators[i].IsPressed && !fretAnimators[i].IsHeld)
+                if (!fretAnimators[i].IsHighlighted && !fretAnimators[i].IsSelected)
                 {
-                    fretAnimators[i].Play(false, true);
+                    fretAnimators[i].SetPlaybackState(false, true);
                 }
             }
             return;
@@ -166,7 +166,7 @@ public class NeckController : BaseNeckController
             int dir = 1 << i;
             if ((note.ButtonMask & dir) != 0) // if marked
             {
-                fretAnimators[i].Play(isSustain, false);
+                fretAnimators[i].SetPlaybackState(isSustain, false);
                 if (GlobalVariables.Instance.Flames)
                 {
                     secondaryAnimators[i].ApplyColorAndRewind(highlighted);
@@ -204,7 +204,7 @@ public class NeckController : BaseNeckController
     {
         for (int i = 0; i < fretAnimators.Length; i++)
         {
-            fretAnimators[i].Play(false, false);
+            fretAnimators[i].SetPlaybackState(false, false);
             // Frets start 0.1 s apart. With five frets, the last starts 0.4 s after the first, and
             // the routine ends 0.5 s after it began.
             yield return new WaitForSeconds(0.1f);
@@ -225,7 +225,7 @@ public class NeckController : BaseNeckController
         while (e.HasNext())
         {
             index = e.Next();
-            fretAnimators[index].IsHeld = false;
+            fretAnimators[index].IsSelected = false;
             sustainParticles[index].Stop();
             sustainAnimators[index].StopIfPlaying();
             GlowAnimators[index].BlankOnDisable();
@@ -257,7 +257,7 @@ public class NeckController : BaseNeckController
             while (e.MoveNext())
             {
                 index = e.Current;
-                fretAnimators[index].IsHeld = false;
+                fretAnimators[index].IsSelected = false;
                 sustainParticles[index].Stop();
                 sustainAnimators[index].StopOnDisable();
                 GlowAnimators[index].StopOnDisable();
@@ -302,7 +302,7 @@ public class NeckController : BaseNeckController
             Vector3 temp = fretAnimators[i].transform.localPosition;
             Vector3 temp2 = fretAnimators[4 - i].transform.localPosition;
             Vector3 temp3 = fretAnimators[i].transform.localScale;
-            Vector3 temp4 = fretAnimators[3].transform.localScale;
+            Vector3 temp4 = fretAnimators[4 - i].transform.localScale;
             fretAnimators[i].transform.localPosition = temp2;
             fretAnimators[i].transform.localScale = new Vector3(-temp4.x, temp4.y, 1);
             fretAnimators[4 - i].transform.localPosition = temp;

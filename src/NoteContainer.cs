@@ -85,6 +85,10 @@ public class NoteContainer : MonoBehaviour, INoteVisual, IColorSelector
 		}
 	}
 
+	ColorPalette2 IColorSelector.Palette { get => CurrentNote; set => CurrentNote = value; }
+
+	Vector3 INoteVisual.scale { set => Offset = value; }
+
 	public virtual void UpdateNote(Vector3 position, int fret, Note note, bool starPowerActive, bool extra)
 	{
 		transform.localPosition = position;

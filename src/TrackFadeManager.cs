@@ -197,7 +197,14 @@ public class TrackFadeManager : MonoBehaviour
     public void SubscribeListener(FadeListener listener)
     {
         this.listeners.Add(listener);
+        // A listener that subscribes after the first push (e.g. from its own Start) gets the
+        // current values at once.
+        if (this.notified)
+        {
+            listener.SetFade(this.lastNear, this.lastFar, this.lastFadeDistance, this.lastFadeCloseDistance);
+        }
     }
+    private bool notified;
     public void SetCloseDistanceAbove1292(float value)
     {
         if (value >= 1292f)
@@ -218,6 +225,7 @@ public class TrackFadeManager : MonoBehaviour
         this.lastFar = this.far;
         this.lastFadeDistance = this.fadeDistance;
         this.lastFadeCloseDistance = this.fadeCloseDistance;
+        this.notified = true;
         this.NotifyFadeChanged(this.CurrentTarget, this.near, this.far, this.fadeDistance, this.fadeCloseDistance);
     }
 }

@@ -27,6 +27,9 @@ public class TrackFadeMaterials : MonoBehaviour, FadeListener
         }
     }
 
+    FadeTarget FadeListener.FadeTarget => Layout;
+    void FadeListener.SetFade(float near, float far, float fadeDistance, float fadeCloseDistance) => SetFadeableValues(near, far, fadeDistance, fadeCloseDistance);
+
     protected void Awake()
     {
         trackFadeManager = GetComponent<TrackFadeManager>();
@@ -113,4 +116,25 @@ public class TrackFadeMaterials : MonoBehaviour, FadeListener
             }
         }
     }
+
+    // Layer queries and renderer collectors that fade materials may refine.
+    public virtual FadeTarget GetDefaultLayers() => Layout;
+    public virtual FadeTarget GetAllHighlightLayers() => Layout;
+    public virtual FadeTarget GetNoteLayers() => Layout;
+    public virtual FadeTarget GetAllTargetLayers() => Layout;
+    public virtual FadeTarget GetFadeableLayers() => Layout;
+    public virtual FadeTarget GetNoteOnlyLayers() => Layout;
+    public virtual FadeTarget GetSetlistLayers() => Layout;
+    public virtual FadeTarget GetNotesLayer() => Layout;
+    public virtual FadeTarget GetAllSetLayers() => Layout;
+    protected virtual void RefreshFailedLoadSprites() => CollectFadeableRenderers();
+    protected virtual void RefreshUnlabelledSprites() => CollectFadeableRenderers();
+    protected virtual void RefreshControllerPollRateSprites() => CollectFadeableRenderers();
+    protected virtual void RefreshSaveSetlistSprites() => CollectFadeableRenderers();
+    protected virtual void RefreshKeysSprites() => CollectFadeableRenderers();
+    protected virtual void RefreshSetlistSongCountSprites() => CollectFadeableRenderers();
+    protected virtual void PruneUnsupportedRenderers() => CollectFadeableRenderers();
+    protected virtual void PruneInstrumentRenderers() => CollectFadeableRenderers();
+    protected virtual void RefreshAllOpensSprites() => CollectFadeableRenderers();
+    protected virtual void RefreshOffsetSprites() => CollectFadeableRenderers();
 }

@@ -119,6 +119,33 @@ namespace UnityEngine
 			this.z = z;
 			this.w = w;
 		}
+
+		/// <summary>x, y, z, w by index 0-3.</summary>
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return x;
+					case 1: return y;
+					case 2: return z;
+					case 3: return w;
+					default: throw new System.IndexOutOfRangeException("Invalid Vector4 index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: x = value; break;
+					case 1: y = value; break;
+					case 2: z = value; break;
+					case 3: w = value; break;
+					default: throw new System.IndexOutOfRangeException("Invalid Vector4 index!");
+				}
+			}
+		}
 	}
 
 	/// <summary>Unit quaternion; Euler angles in degrees, applied Z, then X, then Y.</summary>
