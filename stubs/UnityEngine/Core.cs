@@ -367,7 +367,7 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
 		{
 			result.Clear();
-			foreach (GameObject g in Walk(includeInactive))
+			foreach (GameObject g in WalkFromSelf(includeInactive))
 			{
 				foreach (Component c in g.components)
 				{
@@ -390,6 +390,38 @@ namespace UnityEngine
 				}
 			}
 			return default(T);
+		}
+
+		/// <summary>
+		/// The object the search is made on always takes part, active or not (a pooled copy just set
+		/// inactive still yields its parts); below it, inactive objects are left out unless asked for.
+		/// </summary>
+		IEnumerable<GameObject> WalkFromSelf(bool includeInactive)
+		{
+			yield return this;
+			foreach (Transform child in ownTransform.children.ToArray())
+			{
+				foreach (GameObject g in child.gameObject.WalkSelfActive(includeInactive))
+				{
+					yield return g;
+				}
+			}
+		}
+
+		IEnumerable<GameObject> WalkSelfActive(bool includeInactive)
+		{
+			if (!includeInactive && !active)
+			{
+				yield break;
+			}
+			yield return this;
+			foreach (Transform child in ownTransform.children.ToArray())
+			{
+				foreach (GameObject g in child.gameObject.WalkSelfActive(includeInactive))
+				{
+					yield return g;
+				}
+			}
 		}
 
 		internal IEnumerable<GameObject> Walk(bool includeInactive)
