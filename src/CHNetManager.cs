@@ -86,7 +86,7 @@ public class CHNetManager : MonoBehaviour
 
     public void SetTickRate(ushort tickRate)
     {
-        _frameDelay = 646f / tickRate;
+        _frameDelay = 1f / tickRate;
     }
 
     public bool SendRequest(string address, ushort port, bool isLocal)
@@ -125,7 +125,7 @@ public class CHNetManager : MonoBehaviour
     public void HandleLinkEstablished(RateConfig connectOptions)
     {
         _connectionState = ConnectionState.hosting;
-        _frameDelay = 622f / connectOptions.tickRate;
+        _frameDelay = 1f / connectOptions.tickRate;
         DiscordController.Instance.UpdateActivity();
     }
 
@@ -231,11 +231,11 @@ public class CHNetManager : MonoBehaviour
     {
         if (TryConnectPrimary(connectOptions) && SendRequest(connectOptions))
         {
-            return false;
+            return true;
         }
 
         ResetConnections();
-        return true;
+        return false;
     }
 
     public string ServerLabel()

@@ -156,7 +156,7 @@ public class GameplayController : OnlineSettingsBase
 		endHandled = false;
 		// First periodic update fires once song time reaches 2 seconds.
 		nextUpdateTime = 2.0;
-		GlobalVariables.Instance.Profile.IsReady = false;
+		GlobalVariables.Instance.Profile.IsLoaded = false;
 	}
 
 	public void SendPlaybackStateReliable(int state, bool flag = false, int primaryValue = 0, int secondaryValue = 0, float floatValue = 0f)
@@ -215,6 +215,7 @@ public class GameplayController : OnlineSettingsBase
 					return;
 				}
 				playerUpdate.Stats = ScoreTracker.Players[OnlineLobby.Instance.LocalPeerIndex];
+				playerUpdate.PlayerNumberInternal = (byte)OnlineLobby.Instance.LocalPeerIndex;
 				OnlineLobby.Instance.Send(playerUpdate, DeliveryMode.ReliableOrdered, 0);
 			}
 		}
@@ -287,23 +288,20 @@ public class GameplayController : OnlineSettingsBase
 		stopSendingUpdates = true;
 		if (action == MenuAction.EndSong)
 		{
-			// References are cleared so OnUpdate searches again in the next scene.
-			gameManager = null;
-			localPlayer = null;
+			// The handler starts over so OnUpdate searches again in the next scene.
+			Initialize();
 			UnityEngine.Object.FindObjectOfType<GameManager>().OnSongFinished();
 			return true;
 		}
 		if (action == MenuAction.Play)
 		{
-			gameManager = null;
-			localPlayer = null;
+			Initialize();
 			FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
 			return true;
 		}
 		if (action == MenuAction.NextSong)
 		{
-			gameManager = null;
-			localPlayer = null;
+			Initialize();
 			GlobalVariables.Instance.PlaylistIndex++;
 			// Advances without a bounds check, so the caller must ensure a next playlist song
 			// exists.
@@ -313,8 +311,7 @@ public class GameplayController : OnlineSettingsBase
 		}
 		if (action == MenuAction.Exit)
 		{
-			gameManager = null;
-			localPlayer = null;
+			Initialize();
 			GlobalVariables.Instance.SongInfoVisible = true;
 			GlobalVariables.Instance.ApplyFrameRate(true);
 			GlobalVariables.Instance.ShowImageBackgrounds = false;

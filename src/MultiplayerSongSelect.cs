@@ -11,7 +11,7 @@ using YamlDotNet.Serialization;
 /// </summary>
 public class MultiplayerSongSelect : OnlineSettingsBase {
     public override void OnUpdate() {
-        OnlineLobby.Instance.Navigator.OnUpdate();
+        OnlineLobby.Instance.Navigator.ContinueSync();
     }
 
     public override void OnExit() {
@@ -41,7 +41,7 @@ public class MultiplayerSongSelect : OnlineSettingsBase {
 
         // An index past the local player list is shown under the name "Host".
         if (data.playerOnHost < GlobalVariables.Instance.Players.Count)
-            name = GlobalVariables.Instance.Players[(int)data.playerOnHost].Profile.playerName.CurrentValueDisplay;
+            name = GlobalVariables.Instance.Players[(int)data.playerOnHost].Entity.playerName.CurrentValueDisplay;
         else
             name = "Host";
 

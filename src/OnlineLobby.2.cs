@@ -7,6 +7,8 @@ using TMPro;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine.SceneManagement;
+using LiteNetLib;
+using LiteNetLib.Utils;
 
 public partial class OnlineLobby : IConnectionClient
 {
@@ -53,7 +55,10 @@ public partial class OnlineLobby : IConnectionClient
                     playerProfileMenu.nameText.color = Color.white;
                 }
             }
-            // Assumes both menus were found; if either slot has no menu this dereferences null.
+            if (oldMenu == null || newMenu == null)
+            {
+                return;
+            }
             Vector2 anchoredPosition = oldMenu.GetComponent<RectTransform>().anchoredPosition;
             oldMenu.GetComponent<RectTransform>().anchoredPosition = newMenu.GetComponent<RectTransform>().anchoredPosition;
             newMenu.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
@@ -150,7 +155,7 @@ public partial class OnlineLobby : IConnectionClient
         // spectating.
         if (IsSpectator)
         {
-            GlobalVariables.Instance.Players[0] = GlobalVariables.Instance.PrimaryPlayer;
+            GlobalVariables.Instance.Players[this.spectatorSlotIndex] = GlobalVariables.Instance.PrimaryPlayer;
             GlobalVariables.Instance.PrimaryPlayer = null;
         }
         GlobalVariables.Instance.SongInfoVisible = false;
@@ -226,9 +231,10 @@ public partial class OnlineLobby : IConnectionClient
         this.GetConnectWriter().Put(this.connectionSettings.GetPassword());
         CHNetChatBox.ClearLogAndShow();
         // A spectator's real slot is moved to PrimaryPlayer and replaced by an empty one;
-        // ResetSession puts it back at index 0.
+        // ResetSession puts it back at the same index.
         if (this.IsSpectator)
         {
+            this.spectatorSlotIndex = this.LocalPeerIndex;
             GlobalVariables.Instance.PrimaryPlayer = GlobalVariables.Instance.Players[this.LocalPeerIndex];
             GlobalVariables.Instance.Players[this.LocalPeerIndex] = new PlayerSlot();
             CHNetChatBox.AppendChatMessage("joinasspectator", "8EDC4F", true);
@@ -315,7 +321,7 @@ public partial class OnlineLobby : IConnectionClient
                 text = "connectiontimeout";
                 break;
         }
-        CHNetChatBox.AppendChatMessage(LocalizationManager.Instance.GetLanguageText(text), "FF0000", true);
+        CHNetChatBox.AppendChatMessage(LocalizationManager.Instance.GetLanguageText(text), "FF0000", false);
         this.ResetSession();
     }
 

@@ -163,7 +163,7 @@ public partial class OnlineLobby : IConnectionClient
     private void OnChartSettings()
     {
         base.GetPacketProcessor().ReadInto<ChartSettingsPacket>(chartSettingsPacket);
-        GlobalVariables.Instance.Profile.ApplySettings(chartSettingsPacket);
+        GlobalVariables.Instance.Profile.LoadData(chartSettingsPacket);
     }
 
     private PlayerSelectionPacket playerSelectionPacket = new PlayerSelectionPacket();

@@ -13,7 +13,7 @@ public class OnlineMenuScreen : OnlineSettingsBase
 
 	public override void OnUpdate()
 	{
-		OnlineLobby.Instance.Navigator.OnUpdate();
+		OnlineLobby.Instance.Navigator.ContinueSync();
 	}
 
 	public override bool HandleMenuAction(MenuAction action)

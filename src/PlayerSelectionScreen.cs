@@ -44,12 +44,12 @@ internal class PlayerSelectionScreen : OnlineSettingsBase
 	{
 		if (action == MenuAction.Play)
 		{
-			UnityEngine.Object.FindObjectOfType<PlayerSelectionCanvas>().Proceed();
+			UnityEngine.Object.FindObjectOfType<PlayerSelectionCanvas>().StartGameplay();
 			return true;
 		}
 		if (action == MenuAction.Exit)
 		{
-			UnityEngine.Object.FindObjectOfType<PlayerSelectionCanvas>().GoBack();
+			UnityEngine.Object.FindObjectOfType<PlayerSelectionCanvas>().SongMenu();
 			return true;
 		}
 		return false;

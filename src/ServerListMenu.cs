@@ -32,7 +32,7 @@ internal class ServerListMenu : BaseMenu {
     protected override void Awake() {
         versusText = LocalizationManager.Instance.LookupText("Type the profile name");
         quickplayText = LocalizationManager.Instance.GetTextOrKey("2x Kick");
-        base.Start();
+        base.Awake();
     }
 
     [SortOption]
@@ -74,7 +74,7 @@ internal class ServerListMenu : BaseMenu {
             serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Reverse();
         } else {
             currentSortKey = sortKey;
-            serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Sort((itemA, itemB) => itemA.ˁʻʻʵʳʺʼʾʼʸʼ.CompareTo(itemB.ˁʻʻʵʳʺʼʾʼʸʼ));
+            serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Sort((itemA, itemB) => itemA.ʾʴʸʻʻʻʾʼʺʾʽ.CompareTo(itemB.ʾʴʸʻʻʻʾʼʺʾʽ));
         }
 
         RefreshItems();
@@ -232,7 +232,7 @@ internal class ServerListMenu : BaseMenu {
     }
 
     public override void OnActivate() {
-        base.OnDeactivate();
+        base.OnActivate();
         gameObject.SetActive(true);
     }
 
@@ -279,7 +279,7 @@ internal class ServerListMenu : BaseMenu {
             serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Reverse();
         } else {
             currentSortKey = sortKey;
-            serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Sort((itemA, itemB) => itemA.ˁʻʻʵʳʺʼʾʼʸʼ.CompareTo(itemB.ˁʻʻʵʳʺʼʾʼʸʼ));
+            serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Sort((itemA, itemB) => itemA.ʻʶʷʲʻʻʶʵʽʴˀ.CompareTo(itemB.ʻʶʷʲʻʻʶʵʽʴˀ));
         }
 
         RefreshItems();
@@ -310,14 +310,15 @@ internal class ServerListMenu : BaseMenu {
 
         base.OnItemClicked();
         ServerEntry entry = serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ()[ʿʶʵʿʽʿʴʳʸʾʼ];
-        gameObject.SetActive(true);
+        gameObject.SetActive(false);
         if (entry.ˁʻʻʵʳʺʼʾʼʸʼ) {
             serverDetails.StartJoin(entry);
             return;
         }
 
         onlineMenu.ʳʵʹʿʸʷʻʼʿʸʻ(new ConnectionSettings {
-            ʿʽʻʿʴʼʸʽʺʹʺ = entry.ʶʾʿʶʻʶʼʻʽʿʿ
+            ʿʽʻʿʴʼʸʽʺʹʺ = entry.ʶʾʿʶʻʶʼʻʽʿʿ,
+            Spectating = true
         });
     }
 
@@ -327,7 +328,7 @@ internal class ServerListMenu : BaseMenu {
             serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Reverse();
         } else {
             currentSortKey = sortKey;
-            serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Sort((itemA, itemB) => itemA.ʻʶʷʲʻʻʶʵʽʴˀ.CompareTo(itemB.ʻʶʷʲʻʻʶʵʽʴˀ));
+            serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Sort((itemA, itemB) => itemA.ʾʴʸʻʻʻʾʼʺʾʽ.CompareTo(itemB.ʾʴʸʻʻʻʾʼʺʾʽ));
         }
 
         RefreshItems();

@@ -108,7 +108,7 @@ public class SoloCounter : MonoBehaviour
             PunchScale = true;
             PunchScaleVec.x = PunchScaleVec.y = 0.85f;
             // Only local players in an online session forward their state to others.
-            if (DoWaveMotion) Effects.SendChokePopUp(DisplayValue, false, 0, 0, 0f);
+            if (DoWaveMotion) Effects.SendPlaybackState(DisplayValue, false, 0, 0, 0f);
         }
     }
 
@@ -169,7 +169,7 @@ public class SoloCounter : MonoBehaviour
         Owner.ScorePlayer += SoloDisplayScore;
         if (DoWaveMotion)
         {
-            Effects.SendChokePopUp(DisplayValue, true, TempIntPercent, SoloNoteCount, MaxSoloScore);
+            Effects.SendPlaybackState(DisplayValue, true, TempIntPercent, SoloNoteCount, MaxSoloScore);
         }
         // Cancels any pulse still in progress so the grade text shows at rest size.
         textS.localScale = ScaleChange;

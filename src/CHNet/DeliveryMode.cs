@@ -1,0 +1,8 @@
+public enum DeliveryMode
+{
+	ReliableOrdered,
+	ReliableUnordered,
+	ReliableSequenced,
+	Sequenced,
+	Reliable
+}
