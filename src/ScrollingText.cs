@@ -73,10 +73,6 @@ public class ScrollingText : MonoBehaviour
         textComponent.color = color;
         SetTextForced(text, allowScroll);
     }
-    public void ʷʾʷʲʹˁʺʽʶʷʶ(string text, Color color, bool allowScroll = true)
-    {
-        SetColoredText(text, color, allowScroll);
-    }
 
     public void SetColoredTextDeferred(string text, Color color, bool allowScroll = true)
     {
