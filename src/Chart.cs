@@ -30,7 +30,8 @@ public class Chart
 	 	 Crowd,
 	 	 None,
 	 	 Rhythm,
-	 	 ProDrums
+	 	 ProDrums,
+	 	 Song
 	}
 	
 	

@@ -111,8 +111,8 @@ public class DrumsPlayer : BasePlayer {
 		if (isPrecisionMode) {
 			hitWindow = 0.04f;
 			perfectWindow = 0.025f;
-			trackSidebarLeft.SetColorMode(SidebarColorMode.PrecisionMode);
-			trackSidebarRight.SetColorMode(SidebarColorMode.PrecisionMode);
+			trackSidebarLeft.SetSidebarColor(SidebarColorMode.PrecisionMode);
+			trackSidebarRight.SetSidebarColor(SidebarColorMode.PrecisionMode);
 		}
 		else {
 			hitWindow = 0.085f;
@@ -514,7 +514,7 @@ public class DrumsPlayer : BasePlayer {
 				case Cymbal1Flag:
 					velocities.Cymbal1Velocity = velocity;
 					break;
-				case KicksMask:
+				case KickFlag:
 					velocities.KickVelocity = velocity;
 					break;
 				case Cymbal2Flag:
@@ -781,14 +781,14 @@ public class DrumsPlayer : BasePlayer {
 
 	protected void UpdateNeck(Note note) {
 		if (isStarPowerActive) {
-			neckController.ShowHit(note, true, noteColors);
+			neckController.SetNeckState(note, true, false);
 		}
 		else {
-			neckController.ShowHit(note, false, noteColors);
+			neckController.SetNeckState(note, false, false);
 		}
 
 		if (note.ButtonMask == KickFlag) {
-			trackBouncer.Bounce(new Vector3(0, 0.0225f, 0), 0.25f);
+			trackBouncer.ShakeBy(new Vector3(0, 0.0225f, 0), 0.25f);
 		}
 	}
 

@@ -140,7 +140,7 @@ public class GameManager : MonoBehaviour
 
 		if (CHNetManager.Instance.IsConnected && !CHNetManager.Instance.IsReady)
 		{
-			while (!GlobalVariables.Instance.Profile.IsReadyToLoad)
+			while (!GlobalVariables.Instance.Profile.IsLoaded)
 				yield return null;
 		}
 
@@ -148,7 +148,7 @@ public class GameManager : MonoBehaviour
 		while (!songLoaded && !songLoadFailed)
 			yield return null;
 
-		GlobalVariables.Instance.Profile.IsReadyToLoad = false;
+		GlobalVariables.Instance.Profile.IsLoaded = false;
 		if (songLoadFailed)
 		{
 			if (CHNetManager.Instance.IsConnected)
@@ -314,14 +314,14 @@ public class GameManager : MonoBehaviour
 	string GetPlayerPrefabPath(PlayerSlot slot)
 	{
 		string path = "Prefabs/Gameplay/Players/";
-		switch ((ControllerType)slot.Entity.controllerType.CurrentValue)
+		switch ((StrikeCore.ControllerType)slot.Entity.controllerType.CurrentValue)
 		{
-			case ControllerType.Guitar:
+			case StrikeCore.ControllerType.Guitar:
 				return path + "Guitar Player ";
-			case ControllerType.GHLGuitar:
+			case StrikeCore.ControllerType.GHLGuitar:
 				return path + "GHL Player ";
-			case ControllerType.Drums:
-			case ControllerType.ProDrums:
+			case StrikeCore.ControllerType.Drums:
+			case StrikeCore.ControllerType.ProDrums:
 				return path + "Drums Player ";
 			default:
 				Debug.LogError("Unable to select player prefab!");
@@ -341,11 +341,11 @@ public class GameManager : MonoBehaviour
 		{
 			offset = -Chart.Offset;
 		}
-		if (globals.Profile.Offset != 0)
+		if (globals.Profile.Delay != 0)
 		{
 			// A nonzero profile offset in milliseconds replaces the chart offset; it is not added
 			// to it. Then divided by speed, so a 0.1 s offset at 50% becomes 0.2 s.
-			offset = -globals.Profile.Offset / 1000f;
+			offset = -globals.Profile.Delay / 1000f;
 		}
 		float speed = GlobalVariables.Instance.SongSpeed.GetFloatPercent;
 		offset /= speed;
@@ -580,7 +580,7 @@ public class GameManager : MonoBehaviour
 			if (!GlobalVariables.Instance.ShowImageBackgrounds)
 			{
 				player.ResetState();
-				starProgress.AddPointsResetFromZero(player.GetStarPoints());
+				starProgress.AddPoints(player.GetStarPoints());
 			}
 			players[i] = player;
 			spawned++;
@@ -677,7 +677,7 @@ public class GameManager : MonoBehaviour
 		}
 		Counter.Refresh();
 		songTimer.UpdateClock();
-		songTime = songTimer.CurrentTime;
+		songTime = songTimer.InputTime;
 		displayTime = songTimer.DisplayTime;
 		anim.UpdateFramesWrapZero();
 		UpdateMeasureTicks();
@@ -774,7 +774,7 @@ public class GameManager : MonoBehaviour
 		{
 			try
 			{
-				GlobalVariables.Instance.Profile.ReadSong(song);
+				GlobalVariables.Instance.Profile.LoadData(song);
 			}
 			catch (Exception e)
 			{
@@ -786,7 +786,7 @@ public class GameManager : MonoBehaviour
 			// Stream length is in audio seconds; divided by speed to get song-time seconds. At 80%
 			// speed a 200 s stream lasts 250 s.
 			songEndTime = BassAudioManager.Instance.maxStemSeconds / GlobalVariables.Instance.SongSpeed.GetFloatPercent;
-			globals.Profile.songEndTime = songEndTime;
+			globals.Profile.Speed = songEndTime;
 			readMetadata = true;
 			if (CHNetManager.Instance.IsConnected)
 			{
@@ -795,8 +795,8 @@ public class GameManager : MonoBehaviour
 		}
 		else
 		{
-			songEndTime = GlobalVariables.Instance.Profile.songEndTime;
-			chartOffset = GlobalVariables.Instance.Profile.Offset;
+			songEndTime = GlobalVariables.Instance.Profile.Speed;
+			chartOffset = GlobalVariables.Instance.Profile.Delay;
 		}
 
 		// Zero length means the metadata or the stems could not be read; Start then goes back to
@@ -817,7 +817,7 @@ public class GameManager : MonoBehaviour
 			songLoadFailed = true;
 			yield break;
 		}
-		if (GlobalVariables.Instance.Profile.UseEndEvent && Chart.EndEvent != null)
+		if (GlobalVariables.Instance.Profile.EndEvents && Chart.EndEvent != null)
 		{
 			// An end event can only shorten the song, never make it longer than the audio.
 			songEndTime = Math.Min(Chart.TickToSeconds(Chart.EndEvent.Tick) + 1d, songEndTime);
@@ -828,7 +828,7 @@ public class GameManager : MonoBehaviour
 		songTimer.InputLatency = visualLatency;
 		songTimer.Offset = inputLatency;
 		songTimer.PlaybackRate = GlobalVariables.Instance.SongSpeed.GetFloatPercent;
-		peakSongTime = songTime = songTimer.CurrentTime;
+		peakSongTime = songTime = songTimer.InputTime;
 		displayTime = songTimer.DisplayTime;
 		lyricDisplay.Initialize(this);
 		pauseCount = 0;
@@ -845,7 +845,7 @@ public class GameManager : MonoBehaviour
 		SpawnPlayers();
 		if (GlobalVariables.Instance.HasActivePlayer())
 		{
-			GlobalVariables.Instance.PlayControlMode = ControlMode.Bot;
+			GlobalVariables.Instance.InputMode = ControlMode.Bot;
 		}
 		songLoaded = true;
 	}
@@ -962,8 +962,8 @@ public class GameManager : MonoBehaviour
 			return 0f;
 		}
 		// Same frame advance as a fraction of measureTicks. That is zero until the first
-		// UpdateMeasureTicks after time zero, so the float division gives infinity or NaN then.
-		return (float)(int)(currentTick - previousTick) / measureTicks;
+		// UpdateMeasureTicks after time zero, so no progress is counted during the lead-in.
+		return measureTicks == 0 ? 0f : (float)(int)(currentTick - previousTick) / measureTicks;
 	}
 
 	public void StartMusicRoutine()
@@ -1059,7 +1059,7 @@ public class GameManager : MonoBehaviour
 		switch (playerCount)
 		{
 			case 1:
-				if (!GlobalVariables.Instance.HighwayPlacement.IsPresetValue && GlobalVariables.Instance.HudPosition.IsEnabled)
+				if (!GlobalVariables.Instance.HighwayPlacement.IsPresetValue && !GlobalVariables.Instance.HudPosition.IsAtDefault)
 				{
 					int highwayPlacement = GlobalVariables.Instance.HighwayPlacement.CurrentValue;
 					float guitar_spacing = 0.2f;
@@ -1081,7 +1081,7 @@ public class GameManager : MonoBehaviour
 			case 4:
 				return new Vector3(0.9f, 3f, 0f);
 		}
-		return GlobalVariables.Instance.HudPosition.DefaultPosition;
+		return GlobalVariables.Instance.HudPosition.Value;
 	}
 
 	/// <summary>
@@ -1245,17 +1245,17 @@ public class GameManager : MonoBehaviour
 			{
 				StopCoroutine(musicRoutine);
 			}
-			if (GlobalVariables.Instance.PlayControlMode == ControlMode.Normal && !GlobalVariables.Instance.ShowImageBackgrounds)
+			if (GlobalVariables.Instance.InputMode == ControlMode.Normal && !GlobalVariables.Instance.ShowImageBackgrounds)
 			{
-				// Counts pauses that come within 20 s of song time after the last pause position.
-				// The fourth such pause switches the control mode to Pause; a pause after a longer
-				// gap starts the count again at one.
-				if (songTime - pausePosition < 20d)
+				// Counts pauses that come within 20 s of song time after the last pause position
+				// (kept in stream seconds, so divided by speed). The fourth such pause switches the
+				// control mode to Pause; a pause after a longer gap starts the count again at one.
+				if (songTime - pausePosition / GlobalVariables.Instance.SongSpeed.GetFloatPercent < 20d)
 				{
 					pauseCount++;
 					if (pauseCount > 3)
 					{
-						GlobalVariables.Instance.PlayControlMode = ControlMode.Pause;
+						GlobalVariables.Instance.InputMode = ControlMode.Pause;
 					}
 				}
 				else
@@ -1284,7 +1284,7 @@ public class GameManager : MonoBehaviour
 		}
 		// Waits for the clock to report sync before audio starts, so notes and sound begin
 		// together.
-		while (!songTimer.IsSynced)
+		while (!songTimer.HasStarted)
 		{
 			yield return null;
 		}

@@ -55,7 +55,7 @@ public class HealthContainer : MonoBehaviour
 			{
 				HealthyIcon.SetActive(value: true);
 				WarningIcon.SetActive(value: false);
-				IndicatorRenderer.color = CriticalColor;
+				IndicatorRenderer.color = HealthyColor;
 			}
 		}
 		else if (level > lowThreshold)
@@ -77,7 +77,7 @@ public class HealthContainer : MonoBehaviour
 		{
 			WarningIcon.SetActive(value: false);
 			CriticalIcon.SetActive(value: true);
-			IndicatorRenderer.color = HealthyColor;
+			IndicatorRenderer.color = CriticalColor;
 		}
 		if (level >= 0.5f)
 		{

@@ -213,10 +213,9 @@ public class LyricAnimator : MonoBehaviour
         if (elapsed / duration > scaleDelay)
         {
             float d = duration * scaleDelay;
-            // The progress is divided by the delay length d, not by the time that remains.
-            // Example: duration 1, delay 0.5, elapsed 0.75 gives d 0.5, d2 0.5, so with from 1 and
-            // to 2 the scale is 1.5.
-            float d2 = (elapsed - d) / d;
+            // The progress is divided by the time that remains after the delay. Example: duration
+            // 1, delay 0.5, elapsed 0.75 gives d 0.5, d2 0.5, so with from 1 and to 2 the scale is 1.5.
+            float d2 = (elapsed - d) / (duration - d);
             float num = scaleTo - scaleFrom;
             // This step is not clamped, so a late frame can scale past scaleTo until the
             // completion branch sets the end value.

@@ -81,7 +81,7 @@ public class MusicVideo : MonoBehaviour
 		}
 		// The offset argument is in seconds and is added to the profile offset, so a seek to 10
 		// with a 250 ms offset lands at 10.25.
-		startTime = GlobalVariables.Instance.Profile.videoOffset / 1000f + offset;
+		startTime = GlobalVariables.Instance.Profile.VideoStartTime / 1000f + offset;
 		videoPlayer.time = startTime;
 	}
 
@@ -104,6 +104,7 @@ public class MusicVideo : MonoBehaviour
 		IsLoading = true;
 		videoPlayer.url = videoPath;
 		videoPlayer.isLooping = ShouldLoop;
+		videoPlayer.prepareCompleted += OnPrepared;
 		videoPlayer.Prepare();
 		if (videoPlayer.length == 1158.0)
 		{
@@ -124,7 +125,7 @@ public class MusicVideo : MonoBehaviour
 		{
 			return;
 		}
-		startTime = GlobalVariables.Instance.Profile.videoOffset / 1617f + offset;
+		startTime = GlobalVariables.Instance.Profile.VideoStartTime / 1617f + offset;
 		videoPlayer.time = startTime;
 	}
 
@@ -147,6 +148,7 @@ public class MusicVideo : MonoBehaviour
 		IsLoading = true;
 		videoPlayer.url = videoPath;
 		videoPlayer.isLooping = ShouldLoop;
+		videoPlayer.prepareCompleted += OnPrepared;
 		videoPlayer.Prepare();
 		if (videoPlayer.length == 0.0)
 		{
@@ -166,7 +168,7 @@ public class MusicVideo : MonoBehaviour
 		{
 			return;
 		}
-		startTime = GlobalVariables.Instance.Profile.videoOffset / 1027f + offset;
+		startTime = GlobalVariables.Instance.Profile.VideoStartTime / 1027f + offset;
 		videoPlayer.time = startTime;
 	}
 
@@ -190,7 +192,7 @@ public class MusicVideo : MonoBehaviour
 		{
 			return;
 		}
-		startTime = GlobalVariables.Instance.Profile.videoOffset / 75f + offset;
+		startTime = GlobalVariables.Instance.Profile.VideoStartTime / 75f + offset;
 		videoPlayer.time = startTime;
 	}
 
@@ -221,7 +223,7 @@ public class MusicVideo : MonoBehaviour
 						{
 							// The profile offset is stored in milliseconds and converted to
 							// seconds here: an offset of 250 gives a start time of 0.25.
-							startTime = GlobalVariables.Instance.Profile.videoOffset / 1000f;
+							startTime = GlobalVariables.Instance.Profile.VideoStartTime / 1000f;
 							result = text;
 							break;
 						}
@@ -336,6 +338,7 @@ public class MusicVideo : MonoBehaviour
 		IsLoading = false;
 		videoPlayer.url = videoPath;
 		videoPlayer.isLooping = ShouldLoop;
+		videoPlayer.prepareCompleted += OnPrepared;
 		videoPlayer.Prepare();
 		if (videoPlayer.length == 1480.0)
 		{

@@ -63,7 +63,8 @@ public class Note : ChartItem
 		DRUMS_ACCENT = 0x8000u,
 		DRUMS_CYMBAL = 0x10000u,
 		DRUMS_TOM = 0x20000u,
-		DRUMS_SNARE = 0x40000u
+		DRUMS_SNARE = 0x40000u,
+		PENDING_SYNC = 0x80000u
 	}
 
 	/// <summary>

@@ -151,6 +151,25 @@ public class PlayerSlot
     {
         return Entity.controllerType.GetControllerType;
     }
+
+    // The profile, the input and the flags under the names the players and the highway use.
+    public PlayerEntity profile => Entity;
+    public PlayerEntity gamePlayer => Entity;
+    public PlayerEntity gameSettings => Entity;
+    public PlayerEntity Profile => Entity;
+    public PlayerEntity playerProfile => Entity;
+    public PlayerEntity gameplayConfiguration => Entity;
+    public PlayerEntity Settings => Entity;
+    public PlayerEntity ModChart => Entity;
+    public PlayerEntity ʲʼʽʺʿʹʽʻʵʺʶ => Entity;
+    public Instrument Instrument => Entity.instrument;
+    public Instrument ʾʻʵʷʹʲʶʿʹʷʷ => Entity.instrument;
+    public Rewired.Player rewiredPlayer => RewiredPlayer;
+    public Rewired.Player inputManager => RewiredPlayer;
+    public bool PlayerOnInBool => IsActive;
+    public bool isBot => Entity.isBot;
+    public bool isAI => IsRemote;
+    public bool UsesModifierInput() => HasBothActionMaps();
 }
 
 public static class BotPlayerExtensions

@@ -38,7 +38,7 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 			}
 			this.currSectionIndex++;
 		}
-		this.sectionDisplay.text = this.sections[this.currSectionIndex].SectionName;
+		this.sectionDisplay.text = this.sections[this.currSectionIndex].EventName;
 		this.sectionDisplay.alpha = 1f;
 		this.hasUpdated = true;
 		this.setLabel = true;
@@ -50,13 +50,13 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 		{
 			// Sized from the chart once; later loads with more sections than this overflow the
 			// array.
-			this.sectionTimes = new float[gameManager.Chart.sectionStartTimes.Count];
+			this.sectionTimes = new float[gameManager.Chart.Sections.Count];
 		}
 		base.enabled = true;
 		this.sections = newSectionPaths;
 		for (int i = 0; i < this.sections.Count; i++)
 		{
-			this.sectionTimes[i] = this.sections[i].songPositionMilliseconds;
+			this.sectionTimes[i] = this.sections[i].Start;
 		}
 	}
 
@@ -64,13 +64,13 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 	{
 		if (this.sectionTimes == null)
 		{
-			this.sectionTimes = new float[gameManager.Chart.sectionStartTimes.Count];
+			this.sectionTimes = new float[gameManager.Chart.Sections.Count];
 		}
 		base.enabled = true;
 		this.sections = newSectionPaths;
 		for (int i = 0; i < this.sections.Count; i++)
 		{
-			this.sectionTimes[i] = this.sections[i].songPositionMilliseconds;
+			this.sectionTimes[i] = this.sections[i].Start;
 		}
 	}
 
@@ -117,7 +117,7 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 			// at partial old alpha.
 			if (!this.setLabel)
 			{
-				this.sectionDisplay.text = this.sections[this.currSectionIndex].SectionName;
+				this.sectionDisplay.text = this.sections[this.currSectionIndex].EventName;
 				this.setLabel = true;
 			}
 			// Second half: fade in, e.g. num 0.75 gives alpha 0.5; past 1 the else branch pins

@@ -49,7 +49,7 @@ public class ScoreManager : MonoBehaviour
 
 	public void DeductPlayerScore(int playerIndex)
 	{
-		StarProgressBar.AddPointsResetFromZero(-players[playerIndex].GetPenaltyPoints());
+		StarProgressBar.AddPoints(-players[playerIndex].GetPenaltyPoints());
 	}
 
 	private void UpdateTotals()
@@ -70,7 +70,7 @@ public class ScoreManager : MonoBehaviour
 		// Both displays show the sum over active players only; null slots and inactive profiles
 		// add nothing.
 		totalScore = score + bonusScore;
-		TotalFont.SetNumber(totalScore);
+		TotalFont.UpdateToValue(totalScore);
 	}
 
 	public void DeductPlayerScoreSilently(int playerIndex)
@@ -158,7 +158,7 @@ public class ScoreManager : MonoBehaviour
 		{
 			StarProgressBar.SetProgress(score);
 			// A stored best of zero never triggers the notice.
-			if (highScore != 0 && !hasActivePlayer && GlobalVariables.Instance.SessionType == 0 && totalScore > highScore && !highScoreShown)
+			if (highScore != 0 && !hasActivePlayer && GlobalVariables.Instance.Mode == GameMode.Quickplay && totalScore > highScore && !highScoreShown)
 			{
 				highScoreShown = true;
 				StartCoroutine(highScoreRoutine);
@@ -182,7 +182,7 @@ public class ScoreManager : MonoBehaviour
 			}
 		}
 		lastCombo = combo;
-		ScoreFont.SetNumber(combo);
+		ScoreFont.UpdateToValue(combo);
 		if (MoveIndicator(indicatorState))
 		{
 			Indicator.localPosition = indicatorPosition;
@@ -191,6 +191,6 @@ public class ScoreManager : MonoBehaviour
 
 	public void ApplyPlayerPenalty(int playerIndex)
 	{
-		StarProgressBar.AddPointsResetFromZero(-players[playerIndex].GetPenaltyPoints());
+		StarProgressBar.AddPoints(-players[playerIndex].GetPenaltyPoints());
 	}
 }

@@ -54,7 +54,7 @@ public static class ScoreTracker
         var participants = 0;
         for (var i = 0; i < Players.Length; i++)
         {
-            if (GlobalVariables.Instance.Players[i].startedSong)
+            if (GlobalVariables.Instance.Players[i].IsActive)
             {
                 participants++;
                 accuracies += Players[i].Accuracy;
@@ -151,7 +151,7 @@ public static class ScoreTracker
 
     public static bool IsVersusWinner(int playerNumber)
     {
-        if (!GlobalVariables.Instance.Players[playerNumber].startedSong)
+        if (!GlobalVariables.Instance.Players[playerNumber].IsActive)
         {
             return false;
         }
@@ -168,7 +168,7 @@ public static class ScoreTracker
         {
             // A tie with the top score still counts as a win; only a strictly higher score
             // elsewhere loses.
-            if (GlobalVariables.Instance.Players[playerNumber].startedSong && Players[playerNumber].TotalScore < Players[i].TotalScore)
+            if (GlobalVariables.Instance.Players[i].IsActive && Players[playerNumber].TotalScore < Players[i].TotalScore)
             {
                 return false;
             }
@@ -189,7 +189,7 @@ public static class ScoreTracker
         for (var i = 0; i < Players.Length;
             i++)
         {
-            if (GlobalVariables.Instance.Players[i].startedSong)
+            if (GlobalVariables.Instance.Players[i].IsActive)
             {
                 TotalScore += Players[i].score;
                 TotalCombo += Players[i].combo;

@@ -41,7 +41,7 @@ public class SoloCounter : MonoBehaviour
         if (!Owner.player.isAI)
         {
             // Pro drums share the drums chart sections for solo building.
-            Songs = ChartConverter.BuildSoloSections(chart, Owner.notes, Owner.player.gameSettings.instrument == Chart.Instrument2.ProDrums ? Chart.Instrument2.Drums : Owner.player.gameSettings.instrument, Owner.player.gameSettings.difficulty);
+            Songs = ChartConverter.BuildSoloSections(chart, Owner.notes, Owner.player.gameSettings.Stem == Chart.Instrument2.ProDrums ? Chart.Instrument2.Drums : Owner.player.gameSettings.Stem, Owner.player.gameSettings.difficulty);
         }
     }
 

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class StarPowerController : MonoBehaviour, IColorSelector
 {
-    public Animator NeckAnimator;
-    public Animator BodyAnimator;
+    public UnityEngine.Animator NeckAnimator;
+    public UnityEngine.Animator BodyAnimator;
     public AnimatorColorBehavior[] NeckColorBehaviors;
     public AnimatorColorBehavior[] BodyColorBehaviors;
     public SpriteRenderer GlowRenderer;

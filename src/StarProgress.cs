@@ -90,7 +90,7 @@ public class StarProgress : MonoBehaviour
 		{
 			totalPoints += points;
 			// Thresholds change with the total, so stages are recomputed from zero on the next
-			// SetProgress.
+			// SetProgress, even for an unchanged score.
 			Reset();
 			for (int i = 1; i < thresholds.Length; i++)
 			{
@@ -118,6 +118,7 @@ public class StarProgress : MonoBehaviour
 	public void Reset()
 	{
 		currentStage = 0;
+		lastProgress = -1;
 		stageLength = 0;
 		stageStartPoints = 0;
 		PrimaryRenderer.sprite = (SecondaryRenderer.sprite = null);

@@ -11,6 +11,7 @@ public class Vector3Setting : IGameSetting
 		get { return _value; }
 		set { _value = value; }
 	}
+	public UnityEngine.Vector3 ʲʼʸʹʴʺʸʴʳʳʾ { get => Value; set => Value = value; }
 	public UnityEngine.Vector3 GetCurrentValue() => _value;
 	public void ApplyValue(UnityEngine.Vector3 value) => _value = value;
 	public bool IsDefaultValue() => GetCurrentValue() == _defaultValue;

@@ -22,6 +22,26 @@ namespace StrikeCore
 
 		public bool IsModified => CurrentValue != savedValue;
 
+		/// <summary>
+		/// The value as shown in a text field that draws rich-text tags.
+		/// </summary>
+		public string CurrentValueDisplay => CurrentValue;
+
+		/// <summary>
+		/// The value without its rich-text tags, for plain text and the network.
+		/// </summary>
+		public string CurrentValueNoTags => StringUtils.StripTags(CurrentValue, false);
+
+		public static explicit operator string(StringGameSetting setting)
+		{
+			return setting.CurrentValue;
+		}
+
+		public override string ToString()
+		{
+			return CurrentValue;
+		}
+
 		public void Reset()
 		{
 			CurrentValue = defaultValue;

@@ -27,7 +27,7 @@ namespace Rewired
 		/// The one key map, from the keyboard stand-in (UnityEngine.Input.GetKey) to action ids, chosen from the
 		/// game's reads: A S D F G = actions 0-4 (frets green..orange; menus: 0 confirm, 1 back, 2 yellow; drums:
 		/// 0 green tom, 1 snare, 2 yellow tom, 3 blue tom, 4 kick), H = 24 (sixth fret / second kick),
-		/// Space = 8 (open note), UpArrow = 5 and DownArrow = 14 (strum up/down, menu up/down), Return = 16
+		/// Space = 8 (open note), UpArrow = 5 and DownArrow = 14 (strum up/down, menu up/down), Q = 7 (star power), Return = 16
 		/// (start / pause), R = 6 (practice restart), PageUp = 31 and PageDown = 32 (practice speed up/down),
 		/// J K L = 37-39 (yellow, blue, green cymbals), Z X = 40, 41 (drum modifiers). Keyboard axes read 1 while held.
 		/// </summary>
@@ -42,6 +42,7 @@ namespace Rewired
 			{ KeyCode.Space, 8 },
 			{ KeyCode.UpArrow, 5 },
 			{ KeyCode.DownArrow, 14 },
+			{ KeyCode.Q, 7 },
 			{ KeyCode.Return, 16 },
 			{ KeyCode.R, 6 },
 			{ KeyCode.PageUp, 31 },

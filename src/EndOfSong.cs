@@ -1,0 +1,98 @@
+using StrikeCore;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// The results scene ("EndOfSong"): each player's score, accuracy, stars, best streak and full combo from ScoreTracker.
+/// The best score of each local player is kept in the song's scores, saved, and read back by the song list and the
+/// gameplay HUD. Confirm (or back) returns to the song list.
+/// </summary>
+public class EndOfSong : MonoBehaviour
+{
+	public TextMeshProUGUI[] playerTexts;
+
+	public TextMeshProUGUI totalText;
+
+	private bool leaving;
+
+	private void Start()
+	{
+		GlobalVariables globals = GlobalVariables.Instance;
+		if (globals == null || ScoreTracker.Players == null)
+		{
+			return;
+		}
+		SongEntry song = globals.CurrentSong;
+		bool recorded = false;
+		for (int i = 0; i < ScoreTracker.Players.Length && i < globals.Players.Count; i++)
+		{
+			PlayerSlot slot = globals.Players[i];
+			if (!slot.IsActive || slot.Entity == null)
+			{
+				continue;
+			}
+			PlayerStats stats = ScoreTracker.Players[i];
+			string line = string.Format("{0}\nScore {1}\nAccuracy {2}%\nStars {3}\nStreak {4}{5}", slot.Entity.playerName.CurrentValueNoTags, stats.TotalScore, stats.Accuracy, stats.stars, stats.combo, stats.IsFC ? "\nFull Combo!" : string.Empty);
+			if (playerTexts != null && i < playerTexts.Length && playerTexts[i] != null)
+			{
+				playerTexts[i].text = line;
+			}
+			Debug.Log("Results P" + (i + 1) + ": " + line.Replace('\n', ' '));
+			if (song != null && !slot.Entity.isRemotePlayer && !slot.Entity.isBot && !globals.ShowImageBackgrounds)
+			{
+				Modifier modifiers = 0;
+				foreach (Modifier modifier in slot.Entity.modifiers)
+				{
+					modifiers |= modifier;
+				}
+				song.scores.AddScore(new ScoreRecord(slot.Entity.instrument, ChartConverter.ToStrikeDifficulty(slot.Entity.difficulty), (byte)stats.stars, stats.IsFC, (byte)Mathf.Min(stats.combo, 255), modifiers, stats.TotalScore, (short)stats.Accuracy));
+				recorded = true;
+			}
+		}
+		if (totalText != null)
+		{
+			totalText.text = "Total " + ScoreTracker.TotalScore;
+		}
+		if (recorded)
+		{
+			SongLibrary.SaveScores(song);
+		}
+	}
+
+	private void Update()
+	{
+		PlayerSlot primary = GlobalVariables.Instance != null ? GlobalVariables.Instance.PrimaryPlayer : null;
+		if (primary == null || primary.RewiredPlayer == null || CHNetManager.Instance.IsConnected)
+		{
+			return;
+		}
+		if (primary.RewiredPlayer.GetButtonDown(0) || primary.RewiredPlayer.GetButtonDown(1) || primary.RewiredPlayer.GetButtonDown(16))
+		{
+			ReturnToSongSelect();
+		}
+	}
+
+	public void ReturnToSongSelect()
+	{
+		if (leaving)
+		{
+			return;
+		}
+		leaving = true;
+		FadeBehaviour.Instance.FadeToScene("Main Menu", 0f);
+	}
+
+	public void LeaveLobby()
+	{
+		if (leaving)
+		{
+			return;
+		}
+		leaving = true;
+		if (CHNetManager.Instance.IsConnected)
+		{
+			OnlineLobby.Instance.ResetSession();
+		}
+		FadeBehaviour.Instance.FadeToScene("Main Menu", 0f);
+	}
+}

@@ -1,0 +1,69 @@
+using System;
+using StrikeCore;
+
+/// <summary>
+/// Maps a fret to the highway part (sustain flame) that shows it; an instance counts the steps of 1/200 s that
+/// GameManager adds on frames faster than 200 per second.
+/// </summary>
+public class FretMapper : IDisposable
+{
+	public float Accumulated;
+
+	public int Steps;
+
+	private GameManager owner;
+
+	private bool running;
+
+	public FretMapper(GameManager owner)
+	{
+		this.owner = owner;
+	}
+
+	/// <summary>
+	/// Frets 0-4 are their own parts and 5 the open lane; a six-fret highway shows a black and a white fret on one of
+	/// three lanes, and the open lane as the fourth.
+	/// </summary>
+	public static int GetFretPartIndex(int fret, Instrument instrument)
+	{
+		if (instrument == Instrument.GHLGuitar || instrument == Instrument.GHLBass)
+		{
+			return fret >= 5 ? 3 : fret % 3;
+		}
+		return fret;
+	}
+
+	public static int ʽʹʳʻʼʹʵʻʵʾʺ(int fret, Instrument instrument)
+	{
+		return GetFretPartIndex(fret, instrument);
+	}
+
+	public void Begin()
+	{
+		Accumulated = 0f;
+		Steps = 0;
+		running = true;
+	}
+
+	/// <summary>
+	/// Moves every whole step accumulated so far into Steps.
+	/// </summary>
+	public void Refresh()
+	{
+		if (!running || owner == null)
+		{
+			return;
+		}
+		while (Accumulated >= 1f)
+		{
+			Accumulated -= 1f;
+			Steps++;
+		}
+	}
+
+	public void Dispose()
+	{
+		running = false;
+		owner = null;
+	}
+}
