@@ -222,6 +222,19 @@ public abstract class BasePlayer : MonoBehaviour
 		{
 			PlayerStateHandler = GetComponentInChildren<SoloCounter>();
 		}
+		if (Slot != null && gameManager != null)
+		{
+			// The seats that play this song are the ones whose players spawn; the first player spawned
+			// clears the flags left by the last song.
+			if (gameManager.players != null && System.Array.TrueForAll(gameManager.players, p => p == null))
+			{
+				foreach (PlayerSlot seat in GlobalVariables.Instance.Players)
+				{
+					seat.IsActive = false;
+				}
+			}
+			Slot.IsActive = true;
+		}
 		playerIndex = Slot != null ? Slot.SlotIndex : 0;
 		isPrecisionMode = Slot != null && Slot.Entity.HasModifier(StrikeCore.Modifier.Special_AceNoAutoFail);
 		if (gameManager != null && gameManager.Chart != null && Slot != null)
@@ -314,7 +327,15 @@ public abstract class BasePlayer : MonoBehaviour
 		if (Slot.IsBot())
 		{
 			RefreshActiveNotes(time);
-			ApplyLaneVelocities();
+			// The bot's drums strike each note as it reaches the strike line.
+			if (!isDrums || activeNoteCount > 0 && activeNotes[0].Start <= time)
+			{
+				ApplyLaneVelocities();
+			}
+			else
+			{
+				laneInput = 0;
+			}
 		}
 		else if (inputEnabled)
 		{
