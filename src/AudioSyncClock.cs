@@ -27,6 +27,11 @@ public class AudioSyncClock
 
 	public bool HasStarted => songTime >= 0.0;
 
+	/// <summary>
+	/// The song was sent back before its start (a restart's lead-in).
+	/// </summary>
+	public bool isRestarting => !HasStarted;
+
 	public float PlaybackRate
 	{
 		set

@@ -126,7 +126,7 @@ public class Ball : MonoBehaviour
 
         if (hitInfo.collider.CompareTag("Respawn"))
         {
-            Game.Score(ballTransform.localPosition.x > 0);
+            Game.AddPoint(ballTransform.localPosition.x > 0);
             DecideNextSide();
 
             if (canDoExtraSongRelatedThings)

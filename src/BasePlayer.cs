@@ -703,6 +703,7 @@ public abstract class BasePlayer : MonoBehaviour
 	{
 		packet.Score = Score;
 		packet.Combo = Combo;
+		packet.Multiplier = Multiplier;
 		packet.StarPowerAmount = StarPowerAmount;
 		packet.IsStarPowerActive = isStarPowerActive;
 		packet.NoteIndex = noteIndex;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -34,6 +35,28 @@ public static partial class BitOps
 	public static float GimmeMyBoundary(float z, double now, float offset, float speed)
 	{
 		return (float)(now + (z - offset) / speed);
+	}
+
+	/// <summary>
+	/// The set bits of a lane mask, each as a mask of its own (0x14 gives 0x4, then 0x10).
+	/// </summary>
+	public static IEnumerable<ushort> ExtractByBits(this ushort mask)
+	{
+		for (MaskEnumerable bits = GetSetBits(mask); bits.MoveNext();)
+		{
+			yield return bits.Current;
+		}
+	}
+
+	/// <summary>
+	/// In a foreach, a mask's set bits give their indices.
+	/// </summary>
+	public partial struct MaskEnumerable
+	{
+		public NoteIterator GetEnumerator()
+		{
+			return new NoteIterator(mask);
+		}
 	}
 
 	public static NoteIterator FromMask(ushort mask)

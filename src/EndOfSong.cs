@@ -40,11 +40,7 @@ public class EndOfSong : MonoBehaviour
 			Debug.Log("Results P" + (i + 1) + ": " + line.Replace('\n', ' '));
 			if (song != null && !slot.Entity.isRemotePlayer && !slot.Entity.isBot && !globals.ShowImageBackgrounds)
 			{
-				Modifier modifiers = 0;
-				foreach (Modifier modifier in slot.Entity.modifiers)
-				{
-					modifiers |= modifier;
-				}
+				Modifier modifiers = slot.Entity.modifiers;
 				song.scores.AddScore(new ScoreRecord(slot.Entity.instrument, ChartConverter.ToStrikeDifficulty(slot.Entity.difficulty), (byte)stats.stars, stats.IsFC, (byte)Mathf.Min(stats.combo, 255), modifiers, stats.TotalScore, (short)stats.Accuracy));
 				recorded = true;
 			}
@@ -55,7 +51,7 @@ public class EndOfSong : MonoBehaviour
 		}
 		if (recorded)
 		{
-			SongLibrary.SaveScores(song);
+			SongLibrary.SaveScores();
 		}
 	}
 

@@ -44,6 +44,10 @@ public class GameManager : MonoBehaviour
 	Image backgroundImage;
 	[HideInInspector]
 	public bool isPaused;
+
+	public bool ˀˀʺʿʳʺʵʿʹʻʵ => isPaused;
+
+	public double ʷʴʺʵʵʸʾʵʳʵʻ => displayTime;
 	[HideInInspector]
 	public bool isEnding;
 	[SerializeField]
@@ -1120,9 +1124,9 @@ public class GameManager : MonoBehaviour
 				entry = GlobalVariables.Instance.CurrentSong;
 				if (entry.isEnc)
 				{
-					if (entry.songEnc.HasAsset(AssetKind.BACKGROUND))
+					if (entry.songEnc.HasContent(AssetKind.BACKGROUND))
 					{
-						return GlobalVariables.CreateSprite(entry.songEnc.LoadImageAsset(AssetKind.BACKGROUND));
+						return GlobalVariables.CreateSprite(entry.songEnc.GetTexture(AssetKind.BACKGROUND));
 					}
 				}
 				else

@@ -83,7 +83,7 @@ public class GameplayController : OnlineSettingsBase
 		{
 			return;
 		}
-		gameManager.players[playbackStatePacket.PeerIndex].PlayerStateHandler.ApplyPlaybackState(playbackStatePacket);
+		gameManager.players[playbackStatePacket.PeerIndex].PlayerStateHandler.ApplyRemoteState(playbackStatePacket);
 	}
 
 	private SongStartPacket songStartPacket = new SongStartPacket();

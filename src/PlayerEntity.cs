@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using StrikeCore;
 
 /// <summary>
@@ -17,7 +16,7 @@ public class PlayerEntity
 
 	public bool HasModChartModifier;
 
-	public List<Modifier> modifiers = new List<Modifier>();
+	public Modifier modifiers;
 
 	public StringGameSetting playerName = new StringGameSetting(Settings.NoSection, "player_name", "Player");
 
@@ -94,6 +93,6 @@ public class PlayerEntity
 
 	public bool HasModifier(Modifier modifier)
 	{
-		return modifiers.Contains(modifier);
+		return (modifiers & modifier) != 0;
 	}
 }

@@ -42,13 +42,13 @@ public class PlayerSelectionMenu : MonoBehaviour
 		}
 		if (slot.RewiredPlayer.GetButtonDown(0))
 		{
-			ApplySelection(true);
+			ApplySelection(1);
 		}
 		else if (slot.RewiredPlayer.GetButtonDown(1))
 		{
 			if (IsReady)
 			{
-				ApplySelection(false);
+				ApplySelection(0);
 			}
 			else
 			{
@@ -62,11 +62,11 @@ public class PlayerSelectionMenu : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the seat's ready state, for a local press or a peer's selection.
+	/// Sets the seat's ready state (1 ready, 0 not), for a local press or a peer's selection.
 	/// </summary>
-	public void ApplySelection(bool ready)
+	public void ApplySelection(int selection)
 	{
-		IsReady = ready;
+		IsReady = selection != 0;
 		RefreshStatus();
 	}
 
@@ -75,7 +75,7 @@ public class PlayerSelectionMenu : MonoBehaviour
 	/// </summary>
 	public void OnRemoteMenuEvent()
 	{
-		ApplySelection(!IsReady);
+		ApplySelection(IsReady ? 0 : 1);
 	}
 
 	private void RefreshStatus()

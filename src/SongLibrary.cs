@@ -193,16 +193,29 @@ public static class SongLibrary
 	/// </summary>
 	public static void Refresh()
 	{
-		int sort = GlobalVariables.Instance != null && GlobalVariables.Instance.SortFilter != null ? GlobalVariables.Instance.SortFilter.CurrentValue : 0;
-		if (sort < 0 || sort >= SortNames.Length)
-		{
-			sort = 0;
-		}
+		int sort = CurrentSort;
 		songEntries = songEntries.OrderBy(song => GetSortKey(song, sort), StringComparer.OrdinalIgnoreCase).ThenBy(song => song.Name.Value, StringComparer.OrdinalIgnoreCase).ThenBy(song => song.folderPath, StringComparer.Ordinal).ToList();
 		SectionNames = songEntries.Select(song => GetSectionName(song, sort)).Distinct().ToArray();
 		CurrentSectionIndex = 0;
 		BuildFolders(sort == PlaylistSort);
 		ApplyFilters();
+	}
+
+	private static int CurrentSort
+	{
+		get
+		{
+			int sort = GlobalVariables.Instance != null && GlobalVariables.Instance.SortFilter != null ? GlobalVariables.Instance.SortFilter.CurrentValue : 0;
+			return sort < 0 || sort >= SortNames.Length ? 0 : sort;
+		}
+	}
+
+	/// <summary>
+	/// The heading of the current sort that a song is listed under.
+	/// </summary>
+	public static string SectionOf(SongEntry song)
+	{
+		return GetSectionName(song, CurrentSort);
 	}
 
 	private static void ApplyFilters()

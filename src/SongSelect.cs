@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using StrikeCore;
 using TMPro;
 using UnityEngine;
@@ -54,7 +55,18 @@ public class SongSelect : MonoBehaviour
 
 	private bool browserOpenLastFrame;
 
-	private List<SongEntry> Songs => SongLibrary.Songs;
+	private List<SongEntry> Songs
+	{
+		get
+		{
+			List<SongEntry> listed = new List<SongEntry>();
+			foreach (SongEntry song in new SongEntryEnumerator(SongLibrary.Songs, false))
+			{
+				listed.Add(song);
+			}
+			return listed;
+		}
+	}
 
 	public SongEntry SelectedSong => (selectedIndex < Songs.Count) ? Songs[selectedIndex] : null;
 
@@ -163,7 +175,7 @@ public class SongSelect : MonoBehaviour
 	/// </summary>
 	public void JumpToSection(string sectionName)
 	{
-		int index = SongLibrary.GetSectionStartIndex(sectionName);
+		int index = Songs.FindIndex(song => SongLibrary.SectionOf(song) == sectionName);
 		if (index >= 0)
 		{
 			StartHighlight(index, true);
@@ -178,25 +190,28 @@ public class SongSelect : MonoBehaviour
 
 	public void EnableAllFilters()
 	{
-		SongLibrary.EnableAllFilters();
+		foreach (string filter in SongLibrary.FilterOptions.ToArray())
+		{
+			SongLibrary.SetFilter(filter, true);
+		}
 		OnFiltersChanged();
 	}
 
 	public void DisableAllFilters()
 	{
-		SongLibrary.DisableAllFilters();
+		SongLibrary.ResetFilters();
 		OnFiltersChanged();
 	}
 
 	public void AddFilter(string filterName)
 	{
-		SongLibrary.AddFilter(filterName);
+		SongLibrary.SetFilter(filterName, true);
 		OnFiltersChanged();
 	}
 
 	public void RemoveFilter(string filterName)
 	{
-		SongLibrary.RemoveFilter(filterName);
+		SongLibrary.SetFilter(filterName, false);
 		OnFiltersChanged();
 	}
 

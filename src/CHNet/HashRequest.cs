@@ -33,15 +33,11 @@ public class HashRequest : NetworkMessage
 	}
 
 	/// <summary>
-	/// A song hash on the wire: always 16 bytes, zeros for a missing hash.
+	/// A song hash on the wire: always 16 bytes.
 	/// </summary>
 	public static void PutHash(NetDataWriter writer, SongHash hash)
 	{
-		byte[] data = hash != null ? hash.ToArray() : null;
-		for (int i = 0; i < HashSize; i++)
-		{
-			writer.Put(data != null && i < data.Length ? data[i] : (byte)0);
-		}
+		writer.Put(hash.ToArray());
 	}
 
 	public static SongHash GetHash(NetDataReader reader)

@@ -16,9 +16,11 @@ public class SongStartPacket : NetworkMessage
 
 	public float Life;
 
-	public float StarPower;
+	public float StarPowerAmount;
 
-	public bool StarPowerActive;
+	public bool IsStarPowerActive;
+
+	public int NoteIndex;
 
 	private int sentCombo;
 
@@ -40,21 +42,22 @@ public class SongStartPacket : NetworkMessage
 	/// </summary>
 	public bool HasImportantChange()
 	{
-		return Combo < sentCombo || Multiplier != sentMultiplier || StarPowerActive != sentStarPowerActive;
+		return Combo < sentCombo || Multiplier != sentMultiplier || IsStarPowerActive != sentStarPowerActive;
 	}
 
 	public override void Serialize(NetDataWriter writer)
 	{
 		sentCombo = Combo;
 		sentMultiplier = Multiplier;
-		sentStarPowerActive = StarPowerActive;
+		sentStarPowerActive = IsStarPowerActive;
 		writer.Put(PeerIndex);
 		writer.Put(Score);
 		writer.Put(Combo);
 		writer.Put(Multiplier);
 		writer.Put(Life);
-		writer.Put(StarPower);
-		writer.Put(StarPowerActive);
+		writer.Put(StarPowerAmount);
+		writer.Put(IsStarPowerActive);
+		writer.Put(NoteIndex);
 	}
 
 	public override void Deserialize(NetDataReader reader)
@@ -64,7 +67,8 @@ public class SongStartPacket : NetworkMessage
 		Combo = reader.GetInt();
 		Multiplier = reader.GetInt();
 		Life = reader.GetFloat();
-		StarPower = reader.GetFloat();
-		StarPowerActive = reader.GetBool();
+		StarPowerAmount = reader.GetFloat();
+		IsStarPowerActive = reader.GetBool();
+		NoteIndex = reader.GetInt();
 	}
 }
