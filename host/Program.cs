@@ -102,7 +102,7 @@ public static class Program
 				EngineLoop.Step(Frame);
 				break;
 			case "wait":
-				EngineLoop.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture), Frame);
+				Wait(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
 				break;
 			case "frames":
 				for (int n = int.Parse(argument); n > 0; n--)
@@ -120,6 +120,18 @@ public static class Program
 				break;
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// Runs the frames of that many game seconds, giving each a millisecond of real time for the game's threads and sockets.
+	/// </summary>
+	public static void Wait(float seconds)
+	{
+		for (double end = Time.realtimeSinceStartupAsDouble + seconds - Frame / 2; Time.realtimeSinceStartupAsDouble < end;)
+		{
+			EngineLoop.Step(Frame);
+			System.Threading.Thread.Sleep(1);
+		}
 	}
 
 	static KeyCode Key(string name)

@@ -112,7 +112,8 @@ public class INIParser
 
 	public void WriteValue(string section, string key, double value)
 	{
-		WriteValue(section, key, value.ToString("R", CultureInfo.InvariantCulture));
+		// A value that came from a float is written as that float's shortest text (0.08, not 0.0799999982).
+		WriteValue(section, key, (double)(float)value == value ? ((float)value).ToString("R", CultureInfo.InvariantCulture) : value.ToString("R", CultureInfo.InvariantCulture));
 	}
 
 	public void WriteValue(string section, string key, string value)
