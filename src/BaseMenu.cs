@@ -156,6 +156,7 @@ public class BaseMenu : MonoBehaviour
 		// The press that opened this menu is still down in this frame, so input starts next frame.
 		enabledFrame = Time.frameCount;
 		ʿˁʲˁʴʸʿˁˁʹʸ = true;
+		PlayerProfileMenu.JoinKeyboardPlayer();
 		if (menuStrings != null)
 		{
 			CreateMenuItems();

@@ -22,6 +22,17 @@ public class PauseMenu : BaseMenu
 	private GameManager gameManager;
 
 	/// <summary>
+	/// The menu starts hidden; a pause shows it.
+	/// </summary>
+	protected override void Start()
+	{
+		if (gameManager == null)
+		{
+			gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>
 	/// Shows the menu for the player who paused; only that player drives it.
 	/// </summary>
 	public void SetupPause(PlayerSlot slot)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using StrikeCore;
 using TMPro;
 using UnityEngine;
@@ -61,6 +62,26 @@ public class PlayerProfileMenu : BaseMenu
 		}
 	}
 
+	/// <summary>
+	/// The keyboard player (Rewired player 0) takes the first seat with a new profile when no seat
+	/// has a player yet, and becomes the primary player.
+	/// </summary>
+	public static void JoinKeyboardPlayer()
+	{
+		GlobalVariables globals = GlobalVariables.Instance;
+		if (globals == null || globals.Players.Exists(slot => slot.RewiredPlayer != null))
+		{
+			return;
+		}
+		PlayerSlot first = globals.Players[0];
+		first.SlotIndex = 0;
+		first.RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
+		first.RewiredPlayer.isPlaying = true;
+		first.Entity = globals.Analytics.CreatePlayerEntity(false, false);
+		globals.PrimaryPlayer = first;
+		PlayerSlot.SetKeyboardForFirstPlayer(true);
+	}
+
 	public static void Show(int slotIndex, string profileName)
 	{
 		AssignProfile(slotIndex, profileName);
@@ -80,6 +101,10 @@ public class PlayerProfileMenu : BaseMenu
 	public void Open(PlayerSlot slot)
 	{
 		SetPlayer(slot);
+		if (string.IsNullOrEmpty(nameText.text))
+		{
+			nameText.text = slot.Entity.playerName.CurrentValueNoTags;
+		}
 		IsFinished = false;
 		ResetMenu();
 		enabled = true;
@@ -136,15 +161,15 @@ public class PlayerProfileMenu : BaseMenu
 		switch (options[selectedIndex])
 		{
 		case InstrumentOption:
-			entity.instrument = NextValue(entity.instrument);
+			entity.instrument = NextValue(entity.instrument, Instrument.Band);
 			Refresh(true);
 			break;
 		case DifficultyOption:
-			entity.difficulty = NextValue(entity.difficulty);
+			entity.difficulty = NextValue(entity.difficulty, null);
 			Refresh(false);
 			break;
 		case ModifierOption:
-			entity.modifiers = NextValue(entity.modifiers);
+			entity.modifiers = NextValue(entity.modifiers, null);
 			Refresh(false);
 			break;
 		case LeftyOption:
@@ -174,9 +199,13 @@ public class PlayerProfileMenu : BaseMenu
 		gameObject.SetActive(false);
 	}
 
-	private static T NextValue<T>(T current) where T : struct, Enum
+	/// <summary>
+	/// The next value of an enum, once per value (aliases skipped) and with 0 (no modifier) among
+	/// them; the last wraps to the first, and a left-out value is skipped.
+	/// </summary>
+	private static T NextValue<T>(T current, T? leftOut) where T : struct, Enum
 	{
-		T[] values = (T[])Enum.GetValues(typeof(T));
+		T[] values = Enum.GetValues(typeof(T)).Cast<T>().Append(default(T)).Distinct().Where(value => !value.Equals(leftOut)).OrderBy(value => Convert.ToInt64(value)).ToArray();
 		int index = Array.IndexOf(values, current);
 		return values[(index + 1) % values.Length];
 	}

@@ -55,6 +55,8 @@ public class SongSelect : MonoBehaviour
 
 	private bool browserOpenLastFrame;
 
+	private bool panelsPending;
+
 	private List<SongEntry> Songs
 	{
 		get
@@ -96,15 +98,22 @@ public class SongSelect : MonoBehaviour
 	private void OnEnable()
 	{
 		enabledFrame = Time.frameCount;
-		if (listAdder != null && listAdder.IsReady())
-		{
-			listAdder.ArrangeSongPanels();
-		}
-		StartHighlight(selectedIndex, false);
+		PlayerProfileMenu.JoinKeyboardPlayer();
+		panelsPending = true;
 	}
 
 	private void Update()
 	{
+		// The panels are filled once their texts have woken up, on the first frame after enabling.
+		if (panelsPending)
+		{
+			panelsPending = false;
+			if (listAdder != null && listAdder.IsReady())
+			{
+				listAdder.ArrangeSongPanels();
+			}
+			StartHighlight(selectedIndex, false);
+		}
 		// The press that closed the section browser is still down in this frame.
 		bool blocked = browserOpenLastFrame || Time.frameCount == enabledFrame;
 		browserOpenLastFrame = sectionBrowser != null && sectionBrowser.gameObject.activeSelf;
@@ -259,6 +268,8 @@ public class SongSelect : MonoBehaviour
 		{
 			int index = topIndex + i;
 			SongEntry song = (index < Songs.Count) ? Songs[index] : null;
+			// The row's button text marks the cursor.
+			SetText(buttonTexts, null, i, (song != null && index == selectedIndex) ? ">" : "");
 			if (song == null)
 			{
 				SetText(titleTexts, titleScrollers, i, "");

@@ -1,0 +1,179 @@
+using System.IO;
+using System.Linq;
+using StrikeCore;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MenuTests
+{
+	/// <summary>
+	/// Starts the game with songs made in its Songs folder: name, genre and length in seconds.
+	/// </summary>
+	static string StartWithSongs(params (string name, string genre, int seconds)[] songs)
+	{
+		string root = TestGame.NewRoot();
+		foreach (var song in songs)
+		{
+			TestSongs.Make(Path.Combine(root, "Songs"), song.name, "Tester", 4, song.seconds, song.genre);
+		}
+		TestGame.Start(root);
+		return root;
+	}
+
+	static void Do(params string[] commands)
+	{
+		foreach (string command in commands)
+		{
+			Program.Command(command);
+		}
+	}
+
+	static string Text(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		return go == null ? null : go.GetComponent<TMP_Text>().text;
+	}
+
+	/// <summary>
+	/// The song panels' titles in order, and the title the cursor is on.
+	/// </summary>
+	static string[] Titles => GameObject.Find("MenuCanvas/SongSelect/Panels").GetComponentsInChildren<SongSelectPanel>().Select(p => p.transform.Find("Title").GetComponent<TMP_Text>().text).Where(t => t != "").ToArray();
+
+	static string Highlighted => GameObject.Find("MenuCanvas/SongSelect/Panels").GetComponentsInChildren<SongSelectPanel>().Where(p => p.transform.Find("Button").GetComponent<TMP_Text>().text == ">").Select(p => p.transform.Find("Title").GetComponent<TMP_Text>().text).Single();
+
+	static T Hidden<T>(string path) where T : Component
+	{
+		string[] parts = path.Split('/', 2);
+		return GameObject.Find(parts[0]).transform.Find(parts[1]).GetComponent<T>();
+	}
+
+	[Fact]
+	public void PickingASongGoesThroughPlayerSelectionToGameplay()
+	{
+		string root = StartWithSongs(("Alpha", "rock", 16), ("Bravo", "jazz", 16));
+		SongEntry bravo = SongLibrary.Songs.Single(s => s.Name.Value == "Bravo");
+		bravo.scores.AddScore(new ScoreRecord(Instrument.Guitar, Difficulty.Expert, 87, false, 5, 0, 12345, 0));
+		SongLibrary.SaveScores();
+		TestGame.Start(root);
+
+		Do("click Play", "frames 2", "tap DownArrow");
+		Assert.Equal(new[] { "Alpha", "Bravo" }, Titles);
+		Assert.Equal("Bravo", Highlighted);
+		Assert.Equal("87%", Text("MenuCanvas/SongSelect/Panels/SongPanel(Clone)/Percent"));
+		Assert.Equal("5", Text("MenuCanvas/SongSelect/Panels/SongPanel(Clone)/StarCount"));
+
+		// Confirm picks the song; yellow opens the seat's profile, where confirm steps the instrument and difficulty.
+		Do("tap A", "frames 2", "tap D", "tap A", "tap DownArrow", "tap A", "tap S");
+		Assert.Equal("Bravo", GlobalVariables.Instance.CurrentSong.Name.Value);
+		PlayerEntity player = GlobalVariables.Instance.Players[0].Entity;
+		Assert.Equal(Instrument.Bass, player.instrument);
+		Assert.Equal(Chart.Difficulty2.Hard, player.difficulty);
+		Do("tap A");
+		Assert.Equal("Ready", Text("MenuCanvas/PlayerSelection/Seat 1/Status"));
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Gameplay");
+	}
+
+	[Fact]
+	public void SongListWrapsAndPagesJumpsToASectionAndFilters()
+	{
+		StartWithSongs(("Alpha", "rock", 16), ("Bravo", "jazz", 16), ("Charlie", "rock", 16), ("Delta", "rock", 16), ("Echo", "rock", 16), ("Foxtrot", "rock", 16), ("Golf", "jazz", 16));
+		Do("click Play", "frames 2");
+		Assert.Equal(new[] { "Alpha", "Bravo", "Charlie", "Delta", "Echo", "Foxtrot" }, Titles);
+
+		// Up from the first song wraps to the last, which scrolls the six panels down by one.
+		Do("tap UpArrow");
+		Assert.Equal("Golf", Highlighted);
+		Assert.Equal("Bravo", Titles[0]);
+
+		// The section list (blue) lists the first letters; picking D moves to Delta.
+		Do("tap F", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap A");
+		Assert.Equal("Delta", Highlighted);
+
+		// Options (yellow) → Filter Options: reset, all, then the genres; jazz leaves only the jazz songs.
+		Do("tap D", "tap DownArrow", "tap A");
+		Assert.Equal(new[] { "Reset Filters", "All Filters", "jazz", "rock" }, Enumerable.Range(1, 4).Select(i => Text("MenuCanvas/SongSelect/SectionBrowser/Row " + i)));
+		Do("tap DownArrow", "tap DownArrow", "tap A");
+		Assert.Equal(new[] { "Bravo", "Golf" }, Titles);
+		Do("tap UpArrow", "tap UpArrow", "tap A", "tap S");
+		Assert.Equal("Alpha", Titles[0]);
+	}
+
+	[Fact]
+	public void SetlistShowsItsLengthAtEachSongsSpeed()
+	{
+		StartWithSongs(("Alpha", "rock", 16), ("Bravo", "rock", 20), ("Charlie", "rock", 24));
+		Do("click Play", "frames 2");
+		SetlistMenu setlist = Hidden<SetlistMenu>("MenuCanvas/SongSelect/Setlist");
+		setlist.AddSong(SongLibrary.Songs[0]);
+		setlist.AddSong(SongLibrary.Songs[1]);
+		setlist.AddSong(SongLibrary.Songs[2], 200, "Guest");
+		UnityEngine.UI.Text length = GameObject.Find("MenuCanvas/SongSelect/Setlist/Length").GetComponent<UnityEngine.UI.Text>();
+		Assert.Equal("SETLIST LENGTH: 00:00:48", length.text);
+		Assert.Equal("Charlie (200%) - Guest", Text("MenuCanvas/SongSelect/Setlist/Song 3"));
+
+		setlist.RemoveLastSongPercent();
+		Assert.Equal("SETLIST LENGTH: 00:00:36", length.text);
+		setlist.RemoveLastSongPercent();
+		setlist.RemoveLastSongPercent();
+		setlist.RemoveLastSongPercent();
+		Assert.Empty(SongLibrary.Playlist);
+	}
+
+	[Fact]
+	public void ASettingChangedInTheSettingsMenuIsSavedOnLeaving()
+	{
+		string root = StartWithSongs();
+		// General → No Fail (on by default): confirm selects it, down turns it off, confirm applies; back twice saves.
+		Do("click Settings", "frames 2", "tap A", "tap DownArrow", "tap A", "tap DownArrow", "tap A", "tap S", "tap S");
+		Assert.False(GlobalVariables.Instance.NoFail.GetBoolValue);
+		Assert.NotNull(GameObject.Find("MenuCanvas/MainMenu"));
+		TestGame.RunUntil(() => !GlobalVariables.IsSaving && File.ReadAllText(Path.Combine(root, "settings.ini")).Contains("no_fail = 0"));
+	}
+
+	[Fact]
+	public void TheVolumeMenuSetsTheInstrumentStemsVolume()
+	{
+		StartWithSongs(("Alpha", "rock", 16));
+		GlobalVariables.Instance.CurrentSong = SongLibrary.Songs[0];
+		BassAudioManager.Instance.LoadSongStems(SongLibrary.Songs[0], false);
+		GameObject go = new GameObject("Volume");
+		go.SetActive(false);
+		VolumeMenu volume = go.AddComponent<VolumeMenu>();
+		volume.menuStrings = new[] { "Master Volume", "Guitar" };
+		volume.textObjects = new[] { new GameObject("Row 1").AddComponent<TextMeshProUGUI>(), new GameObject("Row 2").AddComponent<TextMeshProUGUI>() };
+		Scenes.Set(volume, "pausedText", new GameObject("Paused").AddComponent<TextMeshProUGUI>());
+		go.SetActive(true);
+
+		Do("frames 1", "tap DownArrow", "tap A", "tap DownArrow", "tap DownArrow");
+		Assert.Equal("90%", volume.textObjects[1].text);
+		Do("tap A");
+		int guitar = BassDevice.Handles.Single(h => Path.GetFileName(BassDevice.GetFile(h)) == "guitar.wav");
+		BassNative.ChannelGetAttribute(guitar, ChannelAttribute.Volume, out float level);
+		Assert.Equal(0.9f, level, 3);
+		Assert.Equal("Guitar", volume.textObjects[1].text);
+	}
+
+	[Fact]
+	public void TheConfirmationDialogRunsTheCallbackOfTheChosenOption()
+	{
+		StartWithSongs();
+		ConfirmationMenu dialog = Hidden<ConfirmationMenu>("MenuCanvas/ConfirmationMenu");
+		int confirmed = 0;
+		int cancelled = 0;
+		dialog.ShowWithConfirmOnly("Quit?", "Yes", "No", () => confirmed++, () => cancelled++);
+		Assert.Equal("Quit?", Text("MenuCanvas/ConfirmationMenu/Title"));
+		Do("tap A");
+		Assert.Equal((1, 0), (confirmed, cancelled));
+		Assert.False(dialog.gameObject.activeSelf);
+
+		dialog.ShowWithConfirmOnly("Quit?", "Yes", "No", () => confirmed++, () => cancelled++);
+		Do("frames 1", "tap DownArrow", "tap A");
+		Assert.Equal((1, 1), (confirmed, cancelled));
+		dialog.ShowWithConfirmOnly("Quit?", "Yes", "No", () => confirmed++, () => cancelled++);
+		Do("frames 1", "tap S");
+		Assert.Equal((1, 2), (confirmed, cancelled));
+		Assert.False(dialog.gameObject.activeSelf);
+	}
+}
