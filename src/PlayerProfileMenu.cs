@@ -73,12 +73,17 @@ public class PlayerProfileMenu : BaseMenu
 		{
 			return;
 		}
+		for (int i = 0; i < globals.Players.Count; i++)
+		{
+			globals.Players[i].SlotIndex = i;
+		}
 		PlayerSlot first = globals.Players[0];
-		first.SlotIndex = 0;
 		first.RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
 		first.RewiredPlayer.isPlaying = true;
 		first.Entity = globals.Analytics.CreatePlayerEntity(false, false);
 		globals.PrimaryPlayer = first;
+		// The number of seated players, which the Gameplay scene lays its highways out for.
+		globals.ChartIndex = 1;
 		PlayerSlot.SetKeyboardForFirstPlayer(true);
 	}
 
@@ -162,6 +167,8 @@ public class PlayerProfileMenu : BaseMenu
 		{
 		case InstrumentOption:
 			entity.instrument = NextValue(entity.instrument, Instrument.Band);
+			// The player's track (five-fret, six-fret or drums) follows the instrument.
+			entity.controllerType.CurrentValue = (int)(IsDrums ? ControllerType.Drums : (entity.instrument == Instrument.GHLGuitar || entity.instrument == Instrument.GHLBass) ? ControllerType.GHLGuitar : ControllerType.Guitar);
 			Refresh(true);
 			break;
 		case DifficultyOption:
