@@ -15,6 +15,8 @@ public class News : MonoBehaviour
     public GameObject ItemTemplate;
     public bool Populated = false;
 
+    public string NewsUrl = "https://news.example/json/news.json";
+
     public RectTransform Content;
     public ScrollRect ScrollView;
 
@@ -50,13 +52,16 @@ public class News : MonoBehaviour
 
     public IEnumerator LoadNews() {
         // Starts at 1 so the template at index 0 is kept for reuse as the source of new rows; the
-        // other rows are destroyed before the list is cleared.
+        // other rows are destroyed before the lists are cleared, highlights included.
         for (int i = 1; i < itemList.Count; i++)
         {
             Destroy(itemList[i]);
         }
         itemList.Clear();
-        UnityWebRequest www = UnityWebRequest.Get("https://news.example/json/news.json");
+        levelOneNumHighlights.Clear();
+        levelOneNameHighlights.Clear();
+        itemImages.Clear();
+        UnityWebRequest www = UnityWebRequest.Get(NewsUrl);
         yield return www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)
         {

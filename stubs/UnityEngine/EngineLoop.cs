@@ -110,6 +110,14 @@ namespace UnityEngine
 			Send("LateUpdate");
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			AfterFrame?.Invoke();
+			RunDestroys();
+			SceneManagement.SceneManager.RunPendingLoad();
+			// What a loaded scene's Awake destroyed (a second singleton) is gone before its first frame.
+			RunDestroys();
+		}
+
+		static void RunDestroys()
+		{
 			foreach (KeyValuePair<Object, double> due in pendingDestroys.Where(d => d.Value <= Time.timeAsDouble).ToArray())
 			{
 				pendingDestroys.Remove(due);
@@ -118,7 +126,6 @@ namespace UnityEngine
 					due.Key.DestroyNow();
 				}
 			}
-			SceneManagement.SceneManager.RunPendingLoad();
 		}
 
 		/// <summary>Runs frames of the given length until the given number of unscaled seconds has passed.</summary>
