@@ -30,7 +30,7 @@ public static partial class Scenes
 		news.ScrollView = panel.AddComponent<ScrollRect>();
 		news.Content = (RectTransform)Child("Content", panel, true).transform;
 		news.NormalColor = Color.gray;
-		news.HighlightColor = Color.white;
+		news.HighlightColor = Color.yellow;
 		news.ItemTemplate = Child("Item", news.Content.gameObject, true);
 		news.ItemTemplate.AddComponent<Image>();
 		Child("Date", news.ItemTemplate, true).AddComponent<TextMeshProUGUI>();

@@ -104,7 +104,6 @@ public class MusicVideo : MonoBehaviour
 		IsLoading = true;
 		videoPlayer.url = videoPath;
 		videoPlayer.isLooping = ShouldLoop;
-		videoPlayer.prepareCompleted += OnPrepared;
 		videoPlayer.Prepare();
 		if (videoPlayer.length == 1158.0)
 		{
@@ -338,7 +337,6 @@ public class MusicVideo : MonoBehaviour
 		IsLoading = false;
 		videoPlayer.url = videoPath;
 		videoPlayer.isLooping = ShouldLoop;
-		videoPlayer.prepareCompleted += OnPrepared;
 		videoPlayer.Prepare();
 		if (videoPlayer.length == 1480.0)
 		{
