@@ -147,10 +147,7 @@ public static partial class Scenes
 	{
 		void Start()
 		{
-			if (!GlobalVariables.Instance.Players.Exists(slot => slot.RewiredPlayer != null))
-			{
-				GlobalVariables.Instance.Players[0].RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
-			}
+			PlayerProfileMenu.JoinKeyboardPlayer();
 		}
 	}
 
