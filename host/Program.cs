@@ -123,13 +123,13 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Runs the frames of that many game seconds, giving each a millisecond of real time for the game's threads and sockets.
+	/// Runs the frames of that many game seconds (the last one cut short to end on time), giving each a millisecond of real time for the game's threads and sockets.
 	/// </summary>
 	public static void Wait(float seconds)
 	{
-		for (double end = Time.realtimeSinceStartupAsDouble + seconds - Frame / 2; Time.realtimeSinceStartupAsDouble < end;)
+		for (double end = Time.realtimeSinceStartupAsDouble + seconds; Time.realtimeSinceStartupAsDouble < end - 1e-5;)
 		{
-			EngineLoop.Step(Frame);
+			EngineLoop.Step((float)Math.Min(Frame, end - Time.realtimeSinceStartupAsDouble));
 			System.Threading.Thread.Sleep(1);
 		}
 	}

@@ -110,6 +110,9 @@ namespace UnityEngine
 			Send("LateUpdate");
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			AfterFrame?.Invoke();
+			// A scene loads before the destroys of the frame, so an object that destroys itself while the new scene wakes
+			// (a second copy of a kept singleton) is gone before it starts, as in the engine.
+			SceneManagement.SceneManager.RunPendingLoad();
 			foreach (KeyValuePair<Object, double> due in pendingDestroys.Where(d => d.Value <= Time.timeAsDouble).ToArray())
 			{
 				pendingDestroys.Remove(due);
@@ -118,7 +121,6 @@ namespace UnityEngine
 					due.Key.DestroyNow();
 				}
 			}
-			SceneManagement.SceneManager.RunPendingLoad();
 		}
 
 		/// <summary>Runs frames of the given length until the given number of unscaled seconds has passed.</summary>
