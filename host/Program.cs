@@ -1,9 +1,13 @@
 // The start: does the engine's part for the game's scripts. It sets the application folders, builds the scenes the game
 // loads by name, runs frames, and takes typed commands from standard input or a script file:
 //   press KEY | release KEY | tap KEY | type TEXT | click BUTTON | wait SECONDS | frames N | screen | quit
+//   midi connect NAME | midi disconnect NAME | midi note NAME NOTE VELOCITY | midi test SONGDIR
+//   (the MIDI device stand-in, and the game's MIDI file test on a song folder)
 // KEY is a key name such as A, Return, UpArrow. The log and the texts on screen are printed.
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -113,6 +117,9 @@ public static class Program
 			case "screen":
 				ScreenPrinter.Print();
 				break;
+			case "midi":
+				Midi(argument);
+				break;
 			case "quit":
 				return false;
 			default:
@@ -132,6 +139,65 @@ public static class Program
 			EngineLoop.Step((float)Math.Min(Frame, end - Time.realtimeSinceStartupAsDouble));
 			System.Threading.Thread.Sleep(1);
 		}
+	}
+
+	static readonly int[] DrumActions = { 0, 1, 2, 3, 4, 37, 38, 39, 16 };
+
+	/// <summary>
+	/// Plugs a device in or out, or plays a note on it and runs a frame, printing the drum actions that players read
+	/// in that frame.
+	/// </summary>
+	static void Midi(string argument)
+	{
+		string[] words = argument.Split(' ');
+		string name = string.Join(" ", words, 1, words.Length - 1);
+		switch (words[0])
+		{
+			case "connect":
+				MidiDevices.Connect(name);
+				break;
+			case "disconnect":
+				MidiDevices.Disconnect(name);
+				break;
+			case "note":
+				name = string.Join(" ", words, 1, words.Length - 3);
+				MidiDevices.SendNote(name, byte.Parse(words[words.Length - 2]), byte.Parse(words[words.Length - 1]));
+				break;
+			case "test":
+				MidiTest(name);
+				return;
+			default:
+				Console.WriteLine("usage: midi connect NAME | midi disconnect NAME | midi note NAME NOTE VELOCITY | midi test SONGDIR");
+				return;
+		}
+		EngineLoop.Step(Frame);
+		for (int id = 0; id < 4; id++)
+		{
+			Rewired.Player player = Rewired.ReInput.players.GetPlayer(id);
+			string read = string.Join(" ", DrumActions.Where(a => player.GetAxis(a) != 0f).Select(a => a + "=" + player.GetAxis(a).ToString("0.00", CultureInfo.InvariantCulture)));
+			if (read.Length > 0)
+			{
+				Console.WriteLine("[MIDI] player " + id + " actions: " + read);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Puts the game's MIDI file test on the song folder for the frames of one A key tap (it reads notes.mid on A).
+	/// </summary>
+	static void MidiTest(string songDirectory)
+	{
+		GameObject go = new GameObject("MIDITest");
+		go.SetActive(false);
+		Scenes.Set(go.AddComponent<MIDITest>(), "songDirectory", songDirectory);
+		go.SetActive(true);
+		Action<LogType, string> sink = Debug.Sink;
+		bool failed = false;
+		Debug.Sink = (type, message) => { failed |= type == LogType.Exception; sink(type, message); };
+		Command("tap A");
+		Debug.Sink = sink;
+		UnityEngine.Object.Destroy(go);
+		Console.WriteLine("[MIDI] " + Path.Combine(songDirectory, "notes.mid") + (failed ? " could not be read" : " read"));
 	}
 
 	static KeyCode Key(string name)

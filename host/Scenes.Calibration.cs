@@ -21,4 +21,34 @@ public static partial class Scenes
 		Set(calibrator, "startText", startText);
 		Set(calibrator, "latencyGraph", graph);
 	}
+
+	/// <summary>
+	/// A MIDI kit setup menu beside each seat's profile menu, asleep until the profile menu's "MIDI Setup" opens it,
+	/// with the note detection panel it shows while pads are hit.
+	/// </summary>
+	static partial void MainMenuMidi()
+	{
+		foreach (GameObject root in roots.ToArray())
+		{
+			foreach (PlayerProfileMenu profile in root.GetComponentsInChildren<PlayerProfileMenu>(true))
+			{
+				GameObject parent = profile.transform.parent != null ? profile.transform.parent.gameObject : root;
+				GameObject go = Child("MIDISetupMenu " + profile.SlotIndex, parent, true);
+				go.SetActive(false);
+				MIDISetupMenu menu = go.AddComponent<MIDISetupMenu>();
+				menu.textObjects = new TextMeshProUGUI[10];
+				for (int i = 0; i < menu.textObjects.Length; i++)
+				{
+					menu.textObjects[i] = Child("Row" + i, go, true).AddComponent<TextMeshProUGUI>();
+				}
+				GameObject panel = Child("NoteDetectionPanel", go, true);
+				panel.SetActive(false);
+				Set(menu, "NoteDetectionPanel", panel.transform);
+				Set(menu, "NoteDetectionInstructions", Child("Instructions", panel, true).AddComponent<TextMeshProUGUI>());
+				Set(menu, "DetectedNoteDisplay", Child("DetectedNote", panel, true).AddComponent<TextMeshProUGUI>());
+				Set(menu, "profileMenu", profile);
+				Set(profile, "midiSetupMenu", menu);
+			}
+		}
+	}
 }

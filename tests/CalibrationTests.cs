@@ -1,4 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class CalibrationTests
@@ -25,5 +30,72 @@ public class CalibrationTests
 	public void NoTapsGiveZero()
 	{
 		Assert.Equal(0, Taps(double.NaN, double.NaN).TrimmedMeanOfDifferences());
+	}
+
+	static void StepTo(double time)
+	{
+		while (Time.realtimeSinceStartupAsDouble < time - 1e-5)
+		{
+			EngineLoop.Step((float)Math.Min(Program.Frame, time - Time.realtimeSinceStartupAsDouble));
+		}
+	}
+
+	/// <summary>
+	/// Taps green; the time of the frame that sees it.
+	/// </summary>
+	static double Tap()
+	{
+		Input.Press(KeyCode.A);
+		EngineLoop.Step(Program.Frame);
+		double at = Time.realtimeSinceStartupAsDouble;
+		Input.Release(KeyCode.A);
+		EngineLoop.Step(Program.Frame);
+		return at;
+	}
+
+	/// <summary>
+	/// Starts a phase with a tap, taps that many of its beats (2 s after the start, then every 0.5 s) lag seconds
+	/// late, and waits out the phase.
+	/// </summary>
+	static void Phase(double lag, int taps)
+	{
+		double start = Tap();
+		for (int i = 0; i < taps; i++)
+		{
+			StepTo(start + 2 + i * 0.5 + lag - Program.Frame);
+			Tap();
+		}
+		StepTo(start + 27);
+	}
+
+	static string Calibrate(string root, double audioLag, double videoLag, int taps)
+	{
+		TestGame.Start(root);
+		MidiTests.Seat(0, false);
+		SceneManager.LoadScene("Calibration");
+		TestGame.Run(0.1f);
+		Phase(audioLag, taps);
+		Phase(videoLag, taps);
+		Tap();
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Main Menu" && !GlobalVariables.IsSaving);
+		return File.ReadAllText(Path.Combine(root, "settings.ini")).Replace("\r", "");
+	}
+
+	[Fact]
+	public void TapsLateToTheClicksAndEarlyToTheFlashesAreSavedAsOffsetsAndAPhaseWithoutTapsKeepsThem()
+	{
+		string root = TestGame.NewRoot();
+		string saved = "\\[offsets\\]\naudio = 3[01]\nvideo = -10\n";
+		Assert.Matches(saved, Calibrate(root, 0.030, -0.010, 8));
+		Assert.Matches(saved, Calibrate(root, 0, 0, 0));
+	}
+
+	[Fact]
+	public void BeatRangesIncludeTheirEndAndStopAtTheLastItem()
+	{
+		int[] items = { 1, 2, 3, 4 };
+		Assert.Equal(new[] { 2, 3, 4 }, items.EnumerateRange(1, int.MaxValue));
+		Assert.Equal(new[] { 1, 2 }, items.EnumerateRange(0, 1));
+		Assert.Empty(items.EnumerateRange(4, int.MaxValue));
 	}
 }

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Rewired;
+using UnityEngine;
+using Xunit;
+using NoteMapping = MIDIInputManager.NoteMapping;
+
+public class MidiTests
+{
+	/// <summary>
+	/// Seats a local player in the slot as the player selection does, on the drum kit or not.
+	/// </summary>
+	public static PlayerSlot Seat(int index, bool drums)
+	{
+		PlayerSlot slot = GlobalVariables.Instance.Players[index];
+		slot.RewiredPlayer = ReInput.players.GetPlayer(index);
+		slot.Entity = GlobalVariables.Instance.Analytics.CreatePlayerEntity(false, false);
+		if (drums)
+		{
+			slot.Entity.instrument = StrikeCore.Instrument.Drums;
+			slot.Entity.controllerType.CurrentValue = (int)StrikeCore.ControllerType.Drums;
+		}
+		return slot;
+	}
+
+	/// <summary>
+	/// Starts the game with the kits plugged in, each chosen in the MIDI setup by the player of the same seat.
+	/// </summary>
+	static MIDIInputManager Start(string root, params string[] kits)
+	{
+		MidiDevices.Reset();
+		TestGame.Start(root);
+		for (int i = 0; i < kits.Length; i++)
+		{
+			MidiDevices.Connect(kits[i]);
+			PlayerSlot slot = Seat(i, true);
+			slot.Entity.MIDIInputDeviceIndex.CurrentValue = i;
+			MIDIInputManager.Instance.AssignDevice(slot, i);
+		}
+		return MIDIInputManager.Instance;
+	}
+
+	static void Map(string pad, byte note, byte threshold, float overHit = 0)
+	{
+		List<NoteMapping> notes = new List<NoteMapping> { new NoteMapping { NoteNumber = note, Velocity = threshold, OverHitThreshold = overHit } };
+		MIDIInputManager.Instance.StorePlayerMapping(GlobalVariables.Instance.Players[0], pad, notes);
+	}
+
+	/// <summary>
+	/// Plays a note on the kit and returns player 0's axis of the action in that frame (0 when its button is not
+	/// newly down); a second frame lets the pad go.
+	/// </summary>
+	static float Hit(string kit, byte note, byte velocity, int action, int player = 0)
+	{
+		MidiDevices.SendNote(kit, note, velocity);
+		EngineLoop.Step(Program.Frame);
+		Player rewired = ReInput.players.GetPlayer(player);
+		float axis = rewired.GetButtonDown(action) ? rewired.GetAxis(action) : 0;
+		EngineLoop.Step(Program.Frame);
+		return axis;
+	}
+
+	[Fact]
+	public void AKitsMappingIsSavedAsItsProfileAndReadBackOnTheNextStart()
+	{
+		string root = TestGame.NewRoot();
+		Start(root, "Kit: 2/3");
+		Map(MIDIInputManager.RedPadKey, 40, 20);
+		Assert.Contains("NoteNumber: 40", File.ReadAllText(Path.Combine(root, "UserData", "MIDI Profiles", "Kit_ 2_3.yaml")));
+
+		List<NoteMapping> red = Start(root, "Kit: 2/3").GetPlayerMapping(GlobalVariables.Instance.Players[0], MIDIInputManager.RedPadKey);
+		Assert.Equal(40, red[0].NoteNumber);
+		Assert.Equal(20, red[0].Velocity);
+	}
+
+	[Fact]
+	public void NotesPlayTheMappedDrumActionsWithTheirVelocityFromTheThresholdUp()
+	{
+		Start(TestGame.NewRoot(), "Kit");
+		Map(MIDIInputManager.RedPadKey, 40, 20);
+		Assert.Equal(1f, Hit("Kit", 40, 127, 1));
+		Assert.Equal(0.75f, Hit("Kit", 40, 64, 1), 2);
+		Assert.Equal(0.58f, Hit("Kit", 40, 20, 1), 2);
+		Assert.Equal(0f, Hit("Kit", 40, 19, 1));
+		// The default kick is the General MIDI kick, apart from the yellow pad's note.
+		Assert.Equal(1f, Hit("Kit", 36, 90, 4));
+		Assert.Equal(0f, Hit("Kit", 48, 90, 4));
+		Assert.NotEqual(0f, Hit("Kit", 48, 90, 2));
+	}
+
+	[Fact]
+	public void ARepeatInsideTheOverHitWindowIsIgnoredAndAnUnreadableProfileGivesWayToTheDefaults()
+	{
+		string root = TestGame.NewRoot();
+		Start(root, "Kit");
+		Map(MIDIInputManager.RedPadKey, 40, 10, 0.05f);
+		Assert.NotEqual(0f, Hit("Kit", 40, 100, 1));
+		Assert.Equal(0f, Hit("Kit", 40, 100, 1));
+		Assert.NotEqual(0f, Hit("Kit", 40, 100, 1));
+
+		File.WriteAllText(Path.Combine(root, "UserData", "MIDI Profiles", "Kit.yaml"), "Mappings: [not, a, map");
+		Start(root, "Kit");
+		Assert.NotEqual(0f, Hit("Kit", 38, 100, 1));
+		Assert.Contains("NoteNumber: 38", File.ReadAllText(Path.Combine(root, "UserData", "MIDI Profiles", "Kit.yaml")));
+	}
+
+	[Fact]
+	public void UnpluggingAKitFreesItsPlayerAndEveryKitAfterItMovesDown()
+	{
+		Start(TestGame.NewRoot(), "A", "B", "C");
+		MidiDevices.Disconnect("A");
+		EngineLoop.Step(Program.Frame);
+		List<PlayerSlot> players = GlobalVariables.Instance.Players;
+		Assert.Equal(new[] { -1, 0, 1 }, new[] { 0, 1, 2 }.Select(i => players[i].Entity.MIDIInputDeviceIndex.CurrentValue));
+		Assert.Null(MIDIInputManager.Instance.FindPlayerByDevice("A"));
+		Assert.NotEqual(0f, Hit("C", 38, 100, 1, 2));
+	}
+
+	[Fact]
+	public void TheMidiFileTestReadsTheSongsNotesAndReportsABrokenFile()
+	{
+		EngineLoop.Reset();
+		string song = Directory.CreateDirectory(Path.Combine(TestGame.NewRoot(), "song")).FullName;
+		byte[] track = { 0, 0x99, 38, 100, 0x60, 0x89, 38, 0, 0, 0xFF, 0x2F, 0 };
+		using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(song, "notes.mid"))))
+		{
+			w.Write(new byte[] { (byte)'M', (byte)'T', (byte)'h', (byte)'d', 0, 0, 0, 6, 0, 0, 0, 1, 1, 0xE0, (byte)'M', (byte)'T', (byte)'r', (byte)'k', 0, 0, 0, (byte)track.Length });
+			w.Write(track);
+		}
+		GameObject go = new GameObject("MIDITest");
+		Scenes.Set(go.AddComponent<MIDITest>(), "songDirectory", song);
+		List<string> errors = new List<string>();
+		Action<LogType, string> sink = Debug.Sink;
+		Debug.Sink = (type, message) => { if (type == LogType.Exception) errors.Add(message); };
+		try
+		{
+			Input.Press(KeyCode.A);
+			EngineLoop.Step(Program.Frame);
+			Assert.Empty(errors);
+			File.WriteAllText(Path.Combine(song, "notes.mid"), "not midi");
+			Input.Release(KeyCode.A);
+			Input.Press(KeyCode.A);
+			EngineLoop.Run(0.1f);
+			Assert.Single(errors);
+		}
+		finally
+		{
+			Debug.Sink = sink;
+			Input.Release(KeyCode.A);
+		}
+	}
+}
