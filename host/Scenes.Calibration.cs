@@ -23,8 +23,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// A MIDI kit setup menu beside each seat's profile menu, asleep until the profile menu's "MIDI Setup" opens it,
-	/// with the note detection panel it shows while pads are hit.
+	/// A MIDI kit setup menu in each seat's profile menu, asleep until the profile's "MIDI Setup" row opens it, with the
+	/// note detection panel it shows while pads are hit.
 	/// </summary>
 	static partial void MainMenuMidi()
 	{
@@ -32,8 +32,7 @@ public static partial class Scenes
 		{
 			foreach (PlayerProfileMenu profile in root.GetComponentsInChildren<PlayerProfileMenu>(true))
 			{
-				GameObject parent = profile.transform.parent != null ? profile.transform.parent.gameObject : root;
-				GameObject go = Child("MIDISetupMenu " + profile.SlotIndex, parent, true);
+				GameObject go = Child("MIDISetupMenu", profile.gameObject, true);
 				go.SetActive(false);
 				MIDISetupMenu menu = go.AddComponent<MIDISetupMenu>();
 				menu.textObjects = new TextMeshProUGUI[10];
