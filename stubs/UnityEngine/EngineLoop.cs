@@ -110,14 +110,9 @@ namespace UnityEngine
 			Send("LateUpdate");
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			AfterFrame?.Invoke();
-			RunDestroys();
+			// A scene loads before the destroys of the frame, so an object that destroys itself while the new scene wakes
+			// (a second copy of a kept singleton) is gone before it starts, as in the engine.
 			SceneManagement.SceneManager.RunPendingLoad();
-			// What a loaded scene's Awake destroyed (a second singleton) is gone before its first frame.
-			RunDestroys();
-		}
-
-		static void RunDestroys()
-		{
 			foreach (KeyValuePair<Object, double> due in pendingDestroys.Where(d => d.Value <= Time.timeAsDouble).ToArray())
 			{
 				pendingDestroys.Remove(due);
