@@ -1,6 +1,7 @@
 // The start: does the engine's part for the game's scripts. It sets the application folders, builds the scenes the game
 // loads by name, runs frames, and takes typed commands from standard input or a script file:
 //   press KEY | release KEY | tap KEY | type TEXT | click BUTTON | wait SECONDS | frames N | screen | quit
+//   play N [guitar|ghl|drums] [bot] [lefty]: seats player 1 on that instrument and starts the Nth song of the list
 // KEY is a key name such as A, Return, UpArrow. The log and the texts on screen are printed.
 using System;
 using System.IO;
@@ -113,6 +114,9 @@ public static class Program
 			case "screen":
 				ScreenPrinter.Print();
 				break;
+			case "play":
+				Play(argument);
+				break;
 			case "quit":
 				return false;
 			default:
@@ -132,6 +136,39 @@ public static class Program
 			EngineLoop.Step(Frame);
 			System.Threading.Thread.Sleep(1);
 		}
+	}
+
+	/// <summary>
+	/// Seats player 1 as the player selection would (profile, controller, instrument) and starts the song.
+	/// </summary>
+	public static void Play(string argument)
+	{
+		string[] words = argument.ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		int index = words.Length > 0 ? int.Parse(words[0]) - 1 : 0;
+		if (index < 0 || index >= SongLibrary.Songs.Count)
+		{
+			Console.WriteLine("no song " + (index + 1) + " of " + SongLibrary.Songs.Count);
+			return;
+		}
+		string kind = words.Length > 1 ? words[1] : "guitar";
+		PlayerEntity entity = new PlayerEntity(Array.IndexOf(words, "bot") > 0, false);
+		entity.instrument = kind == "drums" ? StrikeCore.Instrument.Drums : kind == "ghl" ? StrikeCore.Instrument.GHLGuitar : StrikeCore.Instrument.Guitar;
+		entity.controllerType.CurrentValue = (int)(kind == "drums" ? StrikeCore.ControllerType.Drums : kind == "ghl" ? StrikeCore.ControllerType.GHLGuitar : StrikeCore.ControllerType.Guitar);
+		entity.leftyFlip.CurrentValue = Array.IndexOf(words, "lefty") > 0 ? 1 : 0;
+		GlobalVariables globals = GlobalVariables.Instance;
+		for (int i = 0; i < globals.Players.Count; i++)
+		{
+			globals.Players[i].SlotIndex = i;
+		}
+		PlayerSlot slot = globals.Players[0];
+		slot.Entity = entity;
+		slot.RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
+		globals.PrimaryPlayer = slot;
+		globals.ChartIndex = 1;
+		globals.CurrentSong = SongLibrary.Songs[index];
+		Console.WriteLine("playing " + globals.CurrentSong.Artist.Text + " - " + globals.CurrentSong.Name.Text + " on " + entity.instrument);
+		FadeBehaviour.Instance.FadeToScene("Gameplay", 0f);
+		EngineLoop.Step(Frame);
 	}
 
 	static KeyCode Key(string name)

@@ -1,5 +1,8 @@
-// Prints what the screen shows: the texts of the active, enabled text components, and clicks buttons by name.
+// Prints what the screen shows: the texts of the active, enabled text components, the numbers of the sprite fonts,
+// the visible sprites of each highway, and clicks buttons by name.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -23,7 +26,54 @@ public static class ScreenPrinter
 		{
 			Console.WriteLine(PathOf(text.transform) + ": " + text.text);
 		}
+		foreach (SpriteFont font in UnityEngine.Object.FindObjectsOfType<SpriteFont>())
+		{
+			Console.WriteLine(PathOf(font.transform) + ": " + string.Concat(font.Renderers.Reverse().Where(r => r.sprite != null).Select(r => r.sprite.name)));
+		}
+		foreach (BasePlayer player in UnityEngine.Object.FindObjectsOfType<BasePlayer>())
+		{
+			PrintHighway(player);
+		}
 		Console.WriteLine("--------------");
+	}
+
+	/// <summary>
+	/// The visible sprites of a highway, one "name sprite (x y z) #colour" each, in lines by part.
+	/// </summary>
+	static void PrintHighway(BasePlayer player)
+	{
+		Transform track = player.transform;
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: time {1:0.00}, star power {2:0%}{3}", track.name, Clock.CurrentTime, player.StarPowerAmount, player.isStarPowerActive ? " (active)" : ""));
+		Dictionary<string, List<string>> parts = new Dictionary<string, List<string>>();
+		foreach (SpriteRenderer sprite in track.GetComponentsInChildren<SpriteRenderer>())
+		{
+			if (!sprite.enabled || sprite.sprite == null || sprite.color.a <= 0f)
+			{
+				continue;
+			}
+			Transform part = sprite.transform;
+			while (part.parent != track)
+			{
+				part = part.parent;
+			}
+			string group = part.name.Replace("(Clone)", "").Trim();
+			Vector3 p = sprite.transform.position - track.position;
+			string entry = string.Format(CultureInfo.InvariantCulture, "{0}({1:0.0} {2:0.0} {3:0.0}) #{4}", sprite.sprite.name, p.x, p.y, p.z, Hex(sprite.color));
+			if (!parts.TryGetValue(group, out List<string> entries))
+			{
+				parts[group] = entries = new List<string>();
+			}
+			entries.Add(entry);
+		}
+		foreach (KeyValuePair<string, List<string>> group in parts)
+		{
+			Console.WriteLine("  " + group.Key + ": " + string.Join(", ", group.Value));
+		}
+	}
+
+	static string Hex(Color c)
+	{
+		return ((int)Mathf.Round(c.r * 255f)).ToString("X2") + ((int)Mathf.Round(c.g * 255f)).ToString("X2") + ((int)Mathf.Round(c.b * 255f)).ToString("X2");
 	}
 
 	public static void Click(string name)

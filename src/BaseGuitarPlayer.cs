@@ -263,7 +263,7 @@ public abstract class BaseGuitarPlayer : BasePlayer
 	protected override void Update()
 	{
 		base.Update();
-		if (gameManager == null || Notes == null || isPaused || !canPlay)
+		if (gameManager == null || Notes == null || isPaused || !canPlay && !inputEnabled)
 		{
 			return;
 		}

@@ -32,6 +32,10 @@ public abstract class BasePlayer : MonoBehaviour
 
 	public bool inputEnabled;
 
+	/// <summary>
+	/// Judging goes on while either this or inputEnabled holds: GameManager clears both while the song waits or is
+	/// paused and gives back only inputEnabled; a stopped peer has both cleared for good.
+	/// </summary>
 	public bool canPlay = true;
 
 	public bool isFinished;
@@ -119,6 +123,12 @@ public abstract class BasePlayer : MonoBehaviour
 	protected int noteIndex;
 
 	protected BaseNoteRenderer noteRenderer;
+
+	private ComboColor comboMeter;
+
+	private SpNeckRenderer starPowerGlow;
+
+	private int shownCombo = -1;
 
 	private readonly List<float> hitOffsets = new List<float>();
 
@@ -212,6 +222,8 @@ public abstract class BasePlayer : MonoBehaviour
 		neckController = GetComponent<BaseNeckController>();
 		noteRenderer = GetComponent<BaseNoteRenderer>();
 		trackBouncer = GetComponentInChildren<CameraShake>();
+		comboMeter = GetComponentInChildren<ComboColor>();
+		starPowerGlow = GetComponentInChildren<SpNeckRenderer>();
 		TrackSidebarColoring[] sidebars = GetComponentsInChildren<TrackSidebarColoring>();
 		if (sidebars.Length > 0)
 		{
@@ -221,6 +233,21 @@ public abstract class BasePlayer : MonoBehaviour
 		if (PlayerStateHandler == null)
 		{
 			PlayerStateHandler = GetComponentInChildren<SoloCounter>();
+		}
+		if (PlayerStateHandler != null)
+		{
+			PlayerStateHandler.GameRef = gameManager;
+		}
+		// Every visual of the track draws with the player's colour theme; "Random" picks one of the themes.
+		if (Slot != null && GlobalVariables.Instance != null && GlobalVariables.Instance.Colors != null && GlobalVariables.Instance.Colors.ColorSettingsList != null)
+		{
+			ColorManager colors = GlobalVariables.Instance.Colors;
+			noteColors = colors.GetSettingsByName(Slot.Entity.colorTheme.CurrentValue) ?? colors.ColorSettingsList[Random.Range(0, colors.ColorSettingsList.Count)];
+		}
+		noteColors ??= new ColorPalette2();
+		foreach (IColorSelector selector in GetComponentsInChildren<IColorSelector>(true))
+		{
+			selector.Palette = noteColors;
 		}
 		if (Slot != null && gameManager != null)
 		{
@@ -309,7 +336,7 @@ public abstract class BasePlayer : MonoBehaviour
 
 	protected virtual void Update()
 	{
-		if (gameManager == null || Notes == null || isPaused || !canPlay)
+		if (gameManager == null || Notes == null || isPaused || !canPlay && !inputEnabled)
 		{
 			return;
 		}
@@ -322,6 +349,14 @@ public abstract class BasePlayer : MonoBehaviour
 			{
 				StarPowerAmount = 0f;
 				isStarPowerActive = false;
+				if (starPowerGlow != null)
+				{
+					starPowerGlow.EndDeploy();
+				}
+				if (comboMeter != null)
+				{
+					comboMeter.CompleteCombo();
+				}
 			}
 		}
 		if (Slot.IsBot())
@@ -347,6 +382,11 @@ public abstract class BasePlayer : MonoBehaviour
 		}
 		ExpireMissedNotes(time);
 		RefreshActiveNotes(time);
+		if (comboMeter != null && shownCombo != Combo)
+		{
+			shownCombo = Combo;
+			comboMeter.SetCombo(Combo);
+		}
 		if (!isFinished && noteIndex >= Notes.Count && activeNoteCount == 0)
 		{
 			isFinished = true;
@@ -551,7 +591,18 @@ public abstract class BasePlayer : MonoBehaviour
 			return;
 		}
 		isStarPowerActive = true;
-		ChannelController.Raise(AudioCue.StarPowerDeployed);
+		if (starPowerGlow != null)
+		{
+			starPowerGlow.StartDeployedGlow();
+		}
+		else
+		{
+			ChannelController.Raise(AudioCue.StarPowerDeployed);
+		}
+		if (comboMeter != null)
+		{
+			comboMeter.ComboRed();
+		}
 	}
 
 	/// <summary>

@@ -33,6 +33,11 @@ public class PlayerEntity
 
 	public StringGameSetting highwayName = new StringGameSetting(Settings.NoSection, "highway", "Default");
 
+	/// <summary>
+	/// The colour theme (a file name under Custom/Colors) the highway draws with.
+	/// </summary>
+	public StringGameSetting colorTheme = new StringGameSetting(Settings.NoSection, "color_theme", "DefaultColors");
+
 	public GameSetting leftyFlip = new GameSetting(Settings.NoSection, "lefty_flip", false);
 
 	public GameSetting altTaps = new GameSetting(Settings.NoSection, "alt_taps", false);

@@ -110,6 +110,8 @@ namespace UnityEngine
 			Send("LateUpdate");
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			AfterFrame?.Invoke();
+			// A scene loads before the frame's destroys, so what its objects destroy on waking is gone before its first frame.
+			SceneManagement.SceneManager.RunPendingLoad();
 			foreach (KeyValuePair<Object, double> due in pendingDestroys.Where(d => d.Value <= Time.timeAsDouble).ToArray())
 			{
 				pendingDestroys.Remove(due);
@@ -118,7 +120,6 @@ namespace UnityEngine
 					due.Key.DestroyNow();
 				}
 			}
-			SceneManagement.SceneManager.RunPendingLoad();
 		}
 
 		/// <summary>Runs frames of the given length until the given number of unscaled seconds has passed.</summary>
