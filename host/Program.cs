@@ -1,7 +1,8 @@
 // The start: does the engine's part for the game's scripts. It sets the application folders, builds the scenes the game
 // loads by name, runs frames, and takes typed commands from standard input or a script file:
 //   press KEY | release KEY | tap KEY | type TEXT | click BUTTON | wait SECONDS | frames N | screen | quit
-//   play N [guitar|ghl|drums] [bot] [lefty]: seats player 1 on that instrument and starts the Nth song of the list
+//   play N [guitar|ghl|drums] [bot] [lefty] [practice] [SPEED%] [colors THEME]: seats player 1 on that instrument and
+//   starts the Nth song of the list | section N [COUNT]: in practice, plays (and loops) sections N.. of the song
 // KEY is a key name such as A, Return, UpArrow. The log and the texts on screen are printed.
 using System;
 using System.IO;
@@ -117,6 +118,11 @@ public static class Program
 			case "play":
 				Play(argument);
 				break;
+			case "section":
+				string[] section = (argument + " 1").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				UnityEngine.Object.FindObjectOfType<GameManager>().StartSongSection(int.Parse(section[0]) - 1, int.Parse(section[1]) - 1, true);
+				EngineLoop.Step(Frame);
+				break;
 			case "quit":
 				return false;
 			default:
@@ -155,7 +161,15 @@ public static class Program
 		entity.instrument = kind == "drums" ? StrikeCore.Instrument.Drums : kind == "ghl" ? StrikeCore.Instrument.GHLGuitar : StrikeCore.Instrument.Guitar;
 		entity.controllerType.CurrentValue = (int)(kind == "drums" ? StrikeCore.ControllerType.Drums : kind == "ghl" ? StrikeCore.ControllerType.GHLGuitar : StrikeCore.ControllerType.Guitar);
 		entity.leftyFlip.CurrentValue = Array.IndexOf(words, "lefty") > 0 ? 1 : 0;
+		int theme = Array.IndexOf(words, "colors");
+		if (theme > 0 && theme + 1 < words.Length)
+		{
+			entity.colorTheme.CurrentValue = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries)[theme + 1];
+		}
 		GlobalVariables globals = GlobalVariables.Instance;
+		globals.ShowImageBackgrounds = Array.IndexOf(words, "practice") > 0;
+		string speed = Array.Find(words, w => w.EndsWith("%"));
+		globals.SongSpeed.CurrentValue = speed != null ? int.Parse(speed.TrimEnd('%')) : 100;
 		for (int i = 0; i < globals.Players.Count; i++)
 		{
 			globals.Players[i].SlotIndex = i;
@@ -166,7 +180,7 @@ public static class Program
 		globals.PrimaryPlayer = slot;
 		globals.ChartIndex = 1;
 		globals.CurrentSong = SongLibrary.Songs[index];
-		Console.WriteLine("playing " + globals.CurrentSong.Artist.Text + " - " + globals.CurrentSong.Name.Text + " on " + entity.instrument);
+		Console.WriteLine("playing " + globals.CurrentSong.Artist.Text + " - " + globals.CurrentSong.Name.Text + " on " + kind);
 		FadeBehaviour.Instance.FadeToScene("Gameplay", 0f);
 		EngineLoop.Step(Frame);
 	}
