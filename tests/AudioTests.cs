@@ -1,0 +1,81 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+public class AudioTests
+{
+	static SongEntry StartWithSong(out string folder)
+	{
+		string root = TestGame.NewRoot();
+		folder = TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", seconds: 6);
+		TestSongs.WriteSilentWav(Path.Combine(folder, "song.wav"), 8);
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		GlobalVariables.Instance.CurrentSong = SongLibrary.Songs[0];
+		return SongLibrary.Songs[0];
+	}
+
+	static float StemVolume(int index)
+	{
+		StemStream[] streams = (StemStream[])typeof(BassAudioManager).GetField("streams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(BassAudioManager.Instance);
+		BassNative.ChannelGetAttribute(streams[index].streamHandle, ChannelAttribute.Volume, out float volume);
+		return volume;
+	}
+
+	[Fact]
+	public void StemsLoadWithTheLongestLengthAndPlayPauseAndSeek()
+	{
+		SongEntry song = StartWithSong(out _);
+		BassAudioManager audio = BassAudioManager.Instance;
+		audio.LoadSongStems(song, false);
+		Assert.True(audio.HasAudio);
+		Assert.Equal(8, audio.maxStemSeconds, 2);
+		audio.StartPlayback();
+		TestGame.Run(1);
+		Assert.Equal(1, audio.GetPlaybackPosition(), 1);
+		audio.PausePlayback();
+		double paused = audio.GetPlaybackPosition();
+		TestGame.Run(1);
+		Assert.Equal(paused, audio.GetPlaybackPosition());
+		audio.SeekPlaybackClamped(5);
+		Assert.Equal(5, audio.GetPlaybackPosition(), 2);
+	}
+
+	[Theory]
+	[InlineData(50)]
+	[InlineData(150)]
+	public void AtAnotherSpeedThePositionRunsScaled(int percent)
+	{
+		SongEntry song = StartWithSong(out _);
+		GlobalVariables.Instance.SongSpeed.CurrentValue = percent;
+		BassAudioManager.Instance.LoadSongStems(song, true);
+		BassAudioManager.Instance.StartPlayback();
+		TestGame.Run(1);
+		Assert.Equal(percent / 100.0, BassAudioManager.Instance.GetPlaybackPosition(), 1);
+	}
+
+	[Fact]
+	public void AMissMutesThePlayersStemAndAHitBringsItBack()
+	{
+		SongEntry song = StartWithSong(out _);
+		BassAudioManager audio = BassAudioManager.Instance;
+		audio.LoadSongStems(song, false);
+		audio.SetInstrumentEnabled(Chart.Instrument2.Guitar, false);
+		Assert.Equal(GlobalVariables.Instance.MuteVolume.GetFloatPercent, StemVolume(0));
+		audio.SetInstrumentEnabled(Chart.Instrument2.Guitar, true);
+		Assert.Equal(GlobalVariables.Instance.InstrumentVolumes[0].GetFloatPercent, StemVolume(0));
+	}
+
+	[Fact]
+	public void AFolderWithoutStemsHasNoAudio()
+	{
+		SongEntry song = StartWithSong(out string folder);
+		foreach (string wav in Directory.GetFiles(folder, "*.wav"))
+		{
+			File.Delete(wav);
+		}
+		BassAudioManager.Instance.LoadSongStems(song, false);
+		Assert.False(BassAudioManager.Instance.HasAudio);
+	}
+}

@@ -1,0 +1,49 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class HighwayTests
+{
+	/// <summary>
+	/// The body sprite of the drawn note nearest the strike line, as the track lays it out.
+	/// </summary>
+	static SpriteRenderer NearestNoteBody(BasePlayer player)
+	{
+		return player.GetComponentsInChildren<SpriteRenderer>().Where(r => r.transform.parent.name.EndsWith("Note(Clone)") && r.sprite != null && r.name == "Body").OrderBy(r => r.transform.position.z).First();
+	}
+
+	[Theory]
+	[InlineData("guitar", -1f)]
+	[InlineData("ghl", -1f)]
+	[InlineData("drums", 0f)]
+	public void TheFirstNoteComesDownItsLaneTowardTheStrikeLineWithTheSongTime(string family, float laneX)
+	{
+		GameplayTests.StartSong("1 " + family + " bot");
+		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
+		float speed = player.Slot.Entity.noteSpeed.CurrentValue;
+		TestGame.RunUntil(() => Clock.CurrentTime > 0.9);
+		SpriteRenderer first = NearestNoteBody(player);
+		Assert.Equal(laneX, first.transform.position.x - player.transform.position.x, 1);
+		Assert.Equal((2.0 - Clock.CurrentTime) * speed, first.transform.position.z, 1);
+		TestGame.Run(0.5f);
+		Assert.Equal((2.0 - Clock.CurrentTime) * speed, first.transform.position.z, 1);
+	}
+
+	[Fact]
+	public void AColourThemeUnderCustomColorsColoursTheNotesAndLeftyFlipMirrorsTheLanes()
+	{
+		string root = TestGame.NewRoot();
+		Directory.CreateDirectory(Path.Combine(root, "Custom", "Colors", "Mine"));
+		File.WriteAllText(Path.Combine(root, "Custom", "Colors", "Mine", "Blue.ini"), "[guitar]\nLaneColors0 = #0000FF\n");
+		TestSongs.Make(Path.Combine(root, "Songs"), "Alpha");
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		Program.Play("1 guitar bot lefty colors Blue");
+		TestGame.RunUntil(() => Object.FindObjectOfType<BasePlayer>() != null && Clock.CurrentTime > 0.9);
+		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
+		SpriteRenderer first = NearestNoteBody(player);
+		Assert.Equal(new Color(0f, 0f, 1f), first.color);
+		Assert.Equal(1f, first.transform.position.x - player.transform.position.x, 1);
+	}
+}
