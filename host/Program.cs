@@ -3,6 +3,8 @@
 //   press KEY | release KEY | tap KEY | type TEXT | click BUTTON | wait SECONDS | frames N | screen | quit
 //   midi connect NAME | midi disconnect NAME | midi note NAME NOTE VELOCITY | midi test SONGDIR
 //   (the MIDI device stand-in, and the game's MIDI file test on a song folder)
+//   play N [guitar|ghl|drums] [bot] [lefty] [practice] [SPEED%] [colors THEME]: seats player 1 on that instrument and
+//   starts the Nth song of the list | section N [COUNT]: in practice, plays (and loops) sections N.. of the song
 // KEY is a key name such as A, Return, UpArrow. The log and the texts on screen are printed.
 using System;
 using System.Globalization;
@@ -120,6 +122,14 @@ public static class Program
 			case "midi":
 				Midi(argument);
 				break;
+			case "play":
+				Play(argument);
+				break;
+			case "section":
+				string[] section = (argument + " 1").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				UnityEngine.Object.FindObjectOfType<GameManager>().StartSongSection(int.Parse(section[0]) - 1, int.Parse(section[1]) - 1, true);
+				EngineLoop.Step(Frame);
+				break;
 			case "quit":
 				return false;
 			default:
@@ -198,6 +208,47 @@ public static class Program
 		Debug.Sink = sink;
 		UnityEngine.Object.Destroy(go);
 		Console.WriteLine("[MIDI] " + Path.Combine(songDirectory, "notes.mid") + (failed ? " could not be read" : " read"));
+	}
+
+	/// <summary>
+	/// Seats player 1 as the player selection would (profile, controller, instrument) and starts the song.
+	/// </summary>
+	public static void Play(string argument)
+	{
+		string[] words = argument.ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		int index = words.Length > 0 ? int.Parse(words[0]) - 1 : 0;
+		if (index < 0 || index >= SongLibrary.Songs.Count)
+		{
+			Console.WriteLine("no song " + (index + 1) + " of " + SongLibrary.Songs.Count);
+			return;
+		}
+		string kind = words.Length > 1 ? words[1] : "guitar";
+		PlayerEntity entity = new PlayerEntity(Array.IndexOf(words, "bot") > 0, false);
+		entity.instrument = kind == "drums" ? StrikeCore.Instrument.Drums : kind == "ghl" ? StrikeCore.Instrument.GHLGuitar : StrikeCore.Instrument.Guitar;
+		entity.controllerType.CurrentValue = (int)(kind == "drums" ? StrikeCore.ControllerType.Drums : kind == "ghl" ? StrikeCore.ControllerType.GHLGuitar : StrikeCore.ControllerType.Guitar);
+		entity.leftyFlip.CurrentValue = Array.IndexOf(words, "lefty") > 0 ? 1 : 0;
+		int theme = Array.IndexOf(words, "colors");
+		if (theme > 0 && theme + 1 < words.Length)
+		{
+			entity.colorTheme.CurrentValue = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries)[theme + 1];
+		}
+		GlobalVariables globals = GlobalVariables.Instance;
+		globals.ShowImageBackgrounds = Array.IndexOf(words, "practice") > 0;
+		string speed = Array.Find(words, w => w.EndsWith("%"));
+		globals.SongSpeed.CurrentValue = speed != null ? int.Parse(speed.TrimEnd('%')) : 100;
+		for (int i = 0; i < globals.Players.Count; i++)
+		{
+			globals.Players[i].SlotIndex = i;
+		}
+		PlayerSlot slot = globals.Players[0];
+		slot.Entity = entity;
+		slot.RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
+		globals.PrimaryPlayer = slot;
+		globals.ChartIndex = 1;
+		globals.CurrentSong = SongLibrary.Songs[index];
+		Console.WriteLine("playing " + globals.CurrentSong.Artist.Text + " - " + globals.CurrentSong.Name.Text + " on " + kind);
+		FadeBehaviour.Instance.FadeToScene("Gameplay", 0f);
+		EngineLoop.Step(Frame);
 	}
 
 	static KeyCode Key(string name)
