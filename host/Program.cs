@@ -11,10 +11,17 @@ public static class Program
 {
 	public const float Frame = 1f / 60f;
 
+	/// <summary>
+	/// Frames take their real time (for online play, where other processes keep real time).
+	/// </summary>
+	public static bool RealTime;
+
 	public static int Main(string[] args)
 	{
 		string root = Path.Combine(AppContext.BaseDirectory, "game");
 		TextReader commands = Console.In;
+		int serverPort = -1;
+		string serverPassword = "";
 		for (int i = 0; i < args.Length; i++)
 		{
 			switch (args[i])
@@ -25,13 +32,30 @@ public static class Program
 				case "--script":
 					commands = new StringReader(File.ReadAllText(args[++i]));
 					break;
+				case "--server":
+					serverPort = int.Parse(args[++i]);
+					RealTime = true;
+					break;
+				case "--realtime":
+					RealTime = true;
+					break;
+				case "--server-password":
+					serverPassword = args[++i];
+					break;
 				default:
-					Console.Error.WriteLine("usage: Game.Host [--root DIR] [--script FILE]");
+					Console.Error.WriteLine("usage: Game.Host [--root DIR] [--script FILE] [--realtime] [--server PORT [--server-password P]]");
 					return 2;
 			}
 		}
 		Boot(root);
+		// The stand-in of the game's server, on 127.0.0.1, for this game version.
+		LoopbackServer.LobbyServer server = serverPort < 0 ? null : LoopbackServer.LobbyServer.Start(serverPort, GlobalVariables.Instance.VersionHash, serverPassword);
+		if (server != null)
+		{
+			Console.WriteLine("server on 127.0.0.1:" + server.Port);
+		}
 		Run(commands);
+		server?.Stop();
 		return 0;
 	}
 
@@ -123,14 +147,18 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Runs the frames of that many game seconds, giving each a millisecond of real time for the game's threads and sockets.
+	/// Runs the frames of that many game seconds, giving each a millisecond of real time for the game's threads and sockets
+	/// (with --realtime, each frame its own real time).
 	/// </summary>
 	public static void Wait(float seconds)
 	{
+		DateTime start = DateTime.UtcNow;
+		int frames = 0;
 		for (double end = Time.realtimeSinceStartupAsDouble + seconds - Frame / 2; Time.realtimeSinceStartupAsDouble < end;)
 		{
 			EngineLoop.Step(Frame);
-			System.Threading.Thread.Sleep(1);
+			double ahead = RealTime ? ++frames * Frame - (DateTime.UtcNow - start).TotalSeconds : 0;
+			System.Threading.Thread.Sleep(Math.Max(1, (int)(ahead * 1000)));
 		}
 	}
 

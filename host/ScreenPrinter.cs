@@ -1,4 +1,5 @@
-// Prints what the screen shows: the texts of the active, enabled text components, and clicks buttons by name.
+// Prints what the screen shows: the texts of the active, enabled text components, and clicks buttons (or focuses
+// input fields) by name.
 using System;
 using System.Linq;
 using TMPro;
@@ -29,6 +30,17 @@ public static class ScreenPrinter
 	public static void Click(string name)
 	{
 		Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name);
+		TMP_InputField field = UnityEngine.Object.FindObjectsOfType<TMP_InputField>().FirstOrDefault(f => f.name == name);
+		if (button == null && field != null)
+		{
+			// Clicking an input field focuses it: typed text goes there, Return submits.
+			foreach (TMP_InputField other in UnityEngine.Object.FindObjectsOfType<TMP_InputField>())
+			{
+				other.DeactivateInputField();
+			}
+			field.ActivateInputField();
+			return;
+		}
 		if (button == null)
 		{
 			Console.WriteLine("no button " + name);

@@ -14,6 +14,11 @@ public class OnlineMenu : MonoBehaviour
 	[SerializeField]
 	private GameObject hostMenu;
 
+	[SerializeField]
+	private GameObject songSelect;
+
+	private IMessageHandler shownHandler;
+
 	/// <summary>
 	/// Opens the lobby menu and joins the server the settings name.
 	/// </summary>
@@ -23,6 +28,32 @@ public class OnlineMenu : MonoBehaviour
 		if (!CHNetManager.Instance.TryJoin(settings))
 		{
 			CHNetChatBox.AppendChatMessage("connectionfailed", "FF0000", true);
+		}
+	}
+
+	/// <summary>
+	/// Follows the lobby: the host's controls show for the host only, and the song list opens on
+	/// every client when the lobby moves to song select.
+	/// </summary>
+	private void Update()
+	{
+		ShowHostMenu();
+		IMessageHandler handler = CHNetManager.Instance.IsConnected ? OnlineLobby.Instance.GetCurrentHandler() : null;
+		if (handler != shownHandler && handler is MultiplayerSongSelect && songSelect)
+		{
+			songSelect.SetActive(true);
+		}
+		shownHandler = handler;
+	}
+
+	/// <summary>
+	/// A host control: moves the whole lobby on (to song select, or on to player selection).
+	/// </summary>
+	public void SendHostAction(int action)
+	{
+		if (CHNetManager.Instance.IsReady)
+		{
+			OnlineLobby.Instance.SetLocalState((MenuAction)action);
 		}
 	}
 

@@ -174,7 +174,7 @@ internal class ServerListMenu : BaseMenu {
         serverBrowser.ʻʹʹʶʺʴʽʵʶʽʹ(GlobalVariables.Instance.ServerAddresses.CurrentValue);
         serverBrowser.ʺʷʻʲʴʺʷʺʺʶʴ(CHNetManager.Instance.ServerAddress);
         thisSelection.gameObject.SetActive(false);
-        ʿˁʲˁʴʸʿˁˁʹʸ = true;
+        base.OnEnable();
         Reset();
     }
 

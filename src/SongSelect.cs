@@ -120,6 +120,11 @@ public class SongSelect : MonoBehaviour
 		{
 			StartHighlight(selectedIndex + 1, false);
 		}
+		else if (IsPressed(0) && CHNetManager.Instance.IsConnected)
+		{
+			// Online a pick is a request: the server adds it to every client's setlist.
+			(OnlineLobby.Instance.GetCurrentHandler() as MultiplayerSongSelect)?.SelectSong(SelectedSong);
+		}
 		else if (IsPressed(0))
 		{
 			SelectCurrent();
@@ -229,7 +234,10 @@ public class SongSelect : MonoBehaviour
 	/// </summary>
 	public void SelectCurrent()
 	{
-		SongEntry song = SelectedSong;
+		// A setlist is played from its first song.
+		GlobalVariables.Instance.PlaylistActive = SongLibrary.Playlist.Count > 0;
+		GlobalVariables.Instance.PlaylistIndex = 0;
+		SongEntry song = GlobalVariables.Instance.PlaylistActive ? SongLibrary.Playlist[0] : SelectedSong;
 		if (song == null)
 		{
 			return;

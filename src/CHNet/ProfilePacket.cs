@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.Compression;
 using System.Text;
 using LiteNetLib.Utils;
 using Newtonsoft.Json;
@@ -6,7 +8,8 @@ namespace CHNet
 {
 	/// <summary>
 	/// A player's profile: the public settings of the entity as JSON. A full profile replaces a remote
-	/// entity's settings, an update patches them; either way the entity stays remote.
+	/// entity's settings, an update patches them; either way the entity stays remote. The JSON is
+	/// deflated so a profile fits in the connect request.
 	/// </summary>
 	public class ProfilePacket : NetworkMessage
 	{
@@ -34,7 +37,13 @@ namespace CHNet
 		public void WriteProfile(PlayerEntity entity)
 		{
 			IsUpdate = false;
-			Data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(entity, JsonSettings));
+			MemoryStream packed = new MemoryStream();
+			using (DeflateStream deflate = new DeflateStream(packed, CompressionLevel.Optimal))
+			{
+				byte[] json = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(entity, JsonSettings));
+				deflate.Write(json, 0, json.Length);
+			}
+			Data = packed.ToArray();
 		}
 
 		public void WriteUpdate(PlayerEntity entity)
@@ -58,7 +67,10 @@ namespace CHNet
 			{
 				return;
 			}
-			JsonConvert.PopulateObject(Encoding.UTF8.GetString(Data), entity, JsonSettings);
+			using (StreamReader json = new StreamReader(new DeflateStream(new MemoryStream(Data), CompressionMode.Decompress), Encoding.UTF8))
+			{
+				JsonConvert.PopulateObject(json.ReadToEnd(), entity, JsonSettings);
+			}
 			entity.isRemotePlayer = true;
 		}
 

@@ -6,8 +6,9 @@ using LiteNetLib.Utils;
 using UnityEngine;
 
 /// <summary>
-/// The server browser: asks for servers with a UDP broadcast, a request to this machine's default
-/// port and one to each known address, and lists the servers of this game version that answer.
+/// The server browser: asks this machine's default port and each known address (the `servers`
+/// setting) for servers, and lists the servers of this game version that answer. Nothing is
+/// broadcast beyond this machine.
 /// </summary>
 public class ʷʸʴʳʻˁʾˀʾʳʽ
 {
@@ -29,8 +30,7 @@ public class ʷʸʴʳʻˁʾˀʾʳʽ
 	{
 		manager = new NetManager(listener)
 		{
-			UnconnectedMessagesEnabled = true,
-			BroadcastReceiveEnabled = true
+			UnconnectedMessagesEnabled = true
 		};
 		listener.NetworkReceiveUnconnectedEvent += OnAnswer;
 		addresses.Add(new IPEndPoint(IPAddress.Loopback, ConnectionSettings.DefaultPort));
@@ -89,7 +89,6 @@ public class ʷʸʴʳʻˁʾˀʾʳʽ
 		NetDataWriter writer = new NetDataWriter();
 		writer.Put(DiscoveryRequestTag);
 		writer.Put(version);
-		manager.SendBroadcast(writer, ConnectionSettings.DefaultPort);
 		foreach (IPEndPoint endPoint in addresses)
 		{
 			manager.SendUnconnectedMessage(writer, endPoint);

@@ -137,6 +137,9 @@ namespace LoopbackServer
 
 		public void Dispose() => Stop();
 
+		/// <summary>The menu the lobby is in (a MenuAction number).</summary>
+		public byte Menu => menu;
+
 		// ---- joining and leaving
 
 		public void OnConnectionRequest(ConnectionRequest request)
@@ -326,6 +329,9 @@ namespace LoopbackServer
 					ChangeMenu(OnlineMenu);
 					break;
 				case RetryCancel:
+					// From song select the lobby goes on to player selection; from the results, back to song select.
+					ChangeMenu(menu == SongSelectMenu ? PlayerSelectionMenu : SongSelectMenu);
+					break;
 				case EndShow:
 					ChangeMenu(SongSelectMenu);
 					break;
@@ -350,7 +356,7 @@ namespace LoopbackServer
 			{
 				songStarted = true;
 				ready.Clear();
-				SendToAll(Packet(SongStart, w => { w.Put(StartSignal); w.Put(0); w.Put(0); w.Put(0); w.Put(0f); w.Put(0f); w.Put(false); }));
+				SendToAll(Packet(SongStart, w => { w.Put(StartSignal); w.Put(0); w.Put(0); w.Put(0); w.Put(0f); w.Put(0f); w.Put(false); w.Put(0); }));
 			}
 			else if (menu == Gameplay && songStarted && players.All(p => finished.Contains(p.Slot)))
 			{

@@ -148,6 +148,20 @@ namespace TMPro
 			}
 		}
 
+		/// <summary>A focused field takes the keys typed this frame; Enter submits its text.</summary>
+		void Update()
+		{
+			if (!focused)
+			{
+				return;
+			}
+			Type(Input.inputString);
+			if (Input.GetKeyDown(KeyCode.Return))
+			{
+				Submit();
+			}
+		}
+
 		/// <summary>Control: presses Enter in the field, raising onSubmit with its text.</summary>
 		public void Submit()
 		{
