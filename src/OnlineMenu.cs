@@ -19,6 +19,8 @@ public class OnlineMenu : MonoBehaviour
 
 	private IMessageHandler shownHandler;
 
+	private int shownAvailable = -1;
+
 	/// <summary>
 	/// Opens the lobby menu and joins the server the settings name.
 	/// </summary>
@@ -32,12 +34,18 @@ public class OnlineMenu : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Follows the lobby: the host's controls show for the host only, and the song list opens on
-	/// every client when the lobby moves to song select.
+	/// Follows the lobby: the host's controls show for the host only, the song list is filtered
+	/// again when the songs every player has change, and it opens on every client when the lobby
+	/// moves to song select.
 	/// </summary>
 	private void Update()
 	{
 		ShowHostMenu();
+		if (CHNetManager.Instance.IsConnected && shownAvailable != SongAvailabilityManager.OnlineAvailableCount)
+		{
+			shownAvailable = SongAvailabilityManager.OnlineAvailableCount;
+			SongLibrary.Refresh();
+		}
 		IMessageHandler handler = CHNetManager.Instance.IsConnected ? OnlineLobby.Instance.GetCurrentHandler() : null;
 		if (handler != shownHandler && handler is MultiplayerSongSelect && songSelect)
 		{

@@ -137,9 +137,6 @@ namespace LoopbackServer
 
 		public void Dispose() => Stop();
 
-		/// <summary>The menu the lobby is in (a MenuAction number).</summary>
-		public byte Menu => menu;
-
 		// ---- joining and leaving
 
 		public void OnConnectionRequest(ConnectionRequest request)
