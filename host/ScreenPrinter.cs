@@ -1,5 +1,5 @@
 // Prints what the screen shows: the texts of the active, enabled text components, the numbers of the sprite fonts,
-// the visible sprites of each highway, and clicks buttons by name.
+// the visible sprites of each highway, and clicks buttons (or focuses input fields) by name.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -79,6 +79,17 @@ public static class ScreenPrinter
 	public static void Click(string name)
 	{
 		Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name);
+		TMP_InputField field = UnityEngine.Object.FindObjectsOfType<TMP_InputField>().FirstOrDefault(f => f.name == name);
+		if (button == null && field != null)
+		{
+			// Clicking an input field focuses it: typed text goes there, Return submits.
+			foreach (TMP_InputField other in UnityEngine.Object.FindObjectsOfType<TMP_InputField>())
+			{
+				other.DeactivateInputField();
+			}
+			field.ActivateInputField();
+			return;
+		}
 		if (button == null)
 		{
 			Console.WriteLine("no button " + name);
