@@ -50,6 +50,13 @@ public class OnlineMenu : MonoBehaviour
 		if (handler != shownHandler && handler is MultiplayerSongSelect && songSelect)
 		{
 			songSelect.SetActive(true);
+			// The setlist panel shows the requested songs; the song list keeps the player's input.
+			SetlistMenu setlist = songSelect.GetComponentInChildren<SetlistMenu>(true);
+			if (setlist != null)
+			{
+				setlist.gameObject.SetActive(true);
+				setlist.SetInputState(false, false);
+			}
 		}
 		shownHandler = handler;
 	}
