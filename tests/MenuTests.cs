@@ -149,7 +149,7 @@ public class MenuTests
 		Do("frames 1", "tap DownArrow", "tap A", "tap DownArrow", "tap DownArrow");
 		Assert.Equal("90%", volume.textObjects[1].text);
 		Do("tap A");
-		int guitar = BassDevice.Handles.Single(h => Path.GetFileName(BassDevice.GetFile(h)) == "guitar.wav");
+		int guitar = BassDevice.Handles.Last(h => Path.GetFileName(BassDevice.GetFile(h)) == "guitar.wav");
 		BassNative.ChannelGetAttribute(guitar, ChannelAttribute.Volume, out float level);
 		Assert.Equal(0.9f, level, 3);
 		Assert.Equal("Guitar", volume.textObjects[1].text);

@@ -27,7 +27,7 @@ public class OnlineTests : IDisposable
 	public void Dispose()
 	{
 		raw?.Net.Stop();
-		CHNetManager.Instance?.ResetConnections();
+		OnlineLobby.Instance?.ResetSession();
 		servers.ForEach(s => s.Stop());
 	}
 
