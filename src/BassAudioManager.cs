@@ -316,6 +316,9 @@ public class BassAudioManager : MonoBehaviour
             case Chart.Instrument2.Keys:
                 range.X = range.Y = 11;
                 break;
+            case Chart.Instrument2.Song:
+                range.X = range.Y = 12;
+                break;
             case Chart.Instrument2.Crowd:
                 range.X = range.Y = 13;
                 break;

@@ -42,6 +42,7 @@ public class SongAvailabilityManager
 	public void BeginSync()
 	{
 		this.isSyncing = true;
+		this.sentOffset = 0;
 		CHNetChatBox.AppendChatMessage("beginsongsync", "8EDC4F", true);
 	}
 

@@ -301,7 +301,7 @@ public class SongListAdder : MonoBehaviour
                 Instantiate(PanelPrefab, PanelContainer.transform);
             }
 
-            isInitialized = false;
+            isInitialized = true;
         }
     }
 
@@ -319,7 +319,7 @@ public class SongListAdder : MonoBehaviour
                 Instantiate(PanelPrefab, PanelContainer.transform);
             }
 
-            isInitialized = false;
+            isInitialized = true;
         }
     }
 
