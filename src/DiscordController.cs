@@ -20,7 +20,7 @@ public class DiscordController : MonoBehaviour
 
 	public void SetGameplayPresence(bool practice, bool multiplayer, SongEntry song, PlayerSlot slot)
 	{
-		string state = practice ? "Practicing" : multiplayer ? "Playing with others" : "Playing " + slot.Entity.instrument;
+		string state = practice ? "Practicing" : multiplayer ? "Playing with others" : "Playing " + PlayerSelectionMenu.GetInstrumentName(slot.Entity.instrument);
 		DiscordPresence.Set(song.Artist.Value + " - " + song.Name.Value, state);
 	}
 }

@@ -149,7 +149,7 @@ public class PlayerProfileMenu : BaseMenu
 		switch (option)
 		{
 		case InstrumentOption:
-			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(entity.instrument.ToString());
+			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(PlayerSelectionMenu.GetInstrumentName(entity.instrument));
 		case DifficultyOption:
 			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(entity.difficulty.ToString());
 		case ModifierOption:

@@ -86,6 +86,16 @@ public class PlayerSelectionMenu : MonoBehaviour
 		}
 	}
 
+	private static readonly string[] InstrumentNames = { "Guitar", "Bass", "Rhythm", "Guitar Coop", "Six-Fret Guitar", "Six-Fret Bass", "Drums", "Pro Drums", "Keys", "Band" };
+
+	/// <summary>
+	/// The label key of an instrument (its enum name is ambiguous: each value also has a second name).
+	/// </summary>
+	public static string GetInstrumentName(Instrument instrument)
+	{
+		return InstrumentNames[(int)instrument];
+	}
+
 	/// <summary>
 	/// The label key of a modifier: its name with spaces; with no modifier "No Modifiers". The
 	/// names are the same for every instrument.
