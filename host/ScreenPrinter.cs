@@ -45,6 +45,7 @@ public static class ScreenPrinter
 		Transform track = player.transform;
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: time {1:0.00}, star power {2:0%}{3}", track.name, Clock.CurrentTime, player.StarPowerAmount, player.isStarPowerActive ? " (active)" : ""));
 		Dictionary<string, List<string>> parts = new Dictionary<string, List<string>>();
+		MaterialPropertyBlock block = new MaterialPropertyBlock();
 		foreach (SpriteRenderer sprite in track.GetComponentsInChildren<SpriteRenderer>())
 		{
 			if (!sprite.enabled || sprite.sprite == null || sprite.color.a <= 0f)
@@ -59,6 +60,12 @@ public static class ScreenPrinter
 			string group = part.name.Replace("(Clone)", "").Trim();
 			Vector3 p = sprite.transform.position - track.position;
 			string entry = string.Format(CultureInfo.InvariantCulture, "{0}({1:0.0} {2:0.0} {3:0.0}) #{4}", sprite.sprite.name, p.x, p.y, p.z, Hex(sprite.color));
+			// A sustain's trail is drawn the length its shader is given.
+			sprite.GetPropertyBlock(block);
+			if (block.GetFloat("_TailLength") > 0f)
+			{
+				entry += string.Format(CultureInfo.InvariantCulture, " length {0:0.0}", block.GetFloat("_TailLength"));
+			}
 			if (!parts.TryGetValue(group, out List<string> entries))
 			{
 				parts[group] = entries = new List<string>();

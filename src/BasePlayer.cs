@@ -380,6 +380,11 @@ public abstract class BasePlayer : MonoBehaviour
 				ActivateStarPower();
 			}
 		}
+		if (isDrums && neckController != null)
+		{
+			// The pads struck this frame press their frets (the guitar players do this from their poll).
+			neckController.SetNeckAngle(laneInput);
+		}
 		ExpireMissedNotes(time);
 		RefreshActiveNotes(time);
 		if (comboMeter != null && shownCombo != Combo)

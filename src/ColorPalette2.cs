@@ -356,14 +356,14 @@ public class ColorPalette2
 
 	public Color ˀʻʳʷʲʺʷʶˀˁʶ => CymbalActiveAnimColor;
 
-	// Drum frets read the fret colours by lower-case names.
-	public Color[] baseColors => BaseColors;
+	// Drum frets read their pad colours by lower-case names.
+	public Color[] baseColors => PadColors;
 
-	public Color[] glowColors => GlowColors;
+	public Color[] glowColors => PadAnimColors;
 
 	public Color[] frameColors => FrameColors;
 
-	public Color[] markerColors => MarkerColors;
+	public Color[] markerColors => PadColors;
 
 	public Color hiddenColor => AltColor;
 

@@ -46,4 +46,18 @@ public class HighwayTests
 		Assert.Equal(new Color(0f, 0f, 1f), first.color);
 		Assert.Equal(1f, first.transform.position.x - player.transform.position.x, 1);
 	}
+
+	[Fact]
+	public void ADrumPadStruckOnItsNotePressesItsFretAlone()
+	{
+		// The second note is yellow (the first tom, fret 1) at 2.5 s; D strikes it.
+		GameplayTests.StartSong("1 drums", notes: 2, seconds: 6);
+		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
+		TestGame.RunUntil(() => Clock.CurrentTime >= 2.48);
+		Assert.DoesNotContain(player.neckController.fretAnimators, f => f.IsHighlighted);
+		Input.Press(KeyCode.D);
+		TestGame.Run(0.02f);
+		Input.Release(KeyCode.D);
+		Assert.Equal(new[] { false, true, false, false }, player.neckController.fretAnimators.Select(f => f.IsHighlighted));
+	}
 }
