@@ -43,7 +43,7 @@ public static class ScreenPrinter
 	static void PrintHighway(BasePlayer player)
 	{
 		Transform track = player.transform;
-		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: time {1:0.00}, star power {2:0%}{3}", track.name, Clock.CurrentTime, player.StarPowerAmount, player.isStarPowerActive ? " (active)" : ""));
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: time {1:0.00}, score {4}, star power {2:0%}{3}", track.name, Clock.CurrentTime, player.StarPowerAmount, player.isStarPowerActive ? " (active)" : "", player.Score));
 		Dictionary<string, List<string>> parts = new Dictionary<string, List<string>>();
 		foreach (SpriteRenderer sprite in track.GetComponentsInChildren<SpriteRenderer>())
 		{

@@ -354,6 +354,8 @@ public partial class OnlineLobby : IConnectionClient
 
     protected void OnPeerJoined(PlayerSlot playerSlot)
     {
+        // The seat of a joined player shows on the player selection.
+        playerSlot.IsActive = true;
         foreach (PlayerProfileMenu playerProfileMenu in Object.FindObjectsOfType<PlayerProfileMenu>())
         {
             if (playerProfileMenu.SlotIndex == playerSlot.SlotIndex)

@@ -82,6 +82,7 @@ public class PlayerProfileMenu : BaseMenu
 		first.RewiredPlayer.isPlaying = true;
 		first.Entity = globals.Analytics.CreatePlayerEntity(false, false);
 		globals.PrimaryPlayer = first;
+		first.IsActive = true;
 		// The number of seated players, which the Gameplay scene lays its highways out for.
 		globals.ChartIndex = 1;
 		PlayerSlot.SetKeyboardForFirstPlayer(true);
@@ -200,10 +201,17 @@ public class PlayerProfileMenu : BaseMenu
 		Finish();
 	}
 
+	/// <summary>
+	/// Closes the menu; online, the picks (instrument, difficulty, ...) go to the other players as a profile update.
+	/// </summary>
 	private void Finish()
 	{
 		IsFinished = true;
 		gameObject.SetActive(false);
+		if (CHNetManager.Instance != null && CHNetManager.Instance.IsConnected && player != null && !player.IsRemote)
+		{
+			OnlineLobby.Instance.UpdateProfile(player.Entity);
+		}
 	}
 
 	/// <summary>

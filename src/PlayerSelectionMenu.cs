@@ -40,13 +40,26 @@ public class PlayerSelectionMenu : MonoBehaviour
 		{
 			return;
 		}
+		// Online, a press only tells the server; its echo of the menu event flips the seat on every client.
+		bool online = CHNetManager.Instance != null && CHNetManager.Instance.IsConnected;
 		if (slot.RewiredPlayer.GetButtonDown(0))
 		{
-			ApplySelection(1);
+			if (!online)
+			{
+				ApplySelection(1);
+			}
+			else if (!IsReady)
+			{
+				OnlineLobby.Instance.SendDisconnect();
+			}
 		}
 		else if (slot.RewiredPlayer.GetButtonDown(1))
 		{
-			if (IsReady)
+			if (IsReady && online)
+			{
+				OnlineLobby.Instance.SendDisconnect();
+			}
+			else if (IsReady)
 			{
 				ApplySelection(0);
 			}

@@ -68,6 +68,46 @@ public class OnlineTests : IDisposable
 	}
 
 	/// <summary>
+	/// Both players ready on the player selection, the song starts on the server's signal, the other player's live score
+	/// shows on its track and the results show both players' final stats.
+	/// </summary>
+	[Fact]
+	public void BothPlayersReadyPlayTheSongAndSeeEachOthersScoreAndResults()
+	{
+		LobbyServer server = StartWithServer("", notes: 2, seconds: 4);
+		JoinFromList(server, null);
+		raw = new RawClient(server.Port, GlobalVariables.Instance.VersionHash, "", "Raw");
+		Until(() => GlobalVariables.Instance.Players[1].Entity != null);
+		ScreenPrinter.Click("SongSelect");
+		Until(() => OnlineLobby.Instance.GetCurrentHandler() is MultiplayerSongSelect);
+		raw.Send(new HashRequest { ʿʳʶʹʴʼʿʿˁʾʷ = 1 });
+		raw.Send(new PageBatch { ʳˁʸʴʹʾʺʸʴʸʹ = 1, ʷʲʶʶˁˁˀʳʸʺʺ = SongLibrary.ʵʴʵʻˀʵʶˁʲˁʶ(0, 1) });
+		raw.Send(new SongSelectRequest { SongIndex = 0, SongSpeed = 100 });
+		Until(() => SongLibrary.Playlist.Count == 1);
+		ScreenPrinter.Click("Start");
+		Until(() => OnlineLobby.Instance.GetCurrentHandler() is PlayerSelectionScreen);
+		PlayerSelectionMenu[] seats = UnityEngine.Object.FindObjectsOfType<PlayerSelectionMenu>().OrderBy(s => s.PlayerIndex).ToArray();
+		Assert.Equal(2, seats.Length);
+
+		raw.Send(new MenuEventArgs());
+		Input.Press(KeyCode.A);
+		Input.Release(KeyCode.A);
+		Until(() => OnlineLobby.Instance.GetCurrentHandler() is GameplayController && UnityEngine.Object.FindObjectOfType<GameManager>()?.players?.Length > 1);
+		raw.Send(new MenuEventArgs());
+		GameManager manager = UnityEngine.Object.FindObjectOfType<GameManager>();
+		Until(() => manager.songTime > 0);
+		raw.Send(new SongStartPacket { Score = 1234, Life = 0.5f });
+		Until(() => manager.players[1].Score == 1234);
+		Assert.Equal(0, manager.players[0].Score);
+
+		raw.Send(new PlayerUpdate { Stats = new PlayerStats { score = 1234, totalNotes = 2, notesHit = 2 } });
+		Until(() => SceneManager.GetActiveScene().name == "EndOfSong" && OnlineLobby.Instance.GetCurrentHandler() is MultiplayerResults);
+		TestGame.Run(0.1f);
+		Assert.StartsWith("Raw\nScore 1234\n", Texts().Single(t => t.name == "Player 2").text);
+		Assert.StartsWith(GlobalVariables.Instance.Players[0].Entity.playerName.CurrentValueNoTags + "\nScore 0\n", Texts().Single(t => t.name == "Player 1").text);
+	}
+
+	/// <summary>
 	/// A wrong version or password is refused with its message; a peer that leaves is reported and its slot freed.
 	/// </summary>
 	[Fact]
@@ -104,10 +144,10 @@ public class OnlineTests : IDisposable
 		Assert.Contains(reason, ChatLog());
 	}
 
-	LobbyServer StartWithServer(string password)
+	LobbyServer StartWithServer(string password, int notes = 16, double seconds = 16)
 	{
 		string root = TestGame.NewRoot();
-		TestSongs.Make(Path.Combine(root, "Songs"), "Requested");
+		TestSongs.Make(Path.Combine(root, "Songs"), "Requested", notes: notes, seconds: seconds);
 		TestGame.Start(root);
 		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
 		LobbyServer server = LobbyServer.Start(0, GlobalVariables.Instance.VersionHash, password);

@@ -256,7 +256,9 @@ namespace LoopbackServer
 				case MenuEvent:
 					data[1] = peer.Slot;
 					SendToAll(data, null, channel, method);
-					ready.Add(netPeer.Id);
+					// On the player selection a second press takes the ready back.
+					if (menu == PlayerSelectionMenu && ready.Contains(netPeer.Id)) ready.Remove(netPeer.Id);
+					else ready.Add(netPeer.Id);
 					CheckReady();
 					break;
 				case PlayerSelection:
@@ -357,7 +359,7 @@ namespace LoopbackServer
 			}
 			else if (menu == Gameplay && songStarted && players.All(p => finished.Contains(p.Slot)))
 			{
-				ChangeMenu(Results);
+				ChangeMenu(EndSong);
 			}
 			else if (menu == Results && playersReady)
 			{
