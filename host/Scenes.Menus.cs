@@ -48,14 +48,14 @@ public static partial class Scenes
 		MenuButton("Credits", mainMenu, () => SceneManager.LoadScene("Credits"));
 		MenuButton("Online", mainMenu, () =>
 		{
-			GameObject online = roots.FirstOrDefault(r => r != null && r.name == "OnlineMenu");
+			OnlineMenu online = roots.Where(r => r != null).SelectMany(r => r.GetComponentsInChildren<OnlineMenu>(true)).FirstOrDefault();
 			if (online == null)
 			{
 				Debug.Log("No online menu in this scene");
 				return;
 			}
 			mainMenu.SetActive(false);
-			online.SetActive(true);
+			online.gameObject.SetActive(true);
 		});
 	}
 

@@ -1,6 +1,6 @@
 // The Main Menu scene's online part: the lobby menu (latency, game mode, host controls, chat, spectator count), the
 // server list and the join panel, as "Main Canvas/OnlineMenu" (where the lobby looks for it). It stays inactive until
-// the main menu's "Online" button opens it, or is open at once while a session goes on (back from a song).
+// the main menu's "Online" button (Scenes.Menus.cs) opens it, or is open at once while a session goes on (back from a song).
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -64,11 +64,6 @@ public static partial class Scenes
 		Child("Refresh", list, true).AddComponent<Button>().onClick.AddListener(servers.OnMenuFocus);
 		list.SetActive(!connected);
 
-		Button online = roots.SelectMany(r => r.GetComponentsInChildren<Button>(true)).FirstOrDefault(b => b.name == "Online");
-		if (online != null)
-		{
-			online.onClick.AddListener(() => root.SetActive(true));
-		}
 		root.SetActive(connected);
 	}
 
