@@ -1,5 +1,5 @@
 // Prints what the screen shows: the texts of the active, enabled text components, the numbers of the sprite fonts,
-// the visible sprites of each highway, and clicks buttons (or focuses input fields) by name.
+// the visible sprites of each highway, the song background, menu background textures and playing videos, and clicks buttons (or focuses input fields) by name.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +33,18 @@ public static class ScreenPrinter
 		foreach (BasePlayer player in UnityEngine.Object.FindObjectsOfType<BasePlayer>())
 		{
 			PrintHighway(player);
+		}
+		foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.name == "Background" && i.enabled && i.sprite != null))
+		{
+			Console.WriteLine(PathOf(image.transform) + ": image " + image.sprite.texture.width + "x" + image.sprite.texture.height);
+		}
+		foreach (RawImage image in UnityEngine.Object.FindObjectsOfType<RawImage>().Where(i => i.enabled && i.texture != null))
+		{
+			Console.WriteLine(PathOf(image.transform) + ": texture " + image.texture.name);
+		}
+		foreach (UnityEngine.Video.VideoPlayer video in UnityEngine.Object.FindObjectsOfType<UnityEngine.Video.VideoPlayer>().Where(v => v.isPlaying))
+		{
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: video {1} at {2:0.00}s", PathOf(video.transform), video.url ?? video.clip?.originalPath, video.time));
 		}
 		Console.WriteLine("--------------");
 	}
