@@ -117,6 +117,7 @@ public static partial class Scenes
 		Set(select, "sectionBrowser", browser);
 		Set(select, "playerSelection", playerSelection);
 		Set(select, "mainMenu", mainMenu);
+		Set(select, "sortText", Label("Sort", root));
 	}
 
 	/// <summary>

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Globalization;
+using Melanchall.DryWetMidi.Smf.Interaction;
+using Midi = Melanchall.DryWetMidi.Smf;
 
 public class Chart
 {
@@ -249,8 +251,9 @@ public Chart()
 	public Chart(string folderPath, bool skipRegistry=false) : this()
 	{
 		
-		// The chart file is always "notes.chart" inside the given folder.
-		folderPath = Path.Combine(folderPath, "notes.chart");
+		// The chart file is "notes.chart" inside the given folder, else "notes.mid".
+		string chartPath = Path.Combine(folderPath, "notes.chart");
+		folderPath = File.Exists(chartPath) ? chartPath : Path.Combine(folderPath, "notes.mid");
 		
 		TextEvents = new List<LyricEvent>();
 		
@@ -259,7 +262,7 @@ public Chart()
 			throw new FileNotFoundException("The chart file was not found", folderPath);
 		}
 		
-		if (Path.GetExtension(folderPath) != ".chart")
+		if (Path.GetExtension(folderPath) != ".chart" && Path.GetExtension(folderPath) != ".mid")
 		{
 			throw new Exception("Bad file type");
 		}
@@ -357,6 +360,12 @@ public Chart()
 
 	private void LoadFromBytes(byte[] data)
 	{
+		// A standard MIDI file (notes.mid) starts with "MThd".
+		if (System.Text.Encoding.ASCII.GetString(data, 0, Math.Min(4, data.Length)) == "MThd")
+		{
+			this.ParseMidi(data);
+			return;
+		}
         using(var stream = new MemoryStream(data))
 		{
             using(var reader = new StreamReader(stream))
@@ -459,6 +468,73 @@ public Chart()
 		}
         finally
         {
+		}
+	}
+
+	private static readonly Dictionary<string, Instrument2> MidiTracks = new Dictionary<string, Instrument2>
+	{
+		{ "PART GUITAR", Instrument2.Guitar },
+		{ "PART BASS", Instrument2.Bass },
+		{ "PART DRUMS", Instrument2.Drums },
+		{ "PART GUITAR GHL", Instrument2.GHLGuitar },
+		{ "PART BASS GHL", Instrument2.GHLBass }
+	};
+
+	/// <summary>
+	/// Reads a notes.mid: the tempo map and time signatures, the text events of the EVENTS track
+	/// as the .chart events are read (without their brackets) and its lyrics, and the notes of
+	/// the instrument tracks in MidiTracks for every difficulty. Like Parse, an unreadable file is
+	/// logged and sets IsValid to false.
+	/// </summary>
+	private void ParseMidi(byte[] data)
+	{
+		try
+		{
+			Midi.MidiFile midi = Midi.MidiFile.Read(new MemoryStream(data));
+			ResolutionInt = ((Midi.TicksPerQuarterNoteTimeDivision)midi.TimeDivision).TicksPerQuarterNote;
+			Resolution = ResolutionInt * GlobalVariables.Instance.SongSpeed.GetFloatPercent;
+			foreach (Midi.TrackChunk chunk in midi.Chunks.OfType<Midi.TrackChunk>())
+			{
+				string trackName = null;
+				foreach (TimedEvent timed in chunk.GetTimedEvents())
+				{
+					uint tick = (uint)timed.Time;
+					switch (timed.Event)
+					{
+						case Midi.SequenceTrackNameEvent name:
+							trackName = trackName ?? name.Text;
+							break;
+						case Midi.SetTempoEvent tempo:
+							// Microseconds a beat to thousandths of a BPM: 500000 gives 120000.
+							this.AddBpm(new TimedPacket(tick, (uint)Math.Round(60000000000d / tempo.MicrosecondsPerQuarterNote)));
+							break;
+						case Midi.TimeSignatureEvent signature:
+							this.AddTimeSignature(new TimeSignatureEvent(tick, signature.Numerator, signature.Denominator));
+							break;
+						case Midi.LyricEvent lyric when trackName == "EVENTS":
+							this.AddEventText(tick, "lyric " + lyric.Text);
+							break;
+						case Midi.TextEvent text when trackName == "EVENTS":
+							this.AddEventText(tick, text.Text.Trim('[', ']'));
+							break;
+					}
+				}
+				Instrument2 instrument;
+				if (trackName != null && MidiTracks.TryGetValue(trackName, out instrument))
+				{
+					var notes = chunk.GetNotes().Select(note => ((uint)note.Time, (int)note.NoteNumber, (uint)note.Length)).ToList();
+					for (int i = 0; i < DifficultyCount; i++)
+					{
+						GetTrack(instrument, (Difficulty2)i).ReadMidi(notes);
+					}
+				}
+			}
+			this.AddDefaultSections();
+		}
+		catch (Exception exception)
+		{
+			UnityEngine.Debug.LogException(exception);
+			IsValid = false;
 		}
 	}
 
@@ -833,8 +909,20 @@ public Chart()
       }
       lastTick = tick;
 
-      String eventText = match.Groups[EventGroup].Value;
+      this.AddEventText(tick, match.Groups[EventGroup].Value);
 
+      offset += match.Length;
+
+    }
+    ThrowEventsLexException(this, text, offset);
+    return 0;
+  }
+
+  /// <summary>
+  /// Reads one text event of the events track: a section, a lyric phrase marker, a lyric or the end.
+  /// </summary>
+  private void AddEventText(uint tick, String eventText)
+  {
       // Text events are told apart by prefix. Text that matches no prefix is read and then
       // ignored.
       if (eventText.StartsWith("section "))
@@ -860,14 +948,7 @@ public Chart()
         // Only the first "end" event is kept, because SetEndEvent ignores later ones.
         this.SetEndEvent(tick);
             }
-
-      offset += match.Length;
-
-    }
-    ThrowEventsLexException(this, text, offset);
-    return 0;
   }
-
 
   private const String AnchorGroup = "ayaya";
   private const String BpmGroup = "bpm";

@@ -33,6 +33,19 @@ public class ChartTrack
 	private const int SingleLanePhrase = 65;
 	private const int DoubleLanePhrase = 66;
 
+	// Rows that notes.mid's forced hammer-on and forced strum notes add to the notes they cover.
+	private const int ForcedHopo = -1;
+	private const int ForcedStrum = -2;
+
+	// notes.mid: Expert's lanes start at note 96 (Hard 84, Medium 72, Easy 60; six-fret two lower,
+	// from the open note), forced hammer-on and strum follow five lanes up; taps, solos and
+	// star power cover every difficulty.
+	private const int MidiExpertBase = 96;
+	private const int MidiTap = 104;
+	private const int MidiSolo = 103;
+	private const int MidiStarPower = 116;
+	private static readonly int[] MidiGhlLanes = { OpenNote, 0, 1, 2, 3, 4, GhlBlack3 };
+
 	// Five-fret notes have no RawFret name of their own; their lanes are in ButtonMask.
 	private const NoteTechnique.RawFret Fretted = (NoteTechnique.RawFret)(-1);
 
@@ -159,6 +172,53 @@ public class ChartTrack
 		return offset;
 	}
 
+	/// <summary>
+	/// Reads this difficulty's notes of a notes.mid instrument track (tick, note number and length
+	/// of each note, in start order) into the rows of a .chart section.
+	/// </summary>
+	public void ReadMidi(List<(uint tick, int note, uint length)> midiNotes)
+	{
+		bool isGhl = Instrument == Chart.Instrument2.GHLGuitar || Instrument == Chart.Instrument2.GHLBass;
+		int lowest = MidiExpertBase - 12 * (int)Difficulty - (isGhl ? 2 : 0);
+		int lanes = isGhl ? MidiGhlLanes.Length : 5;
+		List<(uint tick, int value, uint length)> frets = new List<(uint, int, uint)>();
+		List<(uint tick, int value, uint length)> markers = new List<(uint, int, uint)>();
+		foreach ((uint tick, int note, uint length) in midiNotes)
+		{
+			int lane = note - lowest;
+			if (lane >= 0 && lane < lanes)
+			{
+				frets.Add((tick, isGhl ? MidiGhlLanes[lane] : lane, length));
+			}
+			else if (note == MidiStarPower)
+			{
+				AddPhrase(tick, StarPowerPhrase, length);
+			}
+			else if (note == MidiSolo)
+			{
+				AddEvent(tick, "solo");
+				AddEvent(tick + length, "soloend");
+			}
+			else if (note == MidiTap || note == lowest + lanes || note == lowest + lanes + 1)
+			{
+				markers.Add((tick, note == MidiTap ? TapMarker : note == lowest + lanes ? ForcedHopo : ForcedStrum, length));
+			}
+		}
+		List<(uint tick, int value, uint length)> rows = new List<(uint, int, uint)>();
+		foreach ((uint tick, int value, uint length) fret in frets)
+		{
+			rows.Add(fret);
+			foreach ((uint tick, int value, uint length) marker in markers)
+			{
+				if (marker.tick <= fret.tick && fret.tick < marker.tick + marker.length)
+				{
+					rows.Add((fret.tick, marker.value, 0));
+				}
+			}
+		}
+		BuildNotes(rows, Instrument);
+	}
+
 	private void AddPhrase(uint tick, int kind, uint length)
 	{
 		SpecialEvent phrase = new SpecialEvent(tick, length);
@@ -219,10 +279,14 @@ public class ChartTrack
 			}
 			bool forced = false;
 			bool tap = false;
+			bool forcedHopo = false;
+			bool forcedStrum = false;
 			for (int j = end - 1; j >= 0 && rows[j].tick == tick; j--)
 			{
 				forced |= rows[j].value == ForcedMarker;
 				tap |= rows[j].value == TapMarker;
+				forcedHopo |= rows[j].value == ForcedHopo;
+				forcedStrum |= rows[j].value == ForcedStrum;
 			}
 			int tickMask = 0;
 			foreach (NoteTechnique note in notes)
@@ -239,6 +303,7 @@ public class ChartTrack
 				{
 					hopo = !hopo;
 				}
+				hopo = forcedHopo || hopo && !forcedStrum;
 				technique = tap ? NoteTechnique.Technique.Tap : (hopo ? NoteTechnique.Technique.Hopo : NoteTechnique.Technique.Strum);
 			}
 			AddTickNotes(notes, technique, isDrums);

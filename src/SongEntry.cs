@@ -4,12 +4,14 @@ using System.Security.Cryptography;
 using UnityEngine;
 
 /// <summary>
-/// One song of the library: a folder with notes.chart and song.ini (its [song] section gives the
+/// One song of the library: a folder with notes.chart (or notes.mid) and song.ini (its [song] section gives the
 /// metadata), or an encrypted package (songEnc), which is never read.
 /// </summary>
 public class SongEntry
 {
 	public const string ChartFileName = "notes.chart";
+
+	public const string MidiFileName = "notes.mid";
 
 	public const string IniFileName = "song.ini";
 
@@ -64,7 +66,7 @@ public class SongEntry
 	public bool forceFiveLane;
 
 	/// <summary>
-	/// Reads a song folder: the metadata from song.ini and the checksum of notes.chart.
+	/// Reads a song folder: the metadata from song.ini and the checksum of notes.chart, else of notes.mid.
 	/// </summary>
 	public static SongEntry FromFolder(string folder)
 	{
@@ -72,6 +74,11 @@ public class SongEntry
 		song.folderPath = folder;
 		song.iniPath = Path.Combine(folder, IniFileName);
 		song.chartPath = Path.Combine(folder, ChartFileName);
+		song.isMIDIChart = !File.Exists(song.chartPath);
+		if (song.isMIDIChart)
+		{
+			song.chartPath = Path.Combine(folder, MidiFileName);
+		}
 		song.ReadIni();
 		song.SetChecksum(File.ReadAllBytes(song.chartPath));
 		return song;
@@ -82,7 +89,8 @@ public class SongEntry
 		INIParser ini = new INIParser();
 		ini.Open(iniPath);
 		string folderName = Path.GetFileName(folderPath);
-		Name = new SongText(ini.ReadValue("song", "name", folderName));
+		string name = ini.ReadValue("song", "name", folderName);
+		Name = new SongText(name.Length > 0 ? name : folderName);
 		Artist = new SongText(ini.ReadValue("song", "artist", string.Empty));
 		Album = new SongText(ini.ReadValue("song", "album", string.Empty));
 		Genre = new SongText(ini.ReadValue("song", "genre", string.Empty));

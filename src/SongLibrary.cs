@@ -299,7 +299,7 @@ public static class SongLibrary
 
 	/// <summary>
 	/// The heading a song is listed under: the first letter of the name, the minutes of the length,
-	/// or the sorted field itself.
+	/// the folder's name as the folder list shows it, or the sorted field itself.
 	/// </summary>
 	private static string GetSectionName(SongEntry song, int sort)
 	{
@@ -310,6 +310,10 @@ public static class SongLibrary
 				return name.Length > 0 && char.IsLetter(name[0]) ? char.ToUpperInvariant(name[0]).ToString() : "#";
 			case 7:
 				return (song.songLength / 60000) + ":00";
+			case PlaylistSort:
+				SongFolder folder = new SongFolder(GetPlaylistPath(song));
+				folder.TrimFolderPath();
+				return folder.FolderPath;
 			default:
 				string key = GetSortKey(song, sort);
 				return key.Length > 0 ? key : "?";

@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Finds the songs under the search paths and fills the song library. A song is a folder holding
-/// notes.chart and song.ini, its audio stems named as BassAudioManager.StemNames. A chart that does
+/// notes.chart (or notes.mid) and song.ini, its audio stems named as BassAudioManager.StemNames. A chart that does
 /// not parse, and an encrypted song package, are reported and left out; the scan goes on.
 /// </summary>
 public class SongScan : MonoBehaviour
@@ -54,7 +54,7 @@ public class SongScan : MonoBehaviour
 					skipped++;
 					ReportPackage(package);
 				}
-				if (File.Exists(Path.Combine(folder, SongEntry.ChartFileName)) && File.Exists(Path.Combine(folder, SongEntry.IniFileName)))
+				if ((File.Exists(Path.Combine(folder, SongEntry.ChartFileName)) || File.Exists(Path.Combine(folder, SongEntry.MidiFileName))) && File.Exists(Path.Combine(folder, SongEntry.IniFileName)))
 				{
 					SongEntry song = ReadSong(folder);
 					if (song == null)

@@ -8,7 +8,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The song list. Up and down move through SongLibrary's visible songs, confirm picks the song for
 /// player selection, back returns to the main menu, the secondary confirm opens the sort and
-/// filter options and the secondary cancel the section list. Each panel from SongListAdder shows
+/// filter options, the secondary cancel the section list and the fifth button steps the sort order
+/// (SongLibrary.SortNames, shown in sortText). Each panel from SongListAdder shows
 /// one song with its best score.
 /// </summary>
 public class SongSelect : MonoBehaviour
@@ -24,6 +25,9 @@ public class SongSelect : MonoBehaviour
 
 	[SerializeField]
 	private GameObject mainMenu;
+
+	[SerializeField]
+	private TextMeshProUGUI sortText;
 
 	public Color highlightColor = Color.white;
 
@@ -150,6 +154,15 @@ public class SongSelect : MonoBehaviour
 		{
 			sectionBrowser.ShowStandardMenu(false);
 		}
+		else if (IsPressed(4))
+		{
+			// After the last order the sort starts over; the choice is saved with the settings.
+			GameSetting sort = GlobalVariables.Instance.SortFilter;
+			sort.CurrentValue = sort.CurrentValue < sort.MaxValue ? sort.CurrentValue + 1 : sort.MinValue;
+			SongLibrary.Refresh();
+			GlobalVariables.Instance.StartSaveSequence();
+			StartHighlight(0, true);
+		}
 	}
 
 	private static bool IsPressed(int action)
@@ -272,6 +285,10 @@ public class SongSelect : MonoBehaviour
 			return;
 		}
 		Instrument instrument = GlobalVariables.Instance.GetPrimaryInstrument();
+		if (sortText != null)
+		{
+			sortText.text = "Sort: " + SongLibrary.SortNames[GlobalVariables.Instance.SortFilter.CurrentValue];
+		}
 		for (int i = 0; i < ˀʷʺʿʻʶʶʴʶʽʶ.Length; i++)
 		{
 			int index = topIndex + i;

@@ -15,13 +15,13 @@ public class SongSelectPanel : MonoBehaviour
 	public void SetScore(ScoreRecord score)
 	{
 		// An Instrument value of -1 means no instrument was played, so every element is hidden and
-		// the streak and full-combo branches are skipped.
+		// the star and full-combo branches are skipped.
 		if ((int)score.Instrument == -1)
 		{
 			Hide();
 			return;
 		}
-		if (score.Streak <= 0)
+		if (score.Stars <= 0)
 		{
 			star.enabled = false;
 			starCount.enabled = false;
@@ -30,8 +30,8 @@ public class SongSelectPanel : MonoBehaviour
 		{
 			star.enabled = true;
 			starCount.enabled = true;
-			// The shown count is capped at 7, so a Streak of 12 displays "7".
-			starCount.text = Mathf.Min((int)score.Streak, 7).ToString();
+			// The shown count is capped at 7.
+			starCount.text = Mathf.Min((int)score.Stars, 7).ToString();
 		}
 		if (score.IsFullCombo)
 		{
@@ -42,8 +42,7 @@ public class SongSelectPanel : MonoBehaviour
 		{
 			FCImage.enabled = false;
 			percentText.enabled = true;
-			// The percentage text is built from Stars.
-			percentText.text = score.Stars.ToString() + "%";
+			percentText.text = score.Accuracy.ToString() + "%";
 		}
 	}
 

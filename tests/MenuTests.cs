@@ -54,15 +54,16 @@ public class MenuTests
 	{
 		string root = StartWithSongs(("Alpha", "rock", 16), ("Bravo", "jazz", 16));
 		SongEntry bravo = SongLibrary.Songs.Single(s => s.Name.Value == "Bravo");
-		bravo.scores.AddScore(new ScoreRecord(Instrument.Guitar, Difficulty.Expert, 87, false, 5, 0, 12345, 0));
+		bravo.scores.AddScore(new ScoreRecord(Instrument.Guitar, Difficulty.Expert, 2, false, 5, 0, 12345, 79));
 		SongLibrary.SaveScores();
 		TestGame.Start(root);
 
 		Do("click Play", "frames 2", "tap DownArrow");
 		Assert.Equal(new[] { "Alpha", "Bravo" }, Titles);
 		Assert.Equal("Bravo", Highlighted);
-		Assert.Equal("87%", Text("MenuCanvas/SongSelect/Panels/SongPanel(Clone)/Percent"));
-		Assert.Equal("5", Text("MenuCanvas/SongSelect/Panels/SongPanel(Clone)/StarCount"));
+		// The panel shows the best score's stars and accuracy.
+		Assert.Equal("79%", Text("MenuCanvas/SongSelect/Panels/SongPanel(Clone)/Percent"));
+		Assert.Equal("2", Text("MenuCanvas/SongSelect/Panels/SongPanel(Clone)/StarCount"));
 
 		// Confirm picks the song; yellow opens the seat's profile, where confirm steps the instrument and difficulty.
 		Do("tap A", "frames 2", "tap D", "tap A", "tap DownArrow", "tap A", "tap S");
@@ -76,9 +77,9 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void SongListWrapsAndPagesJumpsToASectionAndFilters()
+	public void SongListWrapsAndPagesJumpsToASectionFiltersAndSorts()
 	{
-		StartWithSongs(("Alpha", "rock", 16), ("Bravo", "jazz", 16), ("Charlie", "rock", 16), ("Delta", "rock", 16), ("Echo", "rock", 16), ("Foxtrot", "rock", 16), ("Golf", "jazz", 16));
+		string root = StartWithSongs(("Alpha", "rock", 16), ("Bravo", "jazz", 16), ("Charlie", "rock", 16), ("Delta", "rock", 16), ("Echo", "rock", 16), ("Foxtrot", "rock", 16), ("Golf", "jazz", 16));
 		Do("click Play", "frames 2");
 		Assert.Equal(new[] { "Alpha", "Bravo", "Charlie", "Delta", "Echo", "Foxtrot" }, Titles);
 
@@ -98,6 +99,12 @@ public class MenuTests
 		Assert.Equal(new[] { "Bravo", "Golf" }, Titles);
 		Do("tap UpArrow", "tap UpArrow", "tap A", "tap S");
 		Assert.Equal("Alpha", Titles[0]);
+
+		// The sort key (G) steps Name, Artist, Album, Genre: the jazz songs come first; the order is saved.
+		Do("frames 2", "tap G", "tap G", "tap G");
+		Assert.Equal("Sort: Genre", Text("MenuCanvas/SongSelect/Sort"));
+		Assert.Equal(new[] { "Bravo", "Golf", "Alpha", "Charlie", "Delta", "Echo" }, Titles);
+		TestGame.RunUntil(() => !GlobalVariables.IsSaving && File.ReadAllText(Path.Combine(root, "settings.ini")).Contains("sort_filter = 3"));
 	}
 
 	[Fact]
