@@ -33,9 +33,10 @@ public class ChartTrack
 	private const int SingleLanePhrase = 65;
 	private const int DoubleLanePhrase = 66;
 
-	// Rows that notes.mid's forced hammer-on and forced strum notes add to the notes they cover.
-	private const int ForcedHopo = -1;
-	private const int ForcedStrum = -2;
+	// Rows that notes.mid's forced hammer-on and forced strum notes add to the notes they cover
+	// (numbers no .chart row uses).
+	private const int ForcedHopo = 101;
+	private const int ForcedStrum = 102;
 
 	// notes.mid: Expert's lanes start at note 96 (Hard 84, Medium 72, Easy 60; six-fret two lower,
 	// from the open note), forced hammer-on and strum follow five lanes up; taps, solos and

@@ -61,8 +61,10 @@ public class SongTests
 		foreach (string name in new[] { "PART GUITAR", "PART DRUMS" })
 		{
 			IList<MidiEvent> track = Track(midi, name);
-			// Expert's first four lanes at beats 2, 3, 5 and 6; star power over the first two; a tap on the last.
+			// Expert's first four lanes at beats 2, 3, 5 and 6; star power over the first two; a forced
+			// hammer-on on the second, a tap on the last.
 			AddNote(track, 960, 116, 481);
+			AddNote(track, 1440, 101, 60);
 			long[] ticks = { 960, 1440, 2400, 2880 };
 			for (int i = 0; i < ticks.Length; i++)
 			{
@@ -96,6 +98,7 @@ public class SongTests
 		List<Note> notes = UnityEngine.Object.FindObjectOfType<BasePlayer>().Notes;
 		Assert.Equal(new[] { 1f, 1.5f, 2.25f, 2.5f }, notes.Select(n => (float)System.Math.Round(n.Start, 3)));
 		Assert.Equal(new[] { true, true, false, false }, notes.Select(n => n.HasStarPower));
+		Assert.Equal(new[] { false, true, false, true }, notes.Select(n => n.IsHopoOrTap));
 		Assert.True(notes[3].IsTap);
 		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
 		Assert.Equal(4, ScoreTracker.Players[0].combo);
