@@ -133,8 +133,25 @@ public class BaseSettingMenu : BaseMenu
 	{
 		if (selectedSetting != null && textObjects != null && highlightedRow < textObjects.Length)
 		{
-			textObjects[highlightedRow].text = "<" + selectedSetting.CurrentValue + ">";
+			textObjects[highlightedRow].text = "<" + ValueText(selectedSetting) + ">";
 		}
+	}
+
+	/// <summary>
+	/// The language by its name, a switch (0 to 1) as Off/On, any other setting as its number.
+	/// </summary>
+	private static string ValueText(GameSetting setting)
+	{
+		GlobalVariables globals = GlobalVariables.Instance;
+		if (setting == globals.Language)
+		{
+			return globals.LanguageNames[setting.CurrentValue];
+		}
+		if (setting.MinValue == 0 && setting.MaxValue == 1)
+		{
+			return LocalizationManager.Instance.GetLanguageText(setting.GetBoolValue ? "On" : "Off");
+		}
+		return setting.CurrentValue.ToString();
 	}
 
 	public virtual void OnValueDecreased(string input = "")

@@ -157,6 +157,7 @@ public class SettingsMenu : BaseMenu
 			case "Back":
 				this.submittedOption = null;
 				this.mainMenu.SetActive(true);
+				GlobalVariables.Instance.StartSaveSequence();
 				base.gameObject.SetActive(false);
 				break;
 			}

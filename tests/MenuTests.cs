@@ -125,8 +125,10 @@ public class MenuTests
 	public void ASettingChangedInTheSettingsMenuIsSavedOnLeaving()
 	{
 		string root = StartWithSongs();
-		// General → No Fail (on by default): confirm selects it, down turns it off, confirm applies; back twice saves.
-		Do("click Settings", "frames 2", "tap A", "tap DownArrow", "tap A", "tap DownArrow", "tap A", "tap S", "tap S");
+		// General → No Fail (on by default): confirm selects it, down turns it off, confirm applies; back, then the Back row, saves.
+		Do("click Settings", "frames 2", "tap A", "tap DownArrow", "tap A", "tap DownArrow");
+		Assert.Equal("<Off>", Text("MenuCanvas/Settings/GeneralPage/Row 2"));
+		Do("tap A", "tap S", "tap UpArrow", "tap A");
 		Assert.False(GlobalVariables.Instance.NoFail.GetBoolValue);
 		Assert.NotNull(GameObject.Find("MenuCanvas/MainMenu"));
 		TestGame.RunUntil(() => !GlobalVariables.IsSaving && File.ReadAllText(Path.Combine(root, "settings.ini")).Contains("no_fail = 0"));
