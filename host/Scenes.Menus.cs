@@ -154,7 +154,7 @@ public static partial class Scenes
 			profiles[i] = Hidden(Child("Profile", seats[i].gameObject, true)).AddComponent<PlayerProfileMenu>();
 			profiles[i].SlotIndex = i;
 			profiles[i].nameText = Label("Name", profiles[i].gameObject);
-			profiles[i].textObjects = Rows(profiles[i].gameObject, "Row", 6);
+			profiles[i].textObjects = Rows(profiles[i].gameObject, "Row", 8);
 			Set(seats[i], "statusText", Label("Status", seats[i].gameObject));
 			Set(seats[i], "profileMenu", profiles[i]);
 		}

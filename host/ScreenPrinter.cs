@@ -71,7 +71,9 @@ public static class ScreenPrinter
 			}
 			string group = part.name.Replace("(Clone)", "").Trim();
 			Vector3 p = sprite.transform.position - track.position;
-			string entry = string.Format(CultureInfo.InvariantCulture, "{0}({1:0.0} {2:0.0} {3:0.0}) #{4}", sprite.sprite.name, p.x, p.y, p.z, Hex(sprite.color));
+			// A sprite made from a loaded image (a custom highway) has no name; its image's size stands in.
+			string name = sprite.sprite.name == "" && sprite.sprite.texture != null ? "image " + sprite.sprite.texture.width + "x" + sprite.sprite.texture.height : sprite.sprite.name;
+			string entry = string.Format(CultureInfo.InvariantCulture, "{0}({1:0.0} {2:0.0} {3:0.0}) #{4}", name, p.x, p.y, p.z, Hex(sprite.color));
 			// A sustain's trail is drawn the length its shader is given.
 			sprite.GetPropertyBlock(block);
 			if (block.GetFloat("_TailLength") > 0f)

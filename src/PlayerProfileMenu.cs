@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using StrikeCore;
 using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// A seat's profile menu: the player's instrument, difficulty, modifier and lefty flip, the MIDI
+/// A seat's profile menu: the player's instrument, difficulty, modifier, lefty flip, highway and colour theme, the MIDI
 /// kit setup for drums, and Done. Confirm on a row steps its value.
 /// </summary>
 public class PlayerProfileMenu : BaseMenu
@@ -17,6 +18,10 @@ public class PlayerProfileMenu : BaseMenu
 	private const string ModifierOption = "Modifiers";
 
 	private const string LeftyOption = "Lefty Flip";
+
+	private const string HighwayOption = "Highway";
+
+	private const string ColorOption = "Color Theme";
 
 	private const string MidiOption = "MIDI Setup";
 
@@ -129,7 +134,7 @@ public class PlayerProfileMenu : BaseMenu
 		}
 		if (rebuild || options == null)
 		{
-			options = IsDrums ? new string[] { InstrumentOption, DifficultyOption, ModifierOption, LeftyOption, MidiOption, DoneOption } : new string[] { InstrumentOption, DifficultyOption, ModifierOption, LeftyOption, DoneOption };
+			options = IsDrums ? new string[] { InstrumentOption, DifficultyOption, ModifierOption, LeftyOption, HighwayOption, ColorOption, MidiOption, DoneOption } : new string[] { InstrumentOption, DifficultyOption, ModifierOption, LeftyOption, HighwayOption, ColorOption, DoneOption };
 		}
 		menuStrings = new string[options.Length];
 		for (int i = 0; i < options.Length; i++)
@@ -157,6 +162,10 @@ public class PlayerProfileMenu : BaseMenu
 			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(PlayerSelectionMenu.GetModifierName(entity.modifiers, entity.instrument));
 		case LeftyOption:
 			return lang.GetLanguageText(option) + ": " + lang.GetLanguageText(entity.leftyFlip.GetBoolValue ? "On" : "Off");
+		case HighwayOption:
+			return lang.GetLanguageText(option) + ": " + entity.highwayName;
+		case ColorOption:
+			return lang.GetLanguageText(option) + ": " + entity.colorTheme;
 		}
 		return lang.GetLanguageText(option);
 	}
@@ -182,6 +191,14 @@ public class PlayerProfileMenu : BaseMenu
 			break;
 		case LeftyOption:
 			entity.leftyFlip.CurrentValue = entity.leftyFlip.GetBoolValue ? 0 : 1;
+			Refresh(false);
+			break;
+		case HighwayOption:
+			entity.highwayName.CurrentValue = NextName(entity.highwayName.CurrentValue, GlobalVariables.Instance.Highways.Select(highway => highway.name));
+			Refresh(false);
+			break;
+		case ColorOption:
+			entity.colorTheme.CurrentValue = NextName(entity.colorTheme.CurrentValue, GlobalVariables.Instance.Colors.FileNames);
 			Refresh(false);
 			break;
 		case MidiOption:
@@ -223,5 +240,14 @@ public class PlayerProfileMenu : BaseMenu
 		T[] values = Enum.GetValues(typeof(T)).Cast<T>().Append(default(T)).Distinct().Where(value => !value.Equals(leftOut)).OrderBy(value => Convert.ToInt64(value)).ToArray();
 		int index = Array.IndexOf(values, current);
 		return values[(index + 1) % values.Length];
+	}
+
+	/// <summary>
+	/// The next of "Random" and the listed names (highways, colour themes); the last wraps to "Random".
+	/// </summary>
+	private static string NextName(string current, IEnumerable<string> names)
+	{
+		string[] values = names.Prepend("Random").Distinct().ToArray();
+		return values[(Array.IndexOf(values, current) + 1) % values.Length];
 	}
 }

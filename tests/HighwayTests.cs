@@ -39,7 +39,11 @@ public class HighwayTests
 		TestSongs.Make(Path.Combine(root, "Songs"), "Alpha");
 		TestGame.Start(root);
 		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
-		Program.Play("1 guitar bot lefty colors Blue");
+		// The profile's rows: lefty flip on, then the colour theme steps from DefaultColors past Random to Blue.
+		foreach (string command in new[] { "click Play", "frames 2", "tap A", "frames 2", "tap D", "tap DownArrow", "tap DownArrow", "tap DownArrow", "tap A", "tap DownArrow", "tap DownArrow", "tap A", "tap A", "tap S", "tap A" })
+		{
+			Program.Command(command);
+		}
 		TestGame.RunUntil(() => Object.FindObjectOfType<BasePlayer>() != null && Clock.CurrentTime > 0.9);
 		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
 		SpriteRenderer first = NearestNoteBody(player);
