@@ -2,16 +2,19 @@ using System.Collections.Generic;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Shows the song's lyrics one phrase at a time: each phrase (phrase_start to phrase_end) fades in as it begins and
-/// its text is cleared when it ends.
+/// its text is cleared when it ends. Lyrics show only with Enable Lyrics, their background only with Lyrics Background.
 /// </summary>
 public class LyricDisplay : MonoBehaviour
 {
 	public TextMeshProUGUI lyricText;
 
 	public LyricAnimator lyricAnimator;
+
+	public Image lyricBackground;
 
 	public float fadeInTime = 0.2f;
 
@@ -64,7 +67,11 @@ public class LyricDisplay : MonoBehaviour
 		{
 			lyricText.text = string.Empty;
 		}
-		enabled = phraseTexts.Count > 0;
+		enabled = phraseTexts.Count > 0 && GlobalVariables.Instance.EnableLyrics;
+		if (lyricBackground != null)
+		{
+			lyricBackground.enabled = enabled && GlobalVariables.Instance.EnableLyricsBackground;
+		}
 	}
 
 	/// <summary>

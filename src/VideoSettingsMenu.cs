@@ -5,7 +5,7 @@ using StrikeCore;
 /// </summary>
 public class VideoSettingsMenu : BaseSettingMenu
 {
-	private static readonly string[] settingNames = new string[] { "Framerate", "VSync", "MSAA Level", "Fullscreen", "Menu Background", "Particles", "Flames", "Note Animation", "Star Animation", "Show FPS", "Highway Star Power", "Highway Lightning", "Song Backgrounds", "Song Videos" };
+	private static readonly string[] settingNames = new string[] { "Framerate", "VSync", "MSAA Level", "Fullscreen", "Menu Background", "Particles", "Flames", "Note Animation", "Star Animation", "Show FPS", "Highway Star Power", "Highway Lightning", "Song Backgrounds", "Song Videos", "Song Highway" };
 
 	/// <summary>
 	/// Called by the hub before this page is first shown, so the labels are there on the first
@@ -55,6 +55,8 @@ public class VideoSettingsMenu : BaseSettingMenu
 			return globals.SongBackgrounds;
 		case "Song Videos":
 			return globals.SongVideos;
+		case "Song Highway":
+			return globals.SongHighway;
 		}
 		return null;
 	}
