@@ -51,6 +51,7 @@ public static partial class Scenes
 		GameObject credits = Root("Credits");
 		TextMeshProUGUI text = Child("CreditsText", credits, true).AddComponent<TextMeshProUGUI>();
 		Set(credits.AddComponent<LocalizeCredits>(), "creditsText", text);
+		credits.AddComponent<CreditsMenu>();
 	}
 
 	static partial void Pongers()

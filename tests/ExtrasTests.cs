@@ -249,5 +249,7 @@ public class ExtrasTests
 		string credits = UnityEngine.Object.FindObjectOfType<TextMeshProUGUI>().text.Replace("\r", "");
 		Assert.StartsWith("Créditos\n\nProgramming\n", credits);
 		Assert.Contains("¡Gracias por jugar!", credits);
+		Tap(KeyCode.S);
+		Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
 	}
 }
