@@ -201,7 +201,15 @@ public static class Program
 				break;
 			case "note":
 				name = string.Join(" ", words, 1, words.Length - 3);
-				MidiDevices.SendNote(name, byte.Parse(words[words.Length - 2]), byte.Parse(words[words.Length - 1]));
+				try
+				{
+					MidiDevices.SendNote(name, byte.Parse(words[words.Length - 2]), byte.Parse(words[words.Length - 1]));
+				}
+				catch (ArgumentException e)
+				{
+					Console.WriteLine("[MIDI] " + e.Message);
+					return;
+				}
 				break;
 			case "test":
 				MidiTest(name);
@@ -223,7 +231,8 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Puts the game's MIDI file test on the song folder for the frames of one A key tap (it reads notes.mid on A).
+	/// Puts the game's MIDI file test on the song folder for the frames of one A key tap (it reads notes.mid on A), with the
+	/// keyboard taken from the players for those frames so that the tap reaches nothing else, and takes it away after.
 	/// </summary>
 	static void MidiTest(string songDirectory)
 	{
@@ -234,9 +243,13 @@ public static class Program
 		Action<LogType, string> sink = Debug.Sink;
 		bool failed = false;
 		Debug.Sink = (type, message) => { failed |= type == LogType.Exception; sink(type, message); };
+		Rewired.Keyboard keyboard = Rewired.ReInput.controllers.Keyboard;
+		bool enabled = keyboard.enabled;
+		keyboard.enabled = false;
 		Command("tap A");
+		keyboard.enabled = enabled;
 		Debug.Sink = sink;
-		UnityEngine.Object.Destroy(go);
+		UnityEngine.Object.DestroyImmediate(go);
 		Console.WriteLine("[MIDI] " + Path.Combine(songDirectory, "notes.mid") + (failed ? " could not be read" : " read"));
 	}
 

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Rewired;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using NoteMapping = MIDIInputManager.NoteMapping;
 
@@ -119,36 +121,57 @@ public class MidiTests
 	}
 
 	[Fact]
-	public void TheMidiFileTestReadsTheSongsNotesAndReportsABrokenFile()
+	public void AKitStaysBoundThroughASongWhereUnpluggingItIsNoticedAndTheOtherKitKeepsItsMappingsBackInTheMenus()
 	{
-		EngineLoop.Reset();
-		string song = Directory.CreateDirectory(Path.Combine(TestGame.NewRoot(), "song")).FullName;
+		string root = TestGame.NewRoot();
+		TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", notes: 2, seconds: 4);
+		Start(root, "A", "B");
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		Program.Play("1 drums");
+		TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<BasePlayer>() != null);
+		Assert.NotEqual(0f, Hit("A", 38, 100, 1));
+		MidiDevices.Disconnect("A");
+		EngineLoop.Step(Program.Frame);
+		Assert.Null(MIDIInputManager.Instance.FindPlayerByDevice("A"));
+		Assert.True(Program.Command("midi note A 38 100"));
+
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
+		TestGame.Run(1);
+		Program.Command("tap A");
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Main Menu");
+		Assert.Equal(38, MIDIInputManager.Instance.GetPlayerMapping(GlobalVariables.Instance.Players[1], MIDIInputManager.RedPadKey)[0].NoteNumber);
+	}
+
+	[Fact]
+	public void TheMidiFileTestReadsEachFolderOnceAndLeavesTheMenuUnderItAlone()
+	{
+		string root = TestGame.NewRoot();
+		string song = TestSongs.Make(Path.Combine(root, "Songs"), "Alpha");
 		byte[] track = { 0, 0x99, 38, 100, 0x60, 0x89, 38, 0, 0, 0xFF, 0x2F, 0 };
 		using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(song, "notes.mid"))))
 		{
 			w.Write(new byte[] { (byte)'M', (byte)'T', (byte)'h', (byte)'d', 0, 0, 0, 6, 0, 0, 0, 1, 1, 0xE0, (byte)'M', (byte)'T', (byte)'r', (byte)'k', 0, 0, 0, (byte)track.Length });
 			w.Write(track);
 		}
-		GameObject go = new GameObject("MIDITest");
-		Scenes.Set(go.AddComponent<MIDITest>(), "songDirectory", song);
-		List<string> errors = new List<string>();
-		Action<LogType, string> sink = Debug.Sink;
-		Debug.Sink = (type, message) => { if (type == LogType.Exception) errors.Add(message); };
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
 		try
 		{
-			Input.Press(KeyCode.A);
-			EngineLoop.Step(Program.Frame);
-			Assert.Empty(errors);
-			File.WriteAllText(Path.Combine(song, "notes.mid"), "not midi");
-			Input.Release(KeyCode.A);
-			Input.Press(KeyCode.A);
-			EngineLoop.Run(0.1f);
-			Assert.Single(errors);
+			foreach (string command in new[] { "click Play", "frames 2", "tap A", "frames 2", "midi test " + Path.Combine(root, "missing"), "midi test " + song })
+			{
+				Program.Command(command);
+			}
 		}
 		finally
 		{
-			Debug.Sink = sink;
-			Input.Release(KeyCode.A);
+			Console.SetOut(console);
 		}
+		string[] results = printed.ToString().Split('\n').Where(l => l.StartsWith("[MIDI]")).ToArray();
+		Assert.EndsWith("notes.mid could not be read", results[0].Trim());
+		Assert.EndsWith("notes.mid read", results[1].Trim());
+		Assert.Equal("Not Ready", GameObject.Find("MenuCanvas/PlayerSelection/Seat 1/Status").GetComponent<TMP_Text>().text);
 	}
 }
