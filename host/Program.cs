@@ -151,7 +151,14 @@ public static class Program
 				break;
 			case "section":
 				string[] section = (argument + " 1").Split(' ', StringSplitOptions.RemoveEmptyEntries);
-				UnityEngine.Object.FindObjectOfType<GameManager>().StartSongSection(int.Parse(section[0]) - 1, int.Parse(section[1]) - 1, true);
+				GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
+				int first = int.Parse(section[0]), last = first + int.Parse(section[1]) - 1;
+				if (first < 1 || last > game.Chart.Sections.Count)
+				{
+					Console.WriteLine("no section " + (first < 1 ? first : last) + " in this song (it has " + game.Chart.Sections.Count + ")");
+					break;
+				}
+				game.StartSongSection(first - 1, last - first, true);
 				EngineLoop.Step(Frame);
 				break;
 			case "quit":

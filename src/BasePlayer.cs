@@ -551,6 +551,7 @@ public abstract class BasePlayer : MonoBehaviour
 		}
 		LogNote(note);
 		BreakCombo(false);
+		CountSolo(note, false);
 		if (useStemEffects && !isDrums && BassAudioManager.Instance != null)
 		{
 			BassAudioManager.Instance.SetInstrumentEnabled(Slot.Entity.Stem, false);
@@ -586,6 +587,31 @@ public abstract class BasePlayer : MonoBehaviour
 		if (useStemEffects && !isDrums && BassAudioManager.Instance != null)
 		{
 			BassAudioManager.Instance.SetInstrumentEnabled(Slot.Entity.Stem, true);
+		}
+		CountSolo(note, true);
+	}
+
+	/// <summary>
+	/// A judged note (a chord once, by its head) moves the solo counter on: its solo begins at the first note, counts
+	/// each hit and is graded at the last note.
+	/// </summary>
+	private void CountSolo(Note note, bool hit)
+	{
+		if (PlayerStateHandler == null || note.IsSlave)
+		{
+			return;
+		}
+		if (note.IsSoloBegin)
+		{
+			PlayerStateHandler.BeginTimedSolo();
+		}
+		if (hit)
+		{
+			PlayerStateHandler.IncrementSoloStep();
+		}
+		if (note.IsSoloEnd)
+		{
+			PlayerStateHandler.AdvanceSoloPercent();
 		}
 	}
 
@@ -668,6 +694,12 @@ public abstract class BasePlayer : MonoBehaviour
 		if (noteRenderer != null)
 		{
 			noteRenderer.Reset();
+		}
+		// The solos are those of the notes now played.
+		if (PlayerStateHandler != null && gameManager != null)
+		{
+			PlayerStateHandler.Reset();
+			PlayerStateHandler.RefreshSongs(gameManager.Chart);
 		}
 	}
 

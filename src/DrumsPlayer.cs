@@ -287,7 +287,8 @@ public class DrumsPlayer : BasePlayer {
 	}
 
 	public override void OnNoteHit(Note hitNote) {
-		if (isLocal && hitNote.IsDrumActivation) {
+		// A fill's activation note (drawn while there is star power to deploy) is not missed.
+		if (isLocal && HasStarPower && hitNote.IsDrumActivation) {
 			ProcessNoteEvent(hitNote);
 			return;
 		}
@@ -756,11 +757,12 @@ public class DrumsPlayer : BasePlayer {
 			ResetRoll();
 		}
 
-		// Leftover input while an unhit activation note is pending triggers that note, and no
-		// overhit is charged.
+		// Leftover input while an unhit activation note of a live fill is pending triggers that
+		// note, and no overhit is charged.
 		if (activationNote != null
 		    && !activationNote.ForceHopo
 		    && isLocal
+		    && HasStarPower
 		    && (laneInput ^ consumed) != 0
 		    && overhitEnabled) {
 			if ((activationNote.Flags & (Note.NoteFlags.DRUMS_LANE | Note.NoteFlags.DRUMS_LANE_DOUBLE)) != 0) {

@@ -24,6 +24,8 @@ public class FadeBehaviour : MonoBehaviour
 
 	private bool fadingIn;
 
+	private int loadFrame = -1;
+
 	public static FadeBehaviour Instance
 	{
 		get
@@ -50,14 +52,17 @@ public class FadeBehaviour : MonoBehaviour
 	}
 
 	/// <summary>
-	/// After delay seconds, fades out and loads the scene. A fade already under way wins.
+	/// After delay seconds, fades out and loads the scene. A fade already under way wins until its scene has loaded;
+	/// one asked for by the new scene replaces the fade-in that is left.
 	/// </summary>
 	public void FadeOutScene(string sceneName, float delay)
 	{
-		if (fadeStarted)
+		if (fadeStarted && (!fadingIn || Time.frameCount == loadFrame))
 		{
 			return;
 		}
+		StopAllCoroutines();
+		fadingIn = false;
 		fadeStarted = true;
 		StartCoroutine(FadeRoutine(sceneName, delay));
 	}
@@ -97,6 +102,7 @@ public class FadeBehaviour : MonoBehaviour
 		}
 		Time.timeScale = 1f;
 		fadingIn = true;
+		loadFrame = Time.frameCount;
 		SceneManager.LoadScene(sceneName);
 		yield return null;
 		fadeStarted = false;

@@ -488,6 +488,7 @@ public class GameManager : MonoBehaviour
 		BassAudioManager.Instance.SeekPlaybackClamped(startTime * GlobalVariables.Instance.SongSpeed.GetFloatPercent);
 		musicRoutine = StartCoroutine(ResumeMusic());
 		ResetPlayerFlags();
+		EnablePlayers();
 		GlobalVariables.Instance.ApplyFrameRate(false);
 		lastStartTick = startTick;
 		lastEndTick = endTick;

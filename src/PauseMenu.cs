@@ -124,7 +124,7 @@ public class PauseMenu : BaseMenu
 	/// <summary>
 	/// Leaves the song for the song list, as the online exit does.
 	/// </summary>
-	private void Quit()
+	public void Quit()
 	{
 		gameObject.SetActive(false);
 		Time.timeScale = 1f;

@@ -134,8 +134,10 @@ public class SongSelect : MonoBehaviour
 			// Online a pick is a request: the server adds it to every client's setlist.
 			(OnlineLobby.Instance.GetCurrentHandler() as MultiplayerSongSelect)?.SelectSong(SelectedSong);
 		}
-		else if (IsPressed(0))
+		else if (IsPressed(0) || IsPressed(8) && !CHNetManager.Instance.IsConnected)
 		{
+			// Offline, the practice key picks the song as confirm does, to practise it.
+			GlobalVariables.Instance.ShowImageBackgrounds = IsPressed(8);
 			SelectCurrent();
 		}
 		else if (IsPressed(1))

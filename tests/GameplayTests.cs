@@ -1,7 +1,9 @@
 using System.IO;
 using StrikeCore;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class GameplayTests
@@ -9,10 +11,10 @@ public class GameplayTests
 	/// <summary>
 	/// Starts the game with one made song and plays it as the start command's play does.
 	/// </summary>
-	public static string StartSong(string play, int notes = 16, double seconds = 16)
+	public static string StartSong(string play, int notes = 16, double seconds = 16, bool solo = false)
 	{
 		string root = TestGame.NewRoot();
-		TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", notes: notes, seconds: seconds);
+		TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", notes: notes, seconds: seconds, solo: solo);
 		TestGame.Start(root);
 		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
 		Program.Play(play);
@@ -97,5 +99,114 @@ public class GameplayTests
 		TestGame.RunUntil(() => manager.songTime < 3);
 		Assert.Equal(8, manager.primaryPlayer.Notes.Count);
 		Assert.Equal(2f / 3f, manager.primaryPlayer.Notes[1].Start - manager.primaryPlayer.Notes[0].Start, 2);
+	}
+
+	/// <summary>
+	/// Strums a guitar note with its fret just before it reaches the strike line.
+	/// </summary>
+	static void Strum(Note note, KeyCode fret)
+	{
+		TestGame.RunUntil(() => Clock.CurrentTime >= note.Start - 0.04);
+		Input.Press(fret);
+		TestGame.Run(0.02f);
+		Input.Press(KeyCode.DownArrow);
+		TestGame.Run(0.02f);
+		Input.Release(KeyCode.DownArrow);
+		Input.Release(fret);
+	}
+
+	[Fact]
+	public void EverySoloNoteHitByKeysShowsTheSoloPercentThenItsGradeAndAddsItsBonus()
+	{
+		StartSong("1 guitar", notes: 8, seconds: 8, solo: true);
+		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
+		Text solo = player.transform.Find("Solo HUD/Solo/textObject").GetComponent<Text>();
+		// Notes 5 to 8 (orange, green, red, yellow at 4.0 to 5.5 s) are the solo.
+		KeyCode[] frets = { KeyCode.G, KeyCode.A, KeyCode.S, KeyCode.D };
+		for (int i = 0; i < 4; i++)
+		{
+			Strum(player.Notes[4 + i], frets[i]);
+			Assert.Equal((i + 1) * 25 + "%", solo.text);
+		}
+		TestGame.RunUntil(() => solo.text == "Perfect Solo!");
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
+		// Four hits of 50 and the bonus of a whole solo of four notes, 4 * 10 * 10.
+		Assert.Equal(4 * BasePlayer.NotePoints + 400, ScoreTracker.Players[0].TotalScore);
+	}
+
+	static string Row(int n)
+	{
+		GameObject row = GameObject.Find("HUD/Results Panel/Section " + n);
+		return row == null ? null : row.GetComponent<TMP_Text>().text;
+	}
+
+	[Fact]
+	public void ThePracticeKeyAndTheSectionPickerPlayAndLoopSectionsAndRestartPicksAgain()
+	{
+		string root = TestGame.NewRoot();
+		TestSongs.Make(Path.Combine(root, "Songs"), "Alpha");
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		foreach (string command in new[] { "click Play", "frames 2", "tap Space", "frames 2", "tap A" })
+		{
+			Program.Command(command);
+		}
+		TestGame.RunUntil(() => Row(1) == "Intro");
+		Assert.Equal("Verse", Row(2));
+		GameManager manager = Object.FindObjectOfType<GameManager>();
+		Program.Command("tap A");
+		Assert.Equal("Intro (start)", Row(1));
+		Program.Command("tap DownArrow");
+		Program.Command("tap A");
+		Assert.Null(Row(1));
+		Assert.Equal(16, manager.primaryPlayer.Notes.Count);
+		Strum(manager.primaryPlayer.Notes[0], KeyCode.A);
+		Assert.Equal(1, manager.primaryPlayer.NotesHit);
+		// Both sections run to the last note (9.5 s) and a second on, then loop back to the practice lead-in.
+		TestGame.RunUntil(() => manager.songTime > 10);
+		TestGame.RunUntil(() => manager.songTime < 1);
+
+		foreach (string command in new[] { "tap Return", "tap DownArrow", "tap A" })
+		{
+			Program.Command(command);
+		}
+		TestGame.RunUntil(() => Row(1) == "Intro" && Object.FindObjectOfType<GameManager>() != manager);
+		TextWriter stdout = System.Console.Out;
+		StringWriter output = new StringWriter();
+		System.Console.SetOut(output);
+		Program.Command("section 9");
+		System.Console.SetOut(stdout);
+		Assert.Contains("no section 9", output.ToString());
+	}
+
+	[Fact]
+	public void ASongWithBrokenStemsGoesBackToTheMainMenu()
+	{
+		string root = TestGame.NewRoot();
+		foreach (string wav in Directory.GetFiles(TestSongs.Make(Path.Combine(root, "Songs"), "Alpha"), "*.wav"))
+		{
+			File.WriteAllText(wav, "not audio");
+		}
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		Program.Play("1 guitar");
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Gameplay");
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Main Menu");
+	}
+
+	[Fact]
+	public void DrumsWithNoInputScoreNothing()
+	{
+		string root = TestGame.NewRoot();
+		string chart = Path.Combine(TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", notes: 8, seconds: 8), "notes.chart");
+		// Pads in place of the kicks, so the fills' activation notes fall on the first and fifth notes.
+		string text = File.ReadAllText(chart);
+		int drums = text.IndexOf("[ExpertDrums]");
+		File.WriteAllText(chart, text.Substring(0, drums) + text.Substring(drums).Replace(" = N 0 0", " = N 1 0"));
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		Program.Play("1 drums");
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
+		Assert.Equal(0, ScoreTracker.Players[0].TotalScore);
 	}
 }
