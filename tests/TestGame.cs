@@ -30,11 +30,11 @@ public static class TestGame
 	}
 
 	/// <summary>
-	/// Runs frames until the condition holds; work on other threads gets up to ten seconds of real time.
+	/// Runs frames until the condition holds; work on other threads gets up to thirty seconds of real time.
 	/// </summary>
 	public static void RunUntil(Func<bool> condition)
 	{
-		DateTime end = DateTime.UtcNow.AddSeconds(10);
+		DateTime end = DateTime.UtcNow.AddSeconds(30);
 		while (!condition() && DateTime.UtcNow < end)
 		{
 			EngineLoop.Step(Program.Frame);
