@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The results scene ("EndOfSong"): each player's score, accuracy, stars, best streak and full combo from ScoreTracker.
 /// The best score of each local player is kept in the song's scores, saved, and read back by the song list and the
-/// gameplay HUD. Confirm (or back) returns to the song list.
+/// gameplay HUD. Confirm goes on to the setlist's next song, else (or back) returns to the song list.
 /// </summary>
 public class EndOfSong : MonoBehaviour
 {
@@ -58,12 +58,46 @@ public class EndOfSong : MonoBehaviour
 	private void Update()
 	{
 		PlayerSlot primary = GlobalVariables.Instance != null ? GlobalVariables.Instance.PrimaryPlayer : null;
-		if (primary == null || primary.RewiredPlayer == null || CHNetManager.Instance.IsConnected)
+		// Input waits for the fade into the results to end, as a fade out started during it would never finish.
+		if (primary == null || primary.RewiredPlayer == null || leaving || FadeBehaviour.Instance.IsFading)
 		{
 			return;
 		}
-		if (primary.RewiredPlayer.GetButtonDown(0) || primary.RewiredPlayer.GetButtonDown(1) || primary.RewiredPlayer.GetButtonDown(16))
+		bool confirm = primary.RewiredPlayer.GetButtonDown(0) || primary.RewiredPlayer.GetButtonDown(16);
+		bool back = primary.RewiredPlayer.GetButtonDown(1);
+		if (CHNetManager.Instance.IsConnected)
 		{
+			OnlineLobby lobby = OnlineLobby.Instance;
+			if (confirm)
+			{
+				// Each confirm readies the player on every client; the host's also names where the lobby goes once all are ready.
+				if (lobby.IsHost)
+				{
+					lobby.SetLocalState(GlobalVariables.Instance.HasNextSong ? MenuAction.NextSong : MenuAction.RetryCancel);
+				}
+				lobby.SendDisconnect();
+			}
+			else if (back && lobby.IsHost)
+			{
+				lobby.SetLocalState(MenuAction.EndShow);
+			}
+			else if (back)
+			{
+				lobby.GetCurrentHandler().HandleAction(MenuAction.ExitLobby);
+			}
+		}
+		else if (confirm && GlobalVariables.Instance.HasNextSong)
+		{
+			// A setlist goes on to its next song with the same players.
+			GlobalVariables.Instance.PlaylistIndex++;
+			GlobalVariables.Instance.CurrentSong = SongLibrary.Playlist[GlobalVariables.Instance.PlaylistIndex];
+			leaving = true;
+			FadeBehaviour.Instance.LoadScene("Gameplay", 0f);
+		}
+		else if (confirm || back)
+		{
+			GlobalVariables.Instance.PlaylistIndex = 0;
+			SongLibrary.ResetPlaylist();
 			ReturnToSongSelect();
 		}
 	}

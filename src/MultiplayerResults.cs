@@ -26,6 +26,8 @@ internal class MultiplayerResults : OnlineSettingsBase {
 
     public override void OnExit() {
         hasNotifiedAllPlayersAreReady = false;
+        // The boxes belong to this visit's results scene; the next visit looks them up again.
+        PlayerStatsBoxesMultiplayer = null;
     }
 
     protected override void RegisterHandlers() {

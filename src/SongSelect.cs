@@ -138,6 +138,11 @@ public class SongSelect : MonoBehaviour
 		{
 			SelectCurrent();
 		}
+		else if (IsPressed(7) && SelectedSong != null && !CHNetManager.Instance.IsConnected)
+		{
+			// Offline the highlighted song goes on the setlist at the song speed, as an online request does.
+			GetComponentInChildren<SetlistMenu>(true).AddSong(SelectedSong, GlobalVariables.Instance.SongSpeed.CurrentValue);
+		}
 		else if (IsPressed(1))
 		{
 			GoBack();

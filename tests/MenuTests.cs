@@ -121,6 +121,29 @@ public class MenuTests
 		Assert.Empty(SongLibrary.Playlist);
 	}
 
+	/// <summary>
+	/// Star power adds the highlighted song to the setlist; the pick plays it from its first song, confirm on each
+	/// result plays the next, and after the last the game is back in the menus with the setlist done.
+	/// </summary>
+	[Fact]
+	public void ASetlistBuiltInSongSelectPlaysThroughTheResults()
+	{
+		StartWithSongs(("Alpha", "rock", 4), ("Bravo", "rock", 5), ("Charlie", "rock", 6));
+		Do("click Play", "frames 2", "tap Q", "tap DownArrow", "tap Q", "tap DownArrow", "tap Q");
+		Assert.Equal("Charlie", Text("MenuCanvas/SongSelect/Setlist/Song 3"));
+		Assert.Equal("SETLIST LENGTH: 00:00:15", GameObject.Find("MenuCanvas/SongSelect/Setlist/Length").GetComponent<UnityEngine.UI.Text>().text);
+
+		Do("tap A", "frames 2", "tap A");
+		foreach (string song in new[] { "Alpha", "Bravo", "Charlie" })
+		{
+			TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Gameplay" && GlobalVariables.Instance.CurrentSong.Name.Value == song);
+			TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong" && !FadeBehaviour.Instance.IsFading);
+			Do("tap A");
+		}
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Main Menu");
+		Assert.Empty(SongLibrary.Playlist);
+	}
+
 	[Fact]
 	public void ASettingChangedInTheSettingsMenuIsSavedOnLeaving()
 	{

@@ -69,7 +69,7 @@ public class OnlineTests : IDisposable
 
 	/// <summary>
 	/// Both players ready on the player selection, the song starts on the server's signal, the other player's live score
-	/// shows on its track and the results show both players' final stats.
+	/// shows on its track and the results show both players' final stats, then both leave the results.
 	/// </summary>
 	[Fact]
 	public void BothPlayersReadyPlayTheSongAndSeeEachOthersScoreAndResults()
@@ -105,6 +105,13 @@ public class OnlineTests : IDisposable
 		TestGame.Run(0.1f);
 		Assert.StartsWith("Raw\nScore 1234\n", Texts().Single(t => t.name == "Player 2").text);
 		Assert.StartsWith(GlobalVariables.Instance.Players[0].Entity.playerName.CurrentValueNoTags + "\nScore 0\n", Texts().Single(t => t.name == "Player 1").text);
+
+		// The other player continues from the results; the host's confirm, with no next song, takes the lobby to song select.
+		raw.Send(new MenuEventArgs());
+		Until(() => Texts().Single(t => t.name == "Status" && t.transform.parent.name == "Player 2").text == "Ready" && !FadeBehaviour.Instance.IsFading);
+		Input.Press(KeyCode.A);
+		Input.Release(KeyCode.A);
+		Until(() => SceneManager.GetActiveScene().name == "Main Menu" && OnlineLobby.Instance.GetCurrentHandler() is MultiplayerSongSelect);
 	}
 
 	/// <summary>

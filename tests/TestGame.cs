@@ -20,6 +20,8 @@ public static class TestGame
 	public static void Start(string root)
 	{
 		EngineLoop.Reset();
+		// A new process starts with no setlist.
+		SongLibrary.ResetPlaylist();
 		Program.Boot(root);
 		Run(0.5f);
 	}

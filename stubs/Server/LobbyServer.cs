@@ -57,6 +57,7 @@ namespace LoopbackServer
 		byte menu = OnlineMenu;
 		bool songStarted;
 		byte host = NoHost;
+		byte? resultsChoice;
 		DateTime nextLatency = DateTime.UtcNow;
 
 		public string Name { get; }
@@ -275,7 +276,14 @@ namespace LoopbackServer
 					CheckReady();
 					break;
 				case Leave:
-					if (peer.Slot == host && data.Length > 1) ChangeMenu(data[1]);
+					if (peer.Slot != host || data.Length < 2) return;
+					// On the results the host's pick of the next song or song select waits for every player's ready.
+					if (menu == Results && (data[1] == NextSong || data[1] == RetryCancel))
+					{
+						resultsChoice = data[1];
+						CheckReady();
+					}
+					else ChangeMenu(data[1]);
 					break;
 				case GameModeChanged:
 					if (peer.Slot != host || data.Length < 2) return;
@@ -305,6 +313,11 @@ namespace LoopbackServer
 		/// </summary>
 		void ChangeMenu(byte action)
 		{
+			if (action == NextSong)
+			{
+				// The lobby enters gameplay first, whose menu loads the setlist's next song.
+				ChangeMenu(Gameplay);
+			}
 			SendToAll(Packet(Leave, w => w.Put(action)));
 			if (action <= Results)
 			{
@@ -312,12 +325,12 @@ namespace LoopbackServer
 				ready.Clear();
 				finished.Clear();
 				songStarted = false;
+				resultsChoice = null;
 				return;
 			}
 			switch (action)
 			{
 				case Play:
-				case NextSong:
 					ChangeMenu(Gameplay);
 					break;
 				case EndSong:
@@ -340,7 +353,7 @@ namespace LoopbackServer
 		/// <summary>
 		/// Moves the lobby on once everyone it waits for is ready: every player picked on the
 		/// selection screen, every client loaded the song, every player sent final stats, every player
-		/// continued from the results.
+		/// continued from the results (to where the host picked).
 		/// </summary>
 		void CheckReady()
 		{
@@ -361,9 +374,9 @@ namespace LoopbackServer
 			{
 				ChangeMenu(EndSong);
 			}
-			else if (menu == Results && playersReady)
+			else if (menu == Results && playersReady && resultsChoice.HasValue)
 			{
-				ChangeMenu(RetryCancel);
+				ChangeMenu(resultsChoice.Value);
 			}
 		}
 
