@@ -19,6 +19,7 @@ public partial class OnlineLobby : IConnectionClient
         this.LocalPeerIndex = connectedPacket.SlotIndex;
         this.HostPeerIndex = connectedPacket.HostIndex;
         GlobalVariables.Instance.Mode = connectedPacket.Mode;
+        GameObject.Find("OnlineMenu").GetComponent<OnlineMenu>().RefreshGameMode();
         CHNetManager.Instance.HandleConnected(connectedPacket);
         // TickRate is in ticks per second, so 60 gives an update interval of 1000 / 60 = 16 ms
         // after integer division; a zero tick rate would throw.

@@ -34,6 +34,17 @@ public class OnlineMenu : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Back from a song, the rebuilt lobby menu shows the game mode it got when joining.
+	/// </summary>
+	private void OnEnable()
+	{
+		if (CHNetManager.Instance.IsConnected)
+		{
+			RefreshGameMode();
+		}
+	}
+
+	/// <summary>
 	/// Follows the lobby: the host's controls show for the host only, the song list is filtered
 	/// again when the songs every player has change, and it opens on every client when the lobby
 	/// moves to song select.
