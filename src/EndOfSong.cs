@@ -58,8 +58,7 @@ public class EndOfSong : MonoBehaviour
 	private void Update()
 	{
 		PlayerSlot primary = GlobalVariables.Instance != null ? GlobalVariables.Instance.PrimaryPlayer : null;
-		// Input waits for the fade into the results to end, as a fade out started during it would never finish.
-		if (primary == null || primary.RewiredPlayer == null || leaving || FadeBehaviour.Instance.IsFading)
+		if (primary == null || primary.RewiredPlayer == null || leaving)
 		{
 			return;
 		}

@@ -144,7 +144,7 @@ public class MenuTests
 		foreach (string song in new[] { "Alpha", "Bravo", "Charlie" })
 		{
 			TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Gameplay" && GlobalVariables.Instance.CurrentSong.Name.Value == song);
-			TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong" && !FadeBehaviour.Instance.IsFading);
+			TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
 			Do("tap A");
 		}
 		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Main Menu");
