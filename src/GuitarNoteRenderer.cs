@@ -238,7 +238,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
         }
         for (int i = 0; i < this.NoteViews.Length; i++)
         {
-            if (this.NoteViews[i] is NoteContainer noteContainer) noteContainer.UseAltHead = (bool)this.basePlayer.Profile.Settings.altTaps;
+            ((NoteContainer)this.NoteViews[i]).UseAltHead = (bool)this.basePlayer.Profile.Settings.altTaps;
         }
     }
 

@@ -35,8 +35,6 @@ internal class MultiplayerResults : OnlineSettingsBase {
     }
 
     public override void OnPlayerReady(MenuEventArgs args) {
-        // These handlers iterate the box array, so they do nothing until OnUpdate has filled it.
-        if (PlayerStatsBoxesMultiplayer == null) return;
         foreach (var box in PlayerStatsBoxesMultiplayer) {
             if (box.TestedPlayerNum == args.PlayerIndex) {
                 box.SetStatus("Ready");
@@ -47,7 +45,6 @@ internal class MultiplayerResults : OnlineSettingsBase {
     private PlayerSelectionPacket packet = new PlayerSelectionPacket();
 
     public override void OnPlayerQuit(int playerIndex) {
-        if (PlayerStatsBoxesMultiplayer == null) return;
         foreach (var box in PlayerStatsBoxesMultiplayer) {
             if (box.TestedPlayerNum == playerIndex) {
                 box.SetStatus("netQuit");
@@ -86,7 +83,6 @@ internal class MultiplayerResults : OnlineSettingsBase {
     private void OnPlayerSelection() {
         // Reuses one packet instance; its fields hold the latest selection only.
         GetPacket().RetrieveData<PlayerSelectionPacket>(packet);
-        if (PlayerStatsBoxesMultiplayer == null) return;
         foreach (var box in PlayerStatsBoxesMultiplayer) {
             if (box.TestedPlayerNum == packet.PlayerNumber) {
                 box.SetSelection(packet.Selection);

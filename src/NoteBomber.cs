@@ -33,8 +33,7 @@ public class NoteBomber : MonoBehaviour
 	}
 	private void OnEnable()
 	{
-		if ((bool)CheatManager.Instance)
-			((Behaviour)CheatManager.Instance).enabled = true;
+		((Behaviour)CheatManager.Instance).enabled = true;
 		RegisterCheats();
 	}
 	private void LoadPongers()

@@ -62,13 +62,6 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 
 	public void LoadSectionsFromStart(System.Collections.Generic.List<Section> newSectionPaths)
 	{
-		// A practice run with no start section passes no list: the banner has nothing to show.
-		if (newSectionPaths == null)
-		{
-			this.sections = null;
-			base.enabled = false;
-			return;
-		}
 		if (this.sectionTimes == null)
 		{
 			this.sectionTimes = new float[gameManager.Chart.Sections.Count];

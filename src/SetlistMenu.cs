@@ -193,8 +193,7 @@ public class SetlistMenu : BaseMenu
     public void RemoveLastSongPercent()
     {
         // Must run before the RemoveAt calls, because it reads the last song and speed that they
-        // discard; an empty list has nothing to remove.
-        if (SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.Count == 0) return;
+        // discard.
         setlistLength -= (int)(SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ[SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.Count - 1].songLength / ((float)SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ[SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ.Count - 1] / 100f));
         SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.RemoveAt(SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ.Count - 1);
         SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ.RemoveAt(SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ.Count - 1);

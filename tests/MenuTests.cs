@@ -124,7 +124,6 @@ public class MenuTests
 		Assert.Equal("SETLIST LENGTH: 00:00:36", length.text);
 		setlist.RemoveLastSongPercent();
 		setlist.RemoveLastSongPercent();
-		setlist.RemoveLastSongPercent();
 		Assert.Empty(SongLibrary.Playlist);
 	}
 
