@@ -286,15 +286,8 @@ public static class Program
 		globals.ShowImageBackgrounds = Array.IndexOf(words, "practice") > 0;
 		string speed = Array.Find(words, w => w.EndsWith("%"));
 		globals.SongSpeed.CurrentValue = speed != null ? int.Parse(speed.TrimEnd('%')) : 100;
-		for (int i = 0; i < globals.Players.Count; i++)
-		{
-			globals.Players[i].SlotIndex = i;
-		}
-		PlayerSlot slot = globals.Players[0];
-		slot.Entity = entity;
-		slot.RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
-		globals.PrimaryPlayer = slot;
-		globals.ChartIndex = 1;
+		PlayerProfileMenu.JoinKeyboardPlayer();
+		globals.PrimaryPlayer.Entity = entity;
 		globals.CurrentSong = SongLibrary.Songs[index];
 		Console.WriteLine("playing " + globals.CurrentSong.Artist.Text + " - " + globals.CurrentSong.Name.Text + " on " + kind);
 		FadeBehaviour.Instance.FadeToScene("Gameplay", 0f);

@@ -141,8 +141,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// The keyboard's player holds the first slot when no slot is held (the game's join step is not in src), so the
-	/// cheat codes, which follow the occupied slots, hear it.
+	/// The keyboard's player holds the first slot from the start, as a menu's opening would seat it (BaseMenu.OnEnable):
+	/// no menu of this scene is open before the main buttons are used, and the cheat codes follow the occupied slots.
 	/// </summary>
 	class KeyboardJoin : MonoBehaviour
 	{

@@ -7,11 +7,7 @@ public class AudioSettingsMenu : BaseSettingMenu
 {
 	private static readonly string[] settingNames = new string[] { "Audio Offset", "Video Offset", "Menu Volume", "Preview Volume", "Whammy Effect", "Mute On Miss", "Latency Mode", "Audio Backend" };
 
-	protected override void Awake()
-	{
-		menuStrings = settingNames;
-		base.Awake();
-	}
+	protected override string[] SettingNames => settingNames;
 
 	protected override GameSetting GetSettingByName(string input)
 	{

@@ -27,11 +27,17 @@ public class BaseSettingMenu : BaseMenu
 	protected string CurrentSettingName => selectedOption;
 
 	/// <summary>
-	/// Unless a subclass already did so, the labels are checked once against GetSettingByName and
+	/// The page's labels, where the page lists them.
+	/// </summary>
+	protected virtual string[] SettingNames => menuStrings;
+
+	/// <summary>
+	/// The page's labels are set; unless a subclass already did so, they are checked once against GetSettingByName and
 	/// those with no setting are dropped.
 	/// </summary>
 	protected override void Awake()
 	{
+		menuStrings = SettingNames;
 		base.Awake();
 		if (!alreadyRetrievedSettingCache && menuStrings != null && GlobalVariables.Instance != null)
 		{

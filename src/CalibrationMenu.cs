@@ -7,11 +7,7 @@ public class CalibrationMenu : BaseSettingMenu
 {
 	private static readonly string[] settingNames = new string[] { "Audio Offset", "Video Offset" };
 
-	protected override void Awake()
-	{
-		menuStrings = settingNames;
-		base.Awake();
-	}
+	protected override string[] SettingNames => settingNames;
 
 	protected override GameSetting GetSettingByName(string input)
 	{

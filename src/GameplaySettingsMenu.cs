@@ -7,11 +7,7 @@ public class GameplaySettingsMenu : BaseSettingMenu
 {
 	private static readonly string[] settingNames = new string[] { "Gem Size", "Highway Placement", "Highway Shake", "Show Hit Window", "Practice Star Power", "Practice Delay", "Measure Countdown", "Enable Lyrics", "Lyrics Background", "Show Bot Score", "Drum Pad Scrolling", "Double Strum Prevention" };
 
-	protected override void Awake()
-	{
-		menuStrings = settingNames;
-		base.Awake();
-	}
+	protected override string[] SettingNames => settingNames;
 
 	protected override GameSetting GetSettingByName(string input)
 	{

@@ -7,11 +7,7 @@ public class GeneralSettingsMenu : BaseSettingMenu
 {
 	private static readonly string[] settingNames = new string[] { "Language", "No Fail", "Pause On Focus Lost", "Full Playlist", "Allow Duplicate Songs", "Enable Cursor", "Song Export", "Auto Screenshot", "Search By Current Sort" };
 
-	protected override void Awake()
-	{
-		menuStrings = settingNames;
-		base.Awake();
-	}
+	protected override string[] SettingNames => settingNames;
 
 	protected override GameSetting GetSettingByName(string input)
 	{

@@ -12,13 +12,18 @@ using NoteMapping = MIDIInputManager.NoteMapping;
 public class MidiTests
 {
 	/// <summary>
-	/// Seats a local player in the slot as the player selection does, on the drum kit or not.
+	/// Seats a local player in the slot, on the drum kit or not: the first through the game's keyboard join, a further
+	/// kit's player (which only a kit of its own joins) with the next Rewired player.
 	/// </summary>
 	public static PlayerSlot Seat(int index, bool drums)
 	{
+		PlayerProfileMenu.JoinKeyboardPlayer();
 		PlayerSlot slot = GlobalVariables.Instance.Players[index];
-		slot.RewiredPlayer = ReInput.players.GetPlayer(index);
-		slot.Entity = GlobalVariables.Instance.Analytics.CreatePlayerEntity(false, false);
+		if (slot.RewiredPlayer == null)
+		{
+			slot.RewiredPlayer = ReInput.players.GetPlayer(index);
+			slot.Entity = GlobalVariables.Instance.Analytics.CreatePlayerEntity(false, false);
+		}
 		if (drums)
 		{
 			slot.Entity.instrument = StrikeCore.Instrument.Drums;

@@ -165,17 +165,10 @@ public class OnlineTests : IDisposable
 	}
 
 	/// <summary>
-	/// The main menu's Online button, with the first player bound to the keyboard as the main menu does on a press.
+	/// The main menu's Online button.
 	/// </summary>
 	static void OpenOnline()
 	{
-		PlayerSlot slot = GlobalVariables.Instance.Players[0];
-		if (slot.RewiredPlayer == null)
-		{
-			slot.RewiredPlayer = Rewired.ReInput.players.GetPlayer(0);
-			slot.Entity = GlobalVariables.Instance.Analytics.CreatePlayerEntity(false, false);
-			slot.IsActive = true;
-		}
 		ScreenPrinter.Click("Online");
 		TestGame.Run(0.1f);
 	}
