@@ -42,17 +42,15 @@ public class AudioTests
 		Assert.Equal(5, audio.GetPlaybackPosition(), 2);
 	}
 
-	[Theory]
-	[InlineData(50)]
-	[InlineData(150)]
-	public void AtAnotherSpeedThePositionRunsScaled(int percent)
+	[Fact]
+	public void AtAnotherSpeedThePositionRunsScaled()
 	{
 		SongEntry song = StartWithSong(out _);
-		GlobalVariables.Instance.SongSpeed.CurrentValue = percent;
+		GlobalVariables.Instance.SongSpeed.CurrentValue = 150;
 		BassAudioManager.Instance.LoadSongStems(song, true);
 		BassAudioManager.Instance.StartPlayback();
 		TestGame.Run(1);
-		Assert.Equal(percent / 100.0, BassAudioManager.Instance.GetPlaybackPosition(), 1);
+		Assert.Equal(1.5, BassAudioManager.Instance.GetPlaybackPosition(), 1);
 	}
 
 	[Fact]

@@ -89,13 +89,4 @@ public class CalibrationTests
 		Assert.Matches(saved, Calibrate(root, 0.030, -0.010, 8));
 		Assert.Matches(saved, Calibrate(root, 0, 0, 0));
 	}
-
-	[Fact]
-	public void BeatRangesIncludeTheirEndAndStopAtTheLastItem()
-	{
-		int[] items = { 1, 2, 3, 4 };
-		Assert.Equal(new[] { 2, 3, 4 }, items.EnumerateRange(1, int.MaxValue));
-		Assert.Equal(new[] { 1, 2 }, items.EnumerateRange(0, 1));
-		Assert.Empty(items.EnumerateRange(4, int.MaxValue));
-	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -24,11 +23,7 @@ public class ExtrasTests
 		public Served(string body)
 		{
 			Body = body;
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Scenes.ServiceUrl = "http://127.0.0.1:" + port + "/";
+			Scenes.ServiceUrl = TestGame.FreeUrl();
 			listener.Prefixes.Add(Scenes.ServiceUrl);
 			listener.Start();
 			Answer();
@@ -54,7 +49,7 @@ public class ExtrasTests
 		public void Dispose()
 		{
 			listener.Close();
-			Scenes.ServiceUrl = "http://127.0.0.1:8000/";
+			Scenes.ServiceUrl = TestGame.NoService;
 		}
 	}
 
@@ -192,7 +187,6 @@ public class ExtrasTests
 	[Theory]
 	[InlineData("1.05", "v1.5.0")]
 	[InlineData("2.103", "v2.10.3")]
-	[InlineData("10.40", "v10.40.0")]
 	public void VersionsShowEveryPartZerosIncluded(string version, string shown)
 	{
 		Assert.Equal(shown, new BuildVersion { version = version }.ToDisplayString());

@@ -167,23 +167,15 @@ public class MenuTests
 	public void TheVolumeMenuSetsTheInstrumentStemsVolume()
 	{
 		StartWithSongs(("Alpha", "rock", 16));
-		GlobalVariables.Instance.CurrentSong = SongLibrary.Songs[0];
-		BassAudioManager.Instance.LoadSongStems(SongLibrary.Songs[0], false);
-		GameObject go = new GameObject("Volume");
-		go.SetActive(false);
-		VolumeMenu volume = go.AddComponent<VolumeMenu>();
-		volume.menuStrings = new[] { "Master Volume", "Guitar" };
-		volume.textObjects = new[] { new GameObject("Row 1").AddComponent<TextMeshProUGUI>(), new GameObject("Row 2").AddComponent<TextMeshProUGUI>() };
-		Scenes.Set(volume, "pausedText", new GameObject("Paused").AddComponent<TextMeshProUGUI>());
-		go.SetActive(true);
-
-		Do("frames 1", "tap DownArrow", "tap A", "tap DownArrow", "tap DownArrow");
-		Assert.Equal("90%", volume.textObjects[1].text);
+		Do("play 1", "wait 1", "tap Return", "tap DownArrow", "tap DownArrow", "tap A", "tap A");
+		VolumeMenu volume = Object.FindObjectOfType<VolumeMenu>();
+		Do("tap DownArrow", "tap DownArrow", "tap A", "tap DownArrow", "tap DownArrow");
+		Assert.Equal("90%", volume.textObjects[2].text);
 		Do("tap A");
 		int guitar = BassDevice.Handles.Last(h => Path.GetFileName(BassDevice.GetFile(h)) == "guitar.wav");
 		BassNative.ChannelGetAttribute(guitar, ChannelAttribute.Volume, out float level);
 		Assert.Equal(0.9f, level, 3);
-		Assert.Equal("Guitar", volume.textObjects[1].text);
+		Assert.Equal("Guitar", volume.textObjects[2].text);
 	}
 
 	[Fact]

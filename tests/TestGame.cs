@@ -10,6 +10,25 @@ using Xunit;
 /// </summary>
 public static class TestGame
 {
+	/// <summary>
+	/// Where the game asks for its news and latest version when a test serves neither: a loopback port with nothing on it.
+	/// </summary>
+	public static readonly string NoService = FreeUrl();
+
+	static TestGame()
+	{
+		Scenes.ServiceUrl = NoService;
+	}
+
+	public static string FreeUrl()
+	{
+		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return "http://127.0.0.1:" + port + "/";
+	}
+
 	public static string NewRoot()
 	{
 		string root = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
