@@ -171,12 +171,7 @@ public class GameplayTests
 			Program.Command(command);
 		}
 		TestGame.RunUntil(() => Row(1) == "Intro" && Object.FindObjectOfType<GameManager>() != manager);
-		TextWriter stdout = System.Console.Out;
-		StringWriter output = new StringWriter();
-		System.Console.SetOut(output);
-		Program.Command("section 9");
-		System.Console.SetOut(stdout);
-		Assert.Contains("no section 9", output.ToString());
+		Assert.Contains("no section 9", TestGame.Printed("section 9"));
 	}
 
 	[Fact]

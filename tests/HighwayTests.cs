@@ -30,6 +30,60 @@ public class HighwayTests
 		Assert.Equal((2.0 - Clock.CurrentTime) * speed, first.transform.position.z, 1);
 	}
 
+	/// <summary>
+	/// A song with a background image, a video and a lyric phrase plays with the image behind the highway, the video at
+	/// the song's time, the phrase on the HUD and the HUD's combo.
+	/// </summary>
+	[Fact]
+	public void ASongsBackgroundVideoAndLyricsShowWithTheHud()
+	{
+		string root = TestGame.NewRoot();
+		string folder = TestSongs.Make(Path.Combine(root, "Songs"), "Alpha");
+		File.WriteAllBytes(Path.Combine(folder, "background.png"), Png(8, 4));
+		File.WriteAllBytes(Path.Combine(folder, "video.mp4"), new byte[64]);
+		string chart = Path.Combine(folder, "notes.chart");
+		File.WriteAllText(chart, File.ReadAllText(chart).Replace("768 = E \"section Intro\"\n", "768 = E \"section Intro\"\n  768 = E \"phrase_start\"\n  768 = E \"lyric Hel-\"\n  960 = E \"lyric lo\"\n  1152 = E \"phrase_end\"\n"));
+		TestGame.Start(root);
+		GlobalVariables.Instance.SongBackgrounds.CurrentValue = 1;
+		GlobalVariables.Instance.SongVideos.CurrentValue = 1;
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		string screen = TestGame.Printed("play 1 guitar bot", "wait 4.2", "screen");
+		Assert.Contains("\nBackground: image 8x4", screen);
+		Assert.Contains("HUD/Music Video: video " + Path.Combine(folder, "video.mp4") + " at 2.4", screen);
+		Assert.Contains("HUD/Lyrics/lyricText: Hello", screen);
+		Assert.Contains("HUD/Combo: 1", screen);
+	}
+
+	/// <summary>
+	/// A grey PNG (its chunks' checksums left at zero, which readers skip).
+	/// </summary>
+	static byte[] Png(int width, int height)
+	{
+		MemoryStream pixels = new MemoryStream();
+		using (System.IO.Compression.ZLibStream zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal))
+		{
+			for (int y = 0; y < height; y++)
+			{
+				zlib.WriteByte(0);
+				zlib.Write(Enumerable.Repeat((byte)128, width * 3).ToArray());
+			}
+		}
+		MemoryStream png = new MemoryStream();
+		png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+		Chunk(png, "IHDR", new byte[] { 0, 0, 0, (byte)width, 0, 0, 0, (byte)height, 8, 2, 0, 0, 0 });
+		Chunk(png, "IDAT", pixels.ToArray());
+		Chunk(png, "IEND", new byte[0]);
+		return png.ToArray();
+	}
+
+	static void Chunk(MemoryStream png, string type, byte[] data)
+	{
+		png.Write(new byte[] { 0, (byte)(data.Length >> 16), (byte)(data.Length >> 8), (byte)data.Length });
+		png.Write(System.Text.Encoding.ASCII.GetBytes(type));
+		png.Write(data);
+		png.Write(new byte[4]);
+	}
+
 	[Fact]
 	public void AColourThemeUnderCustomColorsColoursTheNotesAndLeftyFlipMirrorsTheLanes()
 	{

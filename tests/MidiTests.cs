@@ -160,21 +160,8 @@ public class MidiTests
 		}
 		TestGame.Start(root);
 		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
-		TextWriter console = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			foreach (string command in new[] { "click Play", "frames 2", "tap A", "frames 2", "midi test " + Path.Combine(root, "missing"), "midi test " + song })
-			{
-				Program.Command(command);
-			}
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		string[] results = printed.ToString().Split('\n').Where(l => l.StartsWith("[MIDI]")).ToArray();
+		string printed = TestGame.Printed("click Play", "frames 2", "tap A", "frames 2", "midi test " + Path.Combine(root, "missing"), "midi test " + song);
+		string[] results = printed.Split('\n').Where(l => l.StartsWith("[MIDI]")).ToArray();
 		Assert.EndsWith("notes.mid could not be read", results[0].Trim());
 		Assert.EndsWith("notes.mid read", results[1].Trim());
 		Assert.Equal("Not Ready", GameObject.Find("MenuCanvas/PlayerSelection/Seat 1/Status").GetComponent<TMP_Text>().text);

@@ -51,6 +51,28 @@ public static class TestGame
 	}
 
 	/// <summary>
+	/// Carries out start-program commands and returns what they printed.
+	/// </summary>
+	public static string Printed(params string[] commands)
+	{
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try
+		{
+			foreach (string command in commands)
+			{
+				Program.Command(command);
+			}
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return printed.ToString();
+	}
+
+	/// <summary>
 	/// Runs frames until the condition holds; work on other threads gets up to thirty seconds of real time.
 	/// </summary>
 	public static void RunUntil(Func<bool> condition)
