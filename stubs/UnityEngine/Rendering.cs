@@ -16,8 +16,7 @@ namespace UnityEngine
 	{
 		Repeat,
 		Clamp,
-		Mirror,
-		MirrorOnce
+		Mirror
 	}
 
 	public enum RenderTextureFormat
@@ -35,26 +34,22 @@ namespace UnityEngine
 	public enum SpriteMaskInteraction
 	{
 		None,
-		VisibleInsideMask,
-		VisibleOutsideMask
+		VisibleInsideMask
 	}
 
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
 		SolidColor = 2,
-		Depth = 3,
 		Nothing = 4
 	}
 
-	/// <summary>Shader property names and their ids, shared by materials and property blocks; global values.</summary>
+	/// <summary>Shader property names and their ids, shared by materials and property blocks.</summary>
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
 
 		static readonly List<string> names = new List<string>();
-
-		static readonly Dictionary<int, float> globalFloats = new Dictionary<int, float>();
 
 		public static int PropertyToID(string name)
 		{
@@ -69,16 +64,10 @@ namespace UnityEngine
 
 		public static void SetGlobalFloat(int nameID, float value)
 		{
-			globalFloats[nameID] = value;
-		}
-
-		public static float GetGlobalFloat(int nameID)
-		{
-			return globalFloats.TryGetValue(nameID, out float v) ? v : 0f;
 		}
 	}
 
-	/// <summary>Property values by shader property id, as kept by materials, property blocks and renderers.</summary>
+	/// <summary>Property values by shader property id, as kept by property blocks and renderers.</summary>
 	internal sealed class PropertyValues
 	{
 		internal readonly Dictionary<int, object> values = new Dictionary<int, object>();
@@ -101,10 +90,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		internal PropertyValues properties = new PropertyValues();
-
-		internal HashSet<string> keywords = new HashSet<string>();
-
 		public Shader shader;
 
 		public Material(Shader shader)
@@ -117,98 +102,14 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			name = source.name;
-			properties = source.properties.Copy();
-			keywords = new HashSet<string>(source.keywords);
-		}
-
-		public void SetFloat(string name, float value)
-		{
-			SetFloat(Shader.PropertyToID(name), value);
-		}
-
-		public void SetFloat(int nameID, float value)
-		{
-			properties.values[nameID] = value;
-		}
-
-		public float GetFloat(string name)
-		{
-			return GetFloat(Shader.PropertyToID(name));
-		}
-
-		public float GetFloat(int nameID)
-		{
-			return properties.Get<float>(nameID);
-		}
-
-		public void SetColor(string name, Color value)
-		{
-			SetColor(Shader.PropertyToID(name), value);
-		}
-
-		public void SetColor(int nameID, Color value)
-		{
-			properties.values[nameID] = value;
-		}
-
-		public Color GetColor(string name)
-		{
-			return GetColor(Shader.PropertyToID(name));
-		}
-
-		public Color GetColor(int nameID)
-		{
-			return properties.values.TryGetValue(nameID, out object v) && v is Color c ? c : Color.white;
-		}
-
-		public void SetVector(string name, Vector4 value)
-		{
-			SetVector(Shader.PropertyToID(name), value);
-		}
-
-		public void SetVector(int nameID, Vector4 value)
-		{
-			properties.values[nameID] = value;
-		}
-
-		public Vector4 GetVector(string name)
-		{
-			return GetVector(Shader.PropertyToID(name));
-		}
-
-		public Vector4 GetVector(int nameID)
-		{
-			return properties.Get<Vector4>(nameID);
 		}
 
 		public void SetTexture(string name, Texture value)
 		{
-			SetTexture(Shader.PropertyToID(name), value);
-		}
-
-		public void SetTexture(int nameID, Texture value)
-		{
-			properties.values[nameID] = value;
-		}
-
-		public Texture GetTexture(string name)
-		{
-			return GetTexture(Shader.PropertyToID(name));
-		}
-
-		public Texture GetTexture(int nameID)
-		{
-			return properties.Get<Texture>(nameID);
 		}
 
 		public void EnableKeyword(string keyword)
 		{
-			keywords.Add(keyword);
-		}
-
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return keywords.Contains(keyword);
 		}
 	}
 
@@ -217,16 +118,6 @@ namespace UnityEngine
 	{
 		internal PropertyValues properties = new PropertyValues();
 
-		public void Clear()
-		{
-			properties.values.Clear();
-		}
-
-		public void SetFloat(string name, float value)
-		{
-			SetFloat(Shader.PropertyToID(name), value);
-		}
-
 		public void SetFloat(int nameID, float value)
 		{
 			properties.values[nameID] = value;
@@ -242,64 +133,14 @@ namespace UnityEngine
 			return properties.Get<float>(nameID);
 		}
 
-		public void SetColor(string name, Color value)
-		{
-			SetColor(Shader.PropertyToID(name), value);
-		}
-
 		public void SetColor(int nameID, Color value)
 		{
 			properties.values[nameID] = value;
 		}
 
-		public Color GetColor(string name)
-		{
-			return GetColor(Shader.PropertyToID(name));
-		}
-
-		public Color GetColor(int nameID)
-		{
-			return properties.Get<Color>(nameID);
-		}
-
-		public void SetVector(string name, Vector4 value)
-		{
-			SetVector(Shader.PropertyToID(name), value);
-		}
-
 		public void SetVector(int nameID, Vector4 value)
 		{
 			properties.values[nameID] = value;
-		}
-
-		public Vector4 GetVector(string name)
-		{
-			return GetVector(Shader.PropertyToID(name));
-		}
-
-		public Vector4 GetVector(int nameID)
-		{
-			return properties.Get<Vector4>(nameID);
-		}
-
-		public void SetTexture(string name, Texture value)
-		{
-			SetTexture(Shader.PropertyToID(name), value);
-		}
-
-		public void SetTexture(int nameID, Texture value)
-		{
-			properties.values[nameID] = value;
-		}
-
-		public Texture GetTexture(string name)
-		{
-			return GetTexture(Shader.PropertyToID(name));
-		}
-
-		public Texture GetTexture(int nameID)
-		{
-			return properties.Get<Texture>(nameID);
 		}
 	}
 
@@ -414,7 +255,6 @@ namespace UnityEngine
 
 	public class SpriteMask : Renderer
 	{
-		public Sprite sprite;
 	}
 
 	public class Mesh : Object
@@ -429,10 +269,6 @@ namespace UnityEngine
 		public Mesh sharedMesh;
 	}
 
-	public class MeshRenderer : Renderer
-	{
-	}
-
 	public class Texture : Object
 	{
 		internal int texWidth;
@@ -440,18 +276,6 @@ namespace UnityEngine
 		internal int texHeight;
 
 		public TextureWrapMode wrapMode;
-
-		public virtual int width
-		{
-			get { return texWidth; }
-			set { texWidth = value; }
-		}
-
-		public virtual int height
-		{
-			get { return texHeight; }
-			set { texHeight = value; }
-		}
 	}
 
 	/// <summary>A texture with a pixel buffer of 8-bit RGBA, rows from the bottom up.</summary>
@@ -460,9 +284,6 @@ namespace UnityEngine
 		internal Color32[] pixels;
 
 		Action syncRaw;
-
-		/// <summary>How many times Apply was called (inspection).</summary>
-		public int AppliedCount { get; private set; }
 
 		public Texture2D(int width, int height)
 		{
@@ -482,17 +303,9 @@ namespace UnityEngine
 			syncRaw = null;
 		}
 
-		public override int width
-		{
-			get { return texWidth; }
-			set { throw new InvalidOperationException("Texture2D width is read-only"); }
-		}
+		public int width => texWidth;
 
-		public override int height
-		{
-			get { return texHeight; }
-			set { throw new InvalidOperationException("Texture2D height is read-only"); }
-		}
+		public int height => texHeight;
 
 		/// <summary>The pixel data itself as an array of T: writes through it change the texture.</summary>
 		public NativeArray<T> GetRawTextureData<T>() where T : struct
@@ -513,33 +326,15 @@ namespace UnityEngine
 			syncRaw?.Invoke();
 		}
 
-		public Color32[] GetPixels32()
-		{
-			SyncFromRaw();
-			return (Color32[])pixels.Clone();
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			SyncFromRaw();
-			x = Math.Clamp(x, 0, texWidth - 1);
-			y = Math.Clamp(y, 0, texHeight - 1);
-			Color32 p = pixels[y * texWidth + x];
-			return new Color(p.r / 255f, p.g / 255f, p.b / 255f, p.a / 255f);
-		}
-
 		public void Apply()
 		{
 			SyncFromRaw();
-			AppliedCount++;
 		}
 	}
 
 	public class RenderTexture : Texture
 	{
 		public int depth;
-
-		public RenderTextureFormat format;
 
 		public bool autoGenerateMips = true;
 
@@ -552,10 +347,9 @@ namespace UnityEngine
 			texWidth = width;
 			texHeight = height;
 			this.depth = depth;
-			this.format = format;
 		}
 
-		public override int width
+		public int width
 		{
 			get { return texWidth; }
 			set
@@ -568,7 +362,7 @@ namespace UnityEngine
 			}
 		}
 
-		public override int height
+		public int height
 		{
 			get { return texHeight; }
 			set
@@ -591,11 +385,6 @@ namespace UnityEngine
 		{
 			created = false;
 		}
-
-		public bool IsCreated()
-		{
-			return created;
-		}
 	}
 
 	public class Sprite : Object
@@ -604,23 +393,18 @@ namespace UnityEngine
 
 		Rect spriteRect;
 
-		Vector2 spritePivot;
-
 		float ppu;
 
 		Vector4 spriteBorder;
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default(Vector4))
 		{
-			return new Sprite { spriteTexture = texture, spriteRect = rect, spritePivot = pivot, ppu = pixelsPerUnit, spriteBorder = border, name = texture ? texture.name : "" };
+			return new Sprite { spriteTexture = texture, spriteRect = rect, ppu = pixelsPerUnit, spriteBorder = border, name = texture ? texture.name : "" };
 		}
 
 		public Texture2D texture => spriteTexture;
 
 		public Rect rect => spriteRect;
-
-		/// <summary>The pivot in pixels from the rect's bottom-left corner (Create takes it as a fraction).</summary>
-		public Vector2 pivot => new Vector2(spritePivot.x * spriteRect.width, spritePivot.y * spriteRect.height);
 
 		public float pixelsPerUnit => ppu;
 
@@ -691,13 +475,9 @@ namespace UnityEngine
 
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-
 		public RenderTexture targetTexture;
 
 		public bool forceIntoRenderTexture;
-
-		internal List<KeyValuePair<CameraEvent, CommandBuffer>> commandBuffers = new List<KeyValuePair<CameraEvent, CommandBuffer>>();
 
 		/// <summary>The first enabled camera tagged MainCamera in an active object.</summary>
 		public static Camera main => GameObject.All.Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
@@ -710,17 +490,10 @@ namespace UnityEngine
 
 		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
 		{
-			commandBuffers.Add(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer));
 		}
 
 		public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
 		{
-			commandBuffers.RemoveAll(p => p.Key == evt && p.Value == buffer);
-		}
-
-		public CommandBuffer[] GetCommandBuffers(CameraEvent evt)
-		{
-			return commandBuffers.Where(p => p.Key == evt).Select(p => p.Value).ToArray();
 		}
 
 		/// <summary>A ray from the camera through a screen point (pixels from the bottom left).</summary>
@@ -744,77 +517,37 @@ namespace UnityEngine
 	{
 		public struct MinMaxGradient
 		{
-			public Color color;
-
 			public MinMaxGradient(Color color)
 			{
-				this.color = color;
-			}
-
-			public static implicit operator MinMaxGradient(Color color)
-			{
-				return new MinMaxGradient(color);
 			}
 		}
 
-		/// <summary>A view of the system's main settings; writes go to the system.</summary>
 		public struct MainModule
 		{
-			readonly ParticleSystem system;
-
-			internal MainModule(ParticleSystem system)
-			{
-				this.system = system;
-			}
-
 			public MinMaxGradient startColor
 			{
-				get { return system.startColor; }
-				set { system.startColor = value; }
+				set { }
 			}
 		}
 
-		/// <summary>A view of the system's emission settings; writes go to the system.</summary>
 		public struct EmissionModule
 		{
-			readonly ParticleSystem system;
-
-			internal EmissionModule(ParticleSystem system)
-			{
-				this.system = system;
-			}
-
 			public bool enabled
 			{
-				get { return system.emissionEnabled; }
-				set { system.emissionEnabled = value; }
+				set { }
 			}
 		}
 
-		internal MinMaxGradient startColor = new MinMaxGradient(Color.white);
+		public MainModule main => new MainModule();
 
-		internal bool emissionEnabled = true;
-
-		bool playing;
-
-		public MainModule main => new MainModule(this);
-
-		public EmissionModule emission => new EmissionModule(this);
-
-		public bool isPlaying => playing;
-
-		/// <summary>How many times Play was called (inspection).</summary>
-		public int PlayCount { get; private set; }
+		public EmissionModule emission => new EmissionModule();
 
 		public void Play()
 		{
-			playing = true;
-			PlayCount++;
 		}
 
 		public void Stop()
 		{
-			playing = false;
 		}
 	}
 

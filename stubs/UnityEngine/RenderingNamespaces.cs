@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Rendering, UnityEngine.Experimental.Rendering): command buffers,
-// camera events, sorting groups and texture formats. Nothing is drawn; a command buffer keeps the list of blits it
-// was given. Not the engine; written from the game's calls.
-using System.Collections.Generic;
+// camera events, sorting groups and texture formats. Nothing is drawn. Not the engine; written from the game's calls.
 
 namespace UnityEngine.Rendering
 {
@@ -15,17 +13,13 @@ namespace UnityEngine.Rendering
 		CameraTarget = 2
 	}
 
-	/// <summary>A recorded list of commands; nothing runs them.</summary>
+	/// <summary>A list of commands for a camera; nothing keeps or runs them.</summary>
 	public class CommandBuffer
 	{
 		public string name = "";
 
-		/// <summary>The blits recorded, as (source, destination, material) (inspection).</summary>
-		public readonly List<(BuiltinRenderTextureType source, Texture dest, Material material)> Blits = new List<(BuiltinRenderTextureType, Texture, Material)>();
-
 		public void Blit(BuiltinRenderTextureType source, Texture dest, Material mat)
 		{
-			Blits.Add((source, dest, mat));
 		}
 	}
 
