@@ -85,14 +85,6 @@ namespace UnityEngine
 			EngineLoop.ScheduleDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (obj)
-			{
-				obj.DestroyNow();
-			}
-		}
-
 		internal virtual void DestroyNow()
 		{
 			destroyed = true;
@@ -115,11 +107,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
 			return (T)Cloner.Clone(original, parent, false);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-		{
-			return (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -177,12 +164,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum HideFlags
-	{
-		None = 0,
-		HideAndDontSave = 61
-	}
-
 	public partial class GameObject : Object
 	{
 		internal static readonly List<GameObject> All = new List<GameObject>();
@@ -237,16 +218,9 @@ namespace UnityEngine
 
 		public Transform transform => ownTransform;
 
-		public GameObject gameObject => this;
-
 		public bool activeSelf => active;
 
 		public bool activeInHierarchy => !destroyed && active && !isAsset && (ownTransform.parent == null || ownTransform.parent.gameObject.activeInHierarchy);
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
 
 		public void SetActive(bool value)
 		{
@@ -325,17 +299,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = GetComponent<T>();
-			return component != null;
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return GetComponentInChildren<T>(false);
@@ -345,11 +308,6 @@ namespace UnityEngine
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			return Walk(includeInactive).SelectMany(g => g.components).FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -465,16 +423,6 @@ namespace UnityEngine
 			return All.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectsWithTag(tag).FirstOrDefault();
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindWithTag(tag);
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return All.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
@@ -540,29 +488,9 @@ namespace UnityEngine
 			return owner.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return owner.GetComponent(type);
-		}
-
-		public bool TryGetComponent<T>(out T component)
-		{
-			return owner.TryGetComponent(out component);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return owner.GetComponents<T>();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return owner.GetComponentInChildren<T>(false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return owner.GetComponentInChildren<T>(includeInactive);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -650,8 +578,6 @@ namespace UnityEngine
 	public partial class Renderer : Component
 	{
 		public bool enabled = true;
-
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 	}
 
 	public partial class Transform : Component, IEnumerable
@@ -697,30 +623,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return children[index];
-		}
-
-		public int GetSiblingIndex()
-		{
-			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (parentTransform != null)
-			{
-				parentTransform.children.Remove(this);
-				parentTransform.children.Insert(Math.Min(Math.Max(index, 0), parentTransform.children.Count), this);
-			}
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
 		}
 
 		public void SetParent(Transform p)
@@ -808,18 +710,6 @@ namespace UnityEngine
 			set { localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 up => rotation * Vector3.up;
@@ -867,10 +757,6 @@ namespace UnityEngine
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
 
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition
 		{
