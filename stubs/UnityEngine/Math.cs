@@ -23,12 +23,8 @@ namespace UnityEngine
 			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
 
-		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
@@ -90,7 +86,6 @@ namespace UnityEngine
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -174,55 +169,11 @@ namespace UnityEngine
 			return qy * qx * qz;
 		}
 
-		public static Quaternion Euler(Vector3 euler)
-		{
-			return Euler(euler.x, euler.y, euler.z);
-		}
-
 		private static Quaternion Axis(float ax, float ay, float az, float degrees)
 		{
 			double half = degrees * Mathf.Deg2Rad * 0.5;
 			float s = (float)Math.Sin(half);
 			return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(half));
-		}
-
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				// Rotation matrix entries needed to undo R = Ry * Rx * Rz.
-				float m02 = 2f * (x * z + w * y);
-				float m22 = 1f - 2f * (x * x + y * y);
-				float m10 = 2f * (x * y + w * z);
-				float m11 = 1f - 2f * (x * x + z * z);
-				float m12 = 2f * (y * z - w * x);
-				float m00 = 1f - 2f * (y * y + z * z);
-				float m20 = 2f * (x * z - w * y);
-				double ex = Math.Asin(Math.Max(-1f, Math.Min(1f, -m12)));
-				double ey;
-				double ez;
-				if (Math.Abs(m12) < 0.99999f)
-				{
-					ey = Math.Atan2(m02, m22);
-					ez = Math.Atan2(m10, m11);
-				}
-				else
-				{
-					ey = Math.Atan2(-m20, m00);
-					ez = 0.0;
-				}
-				return new Vector3(Wrap360(ex), Wrap360(ey), Wrap360(ez));
-			}
-			set
-			{
-				this = Euler(value);
-			}
-		}
-
-		private static float Wrap360(double radians)
-		{
-			double d = radians * Mathf.Rad2Deg % 360.0;
-			return (float)(d < 0.0 ? d + 360.0 : d);
 		}
 
 		/// <summary>The rotation that turns the z axis toward a direction, keeping the y axis up.</summary>
@@ -271,8 +222,6 @@ namespace UnityEngine
 		{
 			this.m = m;
 		}
-
-		public static Matrix4x4 identity => new Matrix4x4(System.Numerics.Matrix4x4.Identity);
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
@@ -415,10 +364,8 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
 
 		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int i) => Math.Abs(i);
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
