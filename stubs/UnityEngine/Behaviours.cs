@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): scripts and their messages (Awake, OnEnable, Start, Update,
-// FixedUpdate, LateUpdate, OnDisable, OnDestroy, ...), coroutines with their yield instructions, and Invoke.
+// FixedUpdate, LateUpdate, OnDisable, OnDestroy, ...) and coroutines with their yield instructions.
 // Not the engine; written from the game's calls.
 using System;
 using System.Collections;
@@ -17,10 +17,6 @@ namespace UnityEngine
 
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-		internal readonly List<KeyValuePair<string, float>> invokes = new List<KeyValuePair<string, float>>();
-
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine c = new Coroutine(this, routine);
@@ -29,27 +25,11 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine((IEnumerator)Lifecycle.Find(GetType(), methodName).Invoke(this, null));
-		}
-
 		public void StopCoroutine(Coroutine routine)
 		{
 			if (routine != null)
 			{
 				routine.Stop();
-			}
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.ToArray())
-			{
-				if (c.Runs(routine))
-				{
-					c.Stop();
-				}
 			}
 		}
 
@@ -61,39 +41,11 @@ namespace UnityEngine
 			}
 		}
 
-		public void Invoke(string methodName, float time)
-		{
-			invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time));
-		}
-
-		public void CancelInvoke()
-		{
-			invokes.Clear();
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			invokes.RemoveAll(i => i.Key == methodName);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return invokes.Any(i => i.Key == methodName);
-		}
-
 		public static void print(object message)
 		{
 			Debug.Log(message);
 		}
 
-		internal void RunInvokes()
-		{
-			foreach (KeyValuePair<string, float> due in invokes.Where(i => i.Value <= Time.time).ToArray())
-			{
-				invokes.Remove(due);
-				Lifecycle.Call(this, due.Key);
-			}
-		}
 	}
 
 	public class YieldInstruction
@@ -155,18 +107,6 @@ namespace UnityEngine
 		public override bool keepWaiting => !predicate();
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting => predicate();
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
 	}
@@ -201,11 +141,6 @@ namespace UnityEngine
 		{
 			this.owner = owner;
 			stack.Push(routine);
-		}
-
-		internal bool Runs(IEnumerator routine)
-		{
-			return stack.Contains(routine);
 		}
 
 		internal void Stop()
@@ -315,11 +250,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool Has(Component c, string name)
-		{
-			return c is MonoBehaviour && Find(c.GetType(), name) != null;
-		}
-
 		/// <summary>Sends a message; a coroutine-returning message starts as a coroutine. Errors are logged, as the engine does.</summary>
 		internal static void Call(Component c, string name, object arg = null)
 		{
@@ -383,7 +313,6 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				mb.StopAllCoroutines();
-				mb.CancelInvoke();
 				if (mb.awoken)
 				{
 					Call(c, "OnDestroy");

@@ -82,10 +82,6 @@ namespace UnityEngine
 						c.Step(phase);
 					}
 				}
-				if (phase == Coroutine.Phase.Update && !mb.destroyed)
-				{
-					mb.RunInvokes();
-				}
 			}
 		}
 
@@ -180,13 +176,9 @@ namespace UnityEngine
 
 		public static double timeAsDouble => scaledTime;
 
-		public static float unscaledTime => (float)unscaledClock;
-
 		public static float realtimeSinceStartup => (float)unscaledClock;
 
 		public static double realtimeSinceStartupAsDouble => unscaledClock;
-
-		public static float smoothDeltaTime => deltaTime;
 
 		internal static void Advance(float seconds)
 		{
@@ -212,8 +204,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-
-		static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 
 		static readonly List<KeyValuePair<KeyCode, bool>> queue = new List<KeyValuePair<KeyCode, bool>>();
 
@@ -244,7 +234,6 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			down.Clear();
-			up.Clear();
 			inputString = typed;
 			typed = "";
 			List<KeyValuePair<KeyCode, bool>> later = new List<KeyValuePair<KeyCode, bool>>();
@@ -263,7 +252,6 @@ namespace UnityEngine
 						continue;
 					}
 					held.Remove(e.Key);
-					up.Add(e.Key);
 				}
 			}
 			queue.Clear();
@@ -274,7 +262,6 @@ namespace UnityEngine
 		{
 			held.Clear();
 			down.Clear();
-			up.Clear();
 			queue.Clear();
 			typed = inputString = "";
 		}
@@ -288,13 +275,6 @@ namespace UnityEngine
 		{
 			return down.Contains(key);
 		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return up.Contains(key);
-		}
-
-		public static bool anyKeyDown => down.Count > 0;
 
 		public static bool GetMouseButton(int button)
 		{
