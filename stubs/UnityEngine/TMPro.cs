@@ -18,9 +18,6 @@ namespace TMPro
 
 		public float fontSize = 36f;
 
-		/// <summary>How many times the mesh was forced up to date (inspection).</summary>
-		public int ForcedMeshUpdates { get; private set; }
-
 		public virtual string text
 		{
 			get { return m_text; }
@@ -59,8 +56,6 @@ namespace TMPro
 			return new Vector2(lines.Max(l => l.Length) * 0.5f * fontSize, s.Length == 0 ? 0f : lines.Length * 1.2f * fontSize);
 		}
 
-		public float preferredWidth => Measure(Shown(false)).x;
-
 		public float preferredHeight => Measure(Shown(false)).y;
 
 		public Vector2 GetPreferredValues()
@@ -75,15 +70,10 @@ namespace TMPro
 
 		public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
 		{
-			ForcedMeshUpdates++;
 		}
 	}
 
 	public class TextMeshProUGUI : TMP_Text
-	{
-	}
-
-	public class TextMeshPro : TMP_Text
 	{
 	}
 
@@ -106,8 +96,6 @@ namespace TMPro
 		public TMP_InputValidator inputValidator;
 
 		public SubmitEvent onSubmit = new SubmitEvent();
-
-		public bool isFocused => focused;
 
 		public string text
 		{

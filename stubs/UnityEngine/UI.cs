@@ -20,11 +20,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (Action a in listeners.ToArray())
@@ -84,27 +79,18 @@ namespace UnityEngine
 	[Flags]
 	public enum DrivenTransformProperties
 	{
-		None = 0,
 		All = -1
 	}
 
 	/// <summary>Which RectTransforms a script drives; nothing locks them here.</summary>
 	public struct DrivenRectTransformTracker
 	{
-		List<RectTransform> driven;
-
 		public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties)
 		{
-			driven = driven ?? new List<RectTransform>();
-			if (!driven.Contains(rectTransform))
-			{
-				driven.Add(rectTransform);
-			}
 		}
 
 		public void Clear()
 		{
-			driven?.Clear();
 		}
 	}
 
@@ -147,16 +133,8 @@ namespace UnityEngine
 
 	public sealed class CanvasRenderer : Component
 	{
-		float alpha = 1f;
-
 		public void SetAlpha(float alpha)
 		{
-			this.alpha = alpha;
-		}
-
-		public float GetAlpha()
-		{
-			return alpha;
 		}
 	}
 
@@ -204,9 +182,6 @@ namespace UnityEngine.UI
 
 		protected Material m_Material;
 
-		/// <summary>How many times the mesh was built (inspection).</summary>
-		public int MeshBuilds { get; private set; }
-
 		public virtual Color color
 		{
 			get { return m_Color; }
@@ -227,15 +202,6 @@ namespace UnityEngine.UI
 		}
 
 		public RectTransform rectTransform => transform as RectTransform;
-
-		public CanvasRenderer canvasRenderer
-		{
-			get
-			{
-				CanvasRenderer cr = GetComponent<CanvasRenderer>();
-				return cr != null ? cr : gameObject.AddComponent<CanvasRenderer>();
-			}
-		}
 
 		internal void SetVerticesDirty()
 		{
@@ -276,7 +242,6 @@ namespace UnityEngine.UI
 
 		internal void Rebuild()
 		{
-			MeshBuilds++;
 			try
 			{
 				OnPopulateMesh(new VertexHelper());
@@ -336,8 +301,6 @@ namespace UnityEngine.UI
 
 		/// <summary>The width of the text on one line per line break, by the estimate.</summary>
 		public virtual float preferredWidth => (m_Text ?? "").Split('\n').Max(l => l.Length) * CharWidth(fontSize);
-
-		public virtual float preferredHeight => (m_Text ?? "").Split('\n').Length * LineHeight(fontSize);
 
 		public TextGenerationSettings GetGenerationSettings(Vector2 extents)
 		{
@@ -436,9 +399,5 @@ namespace UnityEngine.UI
 	public class CanvasScaler : UIBehaviour
 	{
 		public Vector2 referenceResolution = new Vector2(800f, 600f);
-	}
-
-	public class Mask : UIBehaviour
-	{
 	}
 }

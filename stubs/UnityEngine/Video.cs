@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Video): a video player with no decoder. Prepare completes on the next
 // frame and raises prepareCompleted; while playing, time runs with the engine's unscaled clock times the playback
-// speed; at the end of a clip of known length loopPointReached is raised and the player loops or stops. A clip's
-// length is unknown (0) unless the start program gives one. Not the engine; written from the game's calls.
+// speed; at the end of a clip of known length loopPointReached is raised and the player loops or stops. Not the
+// engine; written from the game's calls.
 using System.Collections.Generic;
 
 namespace UnityEngine.Video
@@ -11,14 +11,6 @@ namespace UnityEngine.Video
 		public readonly string originalPath;
 
 		public readonly double length;
-
-		/// <summary>Control: a clip asset for the start program to register; length 0 means unknown.</summary>
-		public VideoClip(string originalPath, double length = 0)
-		{
-			this.originalPath = originalPath;
-			this.length = length;
-			name = System.IO.Path.GetFileNameWithoutExtension(originalPath ?? "");
-		}
 	}
 
 	public sealed class VideoPlayer : Behaviour
@@ -92,8 +84,6 @@ namespace UnityEngine.Video
 		/// <summary>The frame the player shows into; its size is unknown without a decoder.</summary>
 		public Texture texture { get; private set; }
 
-		public bool isPrepared => prepared;
-
 		public bool isPlaying => playing && !paused;
 
 		public bool isPaused => paused;
@@ -138,15 +128,6 @@ namespace UnityEngine.Video
 			{
 				paused = true;
 			}
-		}
-
-		public void Stop()
-		{
-			playing = false;
-			paused = false;
-			prepared = false;
-			position = 0;
-			preparingSince = -1;
 		}
 
 		static void Tick()
