@@ -1,6 +1,5 @@
 // Stand-in for the Rewired input system (namespace Rewired): players whose actions come from the keyboard stand-in
-// through one key map, from custom controllers (the MIDI drum kit), or are set directly by a test. Not the
-// library; written from the game's calls.
+// through one key map or from custom controllers (the MIDI drum kit). Not the library; written from the game's calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,6 @@ namespace Rewired
 	public enum ControllerType
 	{
 		Keyboard,
-		Mouse,
 		Joystick,
 		Custom,
 	}
@@ -75,16 +73,6 @@ namespace Rewired
 
 		public static bool isReady => true;
 
-		/// <summary>Control: a controller goes away (ControllerPreDisconnectEvent, then it leaves every player).</summary>
-		public static void Disconnect(Controller controller)
-		{
-			ControllerPreDisconnectEvent?.Invoke(new ControllerStatusChangedEventArgs());
-			foreach (Player player in players.all)
-			{
-				player.controllers.RemoveController(controller);
-			}
-		}
-
 		static void OnBeforeUpdate()
 		{
 			InputSourceUpdateEvent?.Invoke();
@@ -139,9 +127,6 @@ namespace Rewired
 
 	public sealed class ControllerStatusChangedEventArgs : EventArgs
 	{
-		internal ControllerStatusChangedEventArgs()
-		{
-		}
 	}
 
 	public abstract class Controller
@@ -235,7 +220,7 @@ namespace Rewired
 
 	/// <summary>
 	/// A player: its actions are sampled once per engine frame from the keyboard (if it is the keyboard's player and
-	/// the keyboard is enabled), its custom controllers and the values a test set. A player that is not playing
+	/// the keyboard is enabled) and its custom controllers. A player that is not playing
 	/// reads no input.
 	/// </summary>
 	public sealed class Player
@@ -251,8 +236,6 @@ namespace Rewired
 		HashSet<int> held = new HashSet<int>();
 		HashSet<int> previous = new HashSet<int>();
 		readonly Dictionary<int, float> axes = new Dictionary<int, float>();
-		readonly Dictionary<int, bool> setButtons = new Dictionary<int, bool>();
-		readonly Dictionary<int, float> setAxes = new Dictionary<int, float>();
 		int sampledFrame = -1;
 
 		internal Player(int id)
@@ -284,22 +267,6 @@ namespace Rewired
 			Current();
 			float value;
 			return axes.TryGetValue(actionId, out value) ? value : 0f;
-		}
-
-		/// <summary>Control: holds an action's button down (axis 1) or lets it go; seen at once, edges included.</summary>
-		public void SetButton(int actionId, bool down)
-		{
-			Current();
-			setButtons[actionId] = down;
-			Compute();
-		}
-
-		/// <summary>Control: sets an action's axis (held until set back to 0); over 0.1 the button is down too.</summary>
-		public void SetAxis(int actionId, float value)
-		{
-			Current();
-			setAxes[actionId] = value;
-			Compute();
 		}
 
 		void Current()
@@ -336,17 +303,6 @@ namespace Rewired
 				{
 					Feed(input.Key, input.Value);
 				}
-			}
-			foreach (KeyValuePair<int, bool> button in setButtons)
-			{
-				if (button.Value)
-				{
-					Feed(button.Key, 1f);
-				}
-			}
-			foreach (KeyValuePair<int, float> axis in setAxes)
-			{
-				Feed(axis.Key, axis.Value);
 			}
 		}
 

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error,
-		Assert,
 		Warning,
 		Log,
 		Exception
