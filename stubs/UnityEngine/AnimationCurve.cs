@@ -9,19 +9,6 @@ namespace UnityEngine
 		public float value;
 		public float inTangent;
 		public float outTangent;
-
-		public Keyframe(float time, float value)
-			: this(time, value, 0f, 0f)
-		{
-		}
-
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time;
-			this.value = value;
-			this.inTangent = inTangent;
-			this.outTangent = outTangent;
-		}
 	}
 
 	/// <summary>Held constant before the first and after the last key; an infinite tangent makes a step.</summary>
@@ -29,12 +16,6 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		private Keyframe[] keys;
-
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
-			Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
-		}
 
 		public float Evaluate(float time)
 		{

@@ -36,8 +36,7 @@ namespace UnityEngine.Networking
 			InProgress,
 			Success,
 			ConnectionError,
-			ProtocolError,
-			DataProcessingError
+			ProtocolError
 		}
 
 		public string url;

@@ -69,17 +69,10 @@ namespace UnityEngine
 				}
 				else
 				{
-					Vector2 relative = Velocity(b) - Velocity(a);
-					Send(a, "OnCollisionEnter2D", new Collision2D(a, b, relative));
-					Send(b, "OnCollisionEnter2D", new Collision2D(b, a, -relative));
+					Send(a, "OnCollisionEnter2D", new Collision2D(b));
+					Send(b, "OnCollisionEnter2D", new Collision2D(a));
 				}
 			}
-		}
-
-		static Vector2 Velocity(Collider2D c)
-		{
-			Rigidbody2D body = c.attachedRigidbody;
-			return body == null ? Vector2.zero : body.velocity;
 		}
 
 		static void Send(Collider2D target, string message, object arg)
@@ -181,19 +174,11 @@ namespace UnityEngine
 	/// <summary>A contact as one of its two objects sees it: collider is the other one.</summary>
 	public class Collision2D
 	{
-		internal Collision2D(Collider2D own, Collider2D other, Vector2 relativeVelocity)
+		internal Collision2D(Collider2D other)
 		{
-			otherCollider = own;
 			collider = other;
-			this.relativeVelocity = relativeVelocity;
 		}
 
 		public Collider2D collider { get; }
-
-		internal Collider2D otherCollider { get; }
-
-		public Vector2 relativeVelocity { get; }
-
-		public GameObject gameObject => collider.gameObject;
 	}
 }

@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.SceneManagement): the application's folders and settings,
 // the screen, Resources (files under the game's Resources folder and assets that the start program registers),
-// scene loading handed to the scene builders that the start program registers, and PlayerPrefs kept in a file.
-// Not the engine; written from the game's calls.
+// and scene loading handed to the scene builders that the start program registers. Not the engine; written from
+// the game's calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -23,13 +24,11 @@ namespace UnityEngine
 	{
 		ExclusiveFullScreen,
 		FullScreenWindow,
-		MaximizedWindow,
 		Windowed
 	}
 
 	public enum OperatingSystemFamily
 	{
-		Other,
 		MacOSX,
 		Windows,
 		Linux
@@ -62,10 +61,6 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width;
-
-		public int height;
-
 		public int refreshRate;
 	}
 
@@ -79,7 +74,7 @@ namespace UnityEngine
 
 		public static int sleepTimeout;
 
-		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+		public static Resolution currentResolution => new Resolution { refreshRate = 60 };
 
 		public static void SetResolution(int width, int height, FullScreenMode mode)
 		{
@@ -111,7 +106,7 @@ namespace UnityEngine
 
 		public static int processorCount => Environment.ProcessorCount;
 
-		public static string processorType => "cpu";
+		public static string processorType => RuntimeInformation.ProcessArchitecture.ToString();
 
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20);
 
@@ -138,8 +133,6 @@ namespace UnityEngine
 		}
 
 		public string text { get; }
-
-		public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
 	}
 
 	public static class Resources
@@ -220,51 +213,11 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Integers, floats and strings kept in a plain file under persistentDataPath.</summary>
+	/// <summary>Integers the game sets; nothing reads them back, so none is kept.</summary>
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, string> values;
-
-		static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
-
-		static Dictionary<string, string> Values
-		{
-			get
-			{
-				if (values == null)
-				{
-					values = new Dictionary<string, string>();
-					if (File.Exists(FilePath))
-					{
-						foreach (string line in File.ReadAllLines(FilePath))
-						{
-							int eq = line.IndexOf('=');
-							if (eq > 0)
-							{
-								values[line.Substring(0, eq)] = line.Substring(eq + 1);
-							}
-						}
-					}
-				}
-				return values;
-			}
-		}
-
 		public static void SetInt(string key, int value)
 		{
-			Values[key] = value.ToString();
-			Save();
-		}
-
-		public static int GetInt(string key, int defaultValue = 0)
-		{
-			return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
-		}
-
-		public static void Save()
-		{
-			Directory.CreateDirectory(Application.persistentDataPath);
-			File.WriteAllLines(FilePath, Values.Select(p => p.Key + "=" + p.Value));
 		}
 	}
 }
@@ -294,11 +247,6 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName)
 		{
 			pending = sceneName;
-		}
-
-		public static void LoadScene(int sceneBuildIndex)
-		{
-			LoadScene(Builders.Keys.ElementAt(sceneBuildIndex));
 		}
 
 		/// <summary>Control: loads a scene at once.</summary>
