@@ -71,12 +71,10 @@ public static class BassDevice
 	internal static readonly Dictionary<int, Channel> channels = new Dictionary<int, Channel>();
 	internal static readonly Dictionary<int, Channel> effectOwners = new Dictionary<int, Channel>();
 	internal static readonly Dictionary<int, string> plugins = new Dictionary<int, string>();
-	static readonly Dictionary<BassConfig, int> config = new Dictionary<BassConfig, int>();
 	static readonly List<KeyValuePair<Sync, int[]>> pending = new List<KeyValuePair<Sync, int[]>>();
 	static int nextHandle = 0x10000;
 	static double clock = double.NaN;
 	static bool hooked;
-	internal static int device;
 	internal static ErrorCode lastError;
 
 	/// <summary>True between a successful BassNative.Init and BassNative.Free.</summary>
@@ -85,31 +83,11 @@ public static class BassDevice
 	/// <summary>Handles of the live streams, mixers, tempo streams, samples and sample channels.</summary>
 	public static IReadOnlyList<int> Handles => channels.Keys.ToList();
 
-	/// <summary>The last value given to BassNative.Configure for the option (bool as 1/0), 0 when never set.</summary>
-	public static int GetConfig(BassConfig option)
-	{
-		int value;
-		return config.TryGetValue(option, out value) ? value : 0;
-	}
-
 	/// <summary>The file a stream or sample (or a channel of a sample) was created from; null for others.</summary>
 	public static string GetFile(int handle)
 	{
 		Channel c = Find(handle);
 		return c?.File ?? c?.Sample?.File;
-	}
-
-	/// <summary>What BassNative.FXSetParameters last stored on the effect, null if none.</summary>
-	public static object GetFxParameters(int fx)
-	{
-		Channel owner;
-		object parameters;
-		return effectOwners.TryGetValue(fx, out owner) && owner.Effects.TryGetValue(fx, out parameters) ? parameters : null;
-	}
-
-	internal static void SetConfig(BassConfig option, int value)
-	{
-		config[option] = value;
 	}
 
 	internal static int NewHandle()
@@ -154,10 +132,9 @@ public static class BassDevice
 		return c;
 	}
 
-	internal static void Start(int deviceIndex)
+	internal static void Start()
 	{
 		IsInitialized = true;
-		device = deviceIndex;
 		clock = Time.realtimeSinceStartupAsDouble;
 		if (!hooked)
 		{

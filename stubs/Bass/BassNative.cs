@@ -74,7 +74,6 @@ public static class BassNative
 
 	public static bool Configure(BassConfig option, int value)
 	{
-		Device.SetConfig(option, value);
 		return Device.Ok();
 	}
 
@@ -109,7 +108,7 @@ public static class BassNative
 		{
 			return Device.Fail(ErrorCode.Device);
 		}
-		Device.Start(device == -1 ? 1 : device);
+		Device.Start();
 		return Device.Ok();
 	}
 

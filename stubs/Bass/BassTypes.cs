@@ -124,10 +124,7 @@ public struct BassChannelInfo
 /// <summary>An effect's parameter block as the natives take it; the game's parameter classes convert to it.</summary>
 public struct FxParameterHandle
 {
-	public object Parameters;
-
 	public FxParameterHandle(object parameters)
 	{
-		Parameters = parameters;
 	}
 }

@@ -13,9 +13,6 @@ public static class MidiDevices
 	internal static readonly List<string> connected = new List<string>();
 	internal static readonly List<NoteListener> listeners = new List<NoteListener>();
 
-	/// <summary>The names of the connected devices; a device's index in this list is its device index.</summary>
-	public static IReadOnlyList<string> Names => connected;
-
 	/// <summary>Plugs in a device under the name (nothing happens if one of that name is already connected).</summary>
 	public static void Connect(string name)
 	{
@@ -62,22 +59,19 @@ public sealed class MidiDeviceList : IDisposable
 {
 	public enum DeviceKind
 	{
-		Input,
-		Output,
+		Input
 	}
 
-	readonly DeviceKind kind;
 	bool disposed;
 
+	/// <summary>The stand-in has input devices only.</summary>
 	public MidiDeviceList(DeviceKind kind)
 	{
-		this.kind = kind;
 	}
 
-	/// <summary>The stand-in has input devices only.</summary>
 	public int GetDeviceCount()
 	{
-		return disposed || kind != DeviceKind.Input ? 0 : MidiDevices.connected.Count;
+		return disposed ? 0 : MidiDevices.connected.Count;
 	}
 
 	/// <summary>The device's name, or "" when there is no device at that index.</summary>

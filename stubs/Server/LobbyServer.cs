@@ -39,7 +39,6 @@ namespace LoopbackServer
 			public NetPeer Net;
 			public byte Slot;
 			public bool Spectator;
-			public string Name = "";
 			public byte[] Profile = new byte[0];
 			public int HashCount;
 			public List<string> Hashes = new List<string>();
@@ -164,8 +163,7 @@ namespace LoopbackServer
 				return;
 			}
 			Peer peer = new Peer { Spectator = spectator };
-			if (spectator) peer.Name = r.GetString();
-			else peer.Profile = r.GetBytesWithLength();
+			if (!spectator) peer.Profile = r.GetBytesWithLength();
 			peer.Slot = FreeSlot(spectator);
 			peer.Net = request.Accept();
 			peers[peer.Net.Id] = peer;

@@ -12,9 +12,6 @@ namespace UnityEngine.Analytics
 
 	public static class AnalyticsEvent
 	{
-		/// <summary>The names of the events logged so far, in order (inspection).</summary>
-		public static readonly List<string> Sent = new List<string>();
-
 		public static AnalyticsResult Custom(string customEventName, IDictionary<string, object> eventData = null)
 		{
 			return Log(customEventName, eventData);
@@ -27,7 +24,6 @@ namespace UnityEngine.Analytics
 
 		static AnalyticsResult Log(string name, IDictionary<string, object> data)
 		{
-			Sent.Add(name);
 			string fields = data == null ? "" : " " + string.Join(", ", data.Select(p => p.Key + "=" + p.Value));
 			Debug.Log("Analytics event: " + name + fields);
 			return AnalyticsResult.Ok;
