@@ -40,62 +40,50 @@ public abstract class BaseFretAnimator : MonoBehaviour, IColorSelector
 
 	public virtual void OnHideRequested()
 	{
-		IsHighlighted = false;
 	}
 
 	public virtual void OnShowRequested()
 	{
-		IsHighlighted = true;
 	}
 
 	public virtual void OnHideImmediate()
 	{
-		IsHighlighted = false;
 	}
 
 	public virtual void OnShowImmediateAlt()
 	{
-		IsHighlighted = true;
 	}
 
 	public virtual void OnShowImmediateAlt2()
 	{
-		IsHighlighted = true;
 	}
 
 	public virtual void RestoreState(bool isSelected, bool useAlt)
 	{
-		SetPlaybackState(isSelected, useAlt);
 	}
 
 	public virtual void ReloadState(bool isSelected, bool useAlt)
 	{
-		SetPlaybackState(isSelected, useAlt);
 	}
 
 	public virtual void UpdateRedFret()
 	{
-		OnShowRequested();
 	}
 
 	public virtual void UpdateGreenFret()
 	{
-		OnShowImmediateAlt2();
 	}
 
 	public virtual void ResetSprites()
 	{
-		RefreshVisuals();
 	}
 
 	public virtual void ClearSprites()
 	{
-		RefreshVisuals();
 	}
 
 	public virtual void ClearDisplay()
 	{
-		RefreshVisuals();
 	}
 
 	/// <summary>

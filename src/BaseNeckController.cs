@@ -88,14 +88,6 @@ public abstract class BaseNeckController : MonoBehaviour, IColorSelector
 	{
 	}
 
-	/// <summary>
-	/// The hit effect under the name the drum player calls it.
-	/// </summary>
-	public void ShowHit(Note note, bool showChord, bool highlighted)
-	{
-		SetNeckState(note, showChord, highlighted);
-	}
-
 	public virtual void EnableMirrorLanes()
 	{
 	}
@@ -110,26 +102,21 @@ public abstract class BaseNeckController : MonoBehaviour, IColorSelector
 
 	public virtual void ApplyPrimaryLaneMask(ushort laneMask)
 	{
-		SetNeckAngle(laneMask);
 	}
 
 	public virtual void ApplySecondaryLaneMask(ushort laneMask)
 	{
-		SetNeckAngle(laneMask);
 	}
 
 	public virtual void ApplyHighLaneMask(ushort laneMask)
 	{
-		SetNeckAngle(laneMask);
 	}
 
 	public virtual void ApplyLegacyNoteChart(Note note, bool showChord, bool highlighted)
 	{
-		SetNeckState(note, showChord, highlighted);
 	}
 
 	public virtual void ApplyTertiaryNoteChart(Note note, bool showChord, bool highlighted)
 	{
-		SetNeckState(note, showChord, highlighted);
 	}
 }

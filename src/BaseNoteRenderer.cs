@@ -141,22 +141,16 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
         }
     }
 
-    /// <summary>
-    /// Rebuilding the note pool; renderers with more pools rebuild those too.
-    /// </summary>
     protected virtual void OnMidiLagChanged()
     {
-        CreateNoteObjects();
     }
 
     protected virtual void LoadNoteContainerPool()
     {
-        CreateNoteObjects();
     }
 
     protected virtual void RemoveSequins()
     {
-        CreateNoteObjects();
     }
 
     protected virtual int GetTappy(ushort fretNoteVal)

@@ -29,11 +29,7 @@ public class BuildVersion
 
 	private string FormatPart(int value)
 	{
-		string text;
-
-		text = string.Concat("", value);
-
-		return text;
+		return string.Concat("", value);
 	}
 
 	public int PatchVersion()

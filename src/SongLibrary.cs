@@ -139,11 +139,6 @@ public static class SongLibrary
 		settings[setting] = newValue;
 	}
 
-	public static bool GetSetting(int setting)
-	{
-		return settings[setting];
-	}
-
 	public static void ResetPlaylist()
 	{
 		Playlist.Clear();

@@ -127,14 +127,14 @@ public class TrackFadeMaterials : MonoBehaviour, FadeListener
     public virtual FadeTarget GetSetlistLayers() => Layout;
     public virtual FadeTarget GetNotesLayer() => Layout;
     public virtual FadeTarget GetAllSetLayers() => Layout;
-    protected virtual void RefreshFailedLoadSprites() => CollectFadeableRenderers();
-    protected virtual void RefreshUnlabelledSprites() => CollectFadeableRenderers();
-    protected virtual void RefreshControllerPollRateSprites() => CollectFadeableRenderers();
-    protected virtual void RefreshSaveSetlistSprites() => CollectFadeableRenderers();
-    protected virtual void RefreshKeysSprites() => CollectFadeableRenderers();
-    protected virtual void RefreshSetlistSongCountSprites() => CollectFadeableRenderers();
-    protected virtual void PruneUnsupportedRenderers() => CollectFadeableRenderers();
-    protected virtual void PruneInstrumentRenderers() => CollectFadeableRenderers();
-    protected virtual void RefreshAllOpensSprites() => CollectFadeableRenderers();
-    protected virtual void RefreshOffsetSprites() => CollectFadeableRenderers();
+    protected virtual void RefreshFailedLoadSprites() { }
+    protected virtual void RefreshUnlabelledSprites() { }
+    protected virtual void RefreshControllerPollRateSprites() { }
+    protected virtual void RefreshSaveSetlistSprites() { }
+    protected virtual void RefreshKeysSprites() { }
+    protected virtual void RefreshSetlistSongCountSprites() { }
+    protected virtual void PruneUnsupportedRenderers() { }
+    protected virtual void PruneInstrumentRenderers() { }
+    protected virtual void RefreshAllOpensSprites() { }
+    protected virtual void RefreshOffsetSprites() { }
 }

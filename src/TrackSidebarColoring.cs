@@ -39,11 +39,6 @@ public class TrackSidebarColoring : MonoBehaviour
 		spriter.SetPropertyBlock(materialPropertyBlock);
 	}
 
-	public void SetColorMode(SidebarColorMode mode)
-	{
-		SetSidebarColor(mode);
-	}
-
 	public void Awake()
 	{
 		materialPropertyBlock = new MaterialPropertyBlock();

@@ -54,11 +54,6 @@ public class ConnectionSettings
 		isLocal = local;
 	}
 
-	public bool IsLocal()
-	{
-		return isLocal;
-	}
-
 	public void SetServerAddress(string value)
 	{
 		address = value;

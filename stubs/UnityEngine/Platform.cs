@@ -142,7 +142,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 
-		/// <summary>Control: makes an asset (a prefab hierarchy, a texture, a clip) loadable under a path.
+		/// <summary>Control: makes an asset (a prefab hierarchy, a texture) loadable under a path.
 		/// A registered GameObject leaves the scene and becomes a template that only Instantiate copies.</summary>
 		public static void Register(string path, Object asset)
 		{
