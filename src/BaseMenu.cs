@@ -581,7 +581,7 @@ public class BaseMenu : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The stand-in callback of dialogs given no callback: does nothing.
+	/// The callback of dialogs given none: does nothing.
 	/// </summary>
 	public virtual void OnDefaultPressed()
 	{

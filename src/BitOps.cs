@@ -55,7 +55,7 @@ public static partial class BitOps
 	}
 
 	/// <summary>
-	/// A mask with a bit for each graphics interface this machine offers: one, with no graphics device.
+	/// A mask with a bit for each graphics interface on offer: the first one only.
 	/// </summary>
 	public static int GetAvailableGraphicsApis()
 	{

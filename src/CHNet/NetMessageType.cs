@@ -1,5 +1,5 @@
 /// <summary>
-/// The first byte of every message. The loopback server stand-in (stubs/Server) uses the same values.
+/// The first byte of every message.
 /// </summary>
 public enum NetMessageType : byte
 {
