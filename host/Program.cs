@@ -256,7 +256,8 @@ public static class Program
 		Command("tap A");
 		keyboard.enabled = enabled;
 		Debug.Sink = sink;
-		UnityEngine.Object.DestroyImmediate(go);
+		go.SetActive(false);
+		UnityEngine.Object.Destroy(go);
 		Console.WriteLine("[MIDI] " + Path.Combine(songDirectory, "notes.mid") + (failed ? " could not be read" : " read"));
 	}
 

@@ -9,11 +9,17 @@ namespace Melanchall.DryWetMidi.Smf
 {
 	public sealed class MidiFile
 	{
+		readonly NAudio.Midi.MidiFile file;
+
+		MidiFile(NAudio.Midi.MidiFile file)
+		{
+			this.file = file;
+		}
+
 		/// <summary>Parses the file; throws when it is missing or is not a standard MIDI file.</summary>
 		public static MidiFile Read(string filePath)
 		{
-			new NAudio.Midi.MidiFile(filePath, false);
-			return new MidiFile();
+			return new MidiFile(new NAudio.Midi.MidiFile(filePath, false));
 		}
 
 		public static MidiFile Read(Stream stream)

@@ -493,6 +493,11 @@ namespace UnityEngine
 			return owner.GetComponentInChildren<T>(false);
 		}
 
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return owner.GetComponentInChildren<T>(includeInactive);
+		}
+
 		public T[] GetComponentsInChildren<T>()
 		{
 			return owner.GetComponentsInChildren<T>(false);
