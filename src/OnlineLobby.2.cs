@@ -56,6 +56,10 @@ public partial class OnlineLobby : IConnectionClient
                     playerProfileMenu.nameText.color = Color.white;
                 }
             }
+            if (oldMenu == null || newMenu == null)
+            {
+                return;
+            }
             Vector2 anchoredPosition = oldMenu.GetComponent<RectTransform>().anchoredPosition;
             oldMenu.GetComponent<RectTransform>().anchoredPosition = newMenu.GetComponent<RectTransform>().anchoredPosition;
             newMenu.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
