@@ -16,16 +16,4 @@ public class ArchivedSongMetaData
 	public double Speed;
 
 	public bool EndEvents;
-
-	public bool EighthnoteHopo
-	{
-		get
-		{
-			return EighthNoteHopo;
-		}
-		set
-		{
-			EighthNoteHopo = value;
-		}
-	}
 }

@@ -118,11 +118,6 @@ public static partial class BitOps
 		{
 			return this;
 		}
-
-		public NoteIterator GetEnumerator()
-		{
-			return this;
-		}
 	}
 
 	/// <summary>

@@ -40,8 +40,6 @@ public class PlayerProfileMenu : BaseMenu
 
 	public bool IsOpen => isActiveAndEnabled || (midiSetupMenu != null && midiSetupMenu.isActiveAndEnabled);
 
-	private PlayerEntity Entity => GlobalVariables.Instance.Players[SlotIndex].Entity;
-
 	/// <summary>
 	/// Opens the menu of a seat with a profile name; an empty name clears and closes the seat's
 	/// menu.

@@ -11,9 +11,4 @@ public class Section : Envelope
 	}
 
 	public string EventName => SectionName;
-
-	/// <summary>
-	/// The start in song seconds, the unit the song clock compares it with.
-	/// </summary>
-	public float songPositionMilliseconds => Start;
 }

@@ -66,29 +66,9 @@ namespace CHNet
 			value = reader.GetUShort();
 		}
 
-		private static void Get(NetDataReader reader, ref short value)
-		{
-			value = reader.GetShort();
-		}
-
 		private static void Get(NetDataReader reader, ref int value)
 		{
 			value = reader.GetInt();
-		}
-
-		private static void Get(NetDataReader reader, ref uint value)
-		{
-			value = reader.GetUInt();
-		}
-
-		private static void Get(NetDataReader reader, ref long value)
-		{
-			value = reader.GetLong();
-		}
-
-		private static void Get(NetDataReader reader, ref float value)
-		{
-			value = reader.GetFloat();
 		}
 
 		private static void Get(NetDataReader reader, ref double value)

@@ -118,14 +118,14 @@ namespace CHNet
 
 		void INetEventListener.OnPeerConnected(NetPeer peer)
 		{
-			owner.OnConnectSuccess(new NetConnection(peer));
+			owner.OnConnectSuccess(new NetConnection());
 		}
 
 		void INetEventListener.OnPeerDisconnected(NetPeer peer, DisconnectInfo disconnectInfo)
 		{
 			if (owner.IsActive())
 			{
-				owner.OnConnectionFailed(new NetConnection(peer), disconnectInfo);
+				owner.OnConnectionFailed(new NetConnection(), disconnectInfo);
 			}
 		}
 

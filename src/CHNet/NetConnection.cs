@@ -1,6 +1,3 @@
-using System.Net;
-using LiteNetLib;
-
 namespace CHNet
 {
 	/// <summary>
@@ -8,19 +5,5 @@ namespace CHNet
 	/// </summary>
 	public class NetConnection
 	{
-		private readonly NetPeer peer;
-
-		public NetConnection(NetPeer peer)
-		{
-			this.peer = peer;
-		}
-
-		public IPEndPoint EndPoint
-		{
-			get
-			{
-				return peer;
-			}
-		}
 	}
 }
