@@ -92,8 +92,6 @@ public abstract class BasePlayer : MonoBehaviour
 
 	public float beatProgress;
 
-	public int playerIndex;
-
 	public ushort laneInput;
 
 	public List<Note> activeNotes = new List<Note>();
@@ -129,10 +127,6 @@ public abstract class BasePlayer : MonoBehaviour
 	private SpNeckRenderer starPowerGlow;
 
 	private int shownCombo = -1;
-
-	private readonly List<float> hitOffsets = new List<float>();
-
-	private readonly HashSet<Note> loggedNotes = new HashSet<Note>();
 
 	private bool starPowerPhraseBroken;
 
@@ -262,7 +256,6 @@ public abstract class BasePlayer : MonoBehaviour
 			}
 			Slot.IsActive = true;
 		}
-		playerIndex = Slot != null ? Slot.SlotIndex : 0;
 		isPrecisionMode = Slot != null && Slot.Entity.HasModifier(StrikeCore.Modifier.Special_AceNoAutoFail);
 		if (gameManager != null && gameManager.Chart != null && Slot != null)
 		{
@@ -651,12 +644,10 @@ public abstract class BasePlayer : MonoBehaviour
 
 	public void LogNote(Note note)
 	{
-		loggedNotes.Add(note);
 	}
 
 	public void RecordHitOffset()
 	{
-		hitOffsets.Add(lastHitOffset);
 	}
 
 	/// <summary>
@@ -689,8 +680,6 @@ public abstract class BasePlayer : MonoBehaviour
 		starPowerPhraseBroken = false;
 		Life = 0.5f;
 		isFinished = false;
-		loggedNotes.Clear();
-		hitOffsets.Clear();
 		if (noteRenderer != null)
 		{
 			noteRenderer.Reset();

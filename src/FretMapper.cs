@@ -2,14 +2,12 @@ using System;
 using StrikeCore;
 
 /// <summary>
-/// Maps a fret to the highway part (sustain flame) that shows it; an instance counts the steps of 1/200 s that
+/// Maps a fret to the highway part (sustain flame) that shows it; an instance takes the steps of 1/200 s that
 /// GameManager adds on frames faster than 200 per second.
 /// </summary>
 public class FretMapper : IDisposable
 {
 	public float Accumulated;
-
-	public int Steps;
 
 	private GameManager owner;
 
@@ -41,12 +39,11 @@ public class FretMapper : IDisposable
 	public void Begin()
 	{
 		Accumulated = 0f;
-		Steps = 0;
 		running = true;
 	}
 
 	/// <summary>
-	/// Moves every whole step accumulated so far into Steps.
+	/// Drops every whole step accumulated so far.
 	/// </summary>
 	public void Refresh()
 	{
@@ -57,7 +54,6 @@ public class FretMapper : IDisposable
 		while (Accumulated >= 1f)
 		{
 			Accumulated -= 1f;
-			Steps++;
 		}
 	}
 

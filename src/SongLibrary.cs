@@ -44,8 +44,6 @@ public static class SongLibrary
 
 	private static bool localLibraryEnabled = true;
 
-	private static bool[] settings = new bool[1];
-
 	private static Dictionary<SongHash, SongScores> storedScores = new Dictionary<SongHash, SongScores>();
 
 	public static List<SongEntry> Songs => songEntries;
@@ -136,7 +134,6 @@ public static class SongLibrary
 
 	public static void SetSetting(int setting, bool newValue)
 	{
-		settings[setting] = newValue;
 	}
 
 	public static void ResetPlaylist()

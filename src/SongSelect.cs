@@ -45,8 +45,6 @@ public class SongSelect : MonoBehaviour
 
 	private ScrollingText[] artistScrollers;
 
-	private Image[] artImages;
-
 	private TextMeshProUGUI[] publisherTexts;
 
 	private TextMeshProUGUI[] buttonTexts;
@@ -85,7 +83,6 @@ public class SongSelect : MonoBehaviour
 		artistTexts = artists;
 		this.titleScrollers = titleScrollers;
 		this.artistScrollers = artistScrollers;
-		this.artImages = artImages;
 		publisherTexts = publishers;
 	}
 

@@ -14,8 +14,6 @@ public class ConnectionSettings
 
 	private string password = string.Empty;
 
-	private bool isLocal;
-
 	private IPEndPoint endPoint;
 
 	public bool Spectating;
@@ -51,7 +49,6 @@ public class ConnectionSettings
 
 	public void SetLocal(bool local)
 	{
-		isLocal = local;
 	}
 
 	public void SetServerAddress(string value)

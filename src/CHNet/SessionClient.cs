@@ -8,14 +8,11 @@ public class SessionClient : IConnectionClient
 {
 	private readonly RequestBuilderFactory.SessionRequest request;
 
-	private readonly ConnectionSettings settings;
-
 	private readonly FileCache cache;
 
 	public SessionClient(IRequestBuilder request, ConnectionSettings settings, FileCache cache)
 	{
 		this.request = (RequestBuilderFactory.SessionRequest)request;
-		this.settings = settings;
 		this.cache = cache;
 	}
 
