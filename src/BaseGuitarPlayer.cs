@@ -103,37 +103,30 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
 	protected virtual void PollAltButtons()
 	{
-		PollInputButtons();
 	}
 
 	protected virtual void PollSecondaryButtons()
 	{
-		PollInputButtons();
 	}
 
 	protected virtual void PollTertiaryButtons()
 	{
-		PollInputButtons();
 	}
 
 	protected virtual void PollQuaternaryButtons()
 	{
-		PollInputButtons();
 	}
 
 	protected virtual void ReadButtonInput()
 	{
-		ReadFretInput();
 	}
 
 	protected virtual void ReadStrumInput()
 	{
-		ReadFretInput();
 	}
 
 	protected virtual void ReadTapInput()
 	{
-		ReadFretInput();
 	}
 
 	/// <summary>
@@ -204,17 +197,14 @@ public abstract class BaseGuitarPlayer : BasePlayer
 
 	protected virtual void ApplyShiftOneMask(Note note)
 	{
-		ApplyShiftThreeMask(note);
 	}
 
 	protected virtual void ApplyShiftTwoMask(Note note)
 	{
-		ApplyShiftThreeMask(note);
 	}
 
 	protected virtual void ApplyShiftSevenMask(Note note)
 	{
-		ApplyShiftThreeMask(note);
 	}
 
 	/// <summary>

@@ -176,7 +176,6 @@ public class BaseMenu : MonoBehaviour
 
 	protected virtual void UpdateMenuInput()
 	{
-		ReadMenuInput();
 	}
 
 	private void ReadMenuInput()
@@ -606,7 +605,6 @@ public class BaseMenu : MonoBehaviour
 
 	public virtual void OnMenuFocus()
 	{
-		RefreshView();
 	}
 
 	// Refreshing
@@ -633,37 +631,30 @@ public class BaseMenu : MonoBehaviour
 
 	public virtual void PreparePagingSecond()
 	{
-		PreparePaging();
 	}
 
 	public virtual void PreparePagingFromZero()
 	{
-		PreparePaging();
 	}
 
 	public virtual void PreparePagingFromOne()
 	{
-		PreparePaging();
 	}
 
 	public virtual void ClampScrollToZeroAlt()
 	{
-		PreparePaging();
 	}
 
 	public virtual void ClampScrollToOne()
 	{
-		PreparePaging();
 	}
 
 	public virtual void ClampScrollToOneAlt()
 	{
-		PreparePaging();
 	}
 
 	public virtual void ClampScrollToOneLoop()
 	{
-		PreparePaging();
 	}
 
 	/// <summary>

@@ -277,17 +277,14 @@ public abstract class BasePlayer : MonoBehaviour
 
 	protected virtual void BeginSession()
 	{
-		Start();
 	}
 
 	protected virtual void BeginPlayback()
 	{
-		Start();
 	}
 
 	protected virtual void BeginReplay()
 	{
-		Start();
 	}
 
 	public virtual void OnDisable()
@@ -309,22 +306,18 @@ public abstract class BasePlayer : MonoBehaviour
 
 	public virtual void RefreshLeftyFlipState()
 	{
-		HandleLeftyFlip();
 	}
 
 	public virtual void SyncLeftyFlipState()
 	{
-		HandleLeftyFlip();
 	}
 
 	public virtual void ResetLeftyFlipState()
 	{
-		HandleLeftyFlip();
 	}
 
 	public virtual void StartTestMode()
 	{
-		HandleLeftyFlip();
 	}
 
 	protected virtual void Update()

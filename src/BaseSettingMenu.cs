@@ -172,6 +172,5 @@ public class BaseSettingMenu : BaseMenu
 
 	public virtual void OnValueEntered(string input = "")
 	{
-		UpdateSettingText();
 	}
 }
