@@ -46,14 +46,7 @@ public class GameplayTests
 		// The first two notes are green and red at 2.0 s and 2.5 s; the third (yellow, 3.0 s) is strummed on green.
 		foreach (KeyCode fret in new[] { KeyCode.A, KeyCode.S, KeyCode.A })
 		{
-			Note note = player.Notes[player.NotesHit + player.NotesMissed];
-			TestGame.RunUntil(() => Clock.CurrentTime >= note.Start - 0.02);
-			Input.Press(fret);
-			TestGame.Run(0.02f);
-			Input.Press(KeyCode.DownArrow);
-			TestGame.Run(0.02f);
-			Input.Release(KeyCode.DownArrow);
-			Input.Release(fret);
+			Strum(player.Notes[player.NotesHit + player.NotesMissed], fret);
 			TestGame.Run(0.12f);
 		}
 		Assert.Equal(2 * BasePlayer.NotePoints, player.Score);
