@@ -579,11 +579,11 @@ public abstract class BasePlayer : MonoBehaviour
 
 	/// <summary>
 	/// A judged note (a chord once, by its head) moves the solo counter on: its solo begins at the first note, counts
-	/// each hit and is graded at the last note.
+	/// each hit and is graded at the last note. A remote player's counter follows the solo that player sends instead.
 	/// </summary>
 	private void CountSolo(Note note, bool hit)
 	{
-		if (PlayerStateHandler == null || note.IsSlave)
+		if (PlayerStateHandler == null || !isLocal || note.IsSlave)
 		{
 			return;
 		}

@@ -15,6 +15,8 @@ public class EndOfSong : MonoBehaviour
 
 	private bool leaving;
 
+	private bool confirmed;
+
 	private void Start()
 	{
 		GlobalVariables globals = GlobalVariables.Instance;
@@ -67,9 +69,10 @@ public class EndOfSong : MonoBehaviour
 		if (CHNetManager.Instance.IsConnected)
 		{
 			OnlineLobby lobby = OnlineLobby.Instance;
-			if (confirm)
+			if (confirm && !confirmed)
 			{
-				// Each confirm readies the player on every client; the host's also names where the lobby goes once all are ready.
+				// The first confirm readies the player on every client; the host's also names where the lobby goes once all are ready.
+				confirmed = true;
 				if (lobby.IsHost)
 				{
 					lobby.SetLocalState(GlobalVariables.Instance.HasNextSong ? MenuAction.NextSong : MenuAction.RetryCancel);

@@ -57,6 +57,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
     public override bool HandleAction(MenuAction action) {
         if(action == MenuAction.RetryCancel) {
             FindObjectOfType<EndOfSong>().ReturnToSongSelect();
+            SongLibrary.ResetSetlist();
             GlobalVariables.Instance.SongInfoVisible = false;
             GlobalVariables.Instance.ShowFps = true;
             return true;

@@ -163,6 +163,7 @@ public partial class OnlineLobby : IConnectionClient
         GlobalVariables.Instance.PlaylistActive = false;
         GlobalVariables.Instance.ShowFps = true;
         SongLibrary.ClearOnlineSongs();
+        SongLibrary.ResetSetlist();
         SongLibrary.SetLocalLibraryEnabled(true);
         BassAudioManager.Instance.ReleaseSong();
         // Connections are reset before returning to the menu so no handler fires against the scene

@@ -46,8 +46,8 @@ public class OnlineMenu : MonoBehaviour
 
 	/// <summary>
 	/// Follows the lobby: the host's controls show for the host only, the song list is filtered
-	/// again when the songs every player has change, and it opens on every client when the lobby
-	/// moves to song select.
+	/// (and shown, where it is open) again when the songs every player has change, and it opens on
+	/// every client when the lobby moves to song select.
 	/// </summary>
 	private void Update()
 	{
@@ -56,6 +56,10 @@ public class OnlineMenu : MonoBehaviour
 		{
 			shownAvailable = SongAvailabilityManager.OnlineAvailableCount;
 			SongLibrary.Refresh();
+			if (songSelect && songSelect.activeSelf)
+			{
+				songSelect.GetComponent<SongSelect>().StartHighlight(0, true);
+			}
 		}
 		IMessageHandler handler = CHNetManager.Instance.IsConnected ? OnlineLobby.Instance.GetCurrentHandler() : null;
 		if (handler != shownHandler && handler is MultiplayerSongSelect && songSelect)

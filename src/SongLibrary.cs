@@ -120,6 +120,7 @@ public static class SongLibrary
 	public static void ClearOnlineSongs()
 	{
 		ʼʽʻʾʶʿʴʷʶʵʼ(false);
+		SongAvailabilityManager.OnlineAvailableCount = 0;
 	}
 
 	/// <summary>

@@ -69,12 +69,16 @@ public class OnlineTests : IDisposable
 
 	/// <summary>
 	/// Both players ready on the player selection, the song starts on the server's signal, the other player's live score
-	/// shows on its track and the results show both players' final stats, then both leave the results.
+	/// shows on its track (its solo passing with no exception) and the results show both players' final stats, then both
+	/// leave the results for a next round with an empty setlist.
 	/// </summary>
 	[Fact]
 	public void BothPlayersReadyPlayTheSongAndSeeEachOthersScoreAndResults()
 	{
-		LobbyServer server = StartWithServer("", notes: 2, seconds: 4);
+		List<string> exceptions = new List<string>();
+		Action<LogType, string> sink = Debug.Sink;
+		Debug.Sink = (type, message) => { if (type == LogType.Exception) exceptions.Add(message); sink(type, message); };
+		LobbyServer server = StartWithServer("", notes: 8, seconds: 6, solo: true);
 		JoinFromList(server, null);
 		raw = new RawClient(server.Port, GlobalVariables.Instance.VersionHash, "", "Raw");
 		Until(() => GlobalVariables.Instance.Players[1].Entity != null);
@@ -112,6 +116,9 @@ public class OnlineTests : IDisposable
 		Input.Press(KeyCode.A);
 		Input.Release(KeyCode.A);
 		Until(() => SceneManager.GetActiveScene().name == "Main Menu" && OnlineLobby.Instance.GetCurrentHandler() is MultiplayerSongSelect);
+		Debug.Sink = sink;
+		Assert.Empty(SongLibrary.Playlist);
+		Assert.Empty(exceptions);
 	}
 
 	/// <summary>
@@ -151,10 +158,10 @@ public class OnlineTests : IDisposable
 		Assert.Contains(reason, ChatLog());
 	}
 
-	LobbyServer StartWithServer(string password, int notes = 16, double seconds = 16)
+	LobbyServer StartWithServer(string password, int notes = 16, double seconds = 16, bool solo = false)
 	{
 		string root = TestGame.NewRoot();
-		TestSongs.Make(Path.Combine(root, "Songs"), "Requested", notes: notes, seconds: seconds);
+		TestSongs.Make(Path.Combine(root, "Songs"), "Requested", notes: notes, seconds: seconds, solo: solo);
 		TestGame.Start(root);
 		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
 		LobbyServer server = LobbyServer.Start(0, GlobalVariables.Instance.VersionHash, password);
