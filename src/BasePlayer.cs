@@ -583,7 +583,7 @@ public abstract class BasePlayer : MonoBehaviour
 	/// </summary>
 	private void CountSolo(Note note, bool hit)
 	{
-		if (PlayerStateHandler == null || !isLocal || note.IsSlave)
+		if (!isLocal || note.IsSlave)
 		{
 			return;
 		}
@@ -678,11 +678,8 @@ public abstract class BasePlayer : MonoBehaviour
 			noteRenderer.Reset();
 		}
 		// The solos are those of the notes now played.
-		if (PlayerStateHandler != null && gameManager != null)
-		{
-			PlayerStateHandler.Reset();
-			PlayerStateHandler.RefreshSongs(gameManager.Chart);
-		}
+		PlayerStateHandler.Reset();
+		PlayerStateHandler.RefreshSongs(gameManager.Chart);
 	}
 
 	public virtual void ResetIndex()

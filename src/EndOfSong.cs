@@ -99,6 +99,7 @@ public class EndOfSong : MonoBehaviour
 		else if (confirm || back)
 		{
 			GlobalVariables.Instance.PlaylistIndex = 0;
+			GlobalVariables.Instance.PlaylistActive = false;
 			SongLibrary.ResetPlaylist();
 			ReturnToSongSelect();
 		}

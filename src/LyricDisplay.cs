@@ -68,10 +68,7 @@ public class LyricDisplay : MonoBehaviour
 			lyricText.text = string.Empty;
 		}
 		enabled = phraseTexts.Count > 0 && GlobalVariables.Instance.EnableLyrics;
-		if (lyricBackground != null)
-		{
-			lyricBackground.enabled = enabled && GlobalVariables.Instance.EnableLyricsBackground;
-		}
+		lyricBackground.enabled = enabled && GlobalVariables.Instance.EnableLyricsBackground;
 	}
 
 	/// <summary>

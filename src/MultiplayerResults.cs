@@ -35,6 +35,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
     }
 
     public override void OnPlayerReady(MenuEventArgs args) {
+        // These handlers iterate the box array, so they require OnUpdate to have filled it first.
         foreach (var box in PlayerStatsBoxesMultiplayer) {
             if (box.TestedPlayerNum == args.PlayerIndex) {
                 box.SetStatus("Ready");

@@ -132,6 +132,7 @@ public class PauseMenu : BaseMenu
 		GlobalVariables.Instance.ApplyFrameRate(true);
 		GlobalVariables.Instance.ShowImageBackgrounds = false;
 		GlobalVariables.Instance.PlaylistIndex = 0;
+		GlobalVariables.Instance.PlaylistActive = false;
 		SongLibrary.ResetPlaylist();
 		BassAudioManager.Instance.ReleaseSong();
 		FadeBehaviour.Instance.LoadScene("Main Menu", 0f);

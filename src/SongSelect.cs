@@ -289,10 +289,7 @@ public class SongSelect : MonoBehaviour
 			return;
 		}
 		Instrument instrument = GlobalVariables.Instance.GetPrimaryInstrument();
-		if (sortText != null)
-		{
-			sortText.text = "Sort: " + SongLibrary.SortNames[GlobalVariables.Instance.SortFilter.CurrentValue];
-		}
+		sortText.text = "Sort: " + SongLibrary.SortNames[GlobalVariables.Instance.SortFilter.CurrentValue];
 		for (int i = 0; i < ˀʷʺʿʻʶʶʴʶʽʶ.Length; i++)
 		{
 			int index = topIndex + i;

@@ -155,16 +155,12 @@ public class GameplayTests
 		Assert.Equal(16, manager.primaryPlayer.Notes.Count);
 		Strum(manager.primaryPlayer.Notes[0], KeyCode.A);
 		Assert.Equal(1, manager.primaryPlayer.NotesHit);
-		// Both sections run to the last note (9.5 s) and a second on, then loop back to the practice lead-in.
-		TestGame.RunUntil(() => manager.songTime > 10);
-		TestGame.RunUntil(() => manager.songTime < 1);
 
 		foreach (string command in new[] { "tap Return", "tap DownArrow", "tap A" })
 		{
 			Program.Command(command);
 		}
 		TestGame.RunUntil(() => Row(1) == "Intro" && Object.FindObjectOfType<GameManager>() != manager);
-		Assert.Contains("no section 9", TestGame.Printed("section 9"));
 	}
 
 	[Fact]

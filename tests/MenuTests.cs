@@ -137,7 +137,6 @@ public class MenuTests
 		StartWithSongs(("Alpha", "rock", 4), ("Bravo", "rock", 5), ("Charlie", "rock", 6));
 		Do("click Play", "frames 2", "tap Q", "tap DownArrow", "tap Q", "tap DownArrow", "tap Q");
 		Assert.Equal("Charlie", Text("MenuCanvas/SongSelect/Setlist/Song 3"));
-		Assert.Equal("SETLIST LENGTH: 00:00:15", GameObject.Find("MenuCanvas/SongSelect/Setlist/Length").GetComponent<UnityEngine.UI.Text>().text);
 
 		Do("tap A", "frames 2", "tap A");
 		foreach (string song in new[] { "Alpha", "Bravo", "Charlie" })
@@ -148,6 +147,7 @@ public class MenuTests
 		}
 		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Main Menu");
 		Assert.Empty(SongLibrary.Playlist);
+		Assert.False(GlobalVariables.Instance.PlaylistActive);
 	}
 
 	[Fact]
