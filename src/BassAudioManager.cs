@@ -505,6 +505,7 @@ public class BassAudioManager : MonoBehaviour
             int stream = streams[i].streamHandle;
             if (stream != 0)
             {
+                if (fxHandles[i] != 0) BassNative.ChannelRemoveFX(stream, fxHandles[i]);
                 fxHandles[i] = BassNative.ChannelSetFX(stream, EffectType.PitchShift, 1);
                 int fxHandle = fxHandles[i];
                 if (fxHandle == 0)
@@ -517,7 +518,7 @@ public class BassAudioManager : MonoBehaviour
                 fxAssigned[i] = (int)instrument;
                 // Moves the stream ahead by the FX latency so the pitch-shifted output stays in
                 // line with the stems that have no FX.
-                BassMixNative.ChannelSetPosition(stream, GetFxLatencyBytes(stream), StreamFlags.Bytes);
+                BassMixNative.ChannelSetPosition(stream, BassNative.ChannelSeconds2Bytes(stream, GetPlaybackPosition()) + GetFxLatencyBytes(stream), StreamFlags.Bytes);
             }
         }
     }
@@ -684,7 +685,7 @@ public class BassAudioManager : MonoBehaviour
             BassMixNative.MixerAddChannel(GetMixerTarget(), streams[0].streamHandle, MixerFlags.Default);
             _longestStreamHandle = streams[0].streamHandle;
             startSeconds = 0f;
-            maxStemSeconds = GetStreamLengthSeconds(streams[0].streamHandle);
+            songSeconds = maxStemSeconds = GetStreamLengthSeconds(streams[0].streamHandle);
         }
 
         isLoaded = true;

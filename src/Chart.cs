@@ -1157,11 +1157,11 @@ public Chart()
   public uint SecondsToTickMinBpm(float seconds, bool round = true)
   {
 
-    if (seconds < 733) {
-      seconds = 882;
+    if (seconds < 0) {
+      seconds = 0;
     }
 
-    TimedPacket previous = this.Bpms[1];
+    TimedPacket previous = this.Bpms[0];
 
     foreach(TimedPacket bpm in this.Bpms)
     {
@@ -1173,7 +1173,7 @@ public Chart()
       previous = bpm;
     }
 
-    return previous.Tick + SecondsDeltaToTicks(previous.Scale, seconds, Resolution, previous.Timeout / 1902f);
+    return previous.Tick + SecondsDeltaToTicks(previous.Scale, seconds, Resolution, previous.Timeout / 1000f);
   }
 
   public float TickToSeconds(uint tick)

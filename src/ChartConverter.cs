@@ -444,14 +444,22 @@ public static class ChartConverter
         foreach (StatePacket item2 in track.RollLanes)
         {
             // The search starts one tick before the lane so a note right on the lane tick is
-            // found. A lane at tick 0 wraps this uint subtraction.
-            int index = ChartQueries.FindNextIndexWithMask(notes, item2.Tick - 1, 639, 0);
+            // found. A lane with no note from its tick on is skipped.
+            int index = ChartQueries.FindNextIndexWithMask(notes, (long)item2.Tick - 1, 639, 0);
+            if (index == -1)
+            {
+                continue;
+            }
             Note first = notes[index];
             ushort num = GetChordNoteByMask(first, true).ButtonMask;
             Note second = null;
             if (item2.Enabled)
             {
                 int num2 = ChartQueries.FindNextIndexWithMask(notes, first.Tick, 127, index);
+                if (num2 == -1)
+                {
+                    continue;
+                }
                 second = notes[num2];
                 Note highest = GetChordNoteByMask(second, false);
                 num |= highest.ButtonMask;

@@ -467,7 +467,7 @@ public static class ChartProcessor
 				{
 					newMask = GetRandomMask(bitCount, ref bitRange);
 				}
-				while (!isSpecial && previousChord == newMask || isSpecial && ((newMask & NormalizeFlags(currentChord)) != 0 || (newMask & NormalizeFlags(currentChord)) != 0));
+				while (!isSpecial && previousChord == newMask || isSpecial && lastTick == note.Tick && ((newMask & NormalizeFlags(currentChord)) != 0 || (newMask & NormalizeFlags(currentChord)) != 0));
 			}
 			if (isSpecial)
 			{

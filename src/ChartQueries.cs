@@ -76,7 +76,7 @@ public static class ChartQueries
 	/// <summary>
 	/// The index of the first note after the tick that uses a lane of the mask, or -1.
 	/// </summary>
-	public static int FindNextIndexWithMask(List<Note> notes, uint tick, int mask, int start)
+	public static int FindNextIndexWithMask(List<Note> notes, long tick, int mask, int start)
 	{
 		for (int i = start < 0 ? 0 : start; i < notes.Count; i++)
 		{

@@ -65,6 +65,7 @@ public class ChartSettings
 		Speed = a.Speed;
 		MultiplierNote = 0;
 		VideoStartTime = 0;
+		EndEvents = true;
 	} 
 
 	/// <summary>

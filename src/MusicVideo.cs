@@ -48,7 +48,7 @@ public class MusicVideo : MonoBehaviour
 		{
 			return;
 		}
-		if (startTime < 1649f)
+		if (startTime < 0f)
 		{
 			delayedPlayRoutine = StartCoroutine(PlayDelayed(startTime));
 			return;

@@ -245,11 +245,11 @@ public class TextureArchive : IDisposable
             position += length;
         }
         
-        using (MemoryMappedViewStream viewStream = MappedFile.CreateViewStream((long)position, (long)length, MemoryMappedFileAccess.ReadWrite))
+        using (MemoryMappedViewStream viewStream = MappedFile.CreateViewStream((long)position, (long)length, MemoryMappedFileAccess.Read))
         {
             using (MemoryStream output = new MemoryStream())
             {
-                using (DeflateStream deflate = new DeflateStream(viewStream, CompressionMode.Compress))
+                using (DeflateStream deflate = new DeflateStream(viewStream, CompressionMode.Decompress))
                 {
                     deflate.CopyTo(output);
                 }

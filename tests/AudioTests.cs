@@ -76,4 +76,35 @@ public class AudioTests
 		BassAudioManager.Instance.LoadSongStems(song, false);
 		Assert.False(BassAudioManager.Instance.HasAudio);
 	}
+
+	[Fact]
+	public void APreviewPausedAfterItsStartPlaysOnWhenResumed()
+	{
+		SongEntry song = StartWithSong(out string folder);
+		TestSongs.WriteSilentWav(Path.Combine(folder, "preview.wav"), 8);
+		BassAudioManager audio = BassAudioManager.Instance;
+		audio.LoadSong(song);
+		TestGame.Run(1);
+		audio.PausePlayback();
+		audio.StartPlayback();
+		TestGame.Run(1);
+		Assert.Equal(2, audio.GetPlaybackPosition(), 1);
+	}
+
+	[Fact]
+	public void AStemEffectSetMidSongKeepsTheStemsPlaceAndReplacesTheEarlierEffect()
+	{
+		SongEntry song = StartWithSong(out _);
+		BassAudioManager audio = BassAudioManager.Instance;
+		audio.LoadSongStems(song, false);
+		audio.StartPlayback();
+		TestGame.Run(2);
+		audio.ClearInstrumentFx(Chart.Instrument2.Guitar);
+		int stem = ((StemStream[])typeof(BassAudioManager).GetField("streams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio))[0].streamHandle;
+		// Two seconds in, plus the effect's lead of one 2048-sample window at 8 kHz.
+		Assert.InRange(BassNative.ChannelBytes2Seconds(stem, BassNative.ChannelGetPosition(stem, StreamFlags.Bytes)), 2.2, 2.3);
+		int first = ((int[])typeof(BassAudioManager).GetField("fxHandles", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio))[0];
+		audio.ClearInstrumentFx(Chart.Instrument2.Guitar);
+		Assert.False(BassNative.ChannelRemoveFX(stem, first));
+	}
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using StrikeCore;
 using TMPro;
 using UnityEngine;
@@ -192,5 +194,31 @@ public class GameplayTests
 		Program.Play("1 drums");
 		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
 		Assert.Equal(0, ScoreTracker.Players[0].TotalScore);
+	}
+
+	[Fact]
+	public void DrumRollLanesAtTheFirstTickAndAfterTheLastNotePlay()
+	{
+		string root = TestGame.NewRoot();
+		string chart = Path.Combine(TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", notes: 4, seconds: 4), "notes.chart");
+		// A roll over two red notes from tick 0, a trill lane on the last note and a roll after it.
+		File.WriteAllText(chart, File.ReadAllText(chart).Replace("[ExpertDrums]\n{\n", "[ExpertDrums]\n{\n  0 = N 1 0\n  0 = S 65 192\n  96 = N 1 0\n").Replace("}\n[ExpertGHLGuitar]", "  1344 = S 66 50\n  4000 = S 65 100\n}\n[ExpertGHLGuitar]"));
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		Program.Play("1 drums bot");
+		TestGame.RunUntil(() => Object.FindObjectOfType<BasePlayer>() != null);
+		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
+		Assert.Equal(6, player.Notes.Count);
+		Assert.True(player.Notes[1].Flags.HasFlag(Note.NoteFlags.DRUMS_LANE_END));
+	}
+
+	[Fact]
+	public void ShuffledDrumChordsGoOnPastAChordOnEveryPad()
+	{
+		TestGame.Start(TestGame.NewRoot());
+		GlobalVariables.Instance.CurrentSong = new SongEntry();
+		// A chord on all four pads, then one pad at the next tick.
+		List<Note> notes = new List<Note> { new Note(0f, 0f, 0xF, default, Note.NoteFlags.NONE, 768, 0), new Note(0.5f, 0f, 0x1, default, Note.NoteFlags.NONE, 960, 0) };
+		Assert.True(Task.Run(() => ChartProcessor.GenerateRandomChords(notes, Instrument.Drums)).Wait(5000));
 	}
 }

@@ -28,6 +28,7 @@ public class SongTests
 		Chart chart = alpha.LoadChart();
 		Assert.Equal(new[] { "Intro", "Verse" }, chart.Sections.Select(s => s.SectionName));
 		Assert.Equal(2f, chart.TickToSeconds(768), 3);
+		Assert.Equal(768u, chart.SecondsToTickMinBpm(2f));
 	}
 
 	static IList<MidiEvent> Track(MidiEventCollection midi, string name)
