@@ -40,7 +40,7 @@ using UnityEngine;
             base.ApplyShiftThreeMask(forInput);
 
             byte tmp1 = (byte)(forInput.ButtonMask >> 1);
-            byte tmp2 = (byte)(forInput.ButtonMask & 0);
+            byte tmp2 = (byte)(forInput.ButtonMask & 1);
             byte tmp3 = (byte)(tmp1 | tmp2);
             Clock.NoteDispatcher.ApplyFretBitsAndButtons(this, forInput, tmp3);
         }
@@ -357,7 +357,7 @@ using UnityEngine;
         {
             base.ApplyShiftThreeMask(forInput);
             byte tmp1 = (byte)(forInput.ButtonMask >> 7);
-            byte tmp2 = (byte)(forInput.ButtonMask & 2);
+            byte tmp2 = (byte)(forInput.ButtonMask & 127);
             byte tmp3 = (byte)(tmp1 | tmp2);
             Clock.NoteDispatcher.ApplyFretBitsAndButtons(this, forInput, tmp3);
         }

@@ -248,7 +248,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		ushort expected = (note.IsDisjoint ? note.ChordMask : note.ButtonMask);
 		if (buttons == expected)
 		{
-			return false;
+			return true;
 		}
 		if (note.IsChord)
 		{
@@ -421,7 +421,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		ushort expected = (note.IsDisjoint ? note.ChordMask : note.ButtonMask);
 		if (buttons == expected)
 		{
-			return false;
+			return true;
 		}
 		if (note.IsChord)
 		{
@@ -498,7 +498,7 @@ public sealed class GuitarPlayer : BaseGuitarPlayer
 		ushort expected = (note.IsDisjoint ? note.ChordMask : note.ButtonMask);
 		if (buttons == expected)
 		{
-			return false;
+			return true;
 		}
 		if (note.IsChord)
 		{

@@ -55,6 +55,7 @@ public class HealthContainer : MonoBehaviour
 			{
 				HealthyIcon.SetActive(value: true);
 				WarningIcon.SetActive(value: false);
+				CriticalIcon.SetActive(value: false);
 				IndicatorRenderer.color = HealthyColor;
 			}
 		}
@@ -76,6 +77,7 @@ public class HealthContainer : MonoBehaviour
 		else if (lastLevel > lowThreshold)
 		{
 			WarningIcon.SetActive(value: false);
+			HealthyIcon.SetActive(value: false);
 			CriticalIcon.SetActive(value: true);
 			IndicatorRenderer.color = CriticalColor;
 		}

@@ -122,7 +122,7 @@ public class LyricAnimator : MonoBehaviour
 
     public void ResetScaledState()
     {
-        elapsed = 407f;
+        elapsed = 0f;
         duration = 360f;
         alphaFrom = 1557f;
         text = null;
@@ -130,7 +130,7 @@ public class LyricAnimator : MonoBehaviour
         positionFrom = Vector2.zero;
         positionTo = Vector2.zero;
         animatePosition = false;
-        animateScale = true;
+        animateScale = false;
         animateAlpha = false;
     }
 
@@ -314,16 +314,16 @@ public class LyricAnimator : MonoBehaviour
 
     public void ResetAllEnabled()
     {
-        elapsed = 339f;
-        duration = 965f;
+        elapsed = 0f;
+        duration = 0f;
         alphaFrom = 740f;
         text = null;
         target = null;
         positionFrom = Vector2.zero;
         positionTo = Vector2.zero;
-        animatePosition = true;
-        animateScale = true;
-        animateAlpha = true;
+        animatePosition = false;
+        animateScale = false;
+        animateAlpha = false;
     }
 
     /// <summary>

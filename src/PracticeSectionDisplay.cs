@@ -54,6 +54,8 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 		}
 		base.enabled = true;
 		this.sections = newSectionPaths;
+		this.currSectionIndex = 0;
+		this.setLabel = this.hasUpdated = false;
 		for (int i = 0; i < this.sections.Count; i++)
 		{
 			this.sectionTimes[i] = this.sections[i].Start;
@@ -68,6 +70,8 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 		}
 		base.enabled = true;
 		this.sections = newSectionPaths;
+		this.currSectionIndex = 0;
+		this.setLabel = this.hasUpdated = false;
 		for (int i = 0; i < this.sections.Count; i++)
 		{
 			this.sectionTimes[i] = this.sections[i].Start;

@@ -182,6 +182,7 @@ public class SoloCounter : MonoBehaviour
         Solo_HUD.enabled = false;
         textObject.text = "";
         CurrentSoloIndex = 0;
+        shouldReset = true;
     }
 
     private void Start()

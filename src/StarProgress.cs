@@ -92,10 +92,10 @@ public class StarProgress : MonoBehaviour
 			// Thresholds change with the total, so stages are recomputed from zero on the next
 			// SetProgress, even for an unchanged score.
 			Reset();
-			for (int i = 1; i < thresholds.Length; i++)
+			for (int i = 0; i < thresholds.Length; i++)
 			{
 				// With 1000 total points, stage 1 starts at 100, stage 2 at 500 and stage 3 at
-				// 1000. Index 0 stays 0.
+				// 1000.
 				thresholds[i] = Mathf.CeilToInt(totalPoints * ThresholdWeights[i]);
 			}
 		}

@@ -46,6 +46,10 @@ public class VersusHUD : MonoBehaviour
 
 	private void FixedUpdate()
 	{
+		if (_players == null)
+		{
+			return;
+		}
 		// The life gap as a fraction of DistanceRange, capped at 1. A gap of 5000 with the default
 		// 20000 gives 0.25, a quarter of RotationScale.
 		float num = Mathf.Clamp(Mathf.Abs(_players[0].Life - _players[1].Life) / (float)DistanceRange, 0f, 1f);

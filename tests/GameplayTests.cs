@@ -43,6 +43,10 @@ public class GameplayTests
 	{
 		string root = StartSong("1 guitar", notes: 3, seconds: 6);
 		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
+		// The first star takes a tenth of the song's points, the second half of them: none before a hit, two after two of three notes.
+		SpriteRenderer star = Object.FindObjectOfType<StarProgress>().PrimaryRenderer;
+		TestGame.Run(0.5f);
+		Assert.Null(star.sprite);
 		// The first two notes are green and red at 2.0 s and 2.5 s; the third (yellow, 3.0 s) is strummed on green.
 		foreach (KeyCode fret in new[] { KeyCode.A, KeyCode.S, KeyCode.A })
 		{
@@ -52,6 +56,7 @@ public class GameplayTests
 		Assert.Equal(2 * BasePlayer.NotePoints, player.Score);
 		Assert.Equal(0, player.Combo);
 		Assert.Equal(2, player.HighestCombo);
+		Assert.Equal("stageSprites2", star.sprite.name);
 		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
 		TestGame.Run(0.1f);
 		Assert.Equal(2 * BasePlayer.NotePoints, ScoreTracker.Players[0].TotalScore);
@@ -125,6 +130,27 @@ public class GameplayTests
 		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "EndOfSong");
 		// Four hits of 50 and the bonus of a whole solo of four notes, 4 * 10 * 10.
 		Assert.Equal(4 * BasePlayer.NotePoints + 400, ScoreTracker.Players[0].TotalScore);
+	}
+
+	[Fact]
+	public void InPracticeARestartMidSoloEndsTheSoloCountAndANewPickShowsItsFirstSection()
+	{
+		StartSong("1 guitar practice", solo: true);
+		GameManager manager = Object.FindObjectOfType<GameManager>();
+		Text solo = manager.primaryPlayer.transform.Find("Solo HUD/Solo/textObject").GetComponent<Text>();
+		TMP_Text section = GameObject.Find("HUD/Practice/Sections/sectionDisplay").GetComponent<TMP_Text>();
+		manager.StartSongSection(0, 1, true);
+		Strum(manager.primaryPlayer.Notes[4], KeyCode.G);
+		Assert.Equal("25%", solo.text);
+		Program.Command("tap R");
+		Strum(manager.primaryPlayer.Notes[0], KeyCode.A);
+		Assert.Equal("", solo.text);
+		TestGame.RunUntil(() => section.text == "Verse");
+		TestGame.Run(1);
+		// Intro alone again: its name shows once it starts, at 2 s, well before the section loops.
+		manager.StartSongSection(0, 0, true);
+		TestGame.Run(3);
+		Assert.Equal("Intro", section.text);
 	}
 
 	static string Row(int n)
