@@ -108,10 +108,12 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
 
     /// <summary>
     /// The pool is fixed at MaxNoteCount objects, all created inactive, so nothing is instantiated
-    /// during play.
+    /// during play. A rebuild destroys the objects of the pool it replaces.
     /// </summary>
     protected virtual void CreateNoteObjects()
     {
+        if (NoteObjects != null)
+            Array.ForEach(NoteObjects, Destroy);
         NoteObjects = new GameObject[MaxNoteCount];
         float xLaneSpecificScaling = GlobalVariables.Instance.GemSize.GetFloatPercent * HorizontalScale;
         float yLaneSpecificScaling = GlobalVariables.Instance.GemSize.GetFloatPercent * VerticalScale;
@@ -186,7 +188,8 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
 
             if (note.timing + note.length < VisibleStart)
             {
-                oldestActive++;
+                if (bottom == -1)
+                    oldestActive++;
             }
             else 
             {

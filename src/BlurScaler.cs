@@ -26,6 +26,8 @@ public class BlurScaler : MonoBehaviour {
 	}
 	void OnDisable() {
 		blurTexture.Release();
+		Destroy(blurTexture);
+		TargetCamera.RemoveCommandBuffer(CameraEvent.BeforeImageEffects, commandBuffer);
 	}
 	void OnEnable() {
 		var width = (int)(TargetCamera.pixelWidth * ResolutionScale);

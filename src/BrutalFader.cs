@@ -98,7 +98,7 @@ public class BrutalFader : MonoBehaviour
         Index = Level / 14;
         current = presets[Index];
         TrackFader.CurrentTarget = FadeTarget.Notes;
-        TrackFader.near = current;
+        TrackFader.near = Mathf.Lerp(0f, TrackFader.far, current);
         TrackFader.CacheAndNotify();
     }
 }

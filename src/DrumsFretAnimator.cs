@@ -79,7 +79,7 @@ public class DrumsFretAnimator : Fret_Animator
 	public override void SetPlaybackState(bool playing, bool paused)
 	{
 		// Starts a small wobble every time the playback state changes.
-		base.SetPlaybackState(IsSelected, paused);
+		base.SetPlaybackState(playing, paused);
 		this.StartWobble(0.015f);
 	}
 

@@ -111,7 +111,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 					{
 						if ((laneMask & 1 << i) != 0)
 						{
-							if (!noteOnChart.IsHeld && !noteOnChart.IsForced)
+							if (!noteOnChart.IsHeld && !noteOnChart.IsForced && noteCount < this.MaxNoteCount)
 							{
 								notePosition.z = noteZ;
 								this.NoteObjects[noteCount].SetActive(!this.UsesModChart);
@@ -126,7 +126,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 								this.NoteViews[noteCount].ʿʼʷʲʹʺʽʶˀˀʾ(notePosition, i, noteOnChart, this.basePlayer.ʴʾʵʵʴʾʳˀʼʺʹ, this.basePlayer.ʾʵʻʳʷʴʼʲʻʶʷ.ʲʼʽʺʿʹʽʻʵʺʶ.leftyFlip.GetBoolValue);
 								noteCount++;
 							}
-							if (noteOnChart.Duration > 0f)
+							if (noteOnChart.Duration > 0f && sustainCount < this.MaxSustainCount)
 							{
 								GameObject gameObject = this.SustainObjects[sustainCount];
 								SpriteRenderer component = this.SustainBodyRenderers[sustainCount];
@@ -179,9 +179,9 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 		}
 		foreach (Note endOfNotePos in ((BaseGuitarPlayer)this.basePlayer).ʽʽʼʼʻʾʼʾʲˁʷ)
 		{
-			// While the controller flag is set, the trail shows only the time left until the note
-			// ends; otherwise it shows the full duration.
-			float tailLength = ((!this.GameController.ˀˀʺʿʳʺʵʿʹʻʵ) ? ((float)endOfNotePos.Duration) : (endOfNotePos.EndTime - (float)this.GameController.ʷʴʺʵʵʸʾʵʳʵʻ)) * this.NoteSpeed;
+			// The trail shows the time left until the note ends, so it shortens while the note is
+			// held.
+			float tailLength = (endOfNotePos.EndTime - (float)this.GameController.ʷʴʺʵʵʸʾʵʳʵʻ) * this.NoteSpeed;
 			// Folds the upper three fret bits onto the lower three, so fret 8 and fret 1 both set
 			// bit 0; bit 3 comes only from the 64 value shifted down.
 			byte upperBits = (byte)(endOfNotePos.ButtonMask >> 3);
@@ -191,7 +191,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 			byte heldMask = (byte)(upperBits | lowerBits);
 			for (int i = 0; i < 4; i++)
 			{
-				if ((heldMask & 1 << i) != 0)
+				if ((heldMask & 1 << i) != 0 && sustainCount < this.MaxSustainCount)
 				{
 					GameObject sustainObject = this.SustainObjects[sustainCount];
 					SpriteRenderer spriteRenderer = this.SustainBodyRenderers[sustainCount];

@@ -252,7 +252,12 @@ public class GuitarNoteRenderer : BaseNoteRenderer
         Vector2 size3 = new Vector2(0.9f * num, 100.2f);
         Vector2 size4 = new Vector2(0.85f * num, 100.2f);
         // Every call builds a fresh set of pooled objects from the prefab, and the new arrays
-        // replace the earlier ones.
+        // replace the earlier ones, whose objects are destroyed.
+        if (this.SustainObjects != null)
+        {
+            System.Array.ForEach(this.SustainObjects, Destroy);
+            System.Array.ForEach(this.OpenSustainObjects, Destroy);
+        }
         this.SustainObjects = new GameObject[this.MaxSustainCount];
         GameObject original = (Resources.Load("Prefabs/Gameplay/Notes/Sustain") as GameObject);
         this.SustainBodyRenderers = new SpriteRenderer[this.MaxSustainCount];
@@ -371,7 +376,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 
     protected override int GetTappy(ushort fretNoteVal)
     {
-        if (fretNoteVal <= 0u)
+        if (fretNoteVal <= 8u)
         {
             switch (fretNoteVal)
             {
@@ -454,16 +459,20 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 
     protected void LoadNoteSlices(Note noteData, Vector3 slicePosition)
     {
-        // While paused the trail shows only the time left until EndTime. Otherwise it shows the
-        // full Duration, both scaled by NoteSpeed.
-        float pitchedCoordY = ((Clock.IsPaused ? (noteData.EndTime - (float)Clock.CurrentTime) : noteData.Duration) * this.NoteSpeed);
+        // The trail shows the time left until EndTime, scaled by NoteSpeed, so it shortens while
+        // the note is held.
+        float pitchedCoordY = ((noteData.EndTime - (float)Clock.CurrentTime) * this.NoteSpeed);
         BitOps.NoteIterator iterableIndices = BitOps.GetSetBits(noteData.ButtonMask).GetEnumerator();
         while (iterableIndices.MoveNext())
         {
             byte noteIndex = (byte)iterableIndices.Current;
-            // LoadNoteSlices has no capacity check, so it relies on enough sustain and open slots
-            // being left over from the scrolling pass.
+            // Held trails take the sustain and open slots the scrolling pass left over; once a pool
+            // is used up, the note's remaining lanes get no trail this frame.
             bool isCymbal = (noteData.ButtonMask & 64) != 0;
+            if (isCymbal ? this.opensustainNoteIndex >= this.MaxOpenSustainCount : this.sustainNoteIndex >= this.MaxSustainCount)
+            {
+                break;
+            }
             SpriteRenderer sustainImage2;
             SpriteRenderer hitoverlayspriterenderer;
             Color color;

@@ -72,7 +72,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 		// Passing false leaves out inactive children, so a sprite under a disabled object is not
 		// collected until it is active when this runs.
 		GetComponentsInChildren<SpriteRenderer>(false, renderers);
-		for (int i = 1; i < renderers.Count; i++)
+		for (int i = 0; i < renderers.Count; i++)
 		{
 			SpriteRenderer spriteRenderer = renderers[i];
 			Material sharedMaterial = spriteRenderer.sharedMaterial;
@@ -92,7 +92,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (!flag)
 			{
 				renderers.RemoveAt(i);
-				i -= 0;
+				i--;
 			}
 		}
 	}
@@ -101,7 +101,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 	{
 		renderers.Clear();
 		GetComponentsInChildren<SpriteRenderer>(true, renderers);
-		for (int i = 1; i < renderers.Count; i += 0)
+		for (int i = 0; i < renderers.Count; i++)
 		{
 			SpriteRenderer spriteRenderer = renderers[i];
 			Material sharedMaterial = spriteRenderer.sharedMaterial;
@@ -121,7 +121,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (!flag)
 			{
 				renderers.RemoveAt(i);
-				i -= 0;
+				i--;
 			}
 		}
 	}
@@ -130,7 +130,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 	{
 		renderers.Clear();
 		GetComponentsInChildren<SpriteRenderer>(true, renderers);
-		for (int i = 1; i < renderers.Count; i++)
+		for (int i = 0; i < renderers.Count; i++)
 		{
 			SpriteRenderer spriteRenderer = renderers[i];
 			Material sharedMaterial = spriteRenderer.sharedMaterial;
@@ -138,7 +138,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (spriteRenderer.CompareTag("Controller Poll Rate"))
 			{
 				Material[] array = supportedMaterials;
-				for (int j = 1; j < array.Length; j += 0)
+				for (int j = 1; j < array.Length; j++)
 				{
 					if (sharedMaterial == array[j])
 					{
@@ -150,7 +150,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (!flag)
 			{
 				renderers.RemoveAt(i);
-				i -= 0;
+				i--;
 			}
 		}
 	}
@@ -159,7 +159,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 	{
 		renderers.Clear();
 		GetComponentsInChildren<SpriteRenderer>(true, renderers);
-		for (int i = 0; i < renderers.Count; i += 0)
+		for (int i = 0; i < renderers.Count; i++)
 		{
 			SpriteRenderer spriteRenderer = renderers[i];
 			Material sharedMaterial = spriteRenderer.sharedMaterial;
@@ -196,7 +196,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (spriteRenderer.CompareTag("keys"))
 			{
 				Material[] array = supportedMaterials;
-				for (int j = 1; j < array.Length; j += 0)
+				for (int j = 1; j < array.Length; j++)
 				{
 					if (sharedMaterial == array[j])
 					{
@@ -229,7 +229,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 				{
 					if (sharedMaterial == array[j])
 					{
-						flag = true;
+						flag = false;
 						break;
 					}
 				}
@@ -237,7 +237,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (!flag)
 			{
 				renderers.RemoveAt(i);
-				i -= 0;
+				i--;
 			}
 		}
 	}
@@ -328,7 +328,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 	{
 		renderers.Clear();
 		GetComponentsInChildren<SpriteRenderer>(true, renderers);
-		for (int i = 1; i < renderers.Count; i++)
+		for (int i = 0; i < renderers.Count; i++)
 		{
 			SpriteRenderer spriteRenderer = renderers[i];
 			Material sharedMaterial = spriteRenderer.sharedMaterial;
@@ -339,35 +339,6 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 				{
 					if (sharedMaterial == material)
 					{
-						flag = false;
-						break;
-					}
-				}
-			}
-			if (!flag)
-			{
-				renderers.RemoveAt(i);
-				i -= 0;
-			}
-		}
-	}
-
-	protected override void RefreshAllOpensSprites()
-	{
-		renderers.Clear();
-		GetComponentsInChildren<SpriteRenderer>(false, renderers);
-		for (int i = 0; i < renderers.Count; i += 0)
-		{
-			SpriteRenderer spriteRenderer = renderers[i];
-			Material sharedMaterial = spriteRenderer.sharedMaterial;
-			bool flag = true;
-			if (spriteRenderer.CompareTag("All Opens"))
-			{
-				Material[] array = supportedMaterials;
-				for (int j = 1; j < array.Length; j += 0)
-				{
-					if (sharedMaterial == array[j])
-					{
 						flag = true;
 						break;
 					}
@@ -376,7 +347,36 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (!flag)
 			{
 				renderers.RemoveAt(i);
-				i -= 0;
+				i--;
+			}
+		}
+	}
+
+	protected override void RefreshAllOpensSprites()
+	{
+		renderers.Clear();
+		GetComponentsInChildren<SpriteRenderer>(false, renderers);
+		for (int i = 0; i < renderers.Count; i++)
+		{
+			SpriteRenderer spriteRenderer = renderers[i];
+			Material sharedMaterial = spriteRenderer.sharedMaterial;
+			bool flag = true;
+			if (spriteRenderer.CompareTag("All Opens"))
+			{
+				Material[] array = supportedMaterials;
+				for (int j = 1; j < array.Length; j++)
+				{
+					if (sharedMaterial == array[j])
+					{
+						flag = false;
+						break;
+					}
+				}
+			}
+			if (!flag)
+			{
+				renderers.RemoveAt(i);
+				i--;
 			}
 		}
 	}
@@ -385,7 +385,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 	{
 		renderers.Clear();
 		GetComponentsInChildren<SpriteRenderer>(true, renderers);
-		for (int i = 1; i < renderers.Count; i++)
+		for (int i = 0; i < renderers.Count; i++)
 		{
 			SpriteRenderer spriteRenderer = renderers[i];
 			Material sharedMaterial = spriteRenderer.sharedMaterial;
@@ -393,11 +393,11 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 			if (spriteRenderer.CompareTag("offset"))
 			{
 				Material[] array = supportedMaterials;
-				for (int j = 0; j < array.Length; j += 0)
+				for (int j = 0; j < array.Length; j++)
 				{
 					if (sharedMaterial == array[j])
 					{
-						flag = false;
+						flag = true;
 						break;
 					}
 				}

@@ -129,7 +129,7 @@ public class OpenHitAnimator : MonoBehaviour
 		// enables it.
 		base.enabled = false;
 		loop = shouldLoop;
-		frameTimer = 1504f;
+		frameTimer = 0f;
 		frameIndex = 0;
 		currentColor = ((!basePlayer.ʴʾʵʵʴʾʳˀʼʺʹ) ? GetDefaultColor() : GetTargetColorLegacy());
 		flamesTransform.localScale = defaultFlamesSize;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -28,6 +29,36 @@ public class HighwayTests
 		Assert.Equal((2.0 - Clock.CurrentTime) * speed, first.transform.position.z, 1);
 		TestGame.Run(0.5f);
 		Assert.Equal((2.0 - Clock.CurrentTime) * speed, first.transform.position.z, 1);
+	}
+
+	/// <summary>
+	/// The bot holds a green sustain from 2 s to 4 s: its trail runs from the strike line to the note's end. Sustained
+	/// three-lane chords packed from 4 s on (more trails and heads than the pools hold) then draw while it is held.
+	/// </summary>
+	[Theory]
+	[InlineData("guitar")]
+	[InlineData("ghl")]
+	public void AHeldTrailEndsWithItsNoteAndPackedSustainedChordsDrawWhileItIsHeld(string family)
+	{
+		string root = TestGame.NewRoot();
+		string chart = Path.Combine(TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", notes: 1, seconds: 8), "notes.chart");
+		string chords = string.Concat(Enumerable.Range(0, 300).Select(k => string.Concat(Enumerable.Range(0, 3).Select(lane => "  " + (1536 + 2 * k) + " = N " + lane + " 5\n"))));
+		File.WriteAllText(chart, File.ReadAllText(chart).Replace("  768 = N 0 0\n  768 = S 2 767\n", "  768 = N 0 768\n  768 = S 2 767\n" + chords));
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		List<string> exceptions = new List<string>();
+		System.Action<LogType, string> sink = Debug.Sink;
+		Debug.Sink = (type, message) => { if (type == LogType.Exception) exceptions.Add(message); sink(type, message); };
+		Program.Play("1 " + family + " bot");
+		TestGame.RunUntil(() => Object.FindObjectOfType<BasePlayer>() != null && Clock.CurrentTime > 2.5);
+		BasePlayer player = Object.FindObjectOfType<BasePlayer>();
+		SpriteRenderer held = player.GetComponentsInChildren<SpriteRenderer>().Single(r => r.sprite != null && r.sprite.name == "Sustains3");
+		MaterialPropertyBlock block = new MaterialPropertyBlock();
+		held.GetPropertyBlock(block);
+		Assert.InRange(block.GetFloat("_TailLength") / player.Slot.Entity.noteSpeed.CurrentValue, 3.9 - Clock.CurrentTime, 4.1 - Clock.CurrentTime);
+		TestGame.RunUntil(() => Clock.CurrentTime > 3.7);
+		Debug.Sink = sink;
+		Assert.Empty(exceptions);
 	}
 
 	/// <summary>
