@@ -35,8 +35,9 @@ internal class MultiplayerResults : OnlineSettingsBase {
     }
 
     public override void OnPlayerReady(MenuEventArgs args) {
-        // These handlers iterate the box array, so they require OnUpdate to have filled it first.
-        foreach (var box in PlayerStatsBoxesMultiplayer) {
+        // These handlers iterate the box array; a message that comes before OnUpdate has filled it
+        // (or after leaving cleared it) looks the boxes up itself.
+        foreach (var box in PlayerStatsBoxesMultiplayer ?? FindObjectsOfType<PlayerStatsBox>()) {
             if (box.TestedPlayerNum == args.PlayerIndex) {
                 box.SetStatus("Ready");
             }
@@ -46,7 +47,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
     private PlayerSelectionPacket packet = new PlayerSelectionPacket();
 
     public override void OnPlayerQuit(int playerIndex) {
-        foreach (var box in PlayerStatsBoxesMultiplayer) {
+        foreach (var box in PlayerStatsBoxesMultiplayer ?? FindObjectsOfType<PlayerStatsBox>()) {
             if (box.TestedPlayerNum == playerIndex) {
                 box.SetStatus("netQuit");
             }
@@ -85,7 +86,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
     private void OnPlayerSelection() {
         // Reuses one packet instance; its fields hold the latest selection only.
         GetPacket().RetrieveData<PlayerSelectionPacket>(packet);
-        foreach (var box in PlayerStatsBoxesMultiplayer) {
+        foreach (var box in PlayerStatsBoxesMultiplayer ?? FindObjectsOfType<PlayerStatsBox>()) {
             if (box.TestedPlayerNum == packet.PlayerNumber) {
                 box.SetSelection(packet.Selection);
             }

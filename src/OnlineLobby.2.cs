@@ -151,6 +151,9 @@ public partial class OnlineLobby : IConnectionClient
                 GlobalVariables.Instance.ChartIndex--;
                 GlobalVariables.Instance.Players[i].Entity = null;
             }
+            // A seat left without a player (dropped here or by a peer that left earlier) no longer
+            // shows on the player selection.
+            GlobalVariables.Instance.Players[i].IsActive &= GlobalVariables.Instance.Players[i].Entity != null;
         }
         // Gives back the local player slot that ConnectToServer parked in PrimaryPlayer while
         // spectating.

@@ -46,6 +46,12 @@ public class OnlineTests : IDisposable
 		raw.Send(new ChatPacket { Message = "hi back" });
 		Until(() => ChatLog().Contains("Raw: hi back"));
 		Assert.Contains(GlobalVariables.Instance.Players[0].Entity.playerName.CurrentValue + ": hello there", ChatLog());
+
+		// Leaving the lobby frees the other player's seat, so a song played alone starts.
+		ScreenPrinter.Click("Leave");
+		Until(() => CHNetManager.Instance.IsIdle && !FadeBehaviour.Instance.IsFading && SceneManager.GetActiveScene().name == "Main Menu");
+		TestGame.Printed("click Play", "frames 2", "tap A", "frames 2", "tap A");
+		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Gameplay");
 	}
 
 	[Fact]
@@ -104,7 +110,13 @@ public class OnlineTests : IDisposable
 		Until(() => manager.players[1].Score == 1234);
 		Assert.Equal(0, manager.players[0].Score);
 
+		// The other player finishes last; its highlighted option comes in the same poll that opens the results.
+		Until(() => manager.isEnding);
+		TestGame.Run(0.2f);
+		System.Threading.Thread.Sleep(300);
 		raw.Send(new PlayerUpdate { Stats = new PlayerStats { score = 1234, totalNotes = 2, notesHit = 2 } });
+		raw.Send(new PlayerSelectionPacket { Selection = 1 });
+		System.Threading.Thread.Sleep(300);
 		Until(() => SceneManager.GetActiveScene().name == "EndOfSong" && OnlineLobby.Instance.GetCurrentHandler() is MultiplayerResults);
 		TestGame.Run(0.1f);
 		Assert.StartsWith("Raw\nScore 1234\n", Texts().Single(t => t.name == "Player 2").text);
