@@ -113,6 +113,27 @@ public class MidiTests
 	}
 
 	[Fact]
+	public void TheSetupMenuLeavesThePadListOnSecondaryCancelAndStepsTheOverHitWindowDown()
+	{
+		string root = TestGame.NewRoot();
+		TestSongs.Make(Path.Combine(root, "Songs"), "Alpha");
+		Start(root, "Kit");
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		// The drum seat's profile, its MIDI Setup row, then Mappings; F is the secondary cancel.
+		TestGame.Printed("click Play", "frames 2", "tap A", "frames 2", "tap D", "frames 2", "tap UpArrow", "tap UpArrow", "tap A", "frames 2", "tap DownArrow", "tap DownArrow", "tap A", "tap F");
+		MIDISetupMenu menu = UnityEngine.Object.FindObjectOfType<MIDISetupMenu>();
+		Assert.Equal("Mappings", menu.textObjects[2].text);
+		// Mappings again, Red Pad, its first mapping, the over-hit row: two steps up and one down, stored by the
+		// secondary cancel.
+		TestGame.Printed("tap DownArrow", "tap DownArrow", "tap A", "tap A", "tap A", "tap DownArrow", "tap DownArrow", "tap A", "tap UpArrow", "tap UpArrow", "tap DownArrow");
+		Assert.Equal("<noparse><5></noparse>", menu.textObjects[2].text);
+		// Once stored the row is left: Down moves the cursor, and Back returns to the mapping list.
+		TestGame.Printed("tap F", "tap DownArrow", "tap S");
+		Assert.Equal(0.005f, MIDIInputManager.Instance.GetPlayerMapping(GlobalVariables.Instance.Players[0], MIDIInputManager.RedPadKey)[0].OverHitThreshold);
+		Assert.Equal("Pad 38", menu.textObjects[0].text);
+	}
+
+	[Fact]
 	public void UnpluggingAKitFreesItsPlayerAndEveryKitAfterItMovesDown()
 	{
 		Start(TestGame.NewRoot(), "A", "B", "C");
