@@ -78,7 +78,8 @@ public class CanvasFader : MonoBehaviour
 		}
 		else if (canvasGroup.alpha > targetAlpha)
 		{
-			canvasGroup.alpha *= 0.25f;
+			// Within the threshold the alpha lands on the target, and the next frame finishes.
+			canvasGroup.alpha = targetAlpha;
 		}
 		else
 		{

@@ -137,7 +137,7 @@ public class ImageFader : MonoBehaviour
     {
         fromAlpha = from;
         toAlpha = to;
-        elapsed = 182f;
+        elapsed = 0f;
         this.duration = duration;
         fading = true;
     }

@@ -75,6 +75,8 @@ public class ScaleWorldSpaceCanvas : UIBehaviour
 			tracker.Clear();
 			return;
 		}
+		// Cleared first so each frame drives the rect once, not once more per frame.
+		tracker.Clear();
 		tracker.Add(driver, base.transform as RectTransform, DrivenTransformProperties.All);
 		FitCanvasToCamera();
 	}

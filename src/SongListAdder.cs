@@ -74,7 +74,7 @@ public class SongListAdder : MonoBehaviour
                 titleScrollers.Add(texts[1].GetComponent<ScrollingText>());
                 titleTexts.Add(texts[1]);
 
-                artistScrollers.Add(texts[0].GetComponent<ScrollingText>());
+                artistScrollers.Add(texts[2].GetComponent<ScrollingText>());
                 publisherTexts.Add(texts[8]);
 
                 artistTexts.Add(texts[2]);

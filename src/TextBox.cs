@@ -136,7 +136,9 @@ public class TextBox : MonoBehaviour {
 		if(content.Length >= maxCharacterCount) return;
 		ResetCurrentCharacter();
 		characterChanged = true;
-		if(content[content.Length - 1] == '_') {
+		// The cursor slot takes the character, whether it shows '_' or a character picked with
+		// the arrows.
+		if(content.Length > 0) {
 			content.Remove(content.Length - 1, 1);
 			content.Append(character);
 		}

@@ -9,6 +9,20 @@ public class TextTruncExt : Text
 {
     private string truncatedText = string.Empty;
 
+    /// <summary>
+    /// A new text drops a shortened string still waiting for Update, which was cut from the old
+    /// text.
+    /// </summary>
+    public override string text
+    {
+        get { return base.text; }
+        set
+        {
+            this.truncatedText = string.Empty;
+            base.text = value;
+        }
+    }
+
     protected override void OnPopulateMesh(VertexHelper vh)
     {
         this.truncatedText = string.Empty;

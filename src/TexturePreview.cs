@@ -102,13 +102,16 @@ public class TexturePreview : MonoBehaviour
             float ratio = (float)texture.width / texture.height;
             float scaleX = ratio > 1f ? 1f : ratio;
             float scaleY = ratio > 1f ? 1f / ratio : 1f;
+            // The texture shown before is released, as each call makes a new one.
+            Destroy(image.texture);
             image.texture = texture;
             image.transform.localScale = new Vector3(scaleX, scaleY, 1f);
         }
         else
         {
             // A missing or undecodable file disables only the image and leaves its parent
-            // following the row state.
+            // following the row state; the unused texture is released.
+            Destroy(texture);
             HideImage(image);
         }
     }

@@ -14,8 +14,8 @@ public class TipLanguage : MonoBehaviour
 
     public void RefreshLocalizeText()
     {
-        // The ready check is skipped when Instance is null, but the wait coroutine then captures
-        // that null instance and the IsReady poll throws.
+        // When Instance is null or not ready, the wait coroutine polls until a ready instance
+        // exists.
         if (LocalizationManager.Instance != null && LocalizationManager.Instance.GetReadyState())
         {
             if (_text == null) _text = GetComponent<Text>();
@@ -50,11 +50,11 @@ public class TipLanguage : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs in the same frame without waiting, so it reads LocalizationManager.Instance even when
-    /// it is null or not ready.
+    /// Waits until LocalizationManager.Instance exists and is ready, then applies the text.
     /// </summary>
     private System.Collections.IEnumerator ApplyLocalizationCoroutine()
     {
+        yield return new WaitUntil(() => LocalizationManager.Instance != null && LocalizationManager.Instance.IsReady);
         if (_text == null) _text = GetComponent<Text>();
         if (string.IsNullOrWhiteSpace(m_Format)) m_Format = _text.text;
         _text.text = LocalizationManager.Instance.GetLanguageText(m_Format);
@@ -71,13 +71,13 @@ public class TipLanguage : MonoBehaviour
     }
 
     /// <summary>
-    /// The manager instance is captured once; the wait keeps polling that object even if Instance
-    /// later changes.
+    /// The manager instance is read again on each poll, so a manager made after the label is
+    /// enabled is waited for.
     /// </summary>
     private System.Collections.IEnumerator WaitLocalizationCoroutine()
     {
         var instance = LocalizationManager.Instance;
-        yield return new WaitUntil(() => instance.IsReady);
+        yield return new WaitUntil(() => (instance = LocalizationManager.Instance) != null && instance.IsReady);
 
         if (_text == null) _text = GetComponent<Text>();
         if (string.IsNullOrWhiteSpace(m_Format)) m_Format = _text.text;
@@ -107,7 +107,7 @@ public class TipLanguage : MonoBehaviour
     private System.Collections.IEnumerator WaitingLoadedLocalizationCoroutine()
     {
         var instance = LocalizationManager.Instance;
-        yield return new WaitUntil(() => instance.IsReady);
+        yield return new WaitUntil(() => (instance = LocalizationManager.Instance) != null && instance.IsReady);
 
         if (_text == null) _text = GetComponent<Text>();
         if (string.IsNullOrWhiteSpace(m_Format)) m_Format = _text.text;
@@ -116,8 +116,7 @@ public class TipLanguage : MonoBehaviour
 
     public void ApplyLocalizeText()
     {
-        // When not ready this applies immediately via the coroutine below, so it does not wait for
-        // loading.
+        // When not ready this applies through the coroutine below once loading has finished.
         if (LocalizationManager.Instance != null && LocalizationManager.Instance.IsReady)
         {
             if (_text == null) _text = GetComponent<Text>();

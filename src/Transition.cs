@@ -50,7 +50,12 @@ public class Transition : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// Positions are captured on enable and every offset is added to them.
+		// Positions are captured on the first enable and every offset is added to them; a later
+		// enable may find the targets still moved by a hide.
+		if (originalPositions != null)
+		{
+			return;
+		}
 		originalPositions = new List<Vector3>();
 		foreach (Transform t in Targets)
 		{
@@ -81,10 +86,10 @@ public class Transition : MonoBehaviour
 					canvasRenderer2.SetAlpha(alpha);
 				}
 				yield return new WaitForEndOfFrame();
-				// Duration is used as a rate, not a length: time rises by deltaTime times
+				// Duration is used as a rate, not a length: time rises by unscaledDeltaTime times
 				// Duration, so Duration 1 takes about one second and Duration 2 about half a
-				// second.
-				time += Time.deltaTime * _speed;
+				// second, also while the time scale is zero.
+				time += Time.unscaledDeltaTime * _speed;
 			}
 		}
 		// The loop can stop with time past 1, so the end state is set exactly here. A Duration of
@@ -107,7 +112,7 @@ public class Transition : MonoBehaviour
 		RectTransform rectTransform = animatedComponent as RectTransform;
 		if (_speed > 0f)
 		{
-			// The wait uses unscaled time, but the animation steps use scaled deltaTime.
+			// The wait and the animation steps both use unscaled time.
 			yield return new WaitForSecondsRealtime(_offset);
 			float time = 1f;
 			while (time >= 0f)
@@ -119,7 +124,7 @@ public class Transition : MonoBehaviour
 					canvasRenderer2.SetAlpha(alpha);
 				}
 				yield return new WaitForEndOfFrame();
-				time -= Time.deltaTime * _speed;
+				time -= Time.unscaledDeltaTime * _speed;
 			}
 		}
 		rectTransform.anchoredPosition3D = originalPosition + HiddenOffset;

@@ -34,8 +34,8 @@ public class TranslateTextMeshPro : MonoBehaviour
     private IEnumerator WaitingLoadedLocalizationCoroutine()
     {
         var instance = LocalizationManager.Instance;
-        // Polls the instance captured above; a null Instance here throws on the first check.
-        yield return new WaitUntil(() => instance.IsReady);
+        // Reads Instance again on each poll, so a manager made after this enable is waited for.
+        yield return new WaitUntil(() => (instance = LocalizationManager.Instance) != null && instance.IsReady);
         if (_text == null)
             _text = GetComponent<TMP_Text>();
         _text.text =
@@ -79,6 +79,7 @@ public class TranslateTextMeshPro : MonoBehaviour
 
     private IEnumerator SetLocalizationCoroutine()
     {
+        yield return new WaitUntil(() => LocalizationManager.Instance != null && LocalizationManager.Instance.IsReady);
         if (_text == null)
             _text = GetComponent<TMP_Text>();
         _text.text =
@@ -103,6 +104,7 @@ public class TranslateTextMeshPro : MonoBehaviour
 
     private IEnumerator RefreshLocalizationCoroutine()
     {
+        yield return new WaitUntil(() => LocalizationManager.Instance != null && LocalizationManager.Instance.IsReady);
         if (_text == null)
             _text = GetComponent<TMP_Text>();
         _text.text =

@@ -246,4 +246,37 @@ public class ExtrasTests
 		Tap(KeyCode.S);
 		Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
 	}
+
+	/// <summary>
+	/// Labels made before the translations, or refreshed while there are none, wait for them and then translate.
+	/// </summary>
+	[Fact]
+	public void LabelsWaitForTheTranslationsAndThenTranslate()
+	{
+		TestGame.Start(TestGame.NewRoot());
+		LocalizationManager.Instance = null;
+		Text tip = new GameObject("Tip", typeof(RectTransform)).AddComponent<Text>();
+		tip.text = "Songs";
+		TipLanguage tipLanguage = tip.gameObject.AddComponent<TipLanguage>();
+		GameObject titleObject = new GameObject("Title", typeof(RectTransform));
+		titleObject.SetActive(false);
+		TextMeshProUGUI title = titleObject.AddComponent<TextMeshProUGUI>();
+		TranslateTextMeshPro translate = titleObject.AddComponent<TranslateTextMeshPro>();
+		translate.m_Key = "Songs";
+		titleObject.SetActive(true);
+		TestGame.Run(0.1f);
+		LocalizationManager.Instance = new LocalizationManager();
+		LocalizationManager.Instance.SetLanguage("Español");
+		TestGame.Run(0.1f);
+		Assert.Equal(("Canciones", "Canciones"), (tip.text, title.text));
+
+		LocalizationManager.Instance = null;
+		tipLanguage.ApplyLocalizeText();
+		translate.RefreshLocalizeText();
+		TestGame.Run(0.1f);
+		LocalizationManager.Instance = new LocalizationManager();
+		LocalizationManager.Instance.SetLanguage("English");
+		TestGame.Run(0.1f);
+		Assert.Equal(("Songs", "Songs"), (tip.text, title.text));
+	}
 }

@@ -57,7 +57,7 @@ public class HighwayTests
 	/// <summary>
 	/// A grey PNG (its chunks' checksums left at zero, which readers skip).
 	/// </summary>
-	static byte[] Png(int width, int height)
+	internal static byte[] Png(int width, int height)
 	{
 		MemoryStream pixels = new MemoryStream();
 		using (System.IO.Compression.ZLibStream zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Optimal))

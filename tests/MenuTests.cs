@@ -4,6 +4,7 @@ using StrikeCore;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests
@@ -198,5 +199,123 @@ public class MenuTests
 		Do("frames 1", "tap S");
 		Assert.Equal((1, 2), (confirmed, cancelled));
 		Assert.False(dialog.gameObject.activeSelf);
+	}
+}
+
+public class MenuWidgetTests
+{
+	static AnimationCurve Flat()
+	{
+		AnimationCurve curve = new AnimationCurve();
+		Scenes.Set(curve, "keys", new Keyframe[0]);
+		return curve;
+	}
+
+	/// <summary>
+	/// A transition shown or hidden while the game is paused still runs, and one disabled while hidden comes back to
+	/// its own place.
+	/// </summary>
+	[Fact]
+	public void AMenuTransitionRunsWhilePausedAndComesBackToItsPlace()
+	{
+		EngineLoop.Reset();
+		RectTransform target = (RectTransform)new GameObject("Panel", typeof(RectTransform)).transform;
+		target.anchoredPosition3D = new Vector3(10f, 0f, 0f);
+		GameObject menu = new GameObject("Menu");
+		menu.SetActive(false);
+		Transition transition = menu.AddComponent<Transition>();
+		transition.Targets = new System.Collections.Generic.List<Transform> { target };
+		transition.HiddenOffset = new Vector3(0f, -100f, 0f);
+		transition.PositionCurve = Flat();
+		transition.AlphaCurve = Flat();
+		menu.SetActive(true);
+		Time.timeScale = 0f;
+		transition.ShowAllStaggeredFull(true);
+		TestGame.Run(1.5f);
+		Assert.Equal(new Vector3(10f, 0f, 0f), target.anchoredPosition3D);
+
+		transition.ShowAllStaggeredFull(false);
+		TestGame.Run(1.5f);
+		menu.SetActive(false);
+		menu.SetActive(true);
+		transition.ShowAllStaggeredFull(true);
+		TestGame.Run(1.5f);
+		Assert.Equal(new Vector3(10f, 0f, 0f), target.anchoredPosition3D);
+	}
+
+	/// <summary>
+	/// A panel fading out is switched off once it reaches zero; an image fade restarted runs over its duration.
+	/// </summary>
+	[Fact]
+	public void FadesEndOnTime()
+	{
+		EngineLoop.Reset();
+		GameObject panel = new GameObject("Panel");
+		panel.AddComponent<CanvasGroup>();
+		CanvasFader fader = panel.AddComponent<CanvasFader>();
+		Scenes.Set(fader, "fadeTime", 0.05f);
+		fader.StartFadeInZero(0f);
+		TestGame.Run(0.5f);
+		Assert.False(panel.activeSelf);
+
+		ImageFader image = new GameObject("Fade", typeof(RectTransform)).AddComponent<ImageFader>();
+		image.TargetImage = image.gameObject.AddComponent<Image>();
+		image.RestartFade(0f, 1f, 1f);
+		EngineLoop.Step(0.5f);
+		image.TickFade();
+		Assert.Equal(0.5f, image.ImageAlpha, 2);
+	}
+
+	[Fact]
+	public void ANameBoxTakesATypedCharacterInPlaceOfOnePickedWithTheArrows()
+	{
+		EngineLoop.Reset();
+		GameObject box = new GameObject("Name", typeof(RectTransform));
+		box.SetActive(false);
+		UnityEngine.UI.Text shown = box.AddComponent<UnityEngine.UI.Text>();
+		Scenes.Set(box.AddComponent<TextBox>(), "maxCharacterCount", 8);
+		box.SetActive(true);
+		Program.Command("tap DownArrow");
+		Assert.Equal("A", shown.text);
+		Program.Command("type x");
+		Program.Command("frames 1");
+		Assert.Equal("x_", shown.text);
+	}
+
+	/// <summary>
+	/// A label cuts a long text to its width; a short text set right after is kept.
+	/// </summary>
+	[Fact]
+	public void ATruncatingLabelKeepsAShortTextSetAfterALongOne()
+	{
+		EngineLoop.Reset();
+		GameObject go = new GameObject("Label", typeof(RectTransform));
+		((RectTransform)go.transform).sizeDelta = new Vector2(70f, 20f);
+		TextTruncExt label = go.AddComponent<TextTruncExt>();
+		label.text = "A title far too long to fit";
+		TestGame.Run(0.1f);
+		Assert.Equal("A titl...", label.text);
+		label.text = "Another title too long";
+		EngineLoop.Step(Program.Frame);
+		label.text = "Short";
+		TestGame.Run(0.1f);
+		Assert.Equal("Short", label.text);
+	}
+
+	[Fact]
+	public void ABackgroundPreviewReleasesTheTextureItReplaces()
+	{
+		EngineLoop.Reset();
+		string png = Path.Combine(TestGame.NewRoot(), "thumb.png");
+		File.WriteAllBytes(png, HighwayTests.Png(4, 2));
+		GameObject row = new GameObject("Row", typeof(RectTransform));
+		TexturePreview preview = row.AddComponent<TexturePreview>();
+		RawImage image = Scenes.Child("Slot", Scenes.Child("Frame", row, true), true).AddComponent<RawImage>();
+		preview.LoadPreviewImage(image, png);
+		Texture first = image.texture;
+		preview.LoadPreviewImage(image, png);
+		EngineLoop.Step(Program.Frame);
+		Assert.True(first == null);
+		Assert.True(image.texture != null);
 	}
 }
