@@ -9,6 +9,10 @@ using UnityEngine.UI;
 internal class MultiplayerResults : OnlineSettingsBase {
     private PlayerStatsBox[] PlayerStatsBoxesMultiplayer;
 
+    // A message that comes before OnUpdate has filled the box array (or after leaving cleared it)
+    // looks the boxes up itself.
+    private PlayerStatsBox[] Boxes => PlayerStatsBoxesMultiplayer ?? FindObjectsOfType<PlayerStatsBox>();
+
     public override void OnUpdate() {
         // Boxes are looked up lazily on the first update that finds any; the lookup frame does
         // nothing else.
@@ -35,9 +39,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
     }
 
     public override void OnPlayerReady(MenuEventArgs args) {
-        // These handlers iterate the box array; a message that comes before OnUpdate has filled it
-        // (or after leaving cleared it) looks the boxes up itself.
-        foreach (var box in PlayerStatsBoxesMultiplayer ?? FindObjectsOfType<PlayerStatsBox>()) {
+        foreach (var box in Boxes) {
             if (box.TestedPlayerNum == args.PlayerIndex) {
                 box.SetStatus("Ready");
             }
@@ -47,7 +49,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
     private PlayerSelectionPacket packet = new PlayerSelectionPacket();
 
     public override void OnPlayerQuit(int playerIndex) {
-        foreach (var box in PlayerStatsBoxesMultiplayer ?? FindObjectsOfType<PlayerStatsBox>()) {
+        foreach (var box in Boxes) {
             if (box.TestedPlayerNum == playerIndex) {
                 box.SetStatus("netQuit");
             }
@@ -86,7 +88,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
     private void OnPlayerSelection() {
         // Reuses one packet instance; its fields hold the latest selection only.
         GetPacket().RetrieveData<PlayerSelectionPacket>(packet);
-        foreach (var box in PlayerStatsBoxesMultiplayer ?? FindObjectsOfType<PlayerStatsBox>()) {
+        foreach (var box in Boxes) {
             if (box.TestedPlayerNum == packet.PlayerNumber) {
                 box.SetSelection(packet.Selection);
             }

@@ -76,8 +76,7 @@ public class TipLanguage : MonoBehaviour
     /// </summary>
     private System.Collections.IEnumerator WaitLocalizationCoroutine()
     {
-        var instance = LocalizationManager.Instance;
-        yield return new WaitUntil(() => (instance = LocalizationManager.Instance) != null && instance.IsReady);
+        yield return new WaitUntil(() => LocalizationManager.Instance != null && LocalizationManager.Instance.IsReady);
 
         if (_text == null) _text = GetComponent<Text>();
         if (string.IsNullOrWhiteSpace(m_Format)) m_Format = _text.text;
@@ -106,8 +105,7 @@ public class TipLanguage : MonoBehaviour
 
     private System.Collections.IEnumerator WaitingLoadedLocalizationCoroutine()
     {
-        var instance = LocalizationManager.Instance;
-        yield return new WaitUntil(() => (instance = LocalizationManager.Instance) != null && instance.IsReady);
+        yield return new WaitUntil(() => LocalizationManager.Instance != null && LocalizationManager.Instance.IsReady);
 
         if (_text == null) _text = GetComponent<Text>();
         if (string.IsNullOrWhiteSpace(m_Format)) m_Format = _text.text;

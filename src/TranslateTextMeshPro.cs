@@ -33,9 +33,8 @@ public class TranslateTextMeshPro : MonoBehaviour
 
     private IEnumerator WaitingLoadedLocalizationCoroutine()
     {
-        var instance = LocalizationManager.Instance;
         // Reads Instance again on each poll, so a manager made after this enable is waited for.
-        yield return new WaitUntil(() => (instance = LocalizationManager.Instance) != null && instance.IsReady);
+        yield return new WaitUntil(() => LocalizationManager.Instance != null && LocalizationManager.Instance.IsReady);
         if (_text == null)
             _text = GetComponent<TMP_Text>();
         _text.text =

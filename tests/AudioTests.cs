@@ -16,10 +16,14 @@ public class AudioTests
 		return SongLibrary.Songs[0];
 	}
 
+	static int Stem(int index)
+	{
+		return ((StemStream[])typeof(BassAudioManager).GetField("streams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(BassAudioManager.Instance))[index].streamHandle;
+	}
+
 	static float StemVolume(int index)
 	{
-		StemStream[] streams = (StemStream[])typeof(BassAudioManager).GetField("streams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(BassAudioManager.Instance);
-		BassNative.ChannelGetAttribute(streams[index].streamHandle, ChannelAttribute.Volume, out float volume);
+		BassNative.ChannelGetAttribute(Stem(index), ChannelAttribute.Volume, out float volume);
 		return volume;
 	}
 
@@ -100,7 +104,7 @@ public class AudioTests
 		audio.StartPlayback();
 		TestGame.Run(2);
 		audio.ClearInstrumentFx(Chart.Instrument2.Guitar);
-		int stem = ((StemStream[])typeof(BassAudioManager).GetField("streams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio))[0].streamHandle;
+		int stem = Stem(0);
 		// Two seconds in, plus the effect's lead of one 2048-sample window at 8 kHz.
 		Assert.InRange(BassNative.ChannelBytes2Seconds(stem, BassNative.ChannelGetPosition(stem, StreamFlags.Bytes)), 2.2, 2.3);
 		int first = ((int[])typeof(BassAudioManager).GetField("fxHandles", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio))[0];
