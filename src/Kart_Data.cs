@@ -18,50 +18,50 @@ public struct RoutePath : IComparable, IEquatable<RoutePath>, IComparable<RouteP
 
     public static RoutePath FromArray(Pattern[] objects)
     {
-        RoutePath ga = new RoutePath();
-        ga.Segments = objects;
-        return ga;
+        RoutePath path = new RoutePath();
+        path.Segments = objects;
+        return path;
     }
 
-    public bool Equals(RoutePath obj)
+    public bool Equals(RoutePath other)
     {
         // Null segments count as zero, so Empty equals any path built from a zero-length array.
-        int tCount = (Segments == null ? 0 : Segments.Count());
-        int oCount = (obj.Segments == null ? 0 : obj.Segments.Count());
+        int count = (Segments == null ? 0 : Segments.Count());
+        int otherCount = (other.Segments == null ? 0 : other.Segments.Count());
         
-        for (int o = 0; o < tCount && o < oCount; o++)
+        for (int i = 0; i < count && i < otherCount; i++)
         {
             // Segment payloads are compared with the object != operator, so boxed values match
             // only by reference, not by value.
-            if (Segments[o].obj != obj.Segments[o].obj)
+            if (Segments[i].obj != other.Segments[i].obj)
             {
                 return false;
             }
         }
 
-        return tCount == oCount;
+        return count == otherCount;
     }
 
-    public int CompareTo(RoutePath obj)
+    public int CompareTo(RoutePath other)
     {
-        int tCount = (Segments == null ? 0 : Segments.Count());
-        int oCount = (obj.Segments == null ? 0 : obj.Segments.Count());
+        int count = (Segments == null ? 0 : Segments.Count());
+        int otherCount = (other.Segments == null ? 0 : other.Segments.Count());
         
-        for (int o = 0; o < tCount && o < oCount; o++)
+        for (int i = 0; i < count && i < otherCount; i++)
         {
             // Ordering uses each segment's string form, so segments with equal text tie even if
             // their payloads differ.
-            int comp = Segments[o].ToString().CompareTo(obj.Segments[o].ToString());
+            int comparison = Segments[i].ToString().CompareTo(other.Segments[i].ToString());
 
-            if (comp != 0)
+            if (comparison != 0)
             {
-                return comp;
+                return comparison;
             }
         }
 
         // Clamps the length difference to -1, 0 or 1: when one path is a prefix of the other, the
         // shorter one sorts first.
-        return Math.Min(Math.Max(tCount - oCount, -1), 1);
+        return Math.Min(Math.Max(count - otherCount, -1), 1);
     }
 
     public Pattern[] Segments
@@ -90,7 +90,7 @@ public struct RoutePath : IComparable, IEquatable<RoutePath>, IComparable<RouteP
             {
                 // Joins segment strings with no separator, so segments "ab","c" and "a","bc" hash
                 // alike; Equals still tells them apart.
-                _hashCode = Segments.Select(nd => nd.ToString()).Aggregate((f, s) => f + s).GetHashCode();
+                _hashCode = Segments.Select(segment => segment.ToString()).Aggregate((joined, next) => joined + next).GetHashCode();
             }
         }
 
@@ -106,16 +106,16 @@ public struct RoutePath : IComparable, IEquatable<RoutePath>, IComparable<RouteP
             
         StringBuilder sb = new StringBuilder(Segments.First().ToString());
 
-        foreach (Pattern o in Segments.Skip(1))
+        foreach (Pattern segment in Segments.Skip(1))
         {
             // Only string segments get a "->" separator; other segments are appended directly to
             // the previous text.
-            if (o.obj is string)
+            if (segment.obj is string)
             {
                 sb.Append("->");
             }
             
-            sb.Append($"{o.ToString()}");
+            sb.Append($"{segment.ToString()}");
         }
         
         return sb.ToString();
@@ -160,77 +160,77 @@ public class IniSettingsLoader : ConfigSource
         get => _defaultFilePath;
     }
 
-    private bool Load(Stream fileData, out IDictionary<string, IniSection> loadFrom)
+    private bool Load(Stream fileData, out IDictionary<string, IniSection> sections)
     {
         using (var reader = new StreamReader(fileData))
         {
             bool error = false;
             
-            Dictionary<string, IniSection> newInfo = new Dictionary<string, IniSection>();
-            FileIniDataParser ppp = new FileIniDataParser();
-            KeyDataCollection type;
+            Dictionary<string, IniSection> parsedSections = new Dictionary<string, IniSection>();
+            FileIniDataParser parser = new FileIniDataParser();
+            KeyDataCollection keys;
             
-            foreach (SectionData section in ((StreamIniDataParser)ppp).ReadData(reader).Sections)
+            foreach (SectionData section in ((StreamIniDataParser)parser).ReadData(reader).Sections)
             {
-                type = section.Keys;
-                Dictionary<string, string> tempCollection = new Dictionary<string, string>();
+                keys = section.Keys;
+                Dictionary<string, string> values = new Dictionary<string, string>();
                 
-                foreach (KeyData key in type) {
+                foreach (KeyData key in keys) {
                     // Add throws on a repeated key within one section, and the section Add below
                     // throws on a repeated section name.
-                    tempCollection.Add(key.KeyName, key.Value);
+                    values.Add(key.KeyName, key.Value);
                 }
                 
-                newInfo.Add(section.SectionName, new IniSection()
+                parsedSections.Add(section.SectionName, new IniSection()
                 {
                     SectionName = section.SectionName,
-                    Keys = tempCollection
+                    Keys = values
                 });
             }
 
-            loadFrom = newInfo;
+            sections = parsedSections;
 
             return error;
         }
     }
 
-    private bool Load(string data, out IDictionary<string, IniSection> loadFrom)
+    private bool Load(string data, out IDictionary<string, IniSection> sections)
     {
-        using (MemoryStream coolAF = new MemoryStream())
+        using (MemoryStream stream = new MemoryStream())
         {
-            using (StreamWriter coolAW = new StreamWriter(coolAF))
+            using (StreamWriter writer = new StreamWriter(stream))
             {
-                coolAW.Write(data);
-                coolAW.Flush();
+                writer.Write(data);
+                writer.Flush();
                 // Rewinds the stream so the parser reads the text just written instead of starting
                 // at the end.
-                coolAF.Position = 0;
-                return Load(coolAF, out loadFrom);
+                stream.Position = 0;
+                return Load(stream, out sections);
             }
         }
     }
 
-    public bool Load(out IDictionary<string, IniSection> loadFrom)
+    public bool Load(out IDictionary<string, IniSection> sections)
     {
-        bool to;
+        bool error;
         // A file on disk takes priority; the bundled resource is read only when no file exists at
         // FilePath.
         if (File.Exists(FilePath))
         {
             using (FileStream stream = File.OpenRead(FilePath))
             {
-                to = Load(stream, out loadFrom);
+                error = Load(stream, out sections);
             }
         }
         else
         {
             // Resources.Load returns null when the resource is missing, so the next line then
             // throws.
-            TextAsset DEFAULT = Resources.Load<TextAsset>(ResourceName);
-            to = Load(DEFAULT.text, out loadFrom);
+            TextAsset resource = Resources.Load<TextAsset>(ResourceName);
+            error = Load(resource.text, out sections);
         }
 
-        return to;
+        return error;
     }
     
     public IniSettingsLoader(string path, string defaultPath)
@@ -262,7 +262,7 @@ public class RouteNode
 {
     #region Object Sub-Types (DIFFERENT TYPE THAN A COMPARABLE TYPE)
     
-    private Dictionary<Pattern, RouteNode> _objectIndex;
+    private Dictionary<Pattern, RouteNode> _children;
 
     /// <summary>
     /// Created on first access, so callers can add children without a null check.
@@ -270,20 +270,20 @@ public class RouteNode
     public Dictionary<Pattern, RouteNode> Children
     {
         get =>
-            _objectIndex ?? (_objectIndex = new Dictionary<Pattern, RouteNode>());
+            _children ?? (_children = new Dictionary<Pattern, RouteNode>());
     }
     
     #endregion
     
     #region Specific type dictionary
 
-    private Dictionary<Pattern, Dictionary<KeyKind, string>> _objectData;
+    private Dictionary<Pattern, Dictionary<KeyKind, string>> _values;
 
     public Dictionary<Pattern, Dictionary<KeyKind, string>> Values
     {
-        get => _objectData ?? (_objectData =
+        get => _values ?? (_values =
             new Dictionary<Pattern, Dictionary<KeyKind, string>>());
-        set => _objectData = value;
+        set => _values = value;
     }
     #endregion
 }
