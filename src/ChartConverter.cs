@@ -137,7 +137,7 @@ public static class ChartConverter
         {
             return list;
         }
-        int num = 0;
+        int searchStart = 0;
         // Samples one beat in four: i = 1, 5, 9, ... A failed sample steps back by 3, so the next
         // try is at the very next beat (i - 3 + 4 = i + 1).
         for (int i = 1; i < beatTimes.Count; i += 4)
@@ -146,14 +146,14 @@ public static class ChartConverter
             // this beat. For beats at 1.0 s and 1.5 s it spans 1.25 to 1.5 s.
             float startTime = beatTimes[i - 1] + (beatTimes[i] - beatTimes[i - 1]) / 2f;
             float endTime = beatTimes[i];
-            int index = ChartQueries.FindClosestIndex(notes, track.Chart.SecondsToTick(endTime, true), num);
+            int index = ChartQueries.FindClosestIndex(notes, track.Chart.SecondsToTick(endTime, true), searchStart);
             if (index == -1)
             {
                 i -= 3;
                 continue;
             }
-            Note item = notes[index];
-            float distance = item.Start - endTime;
+            Note beatNote = notes[index];
+            float distance = beatNote.Start - endTime;
             distance = ((distance < 0f) ? (0f - distance) : distance);
             // A note more than a quarter second away from the beat does not anchor a roll.
             if (distance > 0.25f)
@@ -163,9 +163,9 @@ public static class ChartConverter
             }
             // Later searches start from the last matched index, so each step keeps moving forward
             // through the notes.
-            num = index;
+            searchStart = index;
             Note highest = null;
-            Note.ChordEnumerator enumerator = item.Chord.Enumerate();
+            Note.ChordEnumerator enumerator = beatNote.Chord.Enumerate();
             while (enumerator.MoveNext())
             {
                 Note current = enumerator.Current;
@@ -179,7 +179,7 @@ public static class ChartConverter
             if (highest != null)
             {
                 highest.Flags |= Note.NoteFlags.DRUM_ACTIVATION;
-                NetPlayerState item2 = new NetPlayerState
+                NetPlayerState roll = new NetPlayerState
                 {
                     OffsetX = startTime,
                     OffsetY = endTime - startTime,
@@ -188,7 +188,7 @@ public static class ChartConverter
                     Slot = (int)(track.Chart.SecondsToTick(endTime, true) - track.Chart.SecondsToTick(startTime, true)),
                     IsReady = true
                 };
-                list.Add(item2);
+                list.Add(roll);
             }
         }
         return list;
@@ -243,7 +243,7 @@ public static class ChartConverter
                 {
                     highest.Flags |= Note.NoteFlags.DRUM_ACTIVATION;
                     uint padding = 30u;
-                    NetPlayerState item = new NetPlayerState
+                    NetPlayerState roll = new NetPlayerState
                     {
                         OffsetX = fill.Start,
                         OffsetY = track.Chart.GetSecondsBetweenTicks(fill.Tick, highest.Tick + padding),
@@ -252,7 +252,7 @@ public static class ChartConverter
                         Slot = (int)(highest.Tick - fill.Tick + padding),
                         IsReady = true
                     };
-                    list.Add(item);
+                    list.Add(roll);
                 }
             }
         }
@@ -373,15 +373,16 @@ public static class ChartConverter
     private static void ApplyDiscoFlips(ChartTrack track)
     {
         List<CodedLabelPacket> labels = track.MixEvents;
-        int num = DifficultyToInt(track.Difficulty);
-        long num2 = 0L;
+        int difficultyIndex = DifficultyToInt(track.Difficulty);
+        long lastRunEnd = 0L;
         for (int i = 0; i < labels.Count; i++)
         {
-            CodedLabelPacket item = labels[i];
-            string label = item.Label;
+            CodedLabelPacket startLabel = labels[i];
+            string label = startLabel.Label;
             // A run starts at a label for this track's difficulty whose text ends in 'd' and that
-            // does not begin before the end of the previous run; num2 keeps runs from overlapping.
-            if (item.Code == num && label[label.Length - 1] == 'd' && item.Tick >= num2)
+            // does not begin before the end of the previous run; lastRunEnd keeps runs from
+            // overlapping.
+            if (startLabel.Code == difficultyIndex && label[label.Length - 1] == 'd' && startLabel.Tick >= lastRunEnd)
             {
                 int endIndex = -1;
                 int index = i;
@@ -391,7 +392,7 @@ public static class ChartConverter
                 // first later label of this difficulty whose text does not end in 'd'.
                 do
                 {
-                    index = FindNextLabelIndex(labels, index, num);
+                    index = FindNextLabelIndex(labels, index, difficultyIndex);
                     if (index == -1)
                     {
                         break;
@@ -402,7 +403,7 @@ public static class ChartConverter
                 }
                 while (c == 'd');
                 endIndex = index;
-                uint startTick = item.Tick;
+                uint startTick = startLabel.Tick;
                 uint endTick = ((next == null) ? 0u : next?.Tick ?? 0u);
                 // With no closing label the run reaches the end of the track: last note tick + 2,
                 // so after the exclusive -1 the last note is still inside.
@@ -410,9 +411,9 @@ public static class ChartConverter
                 {
                     endTick = track.Notes[track.Notes.Count - 1].Tick + 2;
                 }
-                num2 = endTick;
-                (int Item1, int Item2) tuple = BinarySearch.FindRange(track.Notes, startTick, endTick - 1);
-                for (int j = tuple.Item1; j < tuple.Item2; j++)
+                lastRunEnd = endTick;
+                (int Item1, int Item2) range = BinarySearch.FindRange(track.Notes, startTick, endTick - 1);
+                for (int j = range.Item1; j < range.Item2; j++)
                 {
                     // Only yellow tom, red tom and yellow cymbal take the disco flag; every other
                     // fret is left as it is.
@@ -441,67 +442,67 @@ public static class ChartConverter
         {
             return list;
         }
-        foreach (StatePacket item2 in track.RollLanes)
+        foreach (StatePacket lane in track.RollLanes)
         {
             // The search starts one tick before the lane so a note right on the lane tick is
             // found. A lane with no note from its tick on is skipped.
-            int index = ChartQueries.FindNextIndexWithMask(notes, (long)item2.Tick - 1, 639, 0);
+            int index = ChartQueries.FindNextIndexWithMask(notes, (long)lane.Tick - 1, 639, 0);
             if (index == -1)
             {
                 continue;
             }
             Note first = notes[index];
-            ushort num = GetChordNoteByMask(first, true).ButtonMask;
+            ushort laneMask = GetChordNoteByMask(first, true).ButtonMask;
             Note second = null;
-            if (item2.Enabled)
+            if (lane.Enabled)
             {
-                int num2 = ChartQueries.FindNextIndexWithMask(notes, first.Tick, 127, index);
-                if (num2 == -1)
+                int secondIndex = ChartQueries.FindNextIndexWithMask(notes, first.Tick, 127, index);
+                if (secondIndex == -1)
                 {
                     continue;
                 }
-                second = notes[num2];
+                second = notes[secondIndex];
                 Note highest = GetChordNoteByMask(second, false);
-                num |= highest.ButtonMask;
+                laneMask |= highest.ButtonMask;
             }
             // The lane covers notes up to tick + Id inclusive; when no index is found it runs to
             // the last note.
-            int num3 = ChartQueries.FindLastIndexBefore(notes, item2.Tick + item2.Id + 1, index);
-            if (num3 == -1)
+            int lastIndex = ChartQueries.FindLastIndexBefore(notes, lane.Tick + lane.Id + 1, index);
+            if (lastIndex == -1)
             {
-                num3 = notes.Count() - 1;
+                lastIndex = notes.Count() - 1;
             }
-            int num4 = index;
+            int lastMatch = index;
             // A lane that spans only its first note is skipped, so nothing gets flagged for it.
-            if (index == num3)
+            if (index == lastIndex)
             {
                 continue;
             }
-            for (int i = index; i <= num3; i++)
+            for (int i = index; i <= lastIndex; i++)
             {
-                if ((notes[i].ButtonMask & num) != 0)
+                if ((notes[i].ButtonMask & laneMask) != 0)
                 {
-                    if (item2.Enabled)
+                    if (lane.Enabled)
                     {
                         notes[i].Flags |= Note.NoteFlags.DRUMS_LANE_DOUBLE;
                     }
                     notes[i].Flags |= Note.NoteFlags.DRUMS_LANE;
-                    num4 = i;
+                    lastMatch = i;
                 }
             }
             // The last note that matched the lane mask ends the lane; the duration adds 75 ticks
             // after it.
-            notes[num4].Flags |= Note.NoteFlags.DRUMS_LANE_END;
-            uint num5 = 75u;
+            notes[lastMatch].Flags |= Note.NoteFlags.DRUMS_LANE_END;
+            uint padding = 75u;
             list.Add(new MergedNote
             {
-                Start = item2.Start,
-                Duration = track.Chart.GetSecondsBetweenTicks(item2.Tick, notes[num4].Tick + num5),
+                Start = lane.Start,
+                Duration = track.Chart.GetSecondsBetweenTicks(lane.Tick, notes[lastMatch].Tick + padding),
                 PrimaryNote = first,
                 SecondaryNote = second,
-                Tick = item2.Tick,
-                Index = (int)(notes[num4].Tick - item2.Tick + num5),
-                UseSecondary = item2.Enabled
+                Tick = lane.Tick,
+                Index = (int)(notes[lastMatch].Tick - lane.Tick + padding),
+                UseSecondary = lane.Enabled
             });
         }
         return list;
