@@ -94,17 +94,17 @@ public static class ChartConverter
         Chart chart = track.Chart;
         for (int i = 0; i < track.Commands.Count; i++)
         {
-            NamedCommand item = track.Commands[i];
-            if (item.Name == "solo")
+            NamedCommand command = track.Commands[i];
+            if (command.Name == "solo")
             {
-                uint tick = item.Tick;
+                uint tick = command.Tick;
                 for (int j = i + 1; j < track.Commands.Count; j++)
                 {
-                    NamedCommand item2 = track.Commands[j];
-                    if (item2.Name == "soloend")
+                    NamedCommand endCommand = track.Commands[j];
+                    if (endCommand.Name == "soloend")
                     {
-                        uint tickEnd = item2.Tick + 1;
-                        NoteTimingData item3 = new NoteTimingData
+                        uint tickEnd = endCommand.Tick + 1;
+                        NoteTimingData solo = new NoteTimingData
                         {
                             StartTime = chart.TickToSeconds(track.Commands[i].Tick),
                             EndTime = chart.GetSecondsBetweenTicks(tick, tickEnd),
@@ -112,7 +112,7 @@ public static class ChartConverter
                             Variant = (int)(tickEnd - tick),
                             Mask = tickEnd
                         };
-                        track.SoloSections.Add(item3);
+                        track.SoloSections.Add(solo);
                         // Moving on from the matched end means a second "solo" before that
                         // "soloend" does not open another section.
                         i = j;
@@ -265,35 +265,35 @@ public static class ChartConverter
     /// </summary>
     public static void MarkFillBoundaries(List<Note> notes, ChartTrack track)
     {
-        // num carries on from section to section, so this needs SoloSections and notes both sorted
-        // by tick, with sections that do not overlap.
-        int num = 0;
-        bool flag = track.Instrument == Chart.Instrument2.Drums || track.Instrument == Chart.Instrument2.ProDrums;
+        // noteIndex carries on from section to section, so this needs SoloSections and notes both
+        // sorted by tick, with sections that do not overlap.
+        int noteIndex = 0;
+        bool isDrums = track.Instrument == Chart.Instrument2.Drums || track.Instrument == Chart.Instrument2.ProDrums;
         for (int i = 0; i < track.SoloSections.Count; i++)
         {
-            NoteTimingData item = track.SoloSections[i];
+            NoteTimingData solo = track.SoloSections[i];
             Note first = null;
             int count = 0;
-            for (; num < notes.Count; num++)
+            for (; noteIndex < notes.Count; noteIndex++)
             {
-                Note item2 = notes[num];
-                if (item2.Tick < item.Layer)
+                Note note = notes[noteIndex];
+                if (note.Tick < solo.Layer)
                 {
                     continue;
                 }
                 // Slave notes are counted only on drums; on other instruments they belong to the
                 // chord of the note before them.
-                if (item2.IsSlave && !flag)
+                if (note.IsSlave && !isDrums)
                 {
                     continue;
                 }
-                if (item2.Tick >= item.Mask)
+                if (note.Tick >= solo.Mask)
                 {
                     break;
                 }
                 if (first == null)
                 {
-                    first = item2;
+                    first = note;
                 }
                 count++;
             }
@@ -304,15 +304,15 @@ public static class ChartConverter
                 track.SoloSections.RemoveAt(i--);
                 continue;
             }
-            item.Priority = count;
+            solo.Priority = count;
             Note.ChordEnumerator enumerator = first.Chord.Enumerate();
             while (enumerator.MoveNext())
             {
                 enumerator.Current.Flags |= Note.NoteFlags.SOLO_BEGIN;
             }
-            // notes[num - 1] is the last note scanned before the section end. It can be a skipped
-            // slave note, not the last note that was counted.
-            enumerator = notes[num - 1].Chord.Enumerate();
+            // notes[noteIndex - 1] is the last note scanned before the section end. It can be a
+            // skipped slave note, not the last note that was counted.
+            enumerator = notes[noteIndex - 1].Chord.Enumerate();
             while (enumerator.MoveNext())
             {
                 enumerator.Current.Flags |= Note.NoteFlags.SOLO_END;
@@ -877,32 +877,32 @@ public static class ChartConverter
     /// </summary>
     public static void ApplyStarPower(List<Note> notes, List<SpecialEvent> phrases)
     {
-        StarPowerState item = default(StarPowerState);
-        item.spPhrases = phrases;
-        item.currentStarpowerIndex = 0;
-        item.spPhrase = null;
-        item.spEnd = 0u;
-        AdvanceStarPower(ref item);
+        StarPowerState state = default(StarPowerState);
+        state.spPhrases = phrases;
+        state.currentStarpowerIndex = 0;
+        state.spPhrase = null;
+        state.spEnd = 0u;
+        AdvanceStarPower(ref state);
         for (int i = 0; i < notes.Count; i++)
         {
-            Note item2 = notes[i];
+            Note note = notes[i];
             Note next = ((notes.Count > i + 1) ? notes[i + 1] : null);
-            while (item2.Tick >= item.spEnd && item.currentStarpowerIndex < item.spPhrases.Count - 1)
+            while (note.Tick >= state.spEnd && state.currentStarpowerIndex < state.spPhrases.Count - 1)
             {
-                item.currentStarpowerIndex++;
-                AdvanceStarPower(ref item);
+                state.currentStarpowerIndex++;
+                AdvanceStarPower(ref state);
             }
             // Once the phrases run out, spPhrase stays on the last one, so later notes fall
             // outside it.
-            if (item2.Tick < item.spPhrase.Tick || item2.Tick >= item.spEnd)
+            if (note.Tick < state.spPhrase.Tick || note.Tick >= state.spEnd)
             {
                 continue;
             }
-            item2.Flags |= Note.NoteFlags.STAR_POWER;
+            note.Flags |= Note.NoteFlags.STAR_POWER;
             // The last note before the phrase end gets STAR_POWER_END on every chord member.
-            if (next == null || next.Tick >= item.spEnd)
+            if (next == null || next.Tick >= state.spEnd)
             {
-                Note.ChordEnumerator enumerator = item2.Chord.Enumerate();
+                Note.ChordEnumerator enumerator = note.Chord.Enumerate();
                 while (enumerator.MoveNext())
                 {
                     enumerator.Current.Flags |= Note.NoteFlags.STAR_POWER_END;
@@ -999,31 +999,31 @@ public static class ChartConverter
         {
             return list;
         }
-        int num = 0;
+        int searchStart = 0;
         uint firstTick = notes[0].Tick;
         Note lastNote = notes[notes.Count - 1];
         uint lastTick = lastNote.Tick + (uint)lastNote.Index;
-        foreach (NoteTimingData item in soloSections)
+        foreach (NoteTimingData solo in soloSections)
         {
-            if (item.Mask < firstTick || item.Layer > lastTick)
+            if (solo.Mask < firstTick || solo.Layer > lastTick)
             {
                 continue;
             }
             int noteCount = 0;
-            bool flag = false;
+            bool inSolo = false;
             Note soloStart = null;
-            foreach (var (index, note) in ChartQueries.EnumerateRange(notes, item.Layer, item.Mask, num))
+            foreach (var (index, note) in ChartQueries.EnumerateRange(notes, solo.Layer, solo.Mask, searchStart))
             {
-                if (note.IsSoloBegin && !flag)
+                if (note.IsSoloBegin && !inSolo)
                 {
-                    flag = true;
+                    inSolo = true;
                     soloStart = note;
                 }
-                if (!flag)
+                if (!inSolo)
                 {
                     continue;
                 }
-                num = index;
+                searchStart = index;
                 if (!note.IsSlave)
                 {
                     noteCount++;
@@ -1034,9 +1034,9 @@ public static class ChartConverter
                 {
                     continue;
                 }
-                if (noteCount != item.Priority)
+                if (noteCount != solo.Priority)
                 {
-                    NoteTimingData item3 = new NoteTimingData
+                    NoteTimingData rebuilt = new NoteTimingData
                     {
                         StartTime = soloStart.Start,
                         EndTime = note.Start + note.Duration - soloStart.Start,
@@ -1044,14 +1044,14 @@ public static class ChartConverter
                         Layer = soloStart.Tick,
                         Variant = (int)((long)note.Tick + note.Index - (long)soloStart.Tick)
                     };
-                    item3.Mask = item3.Layer + (uint)item3.Variant;
-                    list.Add(item3);
+                    rebuilt.Mask = rebuilt.Layer + (uint)rebuilt.Variant;
+                    list.Add(rebuilt);
                 }
                 else
                 {
-                    list.Add(item);
+                    list.Add(solo);
                 }
-                flag = false;
+                inSolo = false;
                 break;
             }
         }
