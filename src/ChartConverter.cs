@@ -542,7 +542,7 @@ public static class ChartConverter
             {
                 continue;
             }
-            double num = chart.TickToSeconds(chart.TextEvents[i].Tick);
+            double startTime = chart.TickToSeconds(chart.TextEvents[i].Tick);
             double lastTime = -1.0;
             uint endTick = 0u;
             for (int j = i + 1; j < chart.TextEvents.Count; j++)
@@ -557,50 +557,50 @@ public static class ChartConverter
             }
             if (lastTime != -1.0)
             {
-                ChartSection item = new ChartSection
+                ChartSection phrase = new ChartSection
                 {
-                    StartTime = num,
+                    StartTime = startTime,
                     EndTime = lastTime,
                     StartTick = chart.TextEvents[i].Tick,
                     EndTick = endTick,
-                    LastTime = lastTime - num
+                    LastTime = lastTime - startTime
                 };
-                list.Add(item);
+                list.Add(phrase);
             }
         }
         if (list.Count > 0)
         {
             for (int k = 0; k < list.Count; k++)
             {
-                int num3 = 0;
+                int lyricCount = 0;
                 for (int l = 0; l < chart.TextEvents.Count; l++)
                 {
-                    LyricEvent lyricEvent2 = chart.TextEvents[l];
-                    if (lyricEvent2.Kind != LyricEvent.PhraseMarkerKind.LyricText)
+                    LyricEvent lyricEvent = chart.TextEvents[l];
+                    if (lyricEvent.Kind != LyricEvent.PhraseMarkerKind.LyricText)
                     {
                         continue;
                     }
-                    string text = lyricEvent2.Text;
+                    string text = lyricEvent.Text;
                     // Empty lyrics and "+" continuation markers add no text.
                     if (text != null && text.Length != 0 && text != "+")
                     {
-                        uint tick = lyricEvent2.Tick;
+                        uint tick = lyricEvent.Tick;
                         // A lyric on the boundary tick that is the start of the next phrase goes
                         // to that phrase and not to this one.
                         if (tick >= list[k].StartTick && tick <= list[k].EndTick && (k >= list.Count - 1 || tick != list[k + 1].StartTick))
                         {
-                            num3++;
-                            TextEvent item2 = new TextEvent
+                            lyricCount++;
+                            TextEvent lyric = new TextEvent
                             {
                                 Text = text,
                                 Time = chart.TickToSeconds(tick),
                                 Length = chart.TickToSeconds(tick)
                             };
-                            list[k].Events.Add(item2);
+                            list[k].Events.Add(lyric);
                         }
                     }
                 }
-                if (num3 != 0)
+                if (lyricCount != 0)
                 {
                     continue;
                 }
@@ -625,7 +625,7 @@ public static class ChartConverter
         }
         // For MIDI charts, sustains of a third of a beat or less count as plain notes. At
         // resolution 192 that limit is 64 ticks.
-        int num = (int)chart.ResolutionInt / 3;
+        int minSustainTicks = (int)chart.ResolutionInt / 3;
         bool isMidiChart = GlobalVariables.Instance.CurrentSong.isMIDIChart;
         bool isDrumsController = controllerType == ControllerType.Drums;
         NoteTechnique lastTechnique = null;
@@ -645,7 +645,7 @@ public static class ChartConverter
             }
             lastTechnique = item;
             float duration = 0f;
-            if (!isMidiChart || (isMidiChart && item.SustainLength > num))
+            if (!isMidiChart || (isMidiChart && item.SustainLength > minSustainTicks))
             {
                 duration = chart.GetSecondsBetweenTicks(item.Tick, item.Tick + item.SustainLength);
             }
@@ -938,23 +938,23 @@ public static class ChartConverter
 
     private static ushort GetGhlMask(NoteTechnique technique)
     {
-        ushort num = 0;
-        foreach (NoteTechnique item in technique.GetChordNotes())
+        ushort mask = 0;
+        foreach (NoteTechnique chordNote in technique.GetChordNotes())
         {
-            num |= (ushort)ToFretButton(item.Fret);
+            mask |= (ushort)ToFretButton(chordNote.Fret);
         }
-        return num;
+        return mask;
     }
 
     private static ushort GetFiveFretMask(NoteTechnique technique)
     {
-        int num = technique.ButtonMask;
+        int buttons = technique.ButtonMask;
         // Bit 0x20 is changed to the single value 64 and the other bits are dropped.
-        if ((num & 0x20) != 0)
+        if ((buttons & 0x20) != 0)
         {
             return 64;
         }
-        return (ushort)num;
+        return (ushort)buttons;
     }
 
     private static Note.DrumPads GetDrumPad(NoteTechnique technique)
