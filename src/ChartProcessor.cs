@@ -216,10 +216,10 @@ public static class ChartProcessor
 	/// linked as its previous note. Example: a hit on lane bit 2 moves to bit 1 and its copy takes
 	/// bit 3.
 	/// </summary>
-	public static void SplitFlamNotes(List<Note> notes, List<NetPlayerState> playerStates)
+	public static void SplitFlamNotes(List<Note> notes, List<NetPlayerState> drumRolls)
 	{
 		Dictionary<int, bool> inserted = new Dictionary<int, bool>(500);
-		int stateIndex = 0;
+		int rollIndex = 0;
 		for (int i = 0; i < notes.Count; i++)
 		{
 			// Skips copies made earlier in this pass, non-flam notes, notes already on bits 7 or
@@ -239,10 +239,10 @@ public static class ChartProcessor
 			{
 				notes[i].Flags &= ~Note.NoteFlags.DRUM_ACTIVATION;
 				copy.Flags |= Note.NoteFlags.DRUM_ACTIVATION;
-				stateIndex = playerStates.FindIndex(state => state.Info == notes[i]);
-				if (stateIndex != -1)
+				rollIndex = drumRolls.FindIndex(roll => roll.Info == notes[i]);
+				if (rollIndex != -1)
 				{
-					playerStates[stateIndex].Info = copy;
+					drumRolls[rollIndex].Info = copy;
 				}
 			}
 			switch (notes[i].ButtonMask)

@@ -346,14 +346,14 @@ public class Note : ChartItem
 	{
 		get
 		{
-			ushort num = 0;
+			ushort mask = 0;
 			ChordEnumerator enumerator = Chord.Enumerate();
 			while (enumerator.MoveNext())
 			{
 				Note note = enumerator.Current;
-				num = (ushort)(num | note.ButtonMask);
+				mask = (ushort)(mask | note.ButtonMask);
 			}
-			return num;
+			return mask;
 		}
 	}
 
@@ -370,14 +370,14 @@ public class Note : ChartItem
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			ChordEnumerator enumerator = Chord.Enumerate();
 			while (enumerator.MoveNext())
 			{
 				_ = enumerator.Current;
-				num++;
+				count++;
 			}
-			return num;
+			return count;
 		}
 	}
 
