@@ -23,11 +23,11 @@ public static class HeaderParser {
             Header header;
             header = new Header();
             int i = 0;
-            byte[] array = new byte[3];
-            ByteReader.ReadBytes(data, ref i, array, 3u);
+            byte[] signature = new byte[3];
+            ByteReader.ReadBytes(data, ref i, signature, 3u);
             // Compares the first three bytes against Magic; i is then 3, so Kind comes from byte
             // 3.
-            if (Enumerable.SequenceEqual(array, Magic)) {
+            if (Enumerable.SequenceEqual(signature, Magic)) {
                 header.Kind = ByteReader.ReadByte(data, ref i);
                 if (header.Kind == 0) {
                     header.Channels = ByteReader.ReadByte(data, ref i);

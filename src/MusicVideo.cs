@@ -208,22 +208,22 @@ public class MusicVideo : MonoBehaviour
 		{
 			try
 			{
-				string[] array = BitOps.GetFiles(GlobalVariables.Instance.CurrentSong.folderPath, GlobalVariables.Instance.VideoExtensions, SearchOption.AllDirectories);
+				string[] videoFiles = BitOps.GetFiles(GlobalVariables.Instance.CurrentSong.folderPath, GlobalVariables.Instance.VideoExtensions, SearchOption.AllDirectories);
 				// The song video is skipped unless the song speed is at its preset value, so a
 				// sped-up song never gets a video that would drift out of sync.
-				if (array != null && array.Length > 0 && GlobalVariables.Instance.SongSpeed.IsPresetValue)
+				if (videoFiles != null && videoFiles.Length > 0 && GlobalVariables.Instance.SongSpeed.IsPresetValue)
 				{
-					string[] array2 = array;
-					foreach (string text in array2)
+					string[] array2 = videoFiles;
+					foreach (string file in array2)
 					{
 						// The first file named "video" in any subfolder wins, whatever its
 						// extension or case.
-						if (Path.GetFileNameWithoutExtension(text).ToLowerInvariant() == "video")
+						if (Path.GetFileNameWithoutExtension(file).ToLowerInvariant() == "video")
 						{
 							// The profile offset is stored in milliseconds and converted to
 							// seconds here: an offset of 250 gives a start time of 0.25.
 							startTime = GlobalVariables.Instance.Profile.VideoStartTime / 1000f;
-							result = text;
+							result = file;
 							break;
 						}
 					}

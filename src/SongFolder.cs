@@ -8,7 +8,7 @@ using System.IO;
 //This holds song folders
 public class SongFolder
 {
-	private string _value;
+	private string folderPath;
 	public List<SongEntry> Songs;
 	public bool isDescending;
     public int startIndex;
@@ -42,23 +42,23 @@ public class SongFolder
         {
             return;
         }
-        int l = FolderPath.LastIndexOf(Path.DirectorySeparatorChar);
-        if (l != -1)
+        int separatorIndex = FolderPath.LastIndexOf(Path.DirectorySeparatorChar);
+        if (separatorIndex != -1)
         {
             // Keeps only the last path segment, so "a/b/c" becomes "c"; a path with no separator
             // stays as it is.
-            FolderPath = FolderPath.Remove(0, l + 1);
+            FolderPath = FolderPath.Remove(0, separatorIndex + 1);
         }
     }
 
     public string FolderPath {
         get
         {
-            return _value;
+            return folderPath;
         }
         set
         {
-            _value = value;
+            folderPath = value;
         }
     }
     
@@ -75,12 +75,12 @@ public class SongFolder
 	[System.Runtime.CompilerServices.SpecialName]
 	public string get_Item(int i)
 	{
-		return _value;
+		return folderPath;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
 	public string get_distPath()
 	{
-		return _value;
+		return folderPath;
 	}
 }

@@ -26,8 +26,8 @@ public class SongScores
 		{
 			return;
 		}
-		byte[] array = Hash.ToArray();
-		writer.Write(array, 0, array.Length);
+		byte[] hashBytes = Hash.ToArray();
+		writer.Write(hashBytes, 0, hashBytes.Length);
 		// RecordCount is written as given and not recomputed, so it must equal Scores.Count, or
 		// ReadBinary will read the wrong number of records.
 		writer.Write(RecordCount);
@@ -69,19 +69,19 @@ public class SongScores
 
 	public byte ReadBinary(BinaryReader reader)
 	{
-		byte[] array = new byte[16];
+		byte[] hashBytes = new byte[16];
 		// The 16 hash bytes are read without checking how many arrived. Stream.Read may return
 		// fewer at end of stream.
-		reader.Read(array, 0, 16);
-		Hash.SetData(array);
+		reader.Read(hashBytes, 0, 16);
+		Hash.SetData(hashBytes);
 		RecordCount = reader.ReadByte();
 		Revision = reader.ReadUInt16();
 		Format = reader.ReadByte();
 		for (int i = 0; i < RecordCount; i++)
 		{
-			ScoreRecord item = ScoreRecord.ReadFrom(reader);
+			ScoreRecord record = ScoreRecord.ReadFrom(reader);
 			// Add throws on a duplicate instrument within one entry.
-			Scores.Add(item.Instrument, item);
+			Scores.Add(record.Instrument, record);
 		}
 		return RecordCount;
 	}
@@ -89,22 +89,22 @@ public class SongScores
 	public byte ReadLegacy(BinaryReader reader)
 	{
 		long position = reader.BaseStream.Position;
-		string text = reader.ReadString();
+		string hashText = reader.ReadString();
 		// An empty hash string marks an unused slot. The reader skips a fixed 50 bytes from the
 		// start of the slot and returns 0 records.
-		if (text == string.Empty)
+		if (hashText == string.Empty)
 		{
 			reader.BaseStream.Position = position + 50;
 			return 0;
 		}
-		Hash.SetData(text);
+		Hash.SetData(hashText);
 		RecordCount = reader.ReadByte();
 		Revision = reader.ReadUInt16();
 		Format = reader.ReadByte();
 		for (int i = 0; i < RecordCount; i++)
 		{
-			ScoreRecord item = ScoreRecord.ReadFrom(reader, false);
-			Scores.Add(item.Instrument, item);
+			ScoreRecord record = ScoreRecord.ReadFrom(reader, false);
+			Scores.Add(record.Instrument, record);
 		}
 		return RecordCount;
 	}
