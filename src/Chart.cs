@@ -395,7 +395,7 @@ public Chart()
 
 		try
 		{
-            var text = reader.ReadToEnd() as String;
+            var text = reader.ReadToEnd();
 
 			String sectionName = null;
 

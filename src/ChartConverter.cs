@@ -639,7 +639,7 @@ public static class ChartConverter
         {
             // Every chord member after the first has the chord root of the first, so the whole
             // chord makes a single Note, whose mask comes from GetChordNotes.
-            if ((object)item.ChordRoot == (object)lastTechnique)
+            if (item.ChordRoot == lastTechnique)
             {
                 continue;
             }
@@ -699,8 +699,7 @@ public static class ChartConverter
             // instruments it becomes a slave note, which is left out of solo counts.
             if (item.IsDisjoint && previousNote != null)
             {
-                NoteTechnique item2 = previousTechnique;
-                if (item2.Tick == item.Tick)
+                if (previousTechnique.Tick == item.Tick)
                 {
                     // On a drums controller the pad is merged into a linked note on the same lane
                     // when there is one, and no new note is made.

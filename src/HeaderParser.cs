@@ -20,8 +20,7 @@ public static class HeaderParser {
     /// </summary>
     public static Header Parse(byte[] data) {
         if (data.Length == 8) {
-            Header header;
-            header = new Header();
+            Header header = new Header();
             int i = 0;
             byte[] signature = new byte[3];
             ByteReader.ReadBytes(data, ref i, signature, 3u);

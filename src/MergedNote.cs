@@ -88,9 +88,7 @@ public class MergedNote : ChartItem
 			// Primary buttons are always included; the secondary note's buttons are OR'd in only
 			// when UseSecondary is set. Example: primary 0x1 and secondary 0x4 give 0x5, or 0x1
 			// when UseSecondary is false.
-			int num = PrimaryNote.ButtonMask;
-			var num2 = 0;
-			return (ushort)(num | ((UseSecondary) ? SecondaryNote.ButtonMask : num2));
+			return (ushort)(PrimaryNote.ButtonMask | (UseSecondary ? SecondaryNote.ButtonMask : 0));
 		}
 	}
 

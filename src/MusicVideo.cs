@@ -213,8 +213,7 @@ public class MusicVideo : MonoBehaviour
 				// sped-up song never gets a video that would drift out of sync.
 				if (videoFiles != null && videoFiles.Length > 0 && GlobalVariables.Instance.SongSpeed.IsPresetValue)
 				{
-					string[] array2 = videoFiles;
-					foreach (string file in array2)
+					foreach (string file in videoFiles)
 					{
 						// The first file named "video" in any subfolder wins, whatever its
 						// extension or case.
