@@ -710,8 +710,8 @@ public class BassAudioManager : MonoBehaviour
 
         _useTempo = useTempo;
 
-        IntPoint exceptInfo = GetStemRange(exceptStem);
-        IntPoint lastNoteInfo = GetStemRange(exceptStemLastNote);
+        IntPoint exceptRange = GetStemRange(exceptStem);
+        IntPoint lastNoteRange = GetStemRange(exceptStemLastNote);
 
         CreateMixer(_useTempo ? ((NumericGameSetting<int>)GlobalVariables.Instance.SongSpeed).CurrentValue - 100 : -1);
 
@@ -719,20 +719,20 @@ public class BassAudioManager : MonoBehaviour
         {
             // Stems inside either excluded range are skipped. An instrument of None maps to
             // 99..99, which excludes nothing. Guitar maps to 0..0.
-            if (i < exceptInfo.X || i > exceptInfo.Y)
+            if (i < exceptRange.X || i > exceptRange.Y)
             {
-                if (i < lastNoteInfo.X || i > lastNoteInfo.Y)
+                if (i < lastNoteRange.X || i > lastNoteRange.Y)
                 {
                     if (_isEncrypted)
                     {
-                        foreach (StemStream es in song.songEnc.Textures)
+                        foreach (StemStream stem in song.songEnc.Textures)
                         {
-                            if (es.stemType == i)
+                            if (stem.stemType == i)
                             {
-                                es.DoLoadStreams();
-                                if (es.streamHandle != 0)
+                                stem.DoLoadStreams();
+                                if (stem.streamHandle != 0)
                                 {
-                                    streams[i] = es;
+                                    streams[i] = stem;
                                 }
                             }
                         }
