@@ -94,17 +94,17 @@ public static class ChartConverter
         Chart chart = track.Chart;
         for (int i = 0; i < track.Commands.Count; i++)
         {
-            NamedCommand item = track.Commands[i];
-            if (item.Name == "solo")
+            NamedCommand command = track.Commands[i];
+            if (command.Name == "solo")
             {
-                uint tick = item.Tick;
+                uint tick = command.Tick;
                 for (int j = i + 1; j < track.Commands.Count; j++)
                 {
-                    NamedCommand item2 = track.Commands[j];
-                    if (item2.Name == "soloend")
+                    NamedCommand endCommand = track.Commands[j];
+                    if (endCommand.Name == "soloend")
                     {
-                        uint tickEnd = item2.Tick + 1;
-                        NoteTimingData item3 = new NoteTimingData
+                        uint tickEnd = endCommand.Tick + 1;
+                        NoteTimingData solo = new NoteTimingData
                         {
                             StartTime = chart.TickToSeconds(track.Commands[i].Tick),
                             EndTime = chart.GetSecondsBetweenTicks(tick, tickEnd),
@@ -112,7 +112,7 @@ public static class ChartConverter
                             Variant = (int)(tickEnd - tick),
                             Mask = tickEnd
                         };
-                        track.SoloSections.Add(item3);
+                        track.SoloSections.Add(solo);
                         // Moving on from the matched end means a second "solo" before that
                         // "soloend" does not open another section.
                         i = j;
@@ -137,7 +137,7 @@ public static class ChartConverter
         {
             return list;
         }
-        int num = 0;
+        int searchStart = 0;
         // Samples one beat in four: i = 1, 5, 9, ... A failed sample steps back by 3, so the next
         // try is at the very next beat (i - 3 + 4 = i + 1).
         for (int i = 1; i < beatTimes.Count; i += 4)
@@ -146,14 +146,14 @@ public static class ChartConverter
             // this beat. For beats at 1.0 s and 1.5 s it spans 1.25 to 1.5 s.
             float startTime = beatTimes[i - 1] + (beatTimes[i] - beatTimes[i - 1]) / 2f;
             float endTime = beatTimes[i];
-            int index = ChartQueries.FindClosestIndex(notes, track.Chart.SecondsToTick(endTime, true), num);
+            int index = ChartQueries.FindClosestIndex(notes, track.Chart.SecondsToTick(endTime, true), searchStart);
             if (index == -1)
             {
                 i -= 3;
                 continue;
             }
-            Note item = notes[index];
-            float distance = item.Start - endTime;
+            Note beatNote = notes[index];
+            float distance = beatNote.Start - endTime;
             distance = ((distance < 0f) ? (0f - distance) : distance);
             // A note more than a quarter second away from the beat does not anchor a roll.
             if (distance > 0.25f)
@@ -163,9 +163,9 @@ public static class ChartConverter
             }
             // Later searches start from the last matched index, so each step keeps moving forward
             // through the notes.
-            num = index;
+            searchStart = index;
             Note highest = null;
-            Note.ChordEnumerator enumerator = item.Chord.Enumerate();
+            Note.ChordEnumerator enumerator = beatNote.Chord.Enumerate();
             while (enumerator.MoveNext())
             {
                 Note current = enumerator.Current;
@@ -179,7 +179,7 @@ public static class ChartConverter
             if (highest != null)
             {
                 highest.Flags |= Note.NoteFlags.DRUM_ACTIVATION;
-                NetPlayerState item2 = new NetPlayerState
+                NetPlayerState roll = new NetPlayerState
                 {
                     OffsetX = startTime,
                     OffsetY = endTime - startTime,
@@ -188,7 +188,7 @@ public static class ChartConverter
                     Slot = (int)(track.Chart.SecondsToTick(endTime, true) - track.Chart.SecondsToTick(startTime, true)),
                     IsReady = true
                 };
-                list.Add(item2);
+                list.Add(roll);
             }
         }
         return list;
@@ -243,7 +243,7 @@ public static class ChartConverter
                 {
                     highest.Flags |= Note.NoteFlags.DRUM_ACTIVATION;
                     uint padding = 30u;
-                    NetPlayerState item = new NetPlayerState
+                    NetPlayerState roll = new NetPlayerState
                     {
                         OffsetX = fill.Start,
                         OffsetY = track.Chart.GetSecondsBetweenTicks(fill.Tick, highest.Tick + padding),
@@ -252,7 +252,7 @@ public static class ChartConverter
                         Slot = (int)(highest.Tick - fill.Tick + padding),
                         IsReady = true
                     };
-                    list.Add(item);
+                    list.Add(roll);
                 }
             }
         }
@@ -265,35 +265,35 @@ public static class ChartConverter
     /// </summary>
     public static void MarkFillBoundaries(List<Note> notes, ChartTrack track)
     {
-        // num carries on from section to section, so this needs SoloSections and notes both sorted
-        // by tick, with sections that do not overlap.
-        int num = 0;
-        bool flag = track.Instrument == Chart.Instrument2.Drums || track.Instrument == Chart.Instrument2.ProDrums;
+        // noteIndex carries on from section to section, so this needs SoloSections and notes both
+        // sorted by tick, with sections that do not overlap.
+        int noteIndex = 0;
+        bool isDrums = track.Instrument == Chart.Instrument2.Drums || track.Instrument == Chart.Instrument2.ProDrums;
         for (int i = 0; i < track.SoloSections.Count; i++)
         {
-            NoteTimingData item = track.SoloSections[i];
+            NoteTimingData solo = track.SoloSections[i];
             Note first = null;
             int count = 0;
-            for (; num < notes.Count; num++)
+            for (; noteIndex < notes.Count; noteIndex++)
             {
-                Note item2 = notes[num];
-                if (item2.Tick < item.Layer)
+                Note note = notes[noteIndex];
+                if (note.Tick < solo.Layer)
                 {
                     continue;
                 }
                 // Slave notes are counted only on drums; on other instruments they belong to the
                 // chord of the note before them.
-                if (item2.IsSlave && !flag)
+                if (note.IsSlave && !isDrums)
                 {
                     continue;
                 }
-                if (item2.Tick >= item.Mask)
+                if (note.Tick >= solo.Mask)
                 {
                     break;
                 }
                 if (first == null)
                 {
-                    first = item2;
+                    first = note;
                 }
                 count++;
             }
@@ -304,15 +304,15 @@ public static class ChartConverter
                 track.SoloSections.RemoveAt(i--);
                 continue;
             }
-            item.Priority = count;
+            solo.Priority = count;
             Note.ChordEnumerator enumerator = first.Chord.Enumerate();
             while (enumerator.MoveNext())
             {
                 enumerator.Current.Flags |= Note.NoteFlags.SOLO_BEGIN;
             }
-            // notes[num - 1] is the last note scanned before the section end. It can be a skipped
-            // slave note, not the last note that was counted.
-            enumerator = notes[num - 1].Chord.Enumerate();
+            // notes[noteIndex - 1] is the last note scanned before the section end. It can be a
+            // skipped slave note, not the last note that was counted.
+            enumerator = notes[noteIndex - 1].Chord.Enumerate();
             while (enumerator.MoveNext())
             {
                 enumerator.Current.Flags |= Note.NoteFlags.SOLO_END;
@@ -373,15 +373,16 @@ public static class ChartConverter
     private static void ApplyDiscoFlips(ChartTrack track)
     {
         List<CodedLabelPacket> labels = track.MixEvents;
-        int num = DifficultyToInt(track.Difficulty);
-        long num2 = 0L;
+        int difficultyIndex = DifficultyToInt(track.Difficulty);
+        long lastRunEnd = 0L;
         for (int i = 0; i < labels.Count; i++)
         {
-            CodedLabelPacket item = labels[i];
-            string label = item.Label;
+            CodedLabelPacket startLabel = labels[i];
+            string label = startLabel.Label;
             // A run starts at a label for this track's difficulty whose text ends in 'd' and that
-            // does not begin before the end of the previous run; num2 keeps runs from overlapping.
-            if (item.Code == num && label[label.Length - 1] == 'd' && item.Tick >= num2)
+            // does not begin before the end of the previous run; lastRunEnd keeps runs from
+            // overlapping.
+            if (startLabel.Code == difficultyIndex && label[label.Length - 1] == 'd' && startLabel.Tick >= lastRunEnd)
             {
                 int endIndex = -1;
                 int index = i;
@@ -391,7 +392,7 @@ public static class ChartConverter
                 // first later label of this difficulty whose text does not end in 'd'.
                 do
                 {
-                    index = FindNextLabelIndex(labels, index, num);
+                    index = FindNextLabelIndex(labels, index, difficultyIndex);
                     if (index == -1)
                     {
                         break;
@@ -402,7 +403,7 @@ public static class ChartConverter
                 }
                 while (c == 'd');
                 endIndex = index;
-                uint startTick = item.Tick;
+                uint startTick = startLabel.Tick;
                 uint endTick = ((next == null) ? 0u : next?.Tick ?? 0u);
                 // With no closing label the run reaches the end of the track: last note tick + 2,
                 // so after the exclusive -1 the last note is still inside.
@@ -410,9 +411,9 @@ public static class ChartConverter
                 {
                     endTick = track.Notes[track.Notes.Count - 1].Tick + 2;
                 }
-                num2 = endTick;
-                (int Item1, int Item2) tuple = BinarySearch.FindRange(track.Notes, startTick, endTick - 1);
-                for (int j = tuple.Item1; j < tuple.Item2; j++)
+                lastRunEnd = endTick;
+                (int Item1, int Item2) range = BinarySearch.FindRange(track.Notes, startTick, endTick - 1);
+                for (int j = range.Item1; j < range.Item2; j++)
                 {
                     // Only yellow tom, red tom and yellow cymbal take the disco flag; every other
                     // fret is left as it is.
@@ -441,67 +442,67 @@ public static class ChartConverter
         {
             return list;
         }
-        foreach (StatePacket item2 in track.RollLanes)
+        foreach (StatePacket lane in track.RollLanes)
         {
             // The search starts one tick before the lane so a note right on the lane tick is
             // found. A lane with no note from its tick on is skipped.
-            int index = ChartQueries.FindNextIndexWithMask(notes, (long)item2.Tick - 1, 639, 0);
+            int index = ChartQueries.FindNextIndexWithMask(notes, (long)lane.Tick - 1, 639, 0);
             if (index == -1)
             {
                 continue;
             }
             Note first = notes[index];
-            ushort num = GetChordNoteByMask(first, true).ButtonMask;
+            ushort laneMask = GetChordNoteByMask(first, true).ButtonMask;
             Note second = null;
-            if (item2.Enabled)
+            if (lane.Enabled)
             {
-                int num2 = ChartQueries.FindNextIndexWithMask(notes, first.Tick, 127, index);
-                if (num2 == -1)
+                int secondIndex = ChartQueries.FindNextIndexWithMask(notes, first.Tick, 127, index);
+                if (secondIndex == -1)
                 {
                     continue;
                 }
-                second = notes[num2];
+                second = notes[secondIndex];
                 Note highest = GetChordNoteByMask(second, false);
-                num |= highest.ButtonMask;
+                laneMask |= highest.ButtonMask;
             }
             // The lane covers notes up to tick + Id inclusive; when no index is found it runs to
             // the last note.
-            int num3 = ChartQueries.FindLastIndexBefore(notes, item2.Tick + item2.Id + 1, index);
-            if (num3 == -1)
+            int lastIndex = ChartQueries.FindLastIndexBefore(notes, lane.Tick + lane.Id + 1, index);
+            if (lastIndex == -1)
             {
-                num3 = notes.Count() - 1;
+                lastIndex = notes.Count() - 1;
             }
-            int num4 = index;
+            int lastMatch = index;
             // A lane that spans only its first note is skipped, so nothing gets flagged for it.
-            if (index == num3)
+            if (index == lastIndex)
             {
                 continue;
             }
-            for (int i = index; i <= num3; i++)
+            for (int i = index; i <= lastIndex; i++)
             {
-                if ((notes[i].ButtonMask & num) != 0)
+                if ((notes[i].ButtonMask & laneMask) != 0)
                 {
-                    if (item2.Enabled)
+                    if (lane.Enabled)
                     {
                         notes[i].Flags |= Note.NoteFlags.DRUMS_LANE_DOUBLE;
                     }
                     notes[i].Flags |= Note.NoteFlags.DRUMS_LANE;
-                    num4 = i;
+                    lastMatch = i;
                 }
             }
             // The last note that matched the lane mask ends the lane; the duration adds 75 ticks
             // after it.
-            notes[num4].Flags |= Note.NoteFlags.DRUMS_LANE_END;
-            uint num5 = 75u;
+            notes[lastMatch].Flags |= Note.NoteFlags.DRUMS_LANE_END;
+            uint padding = 75u;
             list.Add(new MergedNote
             {
-                Start = item2.Start,
-                Duration = track.Chart.GetSecondsBetweenTicks(item2.Tick, notes[num4].Tick + num5),
+                Start = lane.Start,
+                Duration = track.Chart.GetSecondsBetweenTicks(lane.Tick, notes[lastMatch].Tick + padding),
                 PrimaryNote = first,
                 SecondaryNote = second,
-                Tick = item2.Tick,
-                Index = (int)(notes[num4].Tick - item2.Tick + num5),
-                UseSecondary = item2.Enabled
+                Tick = lane.Tick,
+                Index = (int)(notes[lastMatch].Tick - lane.Tick + padding),
+                UseSecondary = lane.Enabled
             });
         }
         return list;
@@ -541,7 +542,7 @@ public static class ChartConverter
             {
                 continue;
             }
-            double num = chart.TickToSeconds(chart.TextEvents[i].Tick);
+            double startTime = chart.TickToSeconds(chart.TextEvents[i].Tick);
             double lastTime = -1.0;
             uint endTick = 0u;
             for (int j = i + 1; j < chart.TextEvents.Count; j++)
@@ -556,50 +557,50 @@ public static class ChartConverter
             }
             if (lastTime != -1.0)
             {
-                ChartSection item = new ChartSection
+                ChartSection phrase = new ChartSection
                 {
-                    StartTime = num,
+                    StartTime = startTime,
                     EndTime = lastTime,
                     StartTick = chart.TextEvents[i].Tick,
                     EndTick = endTick,
-                    LastTime = lastTime - num
+                    LastTime = lastTime - startTime
                 };
-                list.Add(item);
+                list.Add(phrase);
             }
         }
         if (list.Count > 0)
         {
             for (int k = 0; k < list.Count; k++)
             {
-                int num3 = 0;
+                int lyricCount = 0;
                 for (int l = 0; l < chart.TextEvents.Count; l++)
                 {
-                    LyricEvent lyricEvent2 = chart.TextEvents[l];
-                    if (lyricEvent2.Kind != LyricEvent.PhraseMarkerKind.LyricText)
+                    LyricEvent lyricEvent = chart.TextEvents[l];
+                    if (lyricEvent.Kind != LyricEvent.PhraseMarkerKind.LyricText)
                     {
                         continue;
                     }
-                    string text = lyricEvent2.Text;
+                    string text = lyricEvent.Text;
                     // Empty lyrics and "+" continuation markers add no text.
                     if (text != null && text.Length != 0 && text != "+")
                     {
-                        uint tick = lyricEvent2.Tick;
+                        uint tick = lyricEvent.Tick;
                         // A lyric on the boundary tick that is the start of the next phrase goes
                         // to that phrase and not to this one.
                         if (tick >= list[k].StartTick && tick <= list[k].EndTick && (k >= list.Count - 1 || tick != list[k + 1].StartTick))
                         {
-                            num3++;
-                            TextEvent item2 = new TextEvent
+                            lyricCount++;
+                            TextEvent lyric = new TextEvent
                             {
                                 Text = text,
                                 Time = chart.TickToSeconds(tick),
                                 Length = chart.TickToSeconds(tick)
                             };
-                            list[k].Events.Add(item2);
+                            list[k].Events.Add(lyric);
                         }
                     }
                 }
-                if (num3 != 0)
+                if (lyricCount != 0)
                 {
                     continue;
                 }
@@ -624,7 +625,7 @@ public static class ChartConverter
         }
         // For MIDI charts, sustains of a third of a beat or less count as plain notes. At
         // resolution 192 that limit is 64 ticks.
-        int num = (int)chart.ResolutionInt / 3;
+        int minSustainTicks = (int)chart.ResolutionInt / 3;
         bool isMidiChart = GlobalVariables.Instance.CurrentSong.isMIDIChart;
         bool isDrumsController = controllerType == ControllerType.Drums;
         NoteTechnique lastTechnique = null;
@@ -638,13 +639,13 @@ public static class ChartConverter
         {
             // Every chord member after the first has the chord root of the first, so the whole
             // chord makes a single Note, whose mask comes from GetChordNotes.
-            if ((object)item.ChordRoot == (object)lastTechnique)
+            if (item.ChordRoot == lastTechnique)
             {
                 continue;
             }
             lastTechnique = item;
             float duration = 0f;
-            if (!isMidiChart || (isMidiChart && item.SustainLength > num))
+            if (!isMidiChart || (isMidiChart && item.SustainLength > minSustainTicks))
             {
                 duration = chart.GetSecondsBetweenTicks(item.Tick, item.Tick + item.SustainLength);
             }
@@ -698,8 +699,7 @@ public static class ChartConverter
             // instruments it becomes a slave note, which is left out of solo counts.
             if (item.IsDisjoint && previousNote != null)
             {
-                NoteTechnique item2 = previousTechnique;
-                if (item2.Tick == item.Tick)
+                if (previousTechnique.Tick == item.Tick)
                 {
                     // On a drums controller the pad is merged into a linked note on the same lane
                     // when there is one, and no new note is made.
@@ -876,32 +876,32 @@ public static class ChartConverter
     /// </summary>
     public static void ApplyStarPower(List<Note> notes, List<SpecialEvent> phrases)
     {
-        StarPowerState item = default(StarPowerState);
-        item.spPhrases = phrases;
-        item.currentStarpowerIndex = 0;
-        item.spPhrase = null;
-        item.spEnd = 0u;
-        AdvanceStarPower(ref item);
+        StarPowerState state = default(StarPowerState);
+        state.spPhrases = phrases;
+        state.currentStarpowerIndex = 0;
+        state.spPhrase = null;
+        state.spEnd = 0u;
+        AdvanceStarPower(ref state);
         for (int i = 0; i < notes.Count; i++)
         {
-            Note item2 = notes[i];
+            Note note = notes[i];
             Note next = ((notes.Count > i + 1) ? notes[i + 1] : null);
-            while (item2.Tick >= item.spEnd && item.currentStarpowerIndex < item.spPhrases.Count - 1)
+            while (note.Tick >= state.spEnd && state.currentStarpowerIndex < state.spPhrases.Count - 1)
             {
-                item.currentStarpowerIndex++;
-                AdvanceStarPower(ref item);
+                state.currentStarpowerIndex++;
+                AdvanceStarPower(ref state);
             }
             // Once the phrases run out, spPhrase stays on the last one, so later notes fall
             // outside it.
-            if (item2.Tick < item.spPhrase.Tick || item2.Tick >= item.spEnd)
+            if (note.Tick < state.spPhrase.Tick || note.Tick >= state.spEnd)
             {
                 continue;
             }
-            item2.Flags |= Note.NoteFlags.STAR_POWER;
+            note.Flags |= Note.NoteFlags.STAR_POWER;
             // The last note before the phrase end gets STAR_POWER_END on every chord member.
-            if (next == null || next.Tick >= item.spEnd)
+            if (next == null || next.Tick >= state.spEnd)
             {
-                Note.ChordEnumerator enumerator = item2.Chord.Enumerate();
+                Note.ChordEnumerator enumerator = note.Chord.Enumerate();
                 while (enumerator.MoveNext())
                 {
                     enumerator.Current.Flags |= Note.NoteFlags.STAR_POWER_END;
@@ -937,23 +937,23 @@ public static class ChartConverter
 
     private static ushort GetGhlMask(NoteTechnique technique)
     {
-        ushort num = 0;
-        foreach (NoteTechnique item in technique.GetChordNotes())
+        ushort mask = 0;
+        foreach (NoteTechnique chordNote in technique.GetChordNotes())
         {
-            num |= (ushort)ToFretButton(item.Fret);
+            mask |= (ushort)ToFretButton(chordNote.Fret);
         }
-        return num;
+        return mask;
     }
 
     private static ushort GetFiveFretMask(NoteTechnique technique)
     {
-        int num = technique.ButtonMask;
+        int buttons = technique.ButtonMask;
         // Bit 0x20 is changed to the single value 64 and the other bits are dropped.
-        if ((num & 0x20) != 0)
+        if ((buttons & 0x20) != 0)
         {
             return 64;
         }
-        return (ushort)num;
+        return (ushort)buttons;
     }
 
     private static Note.DrumPads GetDrumPad(NoteTechnique technique)
@@ -998,31 +998,31 @@ public static class ChartConverter
         {
             return list;
         }
-        int num = 0;
+        int searchStart = 0;
         uint firstTick = notes[0].Tick;
         Note lastNote = notes[notes.Count - 1];
         uint lastTick = lastNote.Tick + (uint)lastNote.Index;
-        foreach (NoteTimingData item in soloSections)
+        foreach (NoteTimingData solo in soloSections)
         {
-            if (item.Mask < firstTick || item.Layer > lastTick)
+            if (solo.Mask < firstTick || solo.Layer > lastTick)
             {
                 continue;
             }
             int noteCount = 0;
-            bool flag = false;
+            bool inSolo = false;
             Note soloStart = null;
-            foreach (var (index, note) in ChartQueries.EnumerateRange(notes, item.Layer, item.Mask, num))
+            foreach (var (index, note) in ChartQueries.EnumerateRange(notes, solo.Layer, solo.Mask, searchStart))
             {
-                if (note.IsSoloBegin && !flag)
+                if (note.IsSoloBegin && !inSolo)
                 {
-                    flag = true;
+                    inSolo = true;
                     soloStart = note;
                 }
-                if (!flag)
+                if (!inSolo)
                 {
                     continue;
                 }
-                num = index;
+                searchStart = index;
                 if (!note.IsSlave)
                 {
                     noteCount++;
@@ -1033,9 +1033,9 @@ public static class ChartConverter
                 {
                     continue;
                 }
-                if (noteCount != item.Priority)
+                if (noteCount != solo.Priority)
                 {
-                    NoteTimingData item3 = new NoteTimingData
+                    NoteTimingData rebuilt = new NoteTimingData
                     {
                         StartTime = soloStart.Start,
                         EndTime = note.Start + note.Duration - soloStart.Start,
@@ -1043,14 +1043,14 @@ public static class ChartConverter
                         Layer = soloStart.Tick,
                         Variant = (int)((long)note.Tick + note.Index - (long)soloStart.Tick)
                     };
-                    item3.Mask = item3.Layer + (uint)item3.Variant;
-                    list.Add(item3);
+                    rebuilt.Mask = rebuilt.Layer + (uint)rebuilt.Variant;
+                    list.Add(rebuilt);
                 }
                 else
                 {
-                    list.Add(item);
+                    list.Add(solo);
                 }
-                flag = false;
+                inSolo = false;
                 break;
             }
         }
