@@ -11,29 +11,29 @@ public class SoloCounter : MonoBehaviour
 {
     public GameManager GameRef;
     [SerializeField] private Text textObject;
-    private RectTransform textS;
+    private RectTransform textTransform;
     [SerializeField] private Image Solo_HUD;
-    private bool shouldReset = true;
-    private Vector2 ScaleChange = new Vector2(0.7f, 0.7f);
+    private bool soloEnded = true;
+    private Vector2 RestScale = new Vector2(0.7f, 0.7f);
 
     public List<NoteTimingData> Songs;
     public BasePlayer Owner;
     [HideInInspector] public int DisplayValue;
     private int SoloNoteCount;
-    private int TempIntPercent;
-    private int SoloDisplayScore;
+    private int SoloNotesHit;
+    private int SoloBonus;
     private int PreviousPercent;
     private int CurrentSoloIndex;
-    private float MaxSoloScore;
+    private float SoloEndTime;
     private bool PunchScale;
-    private bool DoWaveMotion;
+    private bool SendsOnlineState;
     private Vector2 PunchScaleVec;
     private Coroutine SoloCoroutine;
     private string SoloScoreVisual;
-    private WaitForSeconds Wait2ms = new WaitForSeconds(0.032f);
+    private WaitForSeconds WaitPulseStep = new WaitForSeconds(0.032f);
     private WaitForSeconds Wait05s = new WaitForSeconds(0.1f);
     private WaitForSeconds Wait15s = new WaitForSeconds(1.5f);
-    private static string[] ScoreRandomizer;
+    private static string[] GradeTexts;
     [HideInInspector] public GameplayController Effects;
 
     public void RefreshSongs(Chart chart)
@@ -48,32 +48,32 @@ public class SoloCounter : MonoBehaviour
     public void BeginTimedSolo()
     {
         Solo_HUD.enabled = true;
-        shouldReset = false;
+        soloEnded = false;
         // Starts at -1 because IncrementSoloStep below adds one, so the solo opens at 0 hits and
         // shows 0%.
-        TempIntPercent = -1;
+        SoloNotesHit = -1;
         DisplayValue = 0;
         // -1 never matches a percent, so the first IncrementSoloStep always writes the text and
         // pulses.
         PreviousPercent = -1;
         SoloNoteCount = Songs[CurrentSoloIndex].Priority;
-        // Holds the solo's end time; FillInDots waits for songTime to pass it before showing the
+        // Holds the solo's end time; RunSoloDisplay waits for songTime to pass it before showing the
         // grade.
-        MaxSoloScore = Songs[CurrentSoloIndex].StopTime;
+        SoloEndTime = Songs[CurrentSoloIndex].StopTime;
         IncrementSoloStep();
         if (SoloCoroutine != null)
             StopCoroutine(SoloCoroutine);
-        SoloCoroutine = StartCoroutine(FillInDots());
+        SoloCoroutine = StartCoroutine(RunSoloDisplay());
     }
 
     public void BeginUntimedSolo()
     {
         Solo_HUD.enabled = true;
-        shouldReset = false;
+        soloEnded = false;
         PreviousPercent = -1;
-        TempIntPercent = 0;
+        SoloNotesHit = 0;
         DisplayValue = 0;
-        MaxSoloScore = 0;
+        SoloEndTime = 0;
         // Online, remote players are hidden when only local players are shown, so no display
         // coroutine is started for them.
         if (CHNetManager.Instance.IsConnected && Owner.player.isAI && (bool)GlobalVariables.Instance.OnlyShowLocalPlayers)
@@ -82,22 +82,22 @@ public class SoloCounter : MonoBehaviour
         }
         if (SoloCoroutine != null)
             StopCoroutine(SoloCoroutine);
-        SoloCoroutine = StartCoroutine(FillInDots());
+        SoloCoroutine = StartCoroutine(RunSoloDisplay());
     }
 
     public void IncrementSoloStep()
     {
         // Hits outside an active solo are ignored; AdvanceSoloPercent and Reset-time state set
         // this flag.
-        if (shouldReset) return;
+        if (soloEnded) return;
         //If The Player Is Not An AI
         if (!Owner.player.isAI)
         {
             //Add To Solo Counter Number By 1
-            TempIntPercent = Mathf.Clamp(TempIntPercent + 1, 0, SoloNoteCount);
+            SoloNotesHit = Mathf.Clamp(SoloNotesHit + 1, 0, SoloNoteCount);
             // Integer truncation means 99 of 100 shows 99 and 2 of 3 shows 66; only hitting every
             // note reaches 100.
-            DisplayValue = (int)((float)TempIntPercent / (float)SoloNoteCount * 100f); //Actual Displayed Value
+            DisplayValue = (int)((float)SoloNotesHit / (float)SoloNoteCount * 100f); //Actual Displayed Value
         }
 
         //Update Text If Solo Counter Changed Value
@@ -108,71 +108,71 @@ public class SoloCounter : MonoBehaviour
             PunchScale = true;
             PunchScaleVec.x = PunchScaleVec.y = 0.85f;
             // Only local players in an online session forward their state to others.
-            if (DoWaveMotion) Effects.SendPlaybackState(DisplayValue, false, 0, 0, 0f);
+            if (SendsOnlineState) Effects.SendPlaybackState(DisplayValue, false, 0, 0, 0f);
         }
     }
 
     public void AdvanceSoloPercent()
     {
-        // Setting this lets FillInDots leave its pulse loop and show the result once MaxSoloScore
+        // Setting this lets RunSoloDisplay leave its pulse loop and show the result once SoloEndTime
         // is reached.
-        shouldReset = true;
+        soloEnded = true;
         CurrentSoloIndex++;
         if (DisplayValue >= 50)
         {
-            // Bonus scales linearly from zero at half the notes hit to TempIntPercent*10 at all
+            // Bonus scales linearly from zero at half the notes hit to SoloNotesHit*10 at all
             // hit, then rounds down to a multiple of 10. Example: 40 of 50 hit gives
             // (0.8-0.5)*2=0.6, 40*0.6*10=240, times 10 = 2400.
-            SoloDisplayScore = (int)(TempIntPercent * (float)(((float)TempIntPercent / (float)SoloNoteCount - 0.5f) * 2f) * 10f) * 10;
+            SoloBonus = (int)(SoloNotesHit * (float)(((float)SoloNotesHit / (float)SoloNoteCount - 0.5f) * 2f) * 10f) * 10;
         }
         else
         {
-            SoloDisplayScore = 0;
+            SoloBonus = 0;
         }
         if (DisplayValue == 100)
         {
-            SoloScoreVisual = ScoreRandomizer[0];
+            SoloScoreVisual = GradeTexts[0];
         }
         else if (DisplayValue >= 95)
         {
-            SoloScoreVisual = ScoreRandomizer[1];
+            SoloScoreVisual = GradeTexts[1];
         }
         else if (DisplayValue >= 90)
         {
-            SoloScoreVisual = ScoreRandomizer[2];
+            SoloScoreVisual = GradeTexts[2];
         }
         else if (DisplayValue >= 80)
         {
-            SoloScoreVisual = ScoreRandomizer[3];
+            SoloScoreVisual = GradeTexts[3];
         }
         else if (DisplayValue >= 70)
         {
-            SoloScoreVisual = ScoreRandomizer[4];
+            SoloScoreVisual = GradeTexts[4];
         }
         else if (DisplayValue >= 60)
         {
-            SoloScoreVisual = ScoreRandomizer[5];
+            SoloScoreVisual = GradeTexts[5];
         }
         else
         {
             // Below 60 percent the bonus is zeroed here even though the 50 to 59 range computed
             // one above.
-            SoloDisplayScore = 0;
-            SoloScoreVisual = ScoreRandomizer[6];
+            SoloBonus = 0;
+            SoloScoreVisual = GradeTexts[6];
         }
         // Runs after the percent grade, so missing exactly one note overrides any grade with the
         // choke text, even the 95 and above grade.
-        if (TempIntPercent == SoloNoteCount - 1)
+        if (SoloNotesHit == SoloNoteCount - 1)
         {
-            SoloScoreVisual = ScoreRandomizer[7];
+            SoloScoreVisual = GradeTexts[7];
         }
-        Owner.ScorePlayer += SoloDisplayScore;
-        if (DoWaveMotion)
+        Owner.ScorePlayer += SoloBonus;
+        if (SendsOnlineState)
         {
-            Effects.SendPlaybackState(DisplayValue, true, TempIntPercent, SoloNoteCount, MaxSoloScore);
+            Effects.SendPlaybackState(DisplayValue, true, SoloNotesHit, SoloNoteCount, SoloEndTime);
         }
         // Cancels any pulse still in progress so the grade text shows at rest size.
-        textS.localScale = ScaleChange;
+        textTransform.localScale = RestScale;
     }
 
     public void Reset()
@@ -182,14 +182,14 @@ public class SoloCounter : MonoBehaviour
         Solo_HUD.enabled = false;
         textObject.text = "";
         CurrentSoloIndex = 0;
-        shouldReset = true;
+        soloEnded = true;
     }
 
     private void Start()
     {
         if (CHNetManager.Instance.IsConnected && !Owner.player.isAI)
         {
-            DoWaveMotion = true;
+            SendsOnlineState = true;
             Effects = (GameplayController)OnlineLobby.Instance.InitializeSync(MenuAction.SoloCounter);
         }
         // Longer highways use the layout of the sibling "Solo Move" object so the counter isn't
@@ -202,68 +202,68 @@ public class SoloCounter : MonoBehaviour
         }
     }
 
-    public void ApplyRemoteState(PlaybackStatePacket hs)
+    public void ApplyRemoteState(PlaybackStatePacket packet)
     {
         // A remote update can arrive before any solo was started locally, so one is opened here.
-        if (shouldReset)
+        if (soloEnded)
         {
             BeginUntimedSolo();
         }
-        DisplayValue = hs.bestPoints;
+        DisplayValue = packet.bestPoints;
         IncrementSoloStep();
-        if (!hs.savedHighCombo)
+        if (!packet.savedHighCombo)
         {
             return;
         }
         // A finished remote solo carries its own counts and end time, which replace local values
         // before grading.
-        TempIntPercent = hs.highestCombo;
-        SoloNoteCount = hs.comboNeeded;
-        MaxSoloScore = hs.MaxSoloScore;
+        SoloNotesHit = packet.highestCombo;
+        SoloNoteCount = packet.comboNeeded;
+        SoloEndTime = packet.MaxSoloScore;
         AdvanceSoloPercent();
     }
 
     void SetUpText()
     {
         // The grade strings are static and built once for every counter.
-        if(ScoreRandomizer != null)
+        if(GradeTexts != null)
         {
             return;
         }
-        ScoreRandomizer = new string[9];
-        ScoreRandomizer[0] = LocalizationManager.Instance.GetLanguageText("Perfect Solo!");
-        ScoreRandomizer[1] = LocalizationManager.Instance.GetLanguageText("Awesome Solo!");
-        ScoreRandomizer[2] = LocalizationManager.Instance.GetLanguageText("Great Solo!");
-        ScoreRandomizer[3] = LocalizationManager.Instance.GetLanguageText("Good Solo!");
-        ScoreRandomizer[4] = LocalizationManager.Instance.GetLanguageText("Solid Solo!");
-        ScoreRandomizer[5] = LocalizationManager.Instance.GetLanguageText("Okay Solo...");
-        ScoreRandomizer[6] = LocalizationManager.Instance.GetLanguageText("Messy Solo...");
-        // Index 8 is a template whose %points% placeholder is replaced by the bonus in FillInDots.
-        ScoreRandomizer[7] = LocalizationManager.Instance.GetLanguageText("Awesome Choke!");
-        ScoreRandomizer[8] = LocalizationManager.Instance.GetLanguageText("soloPointsText");
+        GradeTexts = new string[9];
+        GradeTexts[0] = LocalizationManager.Instance.GetLanguageText("Perfect Solo!");
+        GradeTexts[1] = LocalizationManager.Instance.GetLanguageText("Awesome Solo!");
+        GradeTexts[2] = LocalizationManager.Instance.GetLanguageText("Great Solo!");
+        GradeTexts[3] = LocalizationManager.Instance.GetLanguageText("Good Solo!");
+        GradeTexts[4] = LocalizationManager.Instance.GetLanguageText("Solid Solo!");
+        GradeTexts[5] = LocalizationManager.Instance.GetLanguageText("Okay Solo...");
+        GradeTexts[6] = LocalizationManager.Instance.GetLanguageText("Messy Solo...");
+        // Index 8 is a template whose %points% placeholder is replaced by the bonus in RunSoloDisplay.
+        GradeTexts[7] = LocalizationManager.Instance.GetLanguageText("Awesome Choke!");
+        GradeTexts[8] = LocalizationManager.Instance.GetLanguageText("soloPointsText");
     }
 
     private void Awake()
     {
         Solo_HUD.enabled = false;
         textObject.text = "";
-        textS = textObject.rectTransform;
+        textTransform = textObject.rectTransform;
         UnityEngine.Random.InitState(Time.frameCount + (int)(Time.time * 1000));
         SetUpText();
     }
 
-    IEnumerator FillInDots()
+    IEnumerator RunSoloDisplay()
     {
         while (true)
         {
-            if (shouldReset && GameRef.songTime >= MaxSoloScore)
+            if (soloEnded && GameRef.songTime >= SoloEndTime)
             {
                 // Waits one frame so the grade text set in AdvanceSoloPercent is in place before
                 // display.
                 yield return null;
                 textObject.text = SoloScoreVisual;
                 yield return Wait15s;
-                textObject.text = ScoreRandomizer[8].Replace("%points%", string.Format("{0}", SoloDisplayScore));
+                textObject.text = GradeTexts[8].Replace("%points%", string.Format("{0}", SoloBonus));
                 yield return Wait15s;
                 Solo_HUD.enabled = false;
                 textObject.text = "";
@@ -282,9 +282,9 @@ public class SoloCounter : MonoBehaviour
                         PunchScaleVec.x = PunchScaleVec.y = 0.7f;
                         PunchScale = false;
                     }
-                    textS.localScale = PunchScaleVec;
+                    textTransform.localScale = PunchScaleVec;
                 }
-                yield return Wait2ms;
+                yield return WaitPulseStep;
             }
         }
     }
