@@ -5,9 +5,9 @@ using UnityEngine.UI;
 public class PracticeUI : MonoBehaviour
 {
     private int highScorePercent = 0;
-    private int delta_points;
-    private int delta_percent;
-    private int delta_old;
+    private int hitCount;
+    private int hitPercent;
+    private int noteCount;
     private float secondsDuration;
     private bool wasInitialized = false;
     public Text ThresholdText;
@@ -18,22 +18,22 @@ public class PracticeUI : MonoBehaviour
     public Text BestScoreText;
     public Text RateText;
 
-    public void SetProgress(int gameNoteCount, float sSongSecondsDuration)
+    public void SetProgress(int gameNoteCount, float durationSeconds)
     {
-        delta_points = 0;
-        delta_old = gameNoteCount;
+        hitCount = 0;
+        noteCount = gameNoteCount;
         // The best percentage is taken from the run that is ending, before the current percentage
         // is zeroed.
-        if (delta_percent > highScorePercent)
+        if (hitPercent > highScorePercent)
         {
-            highScorePercent = delta_percent;
+            highScorePercent = hitPercent;
             BestPercentText.text = highScorePercent.ToString() + "%";
         }
-        delta_percent = 0;
+        hitPercent = 0;
         PercentText.text = "0%";
         CountText.text = "0";
         TotalText.text = "/" + gameNoteCount.ToString();
-        secondsDuration = sSongSecondsDuration;
+        secondsDuration = durationSeconds;
         UpdateNPS();
         sectionDisplay.ShowNextSectionSolid();
     }
@@ -41,25 +41,25 @@ public class PracticeUI : MonoBehaviour
     [SerializeField]
     private GameManager gameManager;
 
-    int max_ex_score = 100;
+    int speedPercent = 100;
 
-    public void SetSpeed(int ver_ex_score)
+    public void SetSpeed(int speed)
     {
-        max_ex_score = ver_ex_score;
-        ThresholdText.text = "<" + max_ex_score.ToString() + "%>";
+        speedPercent = speed;
+        ThresholdText.text = "<" + speedPercent.ToString() + "%>";
         ResetProgress();
         // The player's counter is cleared so the increase check in FixedUpdate starts again from
         // zero.
         gameManager.primaryPlayer.pointsForIndictor = 0;
         CountText.text = "0";
-        delta_points = 0;
+        hitCount = 0;
         UpdateNPS();
     }
 
     public void ResetProgress()
     {
         highScorePercent = 0;
-        delta_percent = 0;
+        hitPercent = 0;
         BestPercentText.text = "0%";
         PercentText.text = "0%";
     }
@@ -81,7 +81,7 @@ public class PracticeUI : MonoBehaviour
     {
         // One is subtracted from the note count before the rate is taken, and zero or fewer notes
         // shows 0 nps.
-        int notes = delta_old - 1;
+        int notes = noteCount - 1;
 
         if (notes <= 0 || secondsDuration <= 0f)
         {
@@ -91,26 +91,26 @@ public class PracticeUI : MonoBehaviour
 
         // Playback speed is a percentage, so the section length is scaled by it. For example, 60 s
         // at 150 becomes 40 s, and 120 notes over that gives 3 nps.
-        float seconds = secondsDuration / (max_ex_score/100f);
+        float seconds = secondsDuration / (speedPercent/100f);
 
         float nps = notes / seconds;
 
         // The cast truncates to two decimals rather than rounding, so 2.999 shows as 2.99.
         RateText.text = string.Format("{0} nps", (int)(nps * 100f) / 100f);
     }
-    public void SetProgress(List<Section> val, int gameNoteCount, float sSongSecondsDuration)
+    public void SetProgress(List<Section> sections, int gameNoteCount, float durationSeconds)
     {
-        delta_points = 0;
-        delta_old = gameNoteCount;
+        hitCount = 0;
+        noteCount = gameNoteCount;
 
         ResetProgress();
 
         CountText.text = "0";
         TotalText.text = "/" + gameNoteCount.ToString();
-        secondsDuration = sSongSecondsDuration;
+        secondsDuration = durationSeconds;
 
         UpdateNPS();
-        sectionDisplay.LoadSectionsFromStart(val);
+        sectionDisplay.LoadSectionsFromStart(sections);
     }
 
     private void FixedUpdate()
@@ -125,13 +125,13 @@ public class PracticeUI : MonoBehaviour
             }
             // Only a rise in the player's points refreshes the display, so a lower value leaves
             // the texts unchanged.
-            if (delta_points < gameManager.primaryPlayer.pointsForIndictor)
+            if (hitCount < gameManager.primaryPlayer.pointsForIndictor)
             {
-                delta_points = gameManager.primaryPlayer.pointsForIndictor;
+                hitCount = gameManager.primaryPlayer.pointsForIndictor;
                 // For example, 45 hits of 60 notes gives 75, truncated toward zero.
-                delta_percent = (int)((float)delta_points / ((float)delta_old) * 100f);
-                PercentText.text = delta_percent.ToString() + "%";
-                CountText.text = delta_points.ToString();
+                hitPercent = (int)((float)hitCount / ((float)noteCount) * 100f);
+                PercentText.text = hitPercent.ToString() + "%";
+                CountText.text = hitCount.ToString();
             }
         }
     }
