@@ -20,11 +20,11 @@ public class ComboColor : MonoBehaviour, IColorSelector
 
 	private Color secondaryColor;
 
-	private bool continible;
+	private bool starPowerActive;
 
 	private int lastCombo;
 
-	private ColorPalette2 mc;
+	private ColorPalette2 palette;
 
 	private Color[] COLS = new Color[6];
 
@@ -36,43 +36,43 @@ public class ComboColor : MonoBehaviour, IColorSelector
 	{
 		get
 		{
-			return mc;
+			return palette;
 		}
 		set
 		{
-			mc = value;
+			palette = value;
 		}
 	}
 
 	public void CompleteCombo()
 	{
-		continible = false;
+		starPowerActive = false;
 		SetCombo(lastCombo);
 	}
 
-	public void SetCombo(int cb)
+	public void SetCombo(int combo)
 	{
-		lastCombo = cb;
+		lastCombo = combo;
 		// Multiplier step grows by one every 10 streak: 0-9 gives 1, 10-19 gives 2, 30 and up is
 		// capped at MAX (4).
-		int num = cb / 10 + 1;
+		int step = combo / 10 + 1;
 		int sprNum;
-		if (num >= MAX)
+		if (step >= MAX)
 		{
-			num = MAX;
+			step = MAX;
 			sprNum = 10;
 		}
 		else
 		{
-			sprNum = cb % 10;
+			sprNum = combo % 10;
 			// Once past the first step, an exact multiple of 10 shows the "10" sprite instead of
-			// 0, e.g. cb=20 gives num 3, index 10.
-			if (num > 1 && sprNum == 0)
+			// 0, e.g. combo=20 gives step 3, index 10.
+			if (step > 1 && sprNum == 0)
 			{
 				sprNum = 10;
 			}
 		}
-		if (continible)
+		if (starPowerActive)
 		{
 			if (GlobalVariables.Instance.NoteSpColors)
 			{
@@ -81,30 +81,30 @@ public class ComboColor : MonoBehaviour, IColorSelector
 			}
 			else
 			{
-				currentColor = COLS[num];
-				secondaryColor = Red_COLS[num];
+				currentColor = COLS[step];
+				secondaryColor = Red_COLS[step];
 			}
-			// num is at least 1 here, so the doubled value ranges 2 to 8; FrontSprites and
+			// step is at least 1 here, so the doubled value ranges 2 to 8; FrontSprites and
 			// BackSprites need at least 9 entries.
-			if (num == 0)
+			if (step == 0)
 			{
-				num = 2;
+				step = 2;
 			}
 			else
 			{
-				num *= 2;
+				step *= 2;
 			}
 		}
 		else
 		{
-			currentColor = COLS[num];
-			secondaryColor = Red_COLS[num];
+			currentColor = COLS[step];
+			secondaryColor = Red_COLS[step];
 		}
 		IndexRenderer.sprite = IndexSprites[sprNum];
-		if (num > 1)
+		if (step > 1)
 		{
-			FrontRenderer.sprite = FrontSprites[num];
-			BackRenderer.sprite = BackSprites[num];
+			FrontRenderer.sprite = FrontSprites[step];
+			BackRenderer.sprite = BackSprites[step];
 		}
 		else
 		{
@@ -139,18 +139,18 @@ public class ComboColor : MonoBehaviour, IColorSelector
 		Red_COLS[5] = cm.redcol5;
 		for (int i = 0; i < COLS.Length; i++)
 		{
-			Color cOLS = Red_COLS[i];
-			cOLS.a = 0.85f;
-			Red_COLS[i] = cOLS;
-			cOLS = COLS[i];
-			cOLS.a = 0.85f;
-			COLS[i] = cOLS;
+			Color color = Red_COLS[i];
+			color.a = 0.85f;
+			Red_COLS[i] = color;
+			color = COLS[i];
+			color.a = 0.85f;
+			COLS[i] = color;
 		}
 	}
 
 	public void ComboRed()
 	{
-		continible = true;
+		starPowerActive = true;
 		SetCombo(lastCombo);
 	}
 }

@@ -14,10 +14,10 @@ public class HudDragController:MonoBehaviour{
 	private bool isDragging;
 	private Vector3 lastWorldMouse;
 	private void Update(){
-		bool b=Input.GetMouseButton(0);
-		bool mc=false;
-		bool hm=false;
-		if(b){
+		bool mouseHeld=Input.GetMouseButton(0);
+		bool dragging=false;
+		bool moved=false;
+		if(mouseHeld){
 			Vector3 localMouse=default;
 			// Sampled on press and while dragging; a held button that missed the handle skips it.
 			if(!wasMouseDown||isDragging){
@@ -25,29 +25,29 @@ public class HudDragController:MonoBehaviour{
 			}
 			if(wasMouseDown){
 				// Once held, only a drag begun on the handle continues.
-				mc=isDragging;
+				dragging=isDragging;
 			}else{
-				mc=dragHandleRect.rect.Contains(localMouse);
+				dragging=dragHandleRect.rect.Contains(localMouse);
 			}
-			if(mc){
-				Vector3 wm=dragHandleRect.localToWorldMatrix.MultiplyPoint(localMouse);
+			if(dragging){
+				Vector3 worldMouse=dragHandleRect.localToWorldMatrix.MultiplyPoint(localMouse);
 				if(isDragging){
 					// The first frame only records lastWorldMouse; movement starts next frame.
-					Vector3 delta=wm-lastWorldMouse;
-					hm=true;
+					Vector3 delta=worldMouse-lastWorldMouse;
+					moved=true;
 					transform.position+=delta;
 					GlobalVariables.Instance.HudPosition.ʲʼʸʹʴʺʸʴʳʳʾ=transform.localPosition;
 				}
-				lastWorldMouse=wm;
+				lastWorldMouse=worldMouse;
 			}
 		}else if(Input.GetMouseButtonDown(1)){
 			GlobalVariables.Instance.HudPosition.Reset();
 			transform.localPosition=gameManager.GetRootOffset();
-			hm=true;
+			moved=true;
 		}
-		isDragging=mc;
-		wasMouseDown=b;
-		if(hm){
+		isDragging=dragging;
+		wasMouseDown=mouseHeld;
+		if(moved){
 			hud.localPosition=transform.localPosition;
 		}
 	}
@@ -63,10 +63,10 @@ public class HudDragController:MonoBehaviour{
 		}
 	}
 	private Vector3 ScreenToHandleLocal(Vector3 screenPoint){
-		Ray ra=hudCamera.ScreenPointToRay(screenPoint);
+		Ray ray=hudCamera.ScreenPointToRay(screenPoint);
 		Matrix4x4 wtlMat=dragHandleRect.worldToLocalMatrix;
-		Vector3 o=wtlMat.MultiplyPoint(ra.origin);
-		Vector3 d=wtlMat.MultiplyVector(ra.direction);
+		Vector3 o=wtlMat.MultiplyPoint(ray.origin);
+		Vector3 d=wtlMat.MultiplyVector(ray.direction);
 		// Intersects the camera ray with the handle's local z=0 plane: o.z/d.z is how far along d
 		// the ray reaches that plane.
 		return o-((o.z/d.z)*d);

@@ -24,8 +24,8 @@ public class SongProgress : MonoBehaviour
         // Clamping keeps the bar and marker inside their track after songEndTime.
         progress = Mathf.Clamp(progress, 0f, 1f);
 
-        // Marker x runs from clamp1 at 0 to clamp2 at 1, so 0.5 gives 1.3575.
-        progressPos.x = clamp1 + (clamp2 - clamp1) * progress;
+        // Marker x runs from markerStartX at 0 to markerEndX at 1, so 0.5 gives 1.3575.
+        progressPos.x = markerStartX + (markerEndX - markerStartX) * progress;
         progressScale.x = barLength * progress;
 
         barTransform.localScale = progressScale;
@@ -51,8 +51,8 @@ public class SongProgress : MonoBehaviour
     private Vector3 progressPos = new Vector3(1.06f, -0.148f, 0f);
     private Vector3 progressScale = new Vector3(0.0f, 0.1f, 1.0f);
     private float barLength = 3.71f;
-    private float clamp1 = 1.06f;
-    private float clamp2 = 1.655f;
+    private float markerStartX = 1.06f;
+    private float markerEndX = 1.655f;
     private GameManager gameManager;
     public Transform barTransform;
     public Transform markerTransform;

@@ -49,14 +49,14 @@ public class StarProgress : MonoBehaviour
 		{
 			return;
 		}
-		int num = thresholds[currentStage];
+		int nextThreshold = thresholds[currentStage];
 		lastProgress = points;
 		// A single jump in score can cross several stars, and each one swaps the sprite and plays
 		// the burst.
-		while (currentStage < maxStage && points >= num)
+		while (currentStage < maxStage && points >= nextThreshold)
 		{
-			stageStartPoints = num;
-			num = thresholds[++currentStage];
+			stageStartPoints = nextThreshold;
+			nextThreshold = thresholds[++currentStage];
 			PrimaryRenderer.sprite = (SecondaryRenderer.sprite = stageSprites[currentStage]);
 			starParticles.Play();
 			if (currentStage == maxStage)
@@ -66,7 +66,7 @@ public class StarProgress : MonoBehaviour
 				TipTransform.localPosition = new Vector3(tipStartX + tipRange, tipY, 0f);
 				return;
 			}
-			stageLength = num - stageStartPoints;
+			stageLength = nextThreshold - stageStartPoints;
 		}
 		previousFraction = fraction;
 		if (stageLength > 0)
@@ -75,7 +75,7 @@ public class StarProgress : MonoBehaviour
 		}
 		else
 		{
-			fraction = (float)points / (float)num;
+			fraction = (float)points / (float)nextThreshold;
 		}
 		if (fraction != previousFraction)
 		{

@@ -52,8 +52,8 @@ public class VersusHUD : MonoBehaviour
 		}
 		// The life gap as a fraction of DistanceRange, capped at 1. A gap of 5000 with the default
 		// 20000 gives 0.25, a quarter of RotationScale.
-		float num = Mathf.Clamp(Mathf.Abs(_players[0].Life - _players[1].Life) / (float)DistanceRange, 0f, 1f);
-		_differenceAngleWork.z = RotationScale * num;
+		float lifeGapFraction = Mathf.Clamp(Mathf.Abs(_players[0].Life - _players[1].Life) / (float)DistanceRange, 0f, 1f);
+		_differenceAngleWork.z = RotationScale * lifeGapFraction;
 		// The angle is negated when player 1 leads, so the tilt direction shows the leader; a tie
 		// gives zero.
 		if (_players[1].Life > _players[0].Life)
