@@ -93,7 +93,7 @@ public class AudioSyncClock
 		// audio is 2 s of song.
 		audioTime = BassAudioManager.Instance.GetPlaybackPosition() / (double)playbackRate;
 		songTime += Time.deltaTime * timeScale;
-		float num = (float)(audioTime - songTime);
+		float drift = (float)(audioTime - songTime);
 		// Within the last second before the longest stem ends, syncing stops until SongTime is set
 		// again, so the song clock runs on frame time alone.
 		if (!pastEnd && songTime > BassAudioManager.Instance.maxStemSeconds / playbackRate - 1.0)
@@ -112,18 +112,18 @@ public class AudioSyncClock
 			appliedCorrection = 0f;
 			canResync = true;
 		}
-		if (audioTime > 0.0 && canResync && Mathf.Abs(num) > syncThreshold && BassAudioManager.Instance.isPlaying && audioTime < BassAudioManager.Instance.maxStemSeconds / playbackRate - 1.0)
+		if (audioTime > 0.0 && canResync && Mathf.Abs(drift) > syncThreshold && BassAudioManager.Instance.isPlaying && audioTime < BassAudioManager.Instance.maxStemSeconds / playbackRate - 1.0)
 		{
-			pendingCorrection = num;
+			pendingCorrection = drift;
 			canResync = false;
 		}
 		if (Mathf.Abs(pendingCorrection) > syncThreshold)
 		{
 			// The drift is spread across frames at its own size per second. For example, 0.01 s
 			// pending at 60 fps adds about 0.00017 s each frame.
-			float num2 = pendingCorrection * Time.deltaTime;
-			appliedCorrection += num2;
-			songTime += num2;
+			float correctionStep = pendingCorrection * Time.deltaTime;
+			appliedCorrection += correctionStep;
+			songTime += correctionStep;
 		}
 		else
 		{

@@ -119,11 +119,11 @@ public class Calibrator : MonoBehaviour
                 // with the audio timeline.
                 if (waitingForAudioSync)
                 {
-                    double aud = AudioClock.GetTime();
-                    if (aud != 0)
+                    double audioTime = AudioClock.GetTime();
+                    if (audioTime != 0)
                         //Only add delay once, and after audio sync is finished
                     {
-                        double delay = Time.realtimeSinceStartup - startTime - aud;
+                        double delay = Time.realtimeSinceStartup - startTime - audioTime;
                         startTime += (float)delay;
 
                         waitingForAudioSync = false;
@@ -215,20 +215,20 @@ public class Calibrator : MonoBehaviour
 
     private void ShowCountIn()
     {
-        double aud = AudioClock.GetTime();
+        double audioTime = AudioClock.GetTime();
 
         // Seconds per beat: 0.5 s at 120 bpm.
         double beat = 1 / (Bpm / 60);
 
-        if (aud > 0)
+        if (audioTime > 0)
         {
             startText.gameObject.SetActive(true);
             // Shows the whole beats elapsed on the audio clock. The number is hidden once four
             // beats have passed.
-            startText.text = "<size=75>" + (int)(aud / beat) + "</size>";
+            startText.text = "<size=75>" + (int)(audioTime / beat) + "</size>";
         }
 
-        if (aud > beat * 4)
+        if (audioTime > beat * 4)
         {
             startText.gameObject.SetActive(false);
         }

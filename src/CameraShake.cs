@@ -18,7 +18,7 @@ public class CameraShake : MonoBehaviour
 
     private bool backToStart;
 
-    private bool isReady;
+    private bool shakeDisabled;
 
     private WaitForSeconds step = new WaitForSeconds(0.016f);
 
@@ -26,7 +26,7 @@ public class CameraShake : MonoBehaviour
 
     public void ShakeAlongDirection(Vector3 tx, float ndu = 0.25f)
     {
-        if (isReady)
+        if (shakeDisabled)
         {
             return;
         }
@@ -43,7 +43,7 @@ public class CameraShake : MonoBehaviour
         }
     }
 
-    private float WaitRandom(Vector3 s, Vector3 t)
+    private float StepTowards(Vector3 s, Vector3 t)
     {
         // Step size is speed times frame time; with the default 0.25 and a 60 fps frame, about
         // 0.004 units per frame.
@@ -58,7 +58,7 @@ public class CameraShake : MonoBehaviour
         {
             if (!backToStart)
             {
-                if (WaitRandom(myTransform.localPosition, target) < 0.001f)
+                if (StepTowards(myTransform.localPosition, target) < 0.001f)
                 {
                     // The return leg runs at 80 percent of the outward speed, for example 0.25
                     // becomes 0.2.
@@ -67,7 +67,7 @@ public class CameraShake : MonoBehaviour
                     return;
                 }
             }
-            else if (WaitRandom(myTransform.localPosition, startPosition) < 0.001f)
+            else if (StepTowards(myTransform.localPosition, startPosition) < 0.001f)
             {
                 // Snapping to the exact start removes the leftover gap of under 0.001 so the
                 // camera never creeps.
@@ -80,7 +80,7 @@ public class CameraShake : MonoBehaviour
 
     public void ShakeTowards(Vector3 tx, float ndu = 0.25f)
     {
-        if (isReady)
+        if (shakeDisabled)
         {
             return;
         }
@@ -96,7 +96,7 @@ public class CameraShake : MonoBehaviour
 
     public void ShakeBy(Vector3 tx, float ndu = 0.25f)
     {
-        if (isReady)
+        if (shakeDisabled)
         {
             return;
         }
@@ -131,7 +131,7 @@ public class CameraShake : MonoBehaviour
         startPosition = myTransform.localPosition;
         // When highway shake is off, every shake request returns early for this component's
         // lifetime.
-        isReady = !GlobalVariables.Instance.HighwayShake;
+        shakeDisabled = !GlobalVariables.Instance.HighwayShake;
         // The look-at point is fixed once here, 16 units ahead, matching the gizmo line.
         focus = gameObject.transform.position + gameObject.transform.forward * 16f;
     }

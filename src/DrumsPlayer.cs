@@ -200,7 +200,7 @@ public class DrumsPlayer : BasePlayer {
 		// The flip runs before rawInput is copied, so free-play sounds and the overhit checks both
 		// see the mirrored lanes.
 		if (leftyFlip) {
-			laneInput = CollapseLaneBits(laneInput);
+			laneInput = MirrorLaneBits(laneInput);
 		}
 		rawInput = laneInput;
 		if (!isProDrums) {
@@ -326,11 +326,11 @@ public class DrumsPlayer : BasePlayer {
 		}
 
 		base.OnNoteHit(hitNote);
-		int living = BassAudioManager.GetDrumStemIndex(
+		int stemIndex = BassAudioManager.GetDrumStemIndex(
 			BassAudioManager.Instance.CountActiveStems(Chart.Instrument2.Drums), hitNote.IsDrumTom, hitNote.IsDrumCymbal,
 			hitNote.ButtonMask == KickFlag,
 			hitNote.IsDrumSnare);
-		BassAudioManager.Instance.SetStemVolume(living, false);
+		BassAudioManager.Instance.SetStemVolume(stemIndex, false);
 	}
 
 	public override void OnDisable() {
@@ -381,11 +381,11 @@ public class DrumsPlayer : BasePlayer {
 		note.ForceHopo = true;
 		lastHitNote = note;
 
-		var living = BassAudioManager.GetDrumStemIndex(
+		var stemIndex = BassAudioManager.GetDrumStemIndex(
 			BassAudioManager.Instance.CountActiveStems(Chart.Instrument2.Drums), note.IsDrumTom, note.IsDrumCymbal,
 			note.ButtonMask == KickFlag,
 			note.IsDrumSnare);
-		BassAudioManager.Instance.SetStemVolume(living, true);
+		BassAudioManager.Instance.SetStemVolume(stemIndex, true);
 
 		hitSoundPending = false;
 
@@ -529,7 +529,7 @@ public class DrumsPlayer : BasePlayer {
 	}
 
 	// 左右反転時の入力ビットの入れ替え
-	internal static ushort CollapseLaneBits(ushort input) {
+	internal static ushort MirrorLaneBits(ushort input) {
 		// Mirrors the pads as Tom3<->Snare and Tom1<->Tom2, and swaps Cymbal1<->Cymbal2. Cymbal3
 		// and the kick stay put. DoubleKick and Aux bits are dropped.
 		ushort flipped = 0;

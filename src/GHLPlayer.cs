@@ -61,32 +61,32 @@ using UnityEngine;
             base.Start();
         }
         /// <summary>
-        /// Decides whether the fret mask in oneOrZero counts for a single note; the frets expected
+        /// Decides whether the fret mask in buttons counts for a single note; the frets expected
         /// come from ChordMask when the note is disjoint, else from ButtonMask.
         /// </summary>
-        protected override bool IsNoteAllowed(Note inputForFrame, ushort oneOrZero)
+        protected override bool IsNoteAllowed(Note note, ushort buttons)
         {
-            ushort expectedInputWithPlayerModifiers = inputForFrame.IsDisjoint
-                  ? inputForFrame.ChordMask
-                  : inputForFrame.ButtonMask;
+            ushort expectedInputWithPlayerModifiers = note.IsDisjoint
+                  ? note.ChordMask
+                  : note.ButtonMask;
             // With allowExtended, any superset of the expected frets is accepted, so extra held
             // frets never fail the note here.
-            if (allowExtended && oneOrZero != expectedInputWithPlayerModifiers && ((oneOrZero & expectedInputWithPlayerModifiers) == expectedInputWithPlayerModifiers))
+            if (allowExtended && buttons != expectedInputWithPlayerModifiers && ((buttons & expectedInputWithPlayerModifiers) == expectedInputWithPlayerModifiers))
             {
                 //guaranteeing correct hopo value
                 return true;
             }
 
             //ok should this be a free note?
-            if (!inputForFrame.IsChord && oneOrZero > expectedInputWithPlayerModifiers)
+            if (!note.IsChord && buttons > expectedInputWithPlayerModifiers)
             {
                 // leftover holds the pressed frets that are not expected, plus any expected frets
                 // that are not pressed.
-                int leftover = oneOrZero ^ expectedInputWithPlayerModifiers;
+                int leftover = buttons ^ expectedInputWithPlayerModifiers;
                 // Passes only when every expected fret is held. Expected Red 2 with Red|Green 3
                 // gives leftover 1, and 3-1=2 is inside 2, so it passes. Expected Red with only
                 // Yellow 4 gives leftover 6, and 4-6=-2 is not inside 2, so it fails.
-                if (((oneOrZero - leftover) & expectedInputWithPlayerModifiers) != (oneOrZero - leftover))
+                if (((buttons - leftover) & expectedInputWithPlayerModifiers) != (buttons - leftover))
                 {
                     return false;
                 }
@@ -125,7 +125,7 @@ using UnityEngine;
             }
             // Every case not settled above needs the pressed frets to match the expected frets
             // exactly.
-            return oneOrZero == expectedInputWithPlayerModifiers;
+            return buttons == expectedInputWithPlayerModifiers;
         }
         /// <summary>
         /// Has the same early exits as ReadFretInput, and the result is handed to

@@ -1177,15 +1177,15 @@ public class GameManager : MonoBehaviour
 
 	private int CountNonSlaveNotes(IEnumerable<Note> notes)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (Note item in notes)
 		{
 			if (!item.IsSlave)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	IEnumerator PlaySection(int startSection)

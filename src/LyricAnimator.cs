@@ -212,15 +212,16 @@ public class LyricAnimator : MonoBehaviour
     {
         if (elapsed / duration > scaleDelay)
         {
-            float d = duration * scaleDelay;
+            float delayTime = duration * scaleDelay;
             // The progress is divided by the time that remains after the delay. Example: duration
-            // 1, delay 0.5, elapsed 0.75 gives d 0.5, d2 0.5, so with from 1 and to 2 the scale is 1.5.
-            float d2 = (elapsed - d) / (duration - d);
-            float num = scaleTo - scaleFrom;
+            // 1, delay 0.5, elapsed 0.75 gives delayTime 0.5, progress 0.5, so with from 1 and to 2
+            // the scale is 1.5.
+            float progress = (elapsed - delayTime) / (duration - delayTime);
+            float scaleRange = scaleTo - scaleFrom;
             // This step is not clamped, so a late frame can scale past scaleTo until the
             // completion branch sets the end value.
-            float num2 = scaleFrom + num * d2;
-            target.localScale = new Vector3(num2, num2, num2);
+            float scale = scaleFrom + scaleRange * progress;
+            target.localScale = new Vector3(scale, scale, scale);
             return;
         }
         target.localScale = new Vector3(scaleFrom, scaleFrom, scaleFrom);

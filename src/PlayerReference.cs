@@ -36,15 +36,15 @@ public class PlayerSlot
 
             for (var i = 0; i < GlobalVariables.Instance.Players.Count; i++)
             {
-                var pla = GlobalVariables.Instance.Players[i];
+                var slot = GlobalVariables.Instance.Players[i];
                 // A slot with a bound Rewired player always counts as remote controlled, so the
                 // real test is the player match.
-                if (pla == null || !pla.IsRemoteControlled || pla.RewiredPlayer != player)
+                if (slot == null || !slot.IsRemoteControlled || slot.RewiredPlayer != player)
                 {
                     continue;
                 }
 
-                pla.IsKeyboardOwner = true;
+                slot.IsKeyboardOwner = true;
                 return;
             }
         }
@@ -96,13 +96,13 @@ public class PlayerSlot
             // The search starts at the second slot, so slot 0 is never cleared here.
             for (var i = 1; i < GlobalVariables.Instance.Players.Count; i++)
             {
-                var pla = GlobalVariables.Instance.Players[i];
-                if (pla == null || !pla.IsRemoteControlled || pla.RewiredPlayer != player)
+                var slot = GlobalVariables.Instance.Players[i];
+                if (slot == null || !slot.IsRemoteControlled || slot.RewiredPlayer != player)
                 {
                     continue;
                 }
 
-                pla.IsKeyboardOwner = false;
+                slot.IsKeyboardOwner = false;
                 return;
             }
         }

@@ -108,13 +108,13 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 		}
 		// Elapsed time since the current section began, in song-time units; used as a fade clock
 		// against messageFadeTime.
-		float num = (float)(this.gameManager.songTime - this.sectionTimes[this.currSectionIndex]);
-		if (num < 1f || !this.setLabel)
+		float elapsed = (float)(this.gameManager.songTime - this.sectionTimes[this.currSectionIndex]);
+		if (elapsed < 1f || !this.setLabel)
 		{
-			// First half: fade the old label out, e.g. at num 0.25 with fade 0.5 alpha is 0.5.
-			if (num < this.messageFadeTime)
+			// First half: fade the old label out, e.g. at elapsed 0.25 with fade 0.5 alpha is 0.5.
+			if (elapsed < this.messageFadeTime)
 			{
-				this.sectionDisplay.alpha = 1f - num / this.messageFadeTime;
+				this.sectionDisplay.alpha = 1f - elapsed / this.messageFadeTime;
 				return;
 			}
 			// The name swaps only once the old label is fully faded, so the new text never appears
@@ -124,9 +124,9 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 				this.sectionDisplay.text = this.sections[this.currSectionIndex].EventName;
 				this.setLabel = true;
 			}
-			// Second half: fade in, e.g. num 0.75 gives alpha 0.5; past 1 the else branch pins
+			// Second half: fade in, e.g. elapsed 0.75 gives alpha 0.5; past 1 the else branch pins
 			// alpha at 1.
-			this.sectionDisplay.alpha = (num - this.messageFadeTime) / this.messageFadeTime;
+			this.sectionDisplay.alpha = (elapsed - this.messageFadeTime) / this.messageFadeTime;
 		}
 		else
 		{

@@ -35,17 +35,17 @@ public static class ScoreTracker
 
     public static bool AllFullCombo()
     {
-        var num = 0;
+        var fullComboCount = 0;
         for (var i = 0; i < Players.Length; i++)
         {
             if (Players[i].IsFC)
             {
-                num++;
+                fullComboCount++;
             }
         }
 
         // This is true only when the number of full-combo players equals ChartIndex.
-        return num == GlobalVariables.Instance.ChartIndex;
+        return fullComboCount == GlobalVariables.Instance.ChartIndex;
     }
 
     public static byte AverageAccuracy()
@@ -134,15 +134,15 @@ public static class ScoreTracker
                 Players[i] = basePlayer.GetStrikeStatistics(currentSong.Sections);
             }
 
-            var sixLanePlaying = basePlayer.playerInput.gamePlayer.instrumentUsing;
+            var trackInstrument = basePlayer.playerInput.gamePlayer.instrumentUsing;
 
             // Pro drums takes its phrase count from the plain drums track.
             if (basePlayer.playerInput.gamePlayer.instrumentUsing == Chart.Instrument2.ProDrums)
             {
-                sixLanePlaying = Chart.Instrument2.Drums;
+                trackInstrument = Chart.Instrument2.Drums;
             }
 
-            var starPowerInfo = currentSong.GetTrack(sixLanePlaying, basePlayer.playerInput.gamePlayer.difficulty);
+            var starPowerInfo = currentSong.GetTrack(trackInstrument, basePlayer.playerInput.gamePlayer.difficulty);
             // The base score is set for every active player, remote ones included.
             Players[i].chartBaseScore = basePlayer.GetBaseScore();
             Players[i].totalStarPowers = starPowerInfo.PhraseList.Count;
@@ -180,8 +180,8 @@ public static class ScoreTracker
 
     public static void RecalculateTotals()
     {
-        int num = 0;
-        int num2 = 0;
+        int baseScoreTotal = 0;
+        int soloScoreTotal = 0;
         int num3 = 0;
         TotalScore = num3;
         TotalCombo = num3;
@@ -193,16 +193,16 @@ public static class ScoreTracker
             {
                 TotalScore += Players[i].score;
                 TotalCombo += Players[i].combo;
-                num += Players[i].chartBaseScore;
-                num2 += Players[i].soloScore;
+                baseScoreTotal += Players[i].chartBaseScore;
+                soloScoreTotal += Players[i].soloScore;
                 Players[i].stars =  ComputeStars(Players[i].score,  Players[i].chartBaseScore);
             }
         }
 
-        TotalStars = ComputeStars(TotalScore, num);
+        TotalStars = ComputeStars(TotalScore, baseScoreTotal);
         // The solo bonus is added only after the star rating, so stars reflect the score without
         // solo points.
-        TotalScore += num2;
+        TotalScore += soloScoreTotal;
 
         for (var j = 0; j < Players.Length;
             j++)
