@@ -285,10 +285,10 @@ public class GlobalVariables : MonoBehaviour
 				{
 					// Keys are lowercased file names without extension, so "Star.PNG" and
 					// "star.jpg" in one folder compete for the key "star".
-					string text2 = Path.GetFileNameWithoutExtension(text).ToLowerInvariant();
-					if (!SpriteCache.ContainsKey(text2))
+					string iconName = Path.GetFileNameWithoutExtension(text).ToLowerInvariant();
+					if (!SpriteCache.ContainsKey(iconName))
 					{
-						SpriteCache.Add(text2, sprite);
+						SpriteCache.Add(iconName, sprite);
 					}
 				}
 			}
@@ -367,10 +367,10 @@ public class GlobalVariables : MonoBehaviour
 	public void BuildSearchPaths()
 	{
 		SearchPaths.Clear();
-		bool flag = BitOps.IsCaseSensitiveFileSystem();
+		bool caseSensitive = BitOps.IsCaseSensitiveFileSystem();
 		// On case-insensitive file systems every path is lowercased so duplicates differing only
 		// in case collapse to one entry.
-		SearchPaths.Add(flag ? SongsFolder : SongsFolder.ToLowerInvariant());
+		SearchPaths.Add(caseSensitive ? SongsFolder : SongsFolder.ToLowerInvariant());
 		string[] currentValue = ((ArrayGameSetting<string>)SongDirectories).CurrentValue;
 		foreach (string text in currentValue)
 		{
@@ -379,16 +379,16 @@ public class GlobalVariables : MonoBehaviour
 				// Both slash styles are normalised to the platform separator before validation and
 				// full-path resolution.
 				string text2 = text.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
-				bool flag2 = false;
+				bool hasInvalidChar = false;
 				char[] invalidPathChars = Path.GetInvalidPathChars();
 				foreach (char invalidChar in invalidPathChars)
 				{
 					if (text2.Contains(invalidChar))
 					{
-						flag2 = true;
+						hasInvalidChar = true;
 					}
 				}
-				if (flag2)
+				if (hasInvalidChar)
 				{
 					Debug.Log("Bad char detected, Skipped " + text2);
 				}
@@ -401,7 +401,7 @@ public class GlobalVariables : MonoBehaviour
 					{
 						text2 = text2.Remove(text2.Length - 1, 1);
 					}
-					string searchPath = ((!flag) ? text2.ToLowerInvariant() : text2);
+					string searchPath = ((!caseSensitive) ? text2.ToLowerInvariant() : text2);
 					if (!SearchPaths.Contains(searchPath))
 					{
 						SearchPaths.Add(searchPath);
@@ -572,9 +572,9 @@ public class GlobalVariables : MonoBehaviour
 
 	private static string ComputeVersionHash(string data)
 	{
-		SHA1 sHA = SHA1.Create();
+		SHA1 sha1 = SHA1.Create();
 		byte[] bytes = Encoding.ASCII.GetBytes(data);
-		byte[] hash = sHA.ComputeHash(bytes);
+		byte[] hash = sha1.ComputeHash(bytes);
 		return HashHelper.ToHexString(hash);
 	}
 
@@ -598,7 +598,7 @@ public class GlobalVariables : MonoBehaviour
 		SectionKey sectionKey11 = StrikeCore.Settings.RegisterSection(settingsFile, "teststuff");
 		// Checked before loading so a first run writes a complete settings file with every default
 		// below.
-		bool flag = File.Exists(SettingsFilePath);
+		bool settingsFileExisted = File.Exists(SettingsFilePath);
 		AudioOffset = new GameSetting(sectionKey, "audio", 0, -2000, 2000, 1);
 		VideoOffset = new GameSetting(sectionKey, "video", 0, -2000, 2000, 1);
 		VSync = new GameSetting(sectionKey2, "vsync", Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.OSXPlayer);
@@ -712,7 +712,7 @@ public class GlobalVariables : MonoBehaviour
 		Initialized = true;
 		StrikeCore.Settings.GameVersion = GameVersion;
 		// Saved synchronously here, not through the background save routine.
-		if (!flag)
+		if (!settingsFileExisted)
 		{
 			CommitSettings();
 		}
@@ -729,28 +729,28 @@ public class GlobalVariables : MonoBehaviour
 			lastFullScreenMode = Screen.fullScreenMode;
 			// Maps Unity modes back to the stored values: 0 windowed, 1 borderless window, 2
 			// exclusive.
-			int num = 0;
+			int modeValue = 0;
 			if (lastFullScreenMode == FullScreenMode.FullScreenWindow)
 			{
-				num = 1;
+				modeValue = 1;
 			}
 			else if (lastFullScreenMode == FullScreenMode.ExclusiveFullScreen)
 			{
-				num = 2;
+				modeValue = 2;
 			}
-			if (((NumericGameSetting<int>)FullscreenMode).CurrentValue != num)
+			if (((NumericGameSetting<int>)FullscreenMode).CurrentValue != modeValue)
 			{
-				((NumericGameSetting<int>)FullscreenMode).CurrentValue = num;
+				((NumericGameSetting<int>)FullscreenMode).CurrentValue = modeValue;
 			}
 			if (FullscreenChanged != null)
 			{
 				// Each handler is invoked on its own so the full invocation list runs.
 				Delegate[] invocationList = FullscreenChanged.GetInvocationList();
-				foreach (Delegate obj in invocationList)
+				foreach (Delegate handler in invocationList)
 				{
 					// DynamicInvoke wraps a handler's exception, and it then stops the remaining
 					// handlers.
-					obj.DynamicInvoke();
+					handler.DynamicInvoke();
 				}
 			}
 		}
@@ -1013,7 +1013,7 @@ public class GlobalVariables : MonoBehaviour
 
 	public Instrument GetPrimaryInstrument()
 	{
-		byte b = 0;
+		byte slotCount = 0;
 		// Returns -1 when no slot qualifies, the single player's instrument for exactly one, and
 		// Band as soon as a second qualifying slot is found.
 		Instrument instrument = ((Instrument)(-1));
@@ -1021,8 +1021,8 @@ public class GlobalVariables : MonoBehaviour
 		{
 			if (slot.IsRemoteControlled && slot.Entity != null)
 			{
-				b = (byte)(b + 1);
-				if (b > 1)
+				slotCount = (byte)(slotCount + 1);
+				if (slotCount > 1)
 				{
 					instrument = Instrument.Band;
 					break;
