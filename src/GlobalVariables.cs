@@ -783,8 +783,7 @@ public class GlobalVariables : MonoBehaviour
 		dictionary.Add("highway_shake_enabled", HighwayShake.GetBoolValue);
 		dictionary.Add("lowlatency_enabled", LatencyMode.GetBoolValue);
 		dictionary.Add("target_framerate", ((NumericGameSetting<int>)Framerate).CurrentValue);
-		Dictionary<string, object> eventData = dictionary;
-		AnalyticsEvent.Custom("client_info", eventData);
+		AnalyticsEvent.Custom("client_info", dictionary);
 		dictionary = new Dictionary<string, object>();
 		dictionary.Add("cpu_count", SystemInfo.processorCount);
 		dictionary.Add("cpu_name", SystemInfo.processorType);
@@ -796,8 +795,7 @@ public class GlobalVariables : MonoBehaviour
 		dictionary.Add("graphics_api_version", SystemInfo.graphicsDeviceVersion);
 		dictionary.Add("graphics_vendor", SystemInfo.graphicsDeviceVendor);
 		dictionary.Add("graphics_ram", SystemInfo.graphicsMemorySize);
-		Dictionary<string, object> eventData2 = dictionary;
-		AnalyticsEvent.Custom("hardware_info", eventData2);
+		AnalyticsEvent.Custom("hardware_info", dictionary);
 		if (!SkipSongScan)
 		{
 			GameObject gameObject = GameObject.Find("SongScan");
@@ -1054,8 +1052,7 @@ public class GlobalVariables : MonoBehaviour
 				SpriteCache.Add(text, CreateSprite(texture));
 			}
 		}
-		string text2 = Path.Combine(CustomFolder, "Game Icons");
-		LoadIconsFromFolder(text2);
+		LoadIconsFromFolder(Path.Combine(CustomFolder, "Game Icons"));
 	}
 
 	public void ApplyFrameRate(bool useRefreshRate)

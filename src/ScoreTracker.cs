@@ -182,9 +182,8 @@ public static class ScoreTracker
     {
         int baseScoreTotal = 0;
         int soloScoreTotal = 0;
-        int num3 = 0;
-        TotalScore = num3;
-        TotalCombo = num3;
+        TotalScore = 0;
+        TotalCombo = 0;
 
         for (var i = 0; i < Players.Length;
             i++)
