@@ -300,7 +300,7 @@ public class GlobalVariables : MonoBehaviour
 		// The song speed suffix is appended only when the speed differs from its preset, for
 		// example "Title (150%)". Placeholders are replaced in order, so text inserted by an
 		// earlier token is scanned by the later replacements.
-		return StringUtils.StripTags(CustomSongExport.CurrentValue.Replace("%a", CurrentSong.Artist.Value).Replace("%s", CurrentSong.Name.Value + (((NumericGameSetting<int>)SongSpeed).IsPresetValue ? "" : (" (" + SongSpeed.GetPercentString + ")"))).Replace("%n", Environment.NewLine)
+		return StringUtils.StripTags(CustomSongExport.CurrentValue.Replace("%a", CurrentSong.Artist.Value).Replace("%s", CurrentSong.Name.Value + (SongSpeed.IsPresetValue ? "" : (" (" + SongSpeed.GetPercentString + ")"))).Replace("%n", Environment.NewLine)
 			.Replace("%y", CurrentSong.Year.Value)
 			.Replace("%g", CurrentSong.Genre.Value)
 			.Replace("%p", CurrentSong.Playlist.Value)
@@ -371,7 +371,7 @@ public class GlobalVariables : MonoBehaviour
 		// On case-insensitive file systems every path is lowercased so duplicates differing only
 		// in case collapse to one entry.
 		SearchPaths.Add(caseSensitive ? SongsFolder : SongsFolder.ToLowerInvariant());
-		string[] currentValue = ((ArrayGameSetting<string>)SongDirectories).CurrentValue;
+		string[] currentValue = SongDirectories.CurrentValue;
 		foreach (string text in currentValue)
 		{
 			if (text != null)
@@ -476,7 +476,7 @@ public class GlobalVariables : MonoBehaviour
 		}
 		if (VideoBackgroundFiles == null || VideoBackgroundFiles.Length == 0)
 		{
-			((NumericGameSetting<int>)BackgroundVideo).Reset();
+			BackgroundVideo.Reset();
 		}
 	}
 
@@ -510,7 +510,7 @@ public class GlobalVariables : MonoBehaviour
 		thumbnailSources.AddRange((ImageBackgroundFiles ?? new string[0]).Except(thumbnailSources).ToArray());
 		if (ImageBackgroundFiles == null || ImageBackgroundFiles.Length == 0)
 		{
-			((NumericGameSetting<int>)BackgroundImage).Reset();
+			BackgroundImage.Reset();
 		}
 	}
 
@@ -738,9 +738,9 @@ public class GlobalVariables : MonoBehaviour
 			{
 				modeValue = 2;
 			}
-			if (((NumericGameSetting<int>)FullscreenMode).CurrentValue != modeValue)
+			if (FullscreenMode.CurrentValue != modeValue)
 			{
-				((NumericGameSetting<int>)FullscreenMode).CurrentValue = modeValue;
+				FullscreenMode.CurrentValue = modeValue;
 			}
 			if (FullscreenChanged != null)
 			{
@@ -764,9 +764,9 @@ public class GlobalVariables : MonoBehaviour
 		ScreenshotsFolder = Path.Combine(Directory.GetParent(Application.dataPath).FullName, "Screenshots");
 		BitOps.EnsureDirectory(ScreenshotsFolder);
 		ApplyFrameRate(true);
-		Rewired.ReInput.configuration.joystickRefreshRate = ((NumericGameSetting<int>)PollRate).CurrentValue;
+		Rewired.ReInput.configuration.joystickRefreshRate = PollRate.CurrentValue;
 		Cursor.visible = (bool)EnableCursor;
-		QualitySettings.antiAliasing = ((NumericGameSetting<int>)Msaa).CurrentValue;
+		QualitySettings.antiAliasing = Msaa.CurrentValue;
 		RefreshContentFolders();
 		ApplyLanguage();
 		Analytics.Initialize();
@@ -778,11 +778,11 @@ public class GlobalVariables : MonoBehaviour
 		dictionary.Add("vsync_enabled", VSync.GetBoolValue);
 		// The language setting's value is used as an index into LanguageNames, whose length bounds
 		// the setting.
-		dictionary.Add("language", LanguageNames[((NumericGameSetting<int>)Language).CurrentValue]);
+		dictionary.Add("language", LanguageNames[Language.CurrentValue]);
 		dictionary.Add("nofail_enabled", NoFail.GetBoolValue);
 		dictionary.Add("highway_shake_enabled", HighwayShake.GetBoolValue);
 		dictionary.Add("lowlatency_enabled", LatencyMode.GetBoolValue);
-		dictionary.Add("target_framerate", ((NumericGameSetting<int>)Framerate).CurrentValue);
+		dictionary.Add("target_framerate", Framerate.CurrentValue);
 		AnalyticsEvent.Custom("client_info", dictionary);
 		dictionary = new Dictionary<string, object>();
 		dictionary.Add("cpu_count", SystemInfo.processorCount);
@@ -937,11 +937,11 @@ public class GlobalVariables : MonoBehaviour
 	public bool ApplyLanguage()
 	{
 		// Returns false without touching the scene when the language is unchanged.
-		if (LanguageNames[((NumericGameSetting<int>)Language).CurrentValue] == LocalizationManager.Instance.CurrentLanguage)
+		if (LanguageNames[Language.CurrentValue] == LocalizationManager.Instance.CurrentLanguage)
 		{
 			return false;
 		}
-		LocalizationManager.Instance.SetLanguage(LanguageNames[((NumericGameSetting<int>)Language).CurrentValue]);
+		LocalizationManager.Instance.SetLanguage(LanguageNames[Language.CurrentValue]);
 		foreach (TipLanguage tipLanguage in FindObjectsOfType<TipLanguage>())
 		{
 			tipLanguage.UpdateLocalizeText();
@@ -1066,19 +1066,19 @@ public class GlobalVariables : MonoBehaviour
 			// rate setting.
 			Application.targetFrameRate = Screen.currentResolution.refreshRate;
 		}
-		else if (((NumericGameSetting<int>)Framerate).CurrentValue > 2000)
+		else if (Framerate.CurrentValue > 2000)
 		{
 			Application.targetFrameRate = -1;
 		}
 		else
 		{
-			Application.targetFrameRate = ((NumericGameSetting<int>)Framerate).CurrentValue;
+			Application.targetFrameRate = Framerate.CurrentValue;
 		}
 	}
 
 	public FullScreenMode GetStartupScreenMode()
 	{
-		switch (((NumericGameSetting<int>)FullscreenMode).CurrentValue)
+		switch (FullscreenMode.CurrentValue)
 		{
 		case 0:
 			return FullScreenMode.Windowed;
@@ -1115,8 +1115,8 @@ public class GlobalVariables : MonoBehaviour
 		// else is loaded.
 		if (!BitOps.EnsureDirectory(CustomFolder))
 		{
-			((NumericGameSetting<int>)BackgroundImage).Reset();
-			((NumericGameSetting<int>)BackgroundVideo).Reset();
+			BackgroundImage.Reset();
+			BackgroundVideo.Reset();
 			return;
 		}
 		LoadVideoBackgrounds();

@@ -61,7 +61,7 @@ public class PlayerSlot
         var second = RewiredPlayer.controllers.maps.GetFirstButtonMapWithAction(Rewired.ControllerType.Joystick, 41, true);
         // Both joystick actions 40 and 41 must be mapped, and the control scheme setting must
         // equal -1.
-        return first != null && second != null && (int)(IntGameSetting)Entity.controlSchemeSetting == -1;
+        return first != null && second != null && (int)Entity.controlSchemeSetting == -1;
     }
 
     public bool IsRemote => Entity.isRemotePlayer;

@@ -80,9 +80,9 @@ public class PracticeSectionDisplay : UnityEngine.MonoBehaviour
 
 	private void Awake()
 	{
-		if ((UnityEngine.Object)GlobalVariables.Instance == (UnityEngine.Object)null || !GlobalVariables.Instance.ShowImageBackgrounds)
+		if (GlobalVariables.Instance == null || !GlobalVariables.Instance.ShowImageBackgrounds)
 		{
-			UnityEngine.Object.Destroy((UnityEngine.Object)base.gameObject);
+			UnityEngine.Object.Destroy(base.gameObject);
 			return;
 		}
 		this.sectionDisplay.text = "";
