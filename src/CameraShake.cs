@@ -24,7 +24,7 @@ public class CameraShake : MonoBehaviour
 
     private float speed = 12.5f;
 
-    public void ShakeAlongDirection(Vector3 tx, float ndu = 0.25f)
+    public void ShakeAlongDirection(Vector3 offset, float shakeSpeed = 0.25f)
     {
         if (shakeDisabled)
         {
@@ -33,9 +33,9 @@ public class CameraShake : MonoBehaviour
 
         // Targets are absolute positions built from the resting position, so repeated calls never
         // accumulate drift.
-        target = ComputeTargetPoint(tx);
+        target = ComputeTargetPoint(offset);
         shaking = true;
-        speed = ndu;
+        speed = shakeSpeed;
         // A new request during the return leg restarts the outward leg toward the new target.
         if (backToStart)
         {
@@ -78,32 +78,32 @@ public class CameraShake : MonoBehaviour
         }
     }
 
-    public void ShakeTowards(Vector3 tx, float ndu = 0.25f)
+    public void ShakeTowards(Vector3 offset, float shakeSpeed = 0.25f)
     {
         if (shakeDisabled)
         {
             return;
         }
 
-        target = OffsetFromOrigin(tx);
+        target = OffsetFromOrigin(offset);
         shaking = true;
-        speed = ndu;
+        speed = shakeSpeed;
         if (backToStart)
         {
             backToStart = false;
         }
     }
 
-    public void ShakeBy(Vector3 tx, float ndu = 0.25f)
+    public void ShakeBy(Vector3 offset, float shakeSpeed = 0.25f)
     {
         if (shakeDisabled)
         {
             return;
         }
 
-        target = OffsetFromOrigin(tx);
+        target = OffsetFromOrigin(offset);
         shaking = true;
-        speed = ndu;
+        speed = shakeSpeed;
         if (backToStart)
         {
             backToStart = false;
