@@ -285,10 +285,10 @@ public class GlobalVariables : MonoBehaviour
 				{
 					// Keys are lowercased file names without extension, so "Star.PNG" and
 					// "star.jpg" in one folder compete for the key "star".
-					string text2 = Path.GetFileNameWithoutExtension(text).ToLowerInvariant();
-					if (!SpriteCache.ContainsKey(text2))
+					string iconName = Path.GetFileNameWithoutExtension(text).ToLowerInvariant();
+					if (!SpriteCache.ContainsKey(iconName))
 					{
-						SpriteCache.Add(text2, sprite);
+						SpriteCache.Add(iconName, sprite);
 					}
 				}
 			}
@@ -300,7 +300,7 @@ public class GlobalVariables : MonoBehaviour
 		// The song speed suffix is appended only when the speed differs from its preset, for
 		// example "Title (150%)". Placeholders are replaced in order, so text inserted by an
 		// earlier token is scanned by the later replacements.
-		return StringUtils.StripTags(CustomSongExport.CurrentValue.Replace("%a", CurrentSong.Artist.Value).Replace("%s", CurrentSong.Name.Value + (((NumericGameSetting<int>)SongSpeed).IsPresetValue ? "" : (" (" + SongSpeed.GetPercentString + ")"))).Replace("%n", Environment.NewLine)
+		return StringUtils.StripTags(CustomSongExport.CurrentValue.Replace("%a", CurrentSong.Artist.Value).Replace("%s", CurrentSong.Name.Value + (SongSpeed.IsPresetValue ? "" : (" (" + SongSpeed.GetPercentString + ")"))).Replace("%n", Environment.NewLine)
 			.Replace("%y", CurrentSong.Year.Value)
 			.Replace("%g", CurrentSong.Genre.Value)
 			.Replace("%p", CurrentSong.Playlist.Value)
@@ -367,11 +367,11 @@ public class GlobalVariables : MonoBehaviour
 	public void BuildSearchPaths()
 	{
 		SearchPaths.Clear();
-		bool flag = BitOps.IsCaseSensitiveFileSystem();
+		bool caseSensitive = BitOps.IsCaseSensitiveFileSystem();
 		// On case-insensitive file systems every path is lowercased so duplicates differing only
 		// in case collapse to one entry.
-		SearchPaths.Add(flag ? SongsFolder : SongsFolder.ToLowerInvariant());
-		string[] currentValue = ((ArrayGameSetting<string>)SongDirectories).CurrentValue;
+		SearchPaths.Add(caseSensitive ? SongsFolder : SongsFolder.ToLowerInvariant());
+		string[] currentValue = SongDirectories.CurrentValue;
 		foreach (string text in currentValue)
 		{
 			if (text != null)
@@ -379,16 +379,16 @@ public class GlobalVariables : MonoBehaviour
 				// Both slash styles are normalised to the platform separator before validation and
 				// full-path resolution.
 				string text2 = text.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar);
-				bool flag2 = false;
+				bool hasInvalidChar = false;
 				char[] invalidPathChars = Path.GetInvalidPathChars();
 				foreach (char invalidChar in invalidPathChars)
 				{
 					if (text2.Contains(invalidChar))
 					{
-						flag2 = true;
+						hasInvalidChar = true;
 					}
 				}
-				if (flag2)
+				if (hasInvalidChar)
 				{
 					Debug.Log("Bad char detected, Skipped " + text2);
 				}
@@ -401,7 +401,7 @@ public class GlobalVariables : MonoBehaviour
 					{
 						text2 = text2.Remove(text2.Length - 1, 1);
 					}
-					string searchPath = ((!flag) ? text2.ToLowerInvariant() : text2);
+					string searchPath = ((!caseSensitive) ? text2.ToLowerInvariant() : text2);
 					if (!SearchPaths.Contains(searchPath))
 					{
 						SearchPaths.Add(searchPath);
@@ -476,7 +476,7 @@ public class GlobalVariables : MonoBehaviour
 		}
 		if (VideoBackgroundFiles == null || VideoBackgroundFiles.Length == 0)
 		{
-			((NumericGameSetting<int>)BackgroundVideo).Reset();
+			BackgroundVideo.Reset();
 		}
 	}
 
@@ -510,7 +510,7 @@ public class GlobalVariables : MonoBehaviour
 		thumbnailSources.AddRange((ImageBackgroundFiles ?? new string[0]).Except(thumbnailSources).ToArray());
 		if (ImageBackgroundFiles == null || ImageBackgroundFiles.Length == 0)
 		{
-			((NumericGameSetting<int>)BackgroundImage).Reset();
+			BackgroundImage.Reset();
 		}
 	}
 
@@ -572,9 +572,9 @@ public class GlobalVariables : MonoBehaviour
 
 	private static string ComputeVersionHash(string data)
 	{
-		SHA1 sHA = SHA1.Create();
+		SHA1 sha1 = SHA1.Create();
 		byte[] bytes = Encoding.ASCII.GetBytes(data);
-		byte[] hash = sHA.ComputeHash(bytes);
+		byte[] hash = sha1.ComputeHash(bytes);
 		return HashHelper.ToHexString(hash);
 	}
 
@@ -598,7 +598,7 @@ public class GlobalVariables : MonoBehaviour
 		SectionKey sectionKey11 = StrikeCore.Settings.RegisterSection(settingsFile, "teststuff");
 		// Checked before loading so a first run writes a complete settings file with every default
 		// below.
-		bool flag = File.Exists(SettingsFilePath);
+		bool settingsFileExisted = File.Exists(SettingsFilePath);
 		AudioOffset = new GameSetting(sectionKey, "audio", 0, -2000, 2000, 1);
 		VideoOffset = new GameSetting(sectionKey, "video", 0, -2000, 2000, 1);
 		VSync = new GameSetting(sectionKey2, "vsync", Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.OSXPlayer);
@@ -712,7 +712,7 @@ public class GlobalVariables : MonoBehaviour
 		Initialized = true;
 		StrikeCore.Settings.GameVersion = GameVersion;
 		// Saved synchronously here, not through the background save routine.
-		if (!flag)
+		if (!settingsFileExisted)
 		{
 			CommitSettings();
 		}
@@ -729,28 +729,28 @@ public class GlobalVariables : MonoBehaviour
 			lastFullScreenMode = Screen.fullScreenMode;
 			// Maps Unity modes back to the stored values: 0 windowed, 1 borderless window, 2
 			// exclusive.
-			int num = 0;
+			int modeValue = 0;
 			if (lastFullScreenMode == FullScreenMode.FullScreenWindow)
 			{
-				num = 1;
+				modeValue = 1;
 			}
 			else if (lastFullScreenMode == FullScreenMode.ExclusiveFullScreen)
 			{
-				num = 2;
+				modeValue = 2;
 			}
-			if (((NumericGameSetting<int>)FullscreenMode).CurrentValue != num)
+			if (FullscreenMode.CurrentValue != modeValue)
 			{
-				((NumericGameSetting<int>)FullscreenMode).CurrentValue = num;
+				FullscreenMode.CurrentValue = modeValue;
 			}
 			if (FullscreenChanged != null)
 			{
 				// Each handler is invoked on its own so the full invocation list runs.
 				Delegate[] invocationList = FullscreenChanged.GetInvocationList();
-				foreach (Delegate obj in invocationList)
+				foreach (Delegate handler in invocationList)
 				{
 					// DynamicInvoke wraps a handler's exception, and it then stops the remaining
 					// handlers.
-					obj.DynamicInvoke();
+					handler.DynamicInvoke();
 				}
 			}
 		}
@@ -764,9 +764,9 @@ public class GlobalVariables : MonoBehaviour
 		ScreenshotsFolder = Path.Combine(Directory.GetParent(Application.dataPath).FullName, "Screenshots");
 		BitOps.EnsureDirectory(ScreenshotsFolder);
 		ApplyFrameRate(true);
-		Rewired.ReInput.configuration.joystickRefreshRate = ((NumericGameSetting<int>)PollRate).CurrentValue;
+		Rewired.ReInput.configuration.joystickRefreshRate = PollRate.CurrentValue;
 		Cursor.visible = (bool)EnableCursor;
-		QualitySettings.antiAliasing = ((NumericGameSetting<int>)Msaa).CurrentValue;
+		QualitySettings.antiAliasing = Msaa.CurrentValue;
 		RefreshContentFolders();
 		ApplyLanguage();
 		Analytics.Initialize();
@@ -778,13 +778,12 @@ public class GlobalVariables : MonoBehaviour
 		dictionary.Add("vsync_enabled", VSync.GetBoolValue);
 		// The language setting's value is used as an index into LanguageNames, whose length bounds
 		// the setting.
-		dictionary.Add("language", LanguageNames[((NumericGameSetting<int>)Language).CurrentValue]);
+		dictionary.Add("language", LanguageNames[Language.CurrentValue]);
 		dictionary.Add("nofail_enabled", NoFail.GetBoolValue);
 		dictionary.Add("highway_shake_enabled", HighwayShake.GetBoolValue);
 		dictionary.Add("lowlatency_enabled", LatencyMode.GetBoolValue);
-		dictionary.Add("target_framerate", ((NumericGameSetting<int>)Framerate).CurrentValue);
-		Dictionary<string, object> eventData = dictionary;
-		AnalyticsEvent.Custom("client_info", eventData);
+		dictionary.Add("target_framerate", Framerate.CurrentValue);
+		AnalyticsEvent.Custom("client_info", dictionary);
 		dictionary = new Dictionary<string, object>();
 		dictionary.Add("cpu_count", SystemInfo.processorCount);
 		dictionary.Add("cpu_name", SystemInfo.processorType);
@@ -796,8 +795,7 @@ public class GlobalVariables : MonoBehaviour
 		dictionary.Add("graphics_api_version", SystemInfo.graphicsDeviceVersion);
 		dictionary.Add("graphics_vendor", SystemInfo.graphicsDeviceVendor);
 		dictionary.Add("graphics_ram", SystemInfo.graphicsMemorySize);
-		Dictionary<string, object> eventData2 = dictionary;
-		AnalyticsEvent.Custom("hardware_info", eventData2);
+		AnalyticsEvent.Custom("hardware_info", dictionary);
 		if (!SkipSongScan)
 		{
 			GameObject gameObject = GameObject.Find("SongScan");
@@ -939,11 +937,11 @@ public class GlobalVariables : MonoBehaviour
 	public bool ApplyLanguage()
 	{
 		// Returns false without touching the scene when the language is unchanged.
-		if (LanguageNames[((NumericGameSetting<int>)Language).CurrentValue] == LocalizationManager.Instance.CurrentLanguage)
+		if (LanguageNames[Language.CurrentValue] == LocalizationManager.Instance.CurrentLanguage)
 		{
 			return false;
 		}
-		LocalizationManager.Instance.SetLanguage(LanguageNames[((NumericGameSetting<int>)Language).CurrentValue]);
+		LocalizationManager.Instance.SetLanguage(LanguageNames[Language.CurrentValue]);
 		foreach (TipLanguage tipLanguage in FindObjectsOfType<TipLanguage>())
 		{
 			tipLanguage.UpdateLocalizeText();
@@ -1013,7 +1011,7 @@ public class GlobalVariables : MonoBehaviour
 
 	public Instrument GetPrimaryInstrument()
 	{
-		byte b = 0;
+		byte slotCount = 0;
 		// Returns -1 when no slot qualifies, the single player's instrument for exactly one, and
 		// Band as soon as a second qualifying slot is found.
 		Instrument instrument = ((Instrument)(-1));
@@ -1021,8 +1019,8 @@ public class GlobalVariables : MonoBehaviour
 		{
 			if (slot.IsRemoteControlled && slot.Entity != null)
 			{
-				b = (byte)(b + 1);
-				if (b > 1)
+				slotCount = (byte)(slotCount + 1);
+				if (slotCount > 1)
 				{
 					instrument = Instrument.Band;
 					break;
@@ -1054,8 +1052,7 @@ public class GlobalVariables : MonoBehaviour
 				SpriteCache.Add(text, CreateSprite(texture));
 			}
 		}
-		string text2 = Path.Combine(CustomFolder, "Game Icons");
-		LoadIconsFromFolder(text2);
+		LoadIconsFromFolder(Path.Combine(CustomFolder, "Game Icons"));
 	}
 
 	public void ApplyFrameRate(bool useRefreshRate)
@@ -1069,19 +1066,19 @@ public class GlobalVariables : MonoBehaviour
 			// rate setting.
 			Application.targetFrameRate = Screen.currentResolution.refreshRate;
 		}
-		else if (((NumericGameSetting<int>)Framerate).CurrentValue > 2000)
+		else if (Framerate.CurrentValue > 2000)
 		{
 			Application.targetFrameRate = -1;
 		}
 		else
 		{
-			Application.targetFrameRate = ((NumericGameSetting<int>)Framerate).CurrentValue;
+			Application.targetFrameRate = Framerate.CurrentValue;
 		}
 	}
 
 	public FullScreenMode GetStartupScreenMode()
 	{
-		switch (((NumericGameSetting<int>)FullscreenMode).CurrentValue)
+		switch (FullscreenMode.CurrentValue)
 		{
 		case 0:
 			return FullScreenMode.Windowed;
@@ -1118,8 +1115,8 @@ public class GlobalVariables : MonoBehaviour
 		// else is loaded.
 		if (!BitOps.EnsureDirectory(CustomFolder))
 		{
-			((NumericGameSetting<int>)BackgroundImage).Reset();
-			((NumericGameSetting<int>)BackgroundVideo).Reset();
+			BackgroundImage.Reset();
+			BackgroundVideo.Reset();
 			return;
 		}
 		LoadVideoBackgrounds();
