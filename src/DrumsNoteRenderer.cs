@@ -159,33 +159,33 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 			return;
 		}
 		UpdateVisibleRange();
-		int num = 0;
-		int num2 = ActiveNoteIndex;
+		int noteCount = 0;
+		int noteIndex = ActiveNoteIndex;
 		Vector3 position = Vector3.zero;
 		while (true)
 		{
-			if (num >= MaxNoteCount || num2 >= basePlayer.Notes.Count)
+			if (noteCount >= MaxNoteCount || noteIndex >= basePlayer.Notes.Count)
 			{
 				break;
 			}
-			Note note = basePlayer.Notes[num2];
+			Note note = basePlayer.Notes[noteIndex];
 			// Notes are in time order, so once one is at least PixelsPerUnit ahead of the current
 			// time, none after it is visible and the scan stops.
 			if (note.Start - GameController.displayTime >= PixelsPerUnit)
 			{
 				break;
 			}
-			float num3 = BitOps.TimeToDistance(note.Start, GameController.displayTime, TimeOffset, NoteSpeed);
+			float noteZ = BitOps.TimeToDistance(note.Start, GameController.displayTime, TimeOffset, NoteSpeed);
 			// A forced note at the head that has dropped below WindowStart is retired by advancing
 			// ActiveNoteIndex, so later frames start scanning past it.
-			if (num2 == ActiveNoteIndex && note.IsForced && num3 < WindowStart)
+			if (noteIndex == ActiveNoteIndex && note.IsForced && noteZ < WindowStart)
 			{
 				ActiveNoteIndex++;
-				num2 = ActiveNoteIndex;
+				noteIndex = ActiveNoteIndex;
 			}
 			else if (note.ForceHopo && !note.ForceTap)
 			{
-				num2++;
+				noteIndex++;
 			}
 			else
 			{
@@ -193,60 +193,60 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 				// only notes with neither flag use one of the MaxNoteCount objects.
 				if (!note.ForceHopo && !note.ForceTap)
 				{
-					int num4 = GetLaneIndex(note.ButtonMask);
-					NoteObjects[num].SetActive(!UsesModChart);
-					DrumsNoteContainer obj = NoteViews[num] as DrumsNoteContainer;
-					obj.IsHighlighted = basePlayer.HasStarPower;
+					int lane = GetLaneIndex(note.ButtonMask);
+					NoteObjects[noteCount].SetActive(!UsesModChart);
+					DrumsNoteContainer container = NoteViews[noteCount] as DrumsNoteContainer;
+					container.IsHighlighted = basePlayer.HasStarPower;
 					// Lane 4 is the kick, which is centred at x = 0 instead of sitting in the pad
 					// lane spacing.
-					if (num4 == 4)
+					if (lane == 4)
 					{
 						position.x = 0f;
 					}
 					else
 					{
-						position.x = firstNoteXPos + LaneSpacing * (float)num4;
+						position.x = firstNoteXPos + LaneSpacing * (float)lane;
 					}
-					position.z = num3;
-					obj.RenderNoteLane4(position, num4, note, basePlayer.IsStarPowerActive, false);
-					num++;
+					position.z = noteZ;
+					container.RenderNoteLane4(position, lane, note, basePlayer.IsStarPowerActive, false);
+					noteCount++;
 				}
-				num2++;
+				noteIndex++;
 			}
 		}
-		int i = 0;
-		int num5 = 0;
-		var (num6, num7) = FindVisibleRange<MergedNote>(basePlayer.LaneMarkers, ref LaneCursor);
-		if (num6 != -1)
+		int activationCount = 0;
+		int markerCount = 0;
+		var (markerBottom, markerTop) = FindVisibleRange<MergedNote>(basePlayer.LaneMarkers, ref LaneCursor);
+		if (markerBottom != -1)
 		{
-			num5 = RenderNotes<MergedNote>(basePlayer.LaneMarkers, LaneObjects, LaneRenderers, num6, num7);
+			markerCount = RenderNotes<MergedNote>(basePlayer.LaneMarkers, LaneObjects, LaneRenderers, markerBottom, markerTop);
 		}
 		if (basePlayer.HasStarPower)
 		{
-			var (num8, num9) = FindVisibleRange<NetPlayerState>(basePlayer.ActivationPhrases, ref ActivationCursor);
-			if (num8 != -1)
+			var (phraseBottom, phraseTop) = FindVisibleRange<NetPlayerState>(basePlayer.ActivationPhrases, ref ActivationCursor);
+			if (phraseBottom != -1)
 			{
 				// Skips leading phrases that are not ready; only the span from the first ready
 				// phrase to the end of the visible range is drawn.
-				for (int j = num8; j <= num9; j++)
+				for (int j = phraseBottom; j <= phraseTop; j++)
 				{
 					if (basePlayer.ActivationPhrases[j].IsReady)
 					{
 						break;
 					}
-					num8++;
+					phraseBottom++;
 				}
-				if (num8 <= num9)
+				if (phraseBottom <= phraseTop)
 				{
-					i = RenderNotes<NetPlayerState>(basePlayer.ActivationPhrases, ActivationObjects, ActivationRenderers, num8, num9);
+					activationCount = RenderNotes<NetPlayerState>(basePlayer.ActivationPhrases, ActivationObjects, ActivationRenderers, phraseBottom, phraseTop);
 				}
 			}
 		}
 		// Pooled objects from each count onward were not used this frame and are hidden, so stale
 		// notes, markers and bars do not linger.
-		DeactivateFrom(NoteObjects, num);
-		DeactivateFrom(LaneObjects, num5);
-		DeactivateFrom(ActivationObjects, i);
+		DeactivateFrom(NoteObjects, noteCount);
+		DeactivateFrom(LaneObjects, markerCount);
+		DeactivateFrom(ActivationObjects, activationCount);
 	}
 
 	/// <summary>
