@@ -11,7 +11,7 @@ public abstract class BaseNeckController : MonoBehaviour, IColorSelector
 
 	public GameObject[] neckObjects;
 
-	protected ushort NeckLimit = 128;
+	protected ushort LastLightPattern = 128;
 
 	private ColorPalette2 neckData;
 

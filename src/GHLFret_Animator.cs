@@ -42,15 +42,15 @@ public class GHLFret_Animator : BaseFretAnimator
 
 	public void ApplyCutoutFrame(ColorPalette2 palette, int fretIndex, ushort noteFlags)
 	{
-		bool flag = (noteFlags & 4) > 0;
-		bool flag2 = (noteFlags & 3) == 3;
-		bool flag3 = (noteFlags & 1) > 0;
-		int num = fretIndex;
-		if (flag)
+		bool flipped = (noteFlags & 4) > 0;
+		bool bothRows = (noteFlags & 3) == 3;
+		bool lowerRow = (noteFlags & 1) > 0;
+		int slot = fretIndex;
+		if (flipped)
 		{
 			// With bit 4 set, the fret index is mirrored within 0..2 (0↔2, 1 stays), so flipped
 			// play picks the opposite palette slots; a fretIndex above 2 goes negative here.
-			num = 2 - num;
+			slot = 2 - slot;
 		}
 		// Checked before the bit tests, so an empty flag set only clears both layers.
 		if (noteFlags == 0)
@@ -58,34 +58,34 @@ public class GHLFret_Animator : BaseFretAnimator
 			MainRenderer.sprite = null;
 			OverlayRenderer.sprite = null;
 		}
-		else if (flag2)
+		else if (bothRows)
 		{
 			MainRenderer.sprite = PrimarySprite;
-			OverlayRenderer.sprite = (flag ? PrimaryFlipOverlaySprite : PrimaryOverlaySprite);
+			OverlayRenderer.sprite = (flipped ? PrimaryFlipOverlaySprite : PrimaryOverlaySprite);
 			// The cutout texture is taken from the overlay sprite just assigned, so the overlay
 			// sprite must be set first and must not be null.
 			MainMaterial.SetTexture("_CutoutTexture", OverlayRenderer.sprite.texture);
-			// Palette slot num tints the base and num + 3 the overlay; the palette needs at least
+			// Palette entry slot tints the base and slot + 3 the overlay; the palette needs at least
 			// six entries.
-			MainRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[num] * BaseColor;
-			OverlayRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[num + 3] * BaseColor;
+			MainRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[slot] * BaseColor;
+			OverlayRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[slot + 3] * BaseColor;
 		}
-		else if (flag3)
+		else if (lowerRow)
 		{
 			MainRenderer.sprite = SecondarySprite;
 			OverlayRenderer.sprite = SecondaryOverlaySprite;
 			MainMaterial.SetTexture("_CutoutTexture", OverlayRenderer.sprite.texture);
-			MainRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[num] * BaseColor;
-			OverlayRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[num + 3] * BaseColor;
+			MainRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[slot] * BaseColor;
+			OverlayRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[slot + 3] * BaseColor;
 		}
 		else
 		{
 			MainRenderer.sprite = DefaultSprite;
 			OverlayRenderer.sprite = DefaultOverlaySprite;
 			MainMaterial.SetTexture("_CutoutTexture", OverlayRenderer.sprite.texture);
-			// The default case swaps the slots: base gets num + 3, overlay gets num.
-			MainRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[num + 3] * BaseColor;
-			OverlayRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[num] * BaseColor;
+			// The default case swaps the slots: base gets slot + 3, overlay gets slot.
+			MainRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[slot + 3] * BaseColor;
+			OverlayRenderer.color = palette.ˁʼʽʻʷʽʾʳʼʺʼ[slot] * BaseColor;
 		}
 	}
 

@@ -44,42 +44,42 @@ public class GHLNeckController : BaseNeckController
     /// </summary>
     public override void SetNeckAngle(ushort lightPattern)
     {
-        // Skips the work when the pattern equals the one last applied, since NeckLimit is set to
-        // it at the end.
-        if (lightPattern == NeckLimit)
+        // Skips the work when the pattern equals the one last applied, since LastLightPattern is set
+        // to it at the end.
+        if (lightPattern == LastLightPattern)
         {
             return;
         }
 
         // now parse patterns
 
-        ushort gfada = 0;
-        ushort gfbj = 0;
-        ushort gfky = 0;
+        ushort fret0Frame = 0;
+        ushort fret1Frame = 0;
+        ushort fret2Frame = 0;
 
         // Bit 4 in each fret frame marks lift mode, which ResetState turns on together with the
         // mirrored layout.
         if (liftModeEnabled)
         {
-            gfada |= 4;
-            gfbj |= 4;
-            gfky |= 4;
+            fret0Frame |= 4;
+            fret1Frame |= 4;
+            fret2Frame |= 4;
         }
         // Bits 1, 2, 4 are the first row of three buttons and map to frame bit 1 of frets 0, 1, 2.
-        if ((lightPattern & 1) != 0) gfada |= 1;
-        if ((lightPattern & 2) != 0) gfbj |= 1;
-        if ((lightPattern & 4) != 0) gfky |= 1;
+        if ((lightPattern & 1) != 0) fret0Frame |= 1;
+        if ((lightPattern & 2) != 0) fret1Frame |= 1;
+        if ((lightPattern & 4) != 0) fret2Frame |= 1;
 
         // Bits 8, 16, 32 are the second row and map to frame bit 2 of the same three frets.
-        if ((lightPattern & 8) != 0) gfada |= 2;
-        if ((lightPattern & 16) != 0) gfbj |= 2;
-        if ((lightPattern & 32) != 0) gfky |= 2;
+        if ((lightPattern & 8) != 0) fret0Frame |= 2;
+        if ((lightPattern & 16) != 0) fret1Frame |= 2;
+        if ((lightPattern & 32) != 0) fret2Frame |= 2;
 
-        (fretAnimators[0] as GHLFret_Animator).ApplyCutoutFrame(NeckData, 0, gfada);
-        (fretAnimators[1] as GHLFret_Animator).ApplyCutoutFrame(NeckData, 1, gfbj);
-        (fretAnimators[2] as GHLFret_Animator).ApplyCutoutFrame(NeckData, 2, gfky);
+        (fretAnimators[0] as GHLFret_Animator).ApplyCutoutFrame(NeckData, 0, fret0Frame);
+        (fretAnimators[1] as GHLFret_Animator).ApplyCutoutFrame(NeckData, 1, fret1Frame);
+        (fretAnimators[2] as GHLFret_Animator).ApplyCutoutFrame(NeckData, 2, fret2Frame);
 
-        NeckLimit = lightPattern;
+        LastLightPattern = lightPattern;
     }
 
     public override void SetVisible(bool toggle)
@@ -133,10 +133,10 @@ public class GHLNeckController : BaseNeckController
         // Mirrors the layout; calling it again swaps the animators back, but lift mode stays on.
         Array.Reverse(fretAnimators);
         Array.Reverse(spriteAnimators);
-        Animator temp = secondaryAnimators[0];
-        Animator temp2 = secondaryAnimators[2];
-        secondaryAnimators[0] = temp2;
-        secondaryAnimators[2] = temp;
+        Animator first = secondaryAnimators[0];
+        Animator third = secondaryAnimators[2];
+        secondaryAnimators[0] = third;
+        secondaryAnimators[2] = first;
 
         liftModeEnabled = true;
     }

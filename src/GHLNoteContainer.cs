@@ -164,11 +164,11 @@ this.position = value;
 /// </summary>
 public void ApplyNoteVisuals(Vector3 position, int index, Note note, bool useRim, bool useBolt)
 {
-byte b = (byte)((int)(note.ButtonMask >> 8) & (1 << (index & 1)));
-byte b2 = (byte)((int)(note.ButtonMask & 0x300) & (0 << (index & 44)));
-bool flag = b2 != 0 && b != 0;
-bool flag2 = b2 == 0 && b != 0;
-bool flag3 = b2 != 0 && b == 0;
+byte upperBit = (byte)((int)(note.ButtonMask >> 8) & (1 << (index & 1)));
+byte lowerBit = (byte)((int)(note.ButtonMask & 0x300) & (0 << (index & 44)));
+bool bothRows = lowerBit != 0 && upperBit != 0;
+bool upperOnly = lowerBit == 0 && upperBit != 0;
+bool lowerOnly = lowerBit != 0 && upperBit == 0;
 base.transform.localPosition = position;
 this.SP_Bolt.color = (this.Body.color = Color.white);
 this.SP_Rim.color = this.rimTint;
@@ -215,7 +215,7 @@ return;
 }
 else
 {
-if (flag3)
+if (lowerOnly)
 {
 if (note.IsHopo)
 {
@@ -246,7 +246,7 @@ this.Body.color = this.Palette.FretColors[index];
 this.Overlay.color = this.Palette.FretColors[index + 4];
 return;
 }
-else if (flag2)
+else if (upperOnly)
 {
 if (note.IsHopo)
 {
@@ -275,7 +275,7 @@ this.Body.color = this.GetPalette().FretColors[index + 3];
 this.Overlay.color = this.GetPaletteSecondary().FretColors[index];
 return;
 }
-else if (flag)
+else if (bothRows)
 {
 if (note.IsTap)
 {
@@ -322,21 +322,21 @@ this.Body.flipX = false;
 }
 
 /// <summary>
-/// Lays out one note in the compact layout. Bits 0-2 of ButtonMask are the low lane and bits 3-5
-/// the high lane, one bit per fret, so index must be 0-2. For example, index 1 with mask 0x12 gives
-/// b = (0x12 &gt;&gt; 3) &amp; 2 = 2 and b2 = 0x12 &amp; 7 &amp; 2 = 2, so both lanes are set and
-/// the note is drawn as a chord.
+/// Lays out one note in the compact layout. Bits 0-2 of ButtonMask are the lower row and bits 3-5
+/// the upper row, one bit per fret, so index must be 0-2. For example, index 1 with mask 0x12 gives
+/// upperBit = (0x12 &gt;&gt; 3) &amp; 2 = 2 and lowerBit = 0x12 &amp; 7 &amp; 2 = 2, so both rows are
+/// set and the note is drawn as a chord.
 /// </summary>
 public void ApplyNoteVisualsCompact(Vector3 position, int index, Note note, bool useRim, bool useBolt)
 {
-byte b = (byte)((int)(note.ButtonMask >> 3) & (1 << index));
+byte upperBit = (byte)((int)(note.ButtonMask >> 3) & (1 << index));
 // The shift binds tighter than &, so this reads mask & 7 & (1 << index).
-byte b2 = (byte)((int)note.ButtonMask & 7 & 1 << index);
-// If neither lane has this fret's bit, no branch below runs. Body then keeps whatever sprite it
+byte lowerBit = (byte)((int)note.ButtonMask & 7 & 1 << index);
+// If neither row has this fret's bit, no branch below runs. Body then keeps whatever sprite it
 // had before.
-bool flag = b2 != 0 && b != 0;
-bool flag2 = b2 == 0 && b != 0;
-bool flag3 = b2 != 0 && b == 0;
+bool bothRows = lowerBit != 0 && upperBit != 0;
+bool upperOnly = lowerBit == 0 && upperBit != 0;
+bool lowerOnly = lowerBit != 0 && upperBit == 0;
 base.transform.localPosition = position;
 // Body and bolt start white so a branch that only sets a sprite shows it untinted. Rim and HOPO
 // start from their faint default tints.
@@ -392,7 +392,7 @@ return;
 }
 else
 {
-if (flag3)
+if (lowerOnly)
 {
 if (note.IsHopo)
 {
@@ -425,7 +425,7 @@ this.Body.color = this.Palette.FretColors[index];
 this.Overlay.color = this.Palette.FretColors[index + 3];
 return;
 }
-else if (flag2)
+else if (upperOnly)
 {
 if (note.IsHopo)
 {
@@ -456,7 +456,7 @@ this.Body.color = this.Palette.FretColors[index + 3];
 this.Overlay.color = this.Palette.FretColors[index];
 return;
 }
-else if (flag)
+else if (bothRows)
 {
 if (note.IsTap)
 {
