@@ -61,15 +61,15 @@ public class GuitarNoteRenderer : BaseNoteRenderer
     protected void SustainNote(Note noteData, float currentZpos)
     {
         SpriteRenderer sustainImage;
-        float Tail_Length = noteData.Duration * this.NoteSpeed;
+        float tailLength = noteData.Duration * this.NoteSpeed;
         BitOps.NoteIterator iterableIndices = BitOps.GetSetBits(noteData.ButtonMask).GetEnumerator();
         while (iterableIndices.MoveNext())
         {
             byte noteIndex = (byte)iterableIndices.Current;
             // Below the hit line the trail is shortened by how far the note has passed -0.7, while
-            // lines 75 and 110 pin its start at -0.7. For example, a tail of 5 at z = -1.2 gives 5
+            // both branches below pin its start at -0.7. For example, a tail of 5 at z = -1.2 gives 5
             // + (-0.5) = 4.5, drawn from -0.7.
-            float visibleTailLength = Tail_Length + Mathf.Min(0f, currentZpos + 0.7f);
+            float visibleTailLength = tailLength + Mathf.Min(0f, currentZpos + 0.7f);
 
             // Only a mask of exactly 64 counts as open here. LoadNoteSlices tests the bit instead,
             // so there a mask with 64 plus other bits takes the open branch.
@@ -165,9 +165,9 @@ public class GuitarNoteRenderer : BaseNoteRenderer
     /// <summary>
     /// Only single-bit masks get a lane color. A combined mask falls back to white.
     /// </summary>
-    protected override Color GetNoteColor(ushort OepNote)
+    protected override Color GetNoteColor(ushort buttonMask)
     {
-        switch (OepNote)
+        switch (buttonMask)
         {
             case 1:
                 return this.Appearance.GreenColor;
@@ -244,13 +244,13 @@ public class GuitarNoteRenderer : BaseNoteRenderer
 
     private void CreateUVGridLines()
     {
-        float num = GlobalVariables.Instance.GemSize.GetFloatPercent;
+        float gemScale = GlobalVariables.Instance.GemSize.GetFloatPercent;
         // Widths scale with the gem size percentage. The heights of about 100 units let one sprite
         // cover any trail length the shader asks for.
-        Vector2 size = new Vector2(0.13f * num, 100.2f);
-        Vector2 size2 = new Vector2(0.3f * num, 101.2f);
-        Vector2 size3 = new Vector2(0.9f * num, 100.2f);
-        Vector2 size4 = new Vector2(0.85f * num, 100.2f);
+        Vector2 bodySize = new Vector2(0.13f * gemScale, 100.2f);
+        Vector2 capSize = new Vector2(0.3f * gemScale, 101.2f);
+        Vector2 openBodySize = new Vector2(0.9f * gemScale, 100.2f);
+        Vector2 openCapSize = new Vector2(0.85f * gemScale, 100.2f);
         // Every call builds a fresh set of pooled objects from the prefab, and the new arrays
         // replace the earlier ones, whose objects are destroyed.
         if (this.SustainObjects != null)
@@ -259,12 +259,12 @@ public class GuitarNoteRenderer : BaseNoteRenderer
             System.Array.ForEach(this.OpenSustainObjects, Destroy);
         }
         this.SustainObjects = new GameObject[this.MaxSustainCount];
-        GameObject original = (Resources.Load("Prefabs/Gameplay/Notes/Sustain") as GameObject);
+        GameObject sustainPrefab = (Resources.Load("Prefabs/Gameplay/Notes/Sustain") as GameObject);
         this.SustainBodyRenderers = new SpriteRenderer[this.MaxSustainCount];
         this.SustainCapRenderers = new SpriteRenderer[this.MaxSustainCount];
         for (int i = 0; i < this.SustainObjects.Length; i++)
         {
-            this.SustainObjects[i] = UnityEngine.Object.Instantiate(original, Vector3.zero, original.transform.rotation);
+            this.SustainObjects[i] = UnityEngine.Object.Instantiate(sustainPrefab, Vector3.zero, sustainPrefab.transform.rotation);
             this.SustainObjects[i].SetActive(false);
             this.SustainObjects[i].transform.parent = base.transform;
             SpriteRenderer[] componentsInChildren = this.SustainObjects[i].GetComponentsInChildren<SpriteRenderer>();
@@ -272,27 +272,27 @@ public class GuitarNoteRenderer : BaseNoteRenderer
             // The body sorts at -1000 and the cap at -999, so the cap always draws over its body.
             // Both sit behind default-ordered sprites.
             this.SustainBodyRenderers[i].sortingOrder = -1000;
-            this.SustainBodyRenderers[i].size = size;
+            this.SustainBodyRenderers[i].size = bodySize;
             this.SustainCapRenderers[i] = componentsInChildren[1];
             this.SustainCapRenderers[i].sortingOrder = -999;
-            this.SustainCapRenderers[i].size = size2;
+            this.SustainCapRenderers[i].size = capSize;
         }
         this.OpenSustainObjects = new GameObject[this.MaxOpenSustainCount];
-        GameObject original2 = (Resources.Load("Prefabs/Gameplay/Notes/Open_Sustain") as GameObject);
+        GameObject openSustainPrefab = (Resources.Load("Prefabs/Gameplay/Notes/Open_Sustain") as GameObject);
         this.OpenSustainBodyRenderers = new SpriteRenderer[this.MaxOpenSustainCount];
         this.OpenSustainCapRenderers = new SpriteRenderer[this.MaxOpenSustainCount];
         for (int j = 0; j < this.OpenSustainObjects.Length; j++)
         {
-            this.OpenSustainObjects[j] = UnityEngine.Object.Instantiate(original2, Vector3.zero, original2.transform.rotation);
+            this.OpenSustainObjects[j] = UnityEngine.Object.Instantiate(openSustainPrefab, Vector3.zero, openSustainPrefab.transform.rotation);
             this.OpenSustainObjects[j].SetActive(false);
             this.OpenSustainObjects[j].transform.parent = base.transform;
             SpriteRenderer[] componentsInChildren = this.OpenSustainObjects[j].GetComponentsInChildren<SpriteRenderer>();
             this.OpenSustainBodyRenderers[j] = componentsInChildren[0];
             this.OpenSustainBodyRenderers[j].sortingOrder = -1000;
-            this.OpenSustainBodyRenderers[j].size = size3;
+            this.OpenSustainBodyRenderers[j].size = openBodySize;
             this.OpenSustainCapRenderers[j] = componentsInChildren[1];
             this.OpenSustainCapRenderers[j].sortingOrder = -999;
-            this.OpenSustainCapRenderers[j].size = size4;
+            this.OpenSustainCapRenderers[j].size = openCapSize;
         }
     }
 
@@ -433,7 +433,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
             {
                 break;
             }
-            bool isCymbal = noteData.ButtonMask == 64;
+            bool isOpen = noteData.ButtonMask == 64;
             this.NoteObjects[this.noteIndiceIndex].SetActive(!this.UsesModChart);
             Vector3 localPosition;
             // Range(0, 33) yields 0 to 32, so in chaos mode roughly one head in 33 lands in a
@@ -448,7 +448,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
             else
             {
                 // Open notes are centred at x = 0 instead of being placed in a lane.
-                localPosition.x = (isCymbal ? 0f : (this.firstNoteXPos + this.LaneSpacing * noteIndex));
+                localPosition.x = (isOpen ? 0f : (this.firstNoteXPos + this.LaneSpacing * noteIndex));
                 localPosition.y = 0f;
                 localPosition.z = currentZpos;
             }
@@ -461,15 +461,15 @@ public class GuitarNoteRenderer : BaseNoteRenderer
     {
         // The trail shows the time left until EndTime, scaled by NoteSpeed, so it shortens while
         // the note is held.
-        float pitchedCoordY = ((noteData.EndTime - (float)Clock.CurrentTime) * this.NoteSpeed);
+        float heldTailLength = ((noteData.EndTime - (float)Clock.CurrentTime) * this.NoteSpeed);
         BitOps.NoteIterator iterableIndices = BitOps.GetSetBits(noteData.ButtonMask).GetEnumerator();
         while (iterableIndices.MoveNext())
         {
             byte noteIndex = (byte)iterableIndices.Current;
             // Held trails take the sustain and open slots the scrolling pass left over; once a pool
             // is used up, the note's remaining lanes get no trail this frame.
-            bool isCymbal = (noteData.ButtonMask & 64) != 0;
-            if (isCymbal ? this.opensustainNoteIndex >= this.MaxOpenSustainCount : this.sustainNoteIndex >= this.MaxSustainCount)
+            bool isOpen = (noteData.ButtonMask & 64) != 0;
+            if (isOpen ? this.opensustainNoteIndex >= this.MaxOpenSustainCount : this.sustainNoteIndex >= this.MaxSustainCount)
             {
                 break;
             }
@@ -478,7 +478,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
             Color color;
             SpriteRenderer sustainImage;
             SpriteRenderer hitoverlayspriterenderer2;
-            if (isCymbal)
+            if (isOpen)
             {
                 GameObject openSustainNote = this.OpenSustainObjects[this.opensustainNoteIndex];
                 openSustainNote.SetActive(!this.UsesModChart);
@@ -532,19 +532,19 @@ public class GuitarNoteRenderer : BaseNoteRenderer
                 this.sustainNoteIndex++;
             }
             // Open notes use fret index 5 when looking up the hit part and shader value.
-            int fretIndex = (isCymbal ? 5 : ((int)noteIndex));
+            int fretIndex = (isOpen ? 5 : ((int)noteIndex));
             int initialHitPartIndex = FretMapper.GetFretPartIndex(fretIndex, this.basePlayer.Profile.Instrument);
-            float currentNoteSpeed = ((this.basePlayer as BaseGuitarPlayer).WhammyValue);
+            float whammy = ((this.basePlayer as BaseGuitarPlayer).WhammyValue);
             // On a gamepad the absolute value is taken, so deflecting the axis either way bends
             // the trail by the same amount.
             if (this.IsGamepadInput)
             {
-                currentNoteSpeed = UnityEngine.Mathf.Abs(currentNoteSpeed);
+                whammy = UnityEngine.Mathf.Abs(whammy);
             }
-            Clock.NoteDispatcher.SetValueForFret(initialHitPartIndex, currentNoteSpeed);
+            Clock.NoteDispatcher.SetValueForFret(initialHitPartIndex, whammy);
             SpriteRenderer sustainImage3;
             Vector4 fretUVProperties;
-            if (isCymbal)
+            if (isOpen)
             {
                 // The index minus one is the slot that was just filled above, since each branch
                 // has already incremented its cursor.
@@ -558,12 +558,12 @@ public class GuitarNoteRenderer : BaseNoteRenderer
             }
             // x carries the hit part index, y the trail length, z the shared scroll offset, and w
             // the note scale divided by 1024.
-            Vector4 sustainProps = new Vector4((float)initialHitPartIndex, pitchedCoordY, this.ScrollOffset, (Clock.NoteDispatcher.BaseNoteScale + Clock.NoteDispatcher.NoteScaleFactor) / 1024f);
+            Vector4 sustainProps = new Vector4((float)initialHitPartIndex, heldTailLength, this.ScrollOffset, (Clock.NoteDispatcher.BaseNoteScale + Clock.NoteDispatcher.NoteScaleFactor) / 1024f);
             sustainImage3.GetPropertyBlock(this.PropertyBlock);
             this.PropertyBlock.SetVector(this.SustainPropertiesId, sustainProps);
             this.PropertyBlock.SetVector(this.UVPropertiesId, fretUVProperties);
             sustainImage3.SetPropertyBlock(this.PropertyBlock);
-            if (isCymbal)
+            if (isOpen)
             {
                 sustainImage3 = this.OpenSustainBodyRenderers[this.opensustainNoteIndex - 1];
                 sustainImage3.GetPropertyBlock(this.PropertyBlock);
@@ -574,7 +574,7 @@ public class GuitarNoteRenderer : BaseNoteRenderer
             {
                 sustainImage3 = this.SustainBodyRenderers[this.sustainNoteIndex - 1];
                 sustainImage3.GetPropertyBlock(this.PropertyBlock);
-                this.PropertyBlock.SetFloat(this.TailLengthId, pitchedCoordY);
+                this.PropertyBlock.SetFloat(this.TailLengthId, heldTailLength);
             }
             sustainImage3.SetPropertyBlock(this.PropertyBlock);
         }
