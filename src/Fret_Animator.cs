@@ -245,14 +245,14 @@ public class Fret_Animator : BaseFretAnimator
 			{
 				if (!IsSelected)
 				{
-					float num = 1f;
+					float speedFactor = 1f;
 					// Below rest the slide runs twice as fast, e.g. 0.275 × 2 = 0.55 units per
 					// second.
 					if (currentPosition.y < restY)
 					{
-						num = 2f;
+						speedFactor = 2f;
 					}
-					currentPosition.y -= Time.deltaTime * slideSpeed * num;
+					currentPosition.y -= Time.deltaTime * slideSpeed * speedFactor;
 				}
 			}
 			else

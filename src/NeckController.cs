@@ -45,8 +45,8 @@ public class NeckController : BaseNeckController
 
         for (int i = 0; i < 5; i++)
         {
-            int dir = 1 << i;
-            if ((pressMask & dir) != 0) // if marked
+            int fretBit = 1 << i;
+            if ((pressMask & fretBit) != 0) // if marked
             {
                 fretAnimators[i].ResetState();
             }
@@ -101,13 +101,13 @@ public class NeckController : BaseNeckController
         // All particles begin with the faded colour until a hit or SetVisible changes it.
         foreach (ParticleSystem c in noteParticles)
         {
-            var el = c.main;
-            el.startColor = fadedGradient;
+            var main = c.main;
+            main.startColor = fadedGradient;
         }
         foreach (ParticleSystem s in sustainParticles)
         {
-            var el = s.main;
-            el.startColor = fadedGradient;
+            var main = s.main;
+            main.startColor = fadedGradient;
         }
     }
 
@@ -120,13 +120,13 @@ public class NeckController : BaseNeckController
         {
             foreach (ParticleSystem c in noteParticles)
             {
-                var el = c.emission;
-                el.enabled = false;
+                var emission = c.emission;
+                emission.enabled = false;
             }
             foreach (var s in sustainParticles)
             {
-                var el = s.emission;
-                el.enabled = false;
+                var emission = s.emission;
+                emission.enabled = false;
             }
         }
     }
@@ -163,8 +163,8 @@ public class NeckController : BaseNeckController
 
         for (int i = 0; i < 5; i++)
         {
-            int dir = 1 << i;
-            if ((note.ButtonMask & dir) != 0) // if marked
+            int fretBit = 1 << i;
+            if ((note.ButtonMask & fretBit) != 0) // if marked
             {
                 fretAnimators[i].SetPlaybackState(isSustain, false);
                 if (GlobalVariables.Instance.Flames)
@@ -299,14 +299,14 @@ public class NeckController : BaseNeckController
         // a negated x scale, which flips it horizontally.
         for (int i = 0; i < 2; i++)
         {
-            Vector3 temp = fretAnimators[i].transform.localPosition;
-            Vector3 temp2 = fretAnimators[4 - i].transform.localPosition;
-            Vector3 temp3 = fretAnimators[i].transform.localScale;
-            Vector3 temp4 = fretAnimators[4 - i].transform.localScale;
-            fretAnimators[i].transform.localPosition = temp2;
-            fretAnimators[i].transform.localScale = new Vector3(-temp4.x, temp4.y, 1);
-            fretAnimators[4 - i].transform.localPosition = temp;
-            fretAnimators[4 - i].transform.localScale = new Vector3(-temp3.x, temp3.y, 1);
+            Vector3 leftPosition = fretAnimators[i].transform.localPosition;
+            Vector3 rightPosition = fretAnimators[4 - i].transform.localPosition;
+            Vector3 leftScale = fretAnimators[i].transform.localScale;
+            Vector3 rightScale = fretAnimators[4 - i].transform.localScale;
+            fretAnimators[i].transform.localPosition = rightPosition;
+            fretAnimators[i].transform.localScale = new Vector3(-rightScale.x, rightScale.y, 1);
+            fretAnimators[4 - i].transform.localPosition = leftPosition;
+            fretAnimators[4 - i].transform.localScale = new Vector3(-leftScale.x, leftScale.y, 1);
         }
     }
 }
