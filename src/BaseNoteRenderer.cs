@@ -46,8 +46,8 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
 
     protected TrackFadeManager FadeManager;
 
-    private ColorPalette2 lc;
-    public ColorPalette2 Appearance { get => lc; set => lc = value; }
+    private ColorPalette2 appearance;
+    public ColorPalette2 Appearance { get => appearance; set => appearance = value; }
     ColorPalette2 IColorSelector.Palette { get => Appearance; set => Appearance = value; }
 
     FadeTarget FadeListener.FadeTarget => NoteSet;
@@ -207,12 +207,12 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
     /// bit, and filling stops once the pool is full. The caller should deactivate from the returned
     /// count onward.
     /// </summary>
-    protected int RenderNotes<T>(List<T> chartList, GameObject[] objectIndicies, SpriteRenderer[] rendererIndicies , int oldestActive, int newestActive) where T : ChartItem
+    protected int RenderNotes<T>(List<T> chartList, GameObject[] poolObjects, SpriteRenderer[] poolRenderers , int oldestActive, int newestActive) where T : ChartItem
     {
         if (chartList == null)
             return 0;
 
-        int maxWaitingVisuals = objectIndicies.Length;
+        int maxWaitingVisuals = poolObjects.Length;
         int visiblesCount = 0;
 
 
@@ -229,8 +229,8 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
 
                 int sprIdx = GetLaneIndex(key);
 
-                objectIndicies[visiblesCount].SetActive(true);
-                var visualRenderer = rendererIndicies[visiblesCount];
+                poolObjects[visiblesCount].SetActive(true);
+                var visualRenderer = poolRenderers[visiblesCount];
 
                 Vector2 tmpSize = visualRenderer.size;
                 tmpSize.x = GetNoteWidth(sprIdx);
@@ -244,7 +244,7 @@ public abstract class BaseNoteRenderer : MonoBehaviour, FadeListener, IColorSele
                 visualRenderer.color = tmpColor;
 
                 float NoteFinalYPos = BitOps.GimmeMyNumericYPos(note.timing, GameController.displayTime, TimeOffset, NoteSpeed);
-                objectIndicies[visiblesCount].transform.localPosition = GetNotePosition(sprIdx, NoteFinalYPos);
+                poolObjects[visiblesCount].transform.localPosition = GetNotePosition(sprIdx, NoteFinalYPos);
                 visiblesCount++;
             }
         }

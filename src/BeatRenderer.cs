@@ -47,23 +47,23 @@ internal class BeatRenderer : MonoBehaviour, FadeListener
     }
 
     /// <summary>
-    /// Fills pooled slots in order with beats from CurrentIndex onward; slot num always shows beat
-    /// CurrentIndex + num, so the pool holds at most BeatlineCount visible lines.
+    /// Fills pooled slots in order with beats from CurrentIndex onward; each slot always shows beat
+    /// CurrentIndex + slot, so the pool holds at most BeatlineCount visible lines.
     /// </summary>
     public void UpdateBeatlines()
     {
-        int num = 0;
+        int slot = 0;
 
-        while(num < this.BeatlineCount)
+        while(slot < this.BeatlineCount)
         {
-            if((this.CurrentIndex + num) > this.lastBeatIndex)
+            if((this.CurrentIndex + slot) > this.lastBeatIndex)
             {
                 break;
             }
 
             // Negative for beats already past, so position falls below PositionOffset as the song
             // advances.
-            var beatOffset = this.highway.beatTimes[this.CurrentIndex + num] - this.gameManager.displayTime;
+            var beatOffset = this.highway.beatTimes[this.CurrentIndex + slot] - this.gameManager.displayTime;
 
             // Worked example: beat 0.5 s ahead, noteSpeed 8, PositionOffset 0 gives 4.0125 along
             // the track's local z.
@@ -76,7 +76,7 @@ internal class BeatRenderer : MonoBehaviour, FadeListener
                 break;
             }
 
-            // A beat at or behind the near edge is dropped for good by advancing CurrentIndex; num
+            // A beat at or behind the near edge is dropped for good by advancing CurrentIndex; slot
             // stays put so the next beat reuses this slot.
             if(position <= this.minPosition)
             {
@@ -85,30 +85,30 @@ internal class BeatRenderer : MonoBehaviour, FadeListener
                 continue;
             }
 
-            this.BeatlineObjects[num].SetActive(true);
-            this.BeatlineTransforms[num].localScale = new Vector3(this.BeatScale, GetBeatlineHeight(this.highway.beatTypes[this.CurrentIndex + num]));
-            this.BeatlineTransforms[num].localPosition = new Vector3(0.0f, 0.0f, position);
+            this.BeatlineObjects[slot].SetActive(true);
+            this.BeatlineTransforms[slot].localScale = new Vector3(this.BeatScale, GetBeatlineHeight(this.highway.beatTypes[this.CurrentIndex + slot]));
+            this.BeatlineTransforms[slot].localPosition = new Vector3(0.0f, 0.0f, position);
 
             Color color = this.strongBeatColor;
-            if(this.highway.beatTypes[this.CurrentIndex + num] == BeatType.MEASURE)
+            if(this.highway.beatTypes[this.CurrentIndex + slot] == BeatType.MEASURE)
             {
                 color = this.measureColor;
             }
-            else if(this.highway.beatTypes[this.CurrentIndex + num] == BeatType.BEAT_WEAK)
+            else if(this.highway.beatTypes[this.CurrentIndex + slot] == BeatType.BEAT_WEAK)
             {
                 color = this.weakBeatColor;
             }
 
-            this.BeatlineSprites[num].color = color;
-            num++;
+            this.BeatlineSprites[slot].color = color;
+            slot++;
         }
 
         // Hides slots left over from the previous frame; stops at the first inactive slot, which
         // relies on active slots always forming a prefix.
-        while(num < this.BeatlineObjects.Length && this.BeatlineObjects[num].activeSelf)
+        while(slot < this.BeatlineObjects.Length && this.BeatlineObjects[slot].activeSelf)
         {
-            this.BeatlineObjects[num].SetActive(false);
-            num ++;
+            this.BeatlineObjects[slot].SetActive(false);
+            slot++;
         }
     }
 
@@ -219,12 +219,12 @@ internal class BeatRenderer : MonoBehaviour, FadeListener
         this.BeatlineTransforms = new Transform[this.BeatlineCount];
         this.BeatlineSprites = new SpriteRenderer[this.BeatlineCount];
 
-        GameObject gameObject = (Resources.Load("Prefabs/Gameplay/Notes/Beatline") as GameObject);
+        GameObject beatlinePrefab = (Resources.Load("Prefabs/Gameplay/Notes/Beatline") as GameObject);
 
         // All slots start inactive and parented to this track, so their positions are local to it.
         for (int i = 0; i < this.BeatlineCount; i++)
     {
-            this.BeatlineObjects[i] = Instantiate<GameObject>(gameObject, Vector3.zero, gameObject.transform.rotation);
+            this.BeatlineObjects[i] = Instantiate<GameObject>(beatlinePrefab, Vector3.zero, beatlinePrefab.transform.rotation);
 
             this.BeatlineObjects[i].SetActive(false);
 
