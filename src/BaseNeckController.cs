@@ -46,8 +46,7 @@ public abstract class BaseNeckController : MonoBehaviour, IColorSelector
 	/// </summary>
 	public virtual void HideRenderers()
 	{
-		Animator[] array = spriteAnimators;
-		foreach (Animator animator in array)
+		foreach (Animator animator in spriteAnimators)
 		{
 			animator.GetComponent<SpriteRenderer>().enabled = false;
 		}
@@ -58,10 +57,9 @@ public abstract class BaseNeckController : MonoBehaviour, IColorSelector
 	/// </summary>
 	public virtual void DeactivateObjects()
 	{
-		GameObject[] array = neckObjects;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject neckObject in neckObjects)
 		{
-			gameObject.SetActive(false);
+			neckObject.SetActive(false);
 		}
 	}
 

@@ -29,7 +29,7 @@ public class BeatPulse : MonoBehaviour
 	private void Update()
 	{
 		// Negative song time is treated as not started yet, so nothing updates.
-		if (!((double)gameManager.songTime < 0.0))
+		if (!(gameManager.songTime < 0.0))
 		{
 			// A frame whose song time went backwards leaves all beat state unchanged.
 			if (gameManager.songTime < lastSongTime)

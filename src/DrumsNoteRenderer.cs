@@ -114,8 +114,7 @@ public class DrumsNoteRenderer : BaseNoteRenderer
 	{
 		base.CreateNoteObjects();
 		CreateLaneObjects();
-		INoteVisual[] array = NoteViews;
-		foreach (INoteVisual noteVisual in array)
+		foreach (INoteVisual noteVisual in NoteViews)
 		{
 			DrumsNoteContainer container = (DrumsNoteContainer)noteVisual;
 			container.IsHidden = (bool)basePlayer.PlayerInfo.Profile.drumDynamicsHidden;

@@ -118,13 +118,13 @@ public class Fret_Animator : BaseFretAnimator
 
 	protected virtual void ApplyPaletteColors()
 	{
-		backRenderer.color = LinkedFret.BaseColors[(int)FretIndex];
-		bodyRenderer.color = LinkedFret.BaseColors[(int)FretIndex];
-		outlineRenderer.color = LinkedFret.BaseColors[(int)FretIndex];
-		glowRenderer.color = LinkedFret.GlowColors[(int)FretIndex];
-		edgeRenderer.color = LinkedFret.GlowColors[(int)FretIndex];
-		frameRenderer.color = LinkedFret.FrameColors[(int)FretIndex];
-		markerRenderer.color = LinkedFret.MarkerColors[(int)FretIndex];
+		backRenderer.color = LinkedFret.BaseColors[FretIndex];
+		bodyRenderer.color = LinkedFret.BaseColors[FretIndex];
+		outlineRenderer.color = LinkedFret.BaseColors[FretIndex];
+		glowRenderer.color = LinkedFret.GlowColors[FretIndex];
+		edgeRenderer.color = LinkedFret.GlowColors[FretIndex];
+		frameRenderer.color = LinkedFret.FrameColors[FretIndex];
+		markerRenderer.color = LinkedFret.MarkerColors[FretIndex];
 	}
 
 	public virtual void ApplyLocalPositionOnUpdate()
@@ -207,8 +207,8 @@ public class Fret_Animator : BaseFretAnimator
 			return;
 		}
 		markerRenderer.enabled = true;
-		frameRenderer.color = LinkedFret.FrameColors[(int)FretIndex];
-		markerRenderer.color = LinkedFret.MarkerColors[(int)FretIndex];
+		frameRenderer.color = LinkedFret.FrameColors[FretIndex];
+		markerRenderer.color = LinkedFret.MarkerColors[FretIndex];
 	}
 
 	protected virtual void ApplyInactiveColors()
@@ -221,8 +221,8 @@ public class Fret_Animator : BaseFretAnimator
 			return;
 		}
 		markerRenderer.enabled = false;
-		frameRenderer.color = LinkedFret.FrameColors[(int)FretIndex];
-		markerRenderer.color = LinkedFret.MarkerColors[(int)FretIndex];
+		frameRenderer.color = LinkedFret.FrameColors[FretIndex];
+		markerRenderer.color = LinkedFret.MarkerColors[FretIndex];
 	}
 
 	public override void ReloadState(bool isSelected, bool useAlt)

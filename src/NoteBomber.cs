@@ -20,7 +20,7 @@ public class NoteBomber : MonoBehaviour
 		// enable.
 		if ((bool)CheatManager.Instance && noteBomberCheatId != -1)
 		{
-			((Behaviour)CheatManager.Instance).enabled = false;
+			CheatManager.Instance.enabled = false;
 			CheatManager.Instance.EraseCheat(noteBomberCheatId);
 			CheatManager.Instance.EraseCheat(aprilFoolsCheatId);
 			noteBomberCheatId = -1;
@@ -33,7 +33,7 @@ public class NoteBomber : MonoBehaviour
 	}
 	private void OnEnable()
 	{
-		((Behaviour)CheatManager.Instance).enabled = true;
+		CheatManager.Instance.enabled = true;
 		RegisterCheats();
 	}
 	private void LoadPongers()
@@ -43,7 +43,7 @@ public class NoteBomber : MonoBehaviour
 	}
 	private void RegisterCheats()
 	{
-		if ((Object)CheatManager.Instance != (Object)null)
+		if (CheatManager.Instance != null)
 		{
 			// Start and OnEnable both call this on first activation, so the -1 checks stop each
 			// code from being registered twice.
@@ -69,17 +69,14 @@ public class NoteBomber : MonoBehaviour
 	{
 		MenuPanel.SetActive(value: true);
 		BaseMenu.ʶʷʽʾʻʾˀˁʷʴˀ = true;
-		Image image = FirstImage;
-		Sprite sprite;
 		// The chained assignment gives all three images PlainSprite.
-		SecondImage.sprite = sprite = ThirdImage.sprite = PlainSprite;
-		image.sprite = sprite;
-		((Component)FirstImage).GetComponent<RotateScript>().ʹʿʽʶʸʴˀʼʽʲʷ = 0f;
-		((Component)SecondImage).GetComponent<RotateScript>().ʹʿʽʶʸʴˀʼʽʲʷ = 0f;
-		((Component)ThirdImage).GetComponent<RotateScript>().ʹʿʽʶʸʴˀʼʽʲʷ = 0f;
-		((Component)FirstImage).GetComponent<RotateScript>().ʾʳʻʿʼˁʼˁʲʿˀ = true;
-		((Component)SecondImage).GetComponent<RotateScript>().ʾʳʻʿʼˁʼˁʲʿˀ = true;
-		((Component)ThirdImage).GetComponent<RotateScript>().ʾʳʻʿʼˁʼˁʲʿˀ = true;
+		FirstImage.sprite = SecondImage.sprite = ThirdImage.sprite = PlainSprite;
+		FirstImage.GetComponent<RotateScript>().ʹʿʽʶʸʴˀʼʽʲʷ = 0f;
+		SecondImage.GetComponent<RotateScript>().ʹʿʽʶʸʴˀʼʽʲʷ = 0f;
+		ThirdImage.GetComponent<RotateScript>().ʹʿʽʶʸʴˀʼʽʲʷ = 0f;
+		FirstImage.GetComponent<RotateScript>().ʾʳʻʿʼˁʼˁʲʿˀ = true;
+		SecondImage.GetComponent<RotateScript>().ʾʳʻʿʼˁʼˁʲʿˀ = true;
+		ThirdImage.GetComponent<RotateScript>().ʾʳʻʿʼˁʼˁʲʿˀ = true;
 		GlobalVariables.Instance.ShowAudioStatus = true;
 	}
 }

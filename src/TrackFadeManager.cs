@@ -134,11 +134,11 @@ public class TrackFadeManager : MonoBehaviour
         bool flag = false;
         // Exact float comparison is enough here, since the cached copy is written from the same
         // field and any change at all should re-send.
-        if ((double)fadeDistance != lastFadeDistance)
+        if (fadeDistance != lastFadeDistance)
         {
             flag = true;
         }
-        if ((double)fadeCloseDistance != (double)this.lastFadeCloseDistance)
+        if (fadeCloseDistance != this.lastFadeCloseDistance)
         {
             flag = true;
         }
