@@ -10,7 +10,7 @@ public class BrutalFader : MonoBehaviour
 
     public const int DefaultStep = 3;
 
-    [Range(0, 55)]
+    [Range(0, MaxCounter)]
     public int Level = 49;
 
     public int Index = 3;
@@ -35,7 +35,7 @@ public class BrutalFader : MonoBehaviour
 
         // Integer division maps 0..55 onto preset slots 0..3; 49 gives 3 and 55 gives 3, so the
         // array is never overrun while Level stays clamped.
-        Index = Level / 14;
+        Index = Level / IndexDivisor;
     }
 
     private void Start()
@@ -83,19 +83,19 @@ public class BrutalFader : MonoBehaviour
 
     public void StepUp()
     {
-        Level += 3;
-        if (Level > 55)
+        Level += DefaultStep;
+        if (Level > MaxCounter)
         {
-            Level = 55;
+            Level = MaxCounter;
         }
 
-        Index = Level / 14;
+        Index = Level / IndexDivisor;
     }
 
     public void ApplyDefault()
     {
         Level = 49;
-        Index = Level / 14;
+        Index = Level / IndexDivisor;
         current = presets[Index];
         TrackFader.CurrentTarget = FadeTarget.Notes;
         TrackFader.near = Mathf.Lerp(0f, TrackFader.far, current);
