@@ -53,15 +53,15 @@ public class ColorManager : MonoBehaviour
 		}
 		// Indices are shared with ColorSettingsList: FileNames[i] names ColorSettingsList[i].
 		// Every add in the load methods appends to both lists together to keep them aligned.
-		int num = this.IndexOfFileName(name);
-		if (num == -1)
+		int index = this.IndexOfFileName(name);
+		if (index == -1)
 		{
 			// This relies on a load method having run first, since each one adds DefaultColorsName
 			// when no file supplied it. Without that entry the index stays -1 and the list access
 			// throws.
-			num = this.IndexOfFileName(this.DefaultColorsName);
+			index = this.IndexOfFileName(this.DefaultColorsName);
 		}
-		return this.ColorSettingsList[num];
+		return this.ColorSettingsList[index];
 	}
 
 	/// <summary>
@@ -121,14 +121,14 @@ public class ColorManager : MonoBehaviour
 	public void RefreshGameColorFiles()
 	{
 		IEnumerable<string> array = Directory.EnumerateFiles(this.settingsFolder, "*.ini", SearchOption.AllDirectories);
-		foreach (string text in array)
+		foreach (string file in array)
 		{
-			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(text);
+			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(file);
 			// Matching is on the file name without extension, so equal names in different
 			// subfolders count as one theme.
 			if (!this.FileNames.Contains(fileNameWithoutExtension))
 			{
-				string pathOfIniConfigFile = Settings.RegisterConfigFileName("GameColors_" + fileNameWithoutExtension, text);
+				string pathOfIniConfigFile = Settings.RegisterConfigFileName("GameColors_" + fileNameWithoutExtension, file);
 				ColorSettings colorSettings = new ColorSettings();
 				colorSettings.SetupSettings(pathOfIniConfigFile);
 				this.FileNames.Add(fileNameWithoutExtension);
@@ -300,13 +300,13 @@ public class ColorManager : MonoBehaviour
 		// SearchOption.AllDirectories means both a/Blue.ini and b/Blue.ini yield "Blue". Both are
 		// added here, and lookups return the first.
 		IEnumerable<string> array = Directory.EnumerateFiles(this.settingsFolder, "*.ini", SearchOption.AllDirectories);
-		foreach (string text in array)
+		foreach (string file in array)
 		{
-			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(text);
+			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(file);
 			// The config key is "GameColors_" plus the name, for example "GameColors_Blue".
 			// Settings.Load below and RefreshGameColorFiles must use the same prefix to reach this
 			// registration.
-			string pathOfIniConfigFile = Settings.RegisterConfigFileName("GameColors_" + fileNameWithoutExtension, text);
+			string pathOfIniConfigFile = Settings.RegisterConfigFileName("GameColors_" + fileNameWithoutExtension, file);
 			ColorSettings colorSettings = new ColorSettings();
 			colorSettings.SetupSettings(pathOfIniConfigFile);
 			this.FileNames.Add(fileNameWithoutExtension);
@@ -324,9 +324,9 @@ public class ColorManager : MonoBehaviour
 		}
 		// Loading waits until every file is registered, so the default entry added last is loaded
 		// too.
-		foreach (string text2 in this.FileNames)
+		foreach (string name in this.FileNames)
 		{
-			Settings.Load("GameColors_" + text2);
+			Settings.Load("GameColors_" + name);
 		}
 	}
 

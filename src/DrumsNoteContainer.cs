@@ -315,22 +315,22 @@ public class DrumsNoteContainer : MonoBehaviour, INoteVisual, IColorSelector
 			base.transform.localScale = LocalScale * 0.85f;
 			// A star-power ghost fades its body, anim and overlay to 0.75 alpha; otherwise they
 			// stay opaque. The head is always 0.85.
-			float a = 1f;
+			float alpha = 1f;
 			if (note.HasStarPower)
 			{
-				a = 0.75f;
+				alpha = 0.75f;
 			}
 			Color color = Head.color;
 			color.a = 0.85f;
 			Head.color = color;
 			color = Anim.color;
-			color.a = a;
+			color.a = alpha;
 			Anim.color = color;
 			color = Body.color;
-			color.a = a;
+			color.a = alpha;
 			Body.color = color;
 			color = Overlay.color;
-			color.a = a;
+			color.a = alpha;
 			Overlay.color = color;
 		}
 		// Highlighted activation notes double their RGBA. For example, (0.5, 0.4, 0.3, 1) becomes

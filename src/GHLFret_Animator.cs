@@ -100,13 +100,13 @@ public class GHLFret_Animator : BaseFretAnimator
 			MainRenderer.sharedMaterial = MainMaterial;
 			MainMaterial.EnableKeyword("TEXTURE_CUTOUT");
 		}
-		GameObject gameObject = new GameObject("CatcherOverlay", typeof(SpriteRenderer));
-		gameObject.transform.SetParent(base.transform);
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localRotation = Quaternion.identity;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.layer = base.gameObject.layer;
-		OverlayRenderer = gameObject.GetComponent<SpriteRenderer>();
+		GameObject overlayObject = new GameObject("CatcherOverlay", typeof(SpriteRenderer));
+		overlayObject.transform.SetParent(base.transform);
+		overlayObject.transform.localPosition = Vector3.zero;
+		overlayObject.transform.localRotation = Quaternion.identity;
+		overlayObject.transform.localScale = Vector3.one;
+		overlayObject.layer = base.gameObject.layer;
+		OverlayRenderer = overlayObject.GetComponent<SpriteRenderer>();
 		OverlayRenderer.color = MainRenderer.color;
 		OverlayRenderer.sortingLayerName = MainRenderer.sortingLayerName;
 		// One above the main renderer so the overlay draws on top.

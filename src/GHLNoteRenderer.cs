@@ -128,47 +128,47 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 							}
 							if (noteOnChart.Duration > 0f && sustainCount < this.MaxSustainCount)
 							{
-								GameObject gameObject = this.SustainObjects[sustainCount];
-								SpriteRenderer component = this.SustainBodyRenderers[sustainCount];
+								GameObject sustainObject = this.SustainObjects[sustainCount];
+								SpriteRenderer bodyRenderer = this.SustainBodyRenderers[sustainCount];
 								this.SustainCapRenderers[sustainCount].enabled = false;
-								gameObject.SetActive(!this.UsesModChart);
+								sustainObject.SetActive(!this.UsesModChart);
 								float sustainX = 0f;
 								if (buttonMask != 64)
 								{
 									sustainX = this.firstNoteXPos + this.LaneSpacing * (float)i;
 								}
-								gameObject.transform.localPosition = new Vector3(sustainX, 0f, noteZ);
+								sustainObject.transform.localPosition = new Vector3(sustainX, 0f, noteZ);
 								// Body behind cap; held trails below use much lower orders so they
 								// draw behind upcoming notes.
-								component.sortingOrder = -100;
+								bodyRenderer.sortingOrder = -100;
 								this.SustainCapRenderers[sustainCount].sortingOrder = 0;
 								if (noteOnChart.ForceTap)
 								{
-									component.color = Color.white;
-									component.sprite = this.Sustains[2];
+									bodyRenderer.color = Color.white;
+									bodyRenderer.sprite = this.Sustains[2];
 								}
 								else
 								{
 									if (this.basePlayer.ʴʾʵʵʴʾʳˀʼʺʹ)
 									{
-										component.color = this.Appearance.ʼʽʴˀʽʶʴˁʶʲʻ;
+										bodyRenderer.color = this.Appearance.ʼʽʴˀʽʶʴˁʶʲʻ;
 									}
 									else
 									{
-										component.color = this.Appearance.ʷʾʳʸʹʶʳʸʲʼʳ[i];
+										bodyRenderer.color = this.Appearance.ʷʾʳʸʹʶʳʸʲʼʳ[i];
 									}
 									if (noteOnChart.IsTap)
 									{
-										component.sprite = this.Sustains[1];
+										bodyRenderer.sprite = this.Sustains[1];
 									}
 									else
 									{
-										component.sprite = this.Sustains[0];
+										bodyRenderer.sprite = this.Sustains[0];
 									}
 								}
-								component.GetPropertyBlock(this.PropertyBlock);
+								bodyRenderer.GetPropertyBlock(this.PropertyBlock);
 								this.PropertyBlock.SetFloat(this.TailLengthId, tailLength);
-								component.SetPropertyBlock(this.PropertyBlock);
+								bodyRenderer.SetPropertyBlock(this.PropertyBlock);
 								sustainCount++;
 							}
 						}
@@ -177,15 +177,15 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 				noteOffset++;
 			}
 		}
-		foreach (Note endOfNotePos in ((BaseGuitarPlayer)this.basePlayer).ʽʽʼʼʻʾʼʾʲˁʷ)
+		foreach (Note heldNote in ((BaseGuitarPlayer)this.basePlayer).ʽʽʼʼʻʾʼʾʲˁʷ)
 		{
 			// The trail shows the time left until the note ends, so it shortens while the note is
 			// held.
-			float tailLength = (endOfNotePos.EndTime - (float)this.GameController.ʷʴʺʵʵʸʾʵʳʵʻ) * this.NoteSpeed;
+			float tailLength = (heldNote.EndTime - (float)this.GameController.ʷʴʺʵʵʸʾʵʳʵʻ) * this.NoteSpeed;
 			// Folds the upper three fret bits onto the lower three, so fret 8 and fret 1 both set
 			// bit 0; bit 3 comes only from the 64 value shifted down.
-			byte upperBits = (byte)(endOfNotePos.ButtonMask >> 3);
-			byte lowerBits = (byte)(endOfNotePos.ButtonMask & 7);
+			byte upperBits = (byte)(heldNote.ButtonMask >> 3);
+			byte lowerBits = (byte)(heldNote.ButtonMask & 7);
 			// Lane 3 can only come from the 64 button, which is why that lane is drawn at x = 0
 			// instead of at a fret column.
 			byte heldMask = (byte)(upperBits | lowerBits);
@@ -205,7 +205,7 @@ public class GHLNoteRenderer : GuitarNoteRenderer
 						capX = 0f;
 					}
 					sustainObject.transform.localPosition = new Vector3(capX, 0f, this.TimeOffset);
-					if (this.basePlayer.ʴʾʵʵʴʾʳˀʼʺʹ || (endOfNotePos.HasStarPower && ((BaseGuitarPlayer)this.basePlayer).ʻʸʾʷʲʺʸʺʿˁʹ > 0f))
+					if (this.basePlayer.ʴʾʵʵʴʾʳˀʼʺʹ || (heldNote.HasStarPower && ((BaseGuitarPlayer)this.basePlayer).ʻʸʾʷʲʺʸʺʿˁʹ > 0f))
 					{
 						spriteRenderer.color = this.Appearance.ʼʽʴˀʽʶʴˁʶʲʻ;
 					}

@@ -291,7 +291,7 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 		{
 			SpriteRenderer spriteRenderer = renderers[i];
 			Material sharedMaterial = spriteRenderer.sharedMaterial;
-			bool flag = false;
+			bool isSupported = false;
 			if (spriteRenderer.CompareTag("NoteLayerFadeable"))
 			{
 				// The comparison is by material reference, so an instantiated copy of a supported
@@ -301,12 +301,12 @@ internal class NoteFadeMaterial : TrackFadeMaterials
 				{
 					if (sharedMaterial == material)
 					{
-						flag = true;
+						isSupported = true;
 						break;
 					}
 				}
 			}
-			if (!flag)
+			if (!isSupported)
 			{
 				renderers.RemoveAt(i);
 				// After RemoveAt, the next renderer shifts into slot i. Stepping i back means that

@@ -131,26 +131,26 @@ public class TrackFadeManager : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        bool flag = false;
+        bool changed = false;
         // Exact float comparison is enough here, since the cached copy is written from the same
         // field and any change at all should re-send.
         if (fadeDistance != lastFadeDistance)
         {
-            flag = true;
+            changed = true;
         }
         if (fadeCloseDistance != this.lastFadeCloseDistance)
         {
-            flag = true;
+            changed = true;
         }
         if (far != this.lastFar)
         {
-            flag = true;
+            changed = true;
         }
         if (near != this.lastNear)
         {
-            flag = true;
+            changed = true;
         }
-        if (flag)
+        if (changed)
         {
             this.CacheAndNotify();
         }
