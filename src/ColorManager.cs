@@ -120,8 +120,7 @@ public class ColorManager : MonoBehaviour
 	/// </summary>
 	public void RefreshGameColorFiles()
 	{
-		IEnumerable<string> array = Directory.EnumerateFiles(this.settingsFolder, "*.ini", SearchOption.AllDirectories);
-		foreach (string file in array)
+		foreach (string file in Directory.EnumerateFiles(this.settingsFolder, "*.ini", SearchOption.AllDirectories))
 		{
 			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(file);
 			// Matching is on the file name without extension, so equal names in different
@@ -299,8 +298,7 @@ public class ColorManager : MonoBehaviour
 		this.FileNames = new List<string>();
 		// SearchOption.AllDirectories means both a/Blue.ini and b/Blue.ini yield "Blue". Both are
 		// added here, and lookups return the first.
-		IEnumerable<string> array = Directory.EnumerateFiles(this.settingsFolder, "*.ini", SearchOption.AllDirectories);
-		foreach (string file in array)
+		foreach (string file in Directory.EnumerateFiles(this.settingsFolder, "*.ini", SearchOption.AllDirectories))
 		{
 			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(file);
 			// The config key is "GameColors_" plus the name, for example "GameColors_Blue".
