@@ -21,7 +21,7 @@ public class CHNetManager : MonoBehaviour
     {
         // An active socket counts as success here, while TryConnectFallback returns false in the
         // same case.
-        if (_currentSocket != null && ((IConnectionClient)_currentSocket).IsActive())
+        if (_currentSocket != null && _currentSocket.IsActive())
         {
             return true;
         }
@@ -51,7 +51,7 @@ public class CHNetManager : MonoBehaviour
 
     public bool TryConnectFallback(ConnectionSettings connectOptions)
     {
-        if (_currentSocket != null && ((IConnectionClient)_currentSocket).IsActive())
+        if (_currentSocket != null && _currentSocket.IsActive())
         {
             return false;
         }
@@ -146,7 +146,7 @@ public class CHNetManager : MonoBehaviour
     {
         get
         {
-            return _currentSocket != null && ((IConnectionClient)_currentSocket).IsActive();
+            return _currentSocket != null && _currentSocket.IsActive();
         }
     }
 
@@ -187,7 +187,7 @@ public class CHNetManager : MonoBehaviour
     {
         if (_currentSocket != null)
         {
-            ((IConnectionClient)_currentSocket).Terminate();
+            _currentSocket.Terminate();
             _currentSocket = null;
         }
 
@@ -282,7 +282,7 @@ public class CHNetManager : MonoBehaviour
         {
             if (_currentSocket != null)
             {
-                ((IConnectionClient)_currentSocket).PerformNetworkCycle();
+                _currentSocket.PerformNetworkCycle();
             }
             if (_currentRoom != null)
             {

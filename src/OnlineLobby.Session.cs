@@ -8,7 +8,6 @@ using System.Net;
 using System.Net.Sockets;
 using UnityEngine.SceneManagement;
 using LiteNetLib;
-using LiteNetLib.Utils;
 
 public partial class OnlineLobby : IConnectionClient
 {
@@ -100,7 +99,7 @@ public partial class OnlineLobby : IConnectionClient
                     text = text + GlobalVariables.Instance.Players[i].Entity.playerName.CurrentValueNoTags + string.Format(" [{0}]\n", this.PeerLatencies[i]);
                 }
             }
-            ((TMP_Text)transform.GetComponent<OnlineMenu>().latencyText).text = text;
+            transform.GetComponent<OnlineMenu>().latencyText.text = text;
         }
     }
 
@@ -296,7 +295,7 @@ public partial class OnlineLobby : IConnectionClient
             case DisconnectReason.ConnectionRejected:
                 // For rejections the first byte of the extra data holds the deny reason; unknown
                 // reasons leave the text empty.
-                switch ((DenyReason)((NetDataReader)disconnectInfo.AdditionalData).GetByte())
+                switch ((DenyReason)disconnectInfo.AdditionalData.GetByte())
                 {
                     case DenyReason.ServerFull:
                     case DenyReason.ServerFull2:
