@@ -38,8 +38,7 @@ public partial class OnlineLobby : IConnectionClient
             PlayerProfileMenu newMenu = null;
             // Every menu other than the old one is cleared, including the one at the new index,
             // which is then swapped into the old position.
-            PlayerProfileMenu[] array = Object.FindObjectsOfType<PlayerProfileMenu>();
-            foreach (PlayerProfileMenu playerProfileMenu in array)
+            foreach (PlayerProfileMenu playerProfileMenu in Object.FindObjectsOfType<PlayerProfileMenu>())
             {
                 if (playerProfileMenu.SlotIndex == oldPlayerID)
                 {
