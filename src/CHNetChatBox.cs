@@ -29,7 +29,7 @@ public class CHNetChatBox : MonoBehaviour
             return;
         }
         val = StringUtils.StripTags(val, false);
-        OnlineLobby.Instance.SetPlayerName(val);
+        OnlineLobby.Instance.SendChatMessage(val);
         chatInput.ActivateInputField();
     }
 

@@ -77,7 +77,7 @@ public class EndOfSong : MonoBehaviour
 				{
 					lobby.SetLocalState(GlobalVariables.Instance.HasNextSong ? MenuAction.NextSong : MenuAction.RetryCancel);
 				}
-				lobby.SendDisconnect();
+				lobby.SendMenuEvent();
 			}
 			else if (back && lobby.IsHost)
 			{

@@ -795,7 +795,7 @@ public class GameManager : MonoBehaviour
 			readMetadata = true;
 			if (CHNetManager.Instance.IsConnected)
 			{
-				OnlineLobby.Instance.ApplyServerInfo(globals.Profile);
+				OnlineLobby.Instance.SendChartSettings(globals.Profile);
 			}
 		}
 		else

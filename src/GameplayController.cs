@@ -198,20 +198,20 @@ public class GameplayController : OnlineSettingsBase
 				// Set first so the signal goes out once per scene, even though OnUpdate runs every
 				// frame.
 				notificationSent = true;
-				OnlineLobby.Instance.SendDisconnect();
+				OnlineLobby.Instance.SendMenuEvent();
 			}
 		}
 		else if (gameManager.isEnding)
 		{
 			if (!endHandled)
 			{
-				// The end is handled once; spectators only disconnect, while players send their
-				// final stats.
+				// The end is handled once; spectators only send the menu event, while players send
+				// their final stats.
 				endHandled = true;
 				stopSendingUpdates = true;
 				if (OnlineLobby.Instance.IsSpectator)
 				{
-					OnlineLobby.Instance.SendDisconnect();
+					OnlineLobby.Instance.SendMenuEvent();
 					return;
 				}
 				playerUpdate.Stats = ScoreTracker.Players[OnlineLobby.Instance.LocalPeerIndex];

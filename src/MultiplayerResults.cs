@@ -20,11 +20,11 @@ internal class MultiplayerResults : OnlineSettingsBase {
             PlayerStatsBoxesMultiplayer = FindObjectsOfType<PlayerStatsBox>();
             return;
         }
-        // Spectators disconnect once per visit; the flag is reset in OnExit so the next visit
-        // sends it again.
+        // Spectators send the menu event once per visit; the flag is reset in OnExit so the
+        // next visit sends it again.
         if (OnlineLobby.Instance.IsSpectator == true && hasNotifiedAllPlayersAreReady == false) {
             hasNotifiedAllPlayersAreReady = true;
-            OnlineLobby.Instance.SendDisconnect();
+            OnlineLobby.Instance.SendMenuEvent();
         }
     }
 

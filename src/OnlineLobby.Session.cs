@@ -102,7 +102,7 @@ public partial class OnlineLobby : IConnectionClient
         }
     }
 
-    public void SendDisconnect()
+    public void SendMenuEvent()
     {
         this.SendPacket(this.menuEventPacket, DeliveryMode.ReliableOrdered, 0);
     }
@@ -372,7 +372,7 @@ public partial class OnlineLobby : IConnectionClient
         return;
     }
 
-    public void ApplyServerInfo(ChartSettings chartSettings)
+    public void SendChartSettings(ChartSettings chartSettings)
     {
         this.chartSettingsPacket.HopoFrequency = (ushort)chartSettings.HopoFrequency;
         this.chartSettingsPacket.Speed = chartSettings.Speed;
@@ -413,7 +413,7 @@ public partial class OnlineLobby : IConnectionClient
         this.SendPacket(profilePacket, DeliveryMode.ReliableOrdered, 0);
     }
 
-    public void SetPlayerName(string message)
+    public void SendChatMessage(string message)
     {
         chatPacket.Message = message;
         this.SendPacket(chatPacket, DeliveryMode.ReliableOrdered, 0);

@@ -103,7 +103,7 @@ public class PlayerSelectionCanvas : MonoBehaviour
 		((Component)((Component)this).transform.Find("SpectatorHost")).gameObject.SetActive(false);
 		if (CHNetManager.Instance.IsConnected && OnlineLobby.Instance.IsSpectator)
 		{
-			OnlineLobby.Instance.SendDisconnect();
+			OnlineLobby.Instance.SendMenuEvent();
 			if (CHNetManager.Instance.IsReady)
 			{
 				((Component)((Component)this).transform.Find("SpectatorHost")).gameObject.SetActive(true);

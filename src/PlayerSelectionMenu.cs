@@ -50,14 +50,14 @@ public class PlayerSelectionMenu : MonoBehaviour
 			}
 			else if (!IsReady)
 			{
-				OnlineLobby.Instance.SendDisconnect();
+				OnlineLobby.Instance.SendMenuEvent();
 			}
 		}
 		else if (slot.RewiredPlayer.GetButtonDown(1))
 		{
 			if (IsReady && online)
 			{
-				OnlineLobby.Instance.SendDisconnect();
+				OnlineLobby.Instance.SendMenuEvent();
 			}
 			else if (IsReady)
 			{
