@@ -28,7 +28,7 @@ public class CHNetManager : MonoBehaviour
 
         IRequestBuilder connectionRequest = RequestBuilderFactory.Create();
         connectionRequest.SetRelativeCode(3);
-        connectionRequest.SetVersion(ServerAddress);
+        connectionRequest.SetVersion(VersionHash);
         connectionRequest.SetIP(connectOptions.GetServerAddress());
         connectionRequest.SetPort(connectOptions.GetServerPort());
 
@@ -58,7 +58,7 @@ public class CHNetManager : MonoBehaviour
 
         IRequestBuilder connectionRequest = RequestBuilderFactory.Create();
         connectionRequest.SetRelativeCode(4);
-        connectionRequest.SetVersion(ServerAddress);
+        connectionRequest.SetVersion(VersionHash);
         connectionRequest.SetIP(connectOptions.GetServerAddress());
         connectionRequest.SetPort(connectOptions.GetServerPort());
 
@@ -134,7 +134,7 @@ public class CHNetManager : MonoBehaviour
         return _connectionState == ConnectionState.in_state;
     }
 
-    public string ServerAddress
+    public string VersionHash
     {
         get
         {

@@ -11,7 +11,7 @@ using YamlDotNet.Serialization;
 /// </summary>
 public class MultiplayerSongSelect : OnlineSettingsBase {
     public override void OnUpdate() {
-        OnlineLobby.Instance.Navigator.ContinueSync();
+        OnlineLobby.Instance.SongAvailability.ContinueSync();
     }
 
     public override void OnExit() {

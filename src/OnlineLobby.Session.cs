@@ -23,7 +23,7 @@ public partial class OnlineLobby : IConnectionClient
         // TickRate is in ticks per second, so 60 gives an update interval of 1000 / 60 = 16 ms
         // after integer division; a zero tick rate would throw.
         LobbyNetwork.UpdateTime = 1000 / connectedPacket.TickRate;
-        Navigator.SendHashRequest();
+        SongAvailability.SendHashRequest();
         // The server may place us in a different slot than the one we picked locally; the local
         // slot contents and its menu then swap places so our profile follows the new index.
         if (oldPlayerID != this.LocalPeerIndex && !this.IsSpectator && IsValidSlot(this.LocalPeerIndex))
@@ -123,7 +123,7 @@ public partial class OnlineLobby : IConnectionClient
         GlobalVariables.Instance.ChartIndex--;
         GlobalVariables.Instance.Players[(int)this.peerDisconnectedPacket.SlotIndex].Entity = null;
         this.GetCurrentHandler().OnPlayerQuit((int)this.peerDisconnectedPacket.SlotIndex);
-        Navigator.ResetScan();
+        SongAvailability.ResetScan();
     }
 
     public int LocalPeerIndex
@@ -193,7 +193,7 @@ public partial class OnlineLobby : IConnectionClient
     }
 
     /// <summary>
-    /// The Navigator must exist before ConnectToServer and BeginSession, because RegisterHandlers
+    /// SongAvailability must exist before ConnectToServer and BeginSession, because RegisterHandlers
     /// binds its methods directly.
     /// </summary>
     public bool TryStartHosting()
@@ -203,7 +203,7 @@ public partial class OnlineLobby : IConnectionClient
             return false;
         }
         this.LobbyStatus = 0;
-        Navigator = new SongAvailabilityManager(this.GetPacketProcessor());
+        SongAvailability = new SongAvailabilityManager(this.GetPacketProcessor());
         SongLibrary.SetLocalLibraryEnabled(false);
         this.ConnectToServer();
         base.BeginSession();
@@ -227,10 +227,10 @@ public partial class OnlineLobby : IConnectionClient
                 break;
             }
         }
-        // The connect payload order (address, password, spectator flag, then name or profile
+        // The connect payload order (version hash, password, spectator flag, then name or profile
         // bytes) is what the server reads, so it must not be rearranged.
         this.GetConnectWriter().Reset();
-        this.GetConnectWriter().Put(CHNetManager.Instance.ServerAddress);
+        this.GetConnectWriter().Put(CHNetManager.Instance.VersionHash);
         this.GetConnectWriter().Put(this.connectionSettings.GetPassword());
         CHNetChatBox.ClearLogAndShow();
         // A spectator's real slot is moved to PrimaryPlayer and replaced by an empty one;
@@ -429,10 +429,10 @@ public partial class OnlineLobby : IConnectionClient
         NetworkHub.RegisterHandler(NetMessageType.Connected, new PacketHandler(OnConnected));
         NetworkHub.RegisterHandler(NetMessageType.Leave, new PacketHandler(this.OnLeave));
         NetworkHub.RegisterHandler(NetMessageType.ProfileUpdate, new PacketHandler(OnProfileUpdate));
-        // Passes the Navigator's methods by value, so a Navigator created later is not wired in;
+        // Passes the SongAvailability methods by value, so a manager created later is not wired in;
         // it must already be set when handlers are registered.
-        NetworkHub.RegisterHandler(NetMessageType.SongAvailability, new PacketHandler(Navigator.UpdateAvailability));
-        NetworkHub.RegisterHandler(NetMessageType.SyncStart, new PacketHandler(Navigator.BeginSync));
+        NetworkHub.RegisterHandler(NetMessageType.SongAvailability, new PacketHandler(SongAvailability.UpdateAvailability));
+        NetworkHub.RegisterHandler(NetMessageType.SyncStart, new PacketHandler(SongAvailability.BeginSync));
         NetworkHub.RegisterHandler(NetMessageType.MenuEvent, new PacketHandler(OnMenuEvent));
         NetworkHub.RegisterHandler(NetMessageType.PeerDisconnected, new PacketHandler(OnPeerDisconnected));
         NetworkHub.RegisterHandler(NetMessageType.GameModeChanged, new PacketHandler(OnGameModeChanged));
@@ -459,7 +459,7 @@ public partial class OnlineLobby : IConnectionClient
         this.SendPacket(new NetworkMessage(), DeliveryMode.ReliableOrdered, 0);
     }
 
-    private SongAvailabilityManager navigator;
+    private SongAvailabilityManager songAvailability;
 
     private int localPeerIndex;
 

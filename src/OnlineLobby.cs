@@ -7,15 +7,15 @@ using UnityEngine.SceneManagement;
 
 public partial class OnlineLobby : IConnectionClient
 {
-    public SongAvailabilityManager Navigator
+    public SongAvailabilityManager SongAvailability
     {
         get
         {
-            return this.navigator;
+            return this.songAvailability;
         }
         private set
         {
-            this.navigator = value;
+            this.songAvailability = value;
         }
     }
 
@@ -63,7 +63,7 @@ public partial class OnlineLobby : IConnectionClient
             // must stay paired with the decrement on disconnect and in ResetSession.
             GlobalVariables.Instance.ChartIndex++;
             this.OnPeerJoined(playerSlot);
-            Navigator.ResetScan();
+            SongAvailability.ResetScan();
             return;
         }
         // Known peer with a fresh profile: only the name label of its menu changes, without a join

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Online handler for the main online menu; only Exit is handled, and every frame goes to the lobby
-/// navigator.
+/// song sync.
 /// </summary>
 public class OnlineMenuScreen : OnlineSettingsBase
 {
@@ -13,7 +13,7 @@ public class OnlineMenuScreen : OnlineSettingsBase
 
 	public override void OnUpdate()
 	{
-		OnlineLobby.Instance.Navigator.ContinueSync();
+		OnlineLobby.Instance.SongAvailability.ContinueSync();
 	}
 
 	public override bool HandleMenuAction(MenuAction action)

@@ -167,12 +167,12 @@ internal class ServerListMenu : BaseMenu {
 
     protected override void OnEnable() {
         // A fresh browser is made on every enable, so results from an earlier visit are never
-        // kept. The known addresses are loaded and the current server address is passed in before
+        // kept. The known addresses are loaded and the version hash is passed in before
         // the search starts.
         serverBrowser = new ʷʸʴʳʻˁʾˀʾʳʽ();
         serverBrowser.ʻʹʹʶʺʴʽʵʶʽʹ(GlobalVariables.Instance.CachedNames);
         serverBrowser.ʻʹʹʶʺʴʽʵʶʽʹ(GlobalVariables.Instance.ServerAddresses.CurrentValue);
-        serverBrowser.ʺʷʻʲʴʺʷʺʺʶʴ(CHNetManager.Instance.ServerAddress);
+        serverBrowser.ʺʷʻʲʴʺʷʺʺʶʴ(CHNetManager.Instance.VersionHash);
         thisSelection.gameObject.SetActive(false);
         base.OnEnable();
         Reset();
