@@ -33,8 +33,8 @@ public class CHNetManager : MonoBehaviour
         connectionRequest.SetPort(connectOptions.GetServerPort());
 
         // Each new client gets its own FileCache over the temporary cache path.
-        FileCache unityStorage = new FileCache(Application.temporaryCachePath);
-        _currentSocket = new SessionClient(connectionRequest, connectOptions, unityStorage);
+        FileCache cache = new FileCache(Application.temporaryCachePath);
+        _currentSocket = new SessionClient(connectionRequest, connectOptions, cache);
 
         return _currentSocket.Connect();
     }
@@ -62,8 +62,8 @@ public class CHNetManager : MonoBehaviour
         connectionRequest.SetIP(connectOptions.GetServerAddress());
         connectionRequest.SetPort(connectOptions.GetServerPort());
 
-        FileCache unityStorage = new FileCache(Application.temporaryCachePath);
-        _currentSocket = new SessionClient(connectionRequest, connectOptions, unityStorage);
+        FileCache cache = new FileCache(Application.temporaryCachePath);
+        _currentSocket = new SessionClient(connectionRequest, connectOptions, cache);
 
         return _currentSocket.Connect();
     }
@@ -122,10 +122,10 @@ public class CHNetManager : MonoBehaviour
     /// Sets the hosting state rather than connected, so IsConnected and IsReady stay false on this
     /// path.
     /// </summary>
-    public void HandleLinkEstablished(RateConfig connectOptions)
+    public void HandleLinkEstablished(RateConfig rateConfig)
     {
         _connectionState = ConnectionState.hosting;
-        _frameDelay = 1f / connectOptions.tickRate;
+        _frameDelay = 1f / rateConfig.TickRate;
         DiscordController.Instance.UpdateActivity();
     }
 
@@ -200,12 +200,12 @@ public class CHNetManager : MonoBehaviour
         _connectionState = ConnectionState.terminated;
     }
 
-    public void HandleConnected(RateConfig connectOptions)
+    public void HandleConnected(RateConfig rateConfig)
     {
         _connectionState = ConnectionState.connected;
         // The delay is in seconds per tick, so a tickRate of 30 gives 1/30, about 0.0333 s. A
         // tickRate of 0 gives float infinity and no cycle ever runs.
-        _frameDelay = 1f / connectOptions.tickRate;
+        _frameDelay = 1f / rateConfig.TickRate;
         DiscordController.Instance.UpdateActivity();
     }
 
@@ -227,7 +227,7 @@ public class CHNetManager : MonoBehaviour
         return GlobalVariables.Instance.VersionHash;
     }
 
-    public bool TryStop(ConnectionSettings connectOptions)
+    public bool TryConnectWithPrimary(ConnectionSettings connectOptions)
     {
         if (TryConnectPrimary(connectOptions) && SendRequest(connectOptions))
         {

@@ -14,18 +14,6 @@ public class RateConfig : NetworkMessage
 
 	public ushort TickRate;
 
-	public ushort tickRate
-	{
-		get
-		{
-			return TickRate;
-		}
-		set
-		{
-			TickRate = value;
-		}
-	}
-
 	public override NetMessageType MessageType
 	{
 		get
