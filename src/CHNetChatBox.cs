@@ -21,15 +21,15 @@ public class CHNetChatBox : MonoBehaviour
 
     private static StringBuilder consoleBuilder = new StringBuilder();
 
-    public void SubmitChatMessage(string val)
+    public void SubmitChatMessage(string message)
     {
         chatInput.text = "";
-        if (!CHNetManager.Instance.IsConnected || val.Length <= 0)
+        if (!CHNetManager.Instance.IsConnected || message.Length <= 0)
         {
             return;
         }
-        val = StringUtils.StripTags(val, false);
-        OnlineLobby.Instance.SendChatMessage(val);
+        message = StringUtils.StripTags(message, false);
+        OnlineLobby.Instance.SendChatMessage(message);
         chatInput.ActivateInputField();
     }
 

@@ -46,7 +46,7 @@ public partial class OnlineLobby : IConnectionClient
         }
         // Captured before the entity is replaced: a slot not yet remote-controlled means this is a
         // newly joined peer rather than a re-sent profile.
-        bool flag = !playerSlot.IsRemoteControlled;
+        bool isNewPeer = !playerSlot.IsRemoteControlled;
         playerSlot.Entity = GlobalVariables.Instance.Analytics.CreatePlayerEntity(false, true);
         profilePacket.ReadProfile(playerSlot.Entity, (bool)GlobalVariables.Instance.ForceRemoteRighty);
         playerSlot.SlotIndex = profilePacket.SlotIndex;
@@ -57,7 +57,7 @@ public partial class OnlineLobby : IConnectionClient
             Debug.LogError("Profile update contains no profile!");
             Debug.LogError(profilePacket.Data.Length + " profile size");
         }
-        if (flag)
+        if (isNewPeer)
         {
             // ChartIndex is incremented per joined peer and decremented per leaving peer, so it
             // must stay paired with the decrement on disconnect and in ResetSession.
@@ -68,16 +68,16 @@ public partial class OnlineLobby : IConnectionClient
         }
         // Known peer with a fresh profile: only the name label of its menu changes, without a join
         // message.
-        PlayerProfileMenu[] array = Object.FindObjectsOfType<PlayerProfileMenu>();
-        if (array == null)
+        PlayerProfileMenu[] menus = Object.FindObjectsOfType<PlayerProfileMenu>();
+        if (menus == null)
         {
             return;
         }
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < menus.Length; i++)
         {
-            if (array[i].SlotIndex == playerSlot.SlotIndex)
+            if (menus[i].SlotIndex == playerSlot.SlotIndex)
             {
-                array[i].nameText.text = (string)playerSlot.Entity.playerName;
+                menus[i].nameText.text = (string)playerSlot.Entity.playerName;
                 return;
             }
         }
