@@ -100,7 +100,7 @@ public class GameplayController : OnlineSettingsBase
 
 	private bool songStarted;
 
-	private bool notificationSent;
+	private bool readySent;
 
 	private bool endHandled;
 
@@ -150,7 +150,7 @@ public class GameplayController : OnlineSettingsBase
 	public override void Initialize()
 	{
 		songStarted = false;
-		notificationSent = false;
+		readySent = false;
 		gameManager = null;
 		localPlayer = null;
 		endHandled = false;
@@ -193,11 +193,11 @@ public class GameplayController : OnlineSettingsBase
 			{
 				localPlayer = gameManager.players[OnlineLobby.Instance.LocalPeerIndex];
 			}
-			if ((bool)gameManager && ((bool)localPlayer || OnlineLobby.Instance.IsSpectator) && !notificationSent)
+			if ((bool)gameManager && ((bool)localPlayer || OnlineLobby.Instance.IsSpectator) && !readySent)
 			{
 				// Set first so the signal goes out once per scene, even though OnUpdate runs every
 				// frame.
-				notificationSent = true;
+				readySent = true;
 				OnlineLobby.Instance.SendMenuEvent();
 			}
 		}

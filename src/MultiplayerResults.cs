@@ -22,14 +22,14 @@ internal class MultiplayerResults : OnlineSettingsBase {
         }
         // Spectators send the menu event once per visit; the flag is reset in OnExit so the
         // next visit sends it again.
-        if (OnlineLobby.Instance.IsSpectator == true && hasNotifiedAllPlayersAreReady == false) {
-            hasNotifiedAllPlayersAreReady = true;
+        if (OnlineLobby.Instance.IsSpectator == true && readySent == false) {
+            readySent = true;
             OnlineLobby.Instance.SendMenuEvent();
         }
     }
 
     public override void OnExit() {
-        hasNotifiedAllPlayersAreReady = false;
+        readySent = false;
         // The boxes belong to this visit's results scene; the next visit looks them up again.
         PlayerStatsBoxesMultiplayer = null;
     }
@@ -46,7 +46,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
         }
     }
 
-    private PlayerSelectionPacket packet = new PlayerSelectionPacket();
+    private PlayerSelectionPacket selectionPacket = new PlayerSelectionPacket();
 
     public override void OnPlayerQuit(int playerIndex) {
         foreach (var box in Boxes) {
@@ -56,7 +56,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
         }
     }
 
-    private bool hasNotifiedAllPlayersAreReady = false;
+    private bool readySent = false;
 
     public override bool HandleAction(MenuAction action) {
         if(action == MenuAction.RetryCancel) {
@@ -87,10 +87,10 @@ internal class MultiplayerResults : OnlineSettingsBase {
 
     private void OnPlayerSelection() {
         // Reuses one packet instance; its fields hold the latest selection only.
-        GetPacket().RetrieveData<PlayerSelectionPacket>(packet);
+        GetPacket().RetrieveData<PlayerSelectionPacket>(selectionPacket);
         foreach (var box in Boxes) {
-            if (box.TestedPlayerNum == packet.PlayerNumber) {
-                box.SetSelection(packet.Selection);
+            if (box.TestedPlayerNum == selectionPacket.PlayerNumber) {
+                box.SetSelection(selectionPacket.Selection);
             }
         }
     }

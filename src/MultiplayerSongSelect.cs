@@ -18,30 +18,30 @@ public class MultiplayerSongSelect : OnlineSettingsBase {
     }
 
     protected override void RegisterHandlers() {
-        NetworkHub.RegHandler(NetMessageType.SongRequest, Recv);
-        NetworkHub.RegHandler(NetMessageType.PlayerReady, RecvReady);
+        NetworkHub.RegHandler(NetMessageType.SongRequest, OnSongRequest);
+        NetworkHub.RegHandler(NetMessageType.PlayerReady, OnReadyMessage);
     }
     public override void OnPlayerReady(MenuEventArgs args) {
     }
 
     /// <summary>
-    /// Predicate for SongLibrary.Songs.Find; reads the field data, so it only matches after Recv
-    /// has filled data.
+    /// Predicate for SongLibrary.Songs.Find; reads the field receivedRequest, so it only matches
+    /// after OnSongRequest has filled it.
     /// </summary>
-    private bool Findhash(SongEntry song) {
-	return song.checksum.Equals(data.songHash);
+    private bool IsRequestedSong(SongEntry song) {
+	return song.checksum.Equals(receivedRequest.songHash);
     }
 
-    void Recv() {
-	// Packet contents are copied into the reused data instance, so each request overwrites the
+    void OnSongRequest() {
+	// Packet contents are copied into the reused request instance, so each request overwrites the
 	// previous one.
-	GetPacket().RetrieveData<SongRequestMessage>(data);
-        SongEntry songEntry = SongLibrary.Songs.Find(Findhash);
+	GetPacket().RetrieveData<SongRequestMessage>(receivedRequest);
+        SongEntry songEntry = SongLibrary.Songs.Find(IsRequestedSong);
         string name = "";
 
         // An index past the local player list is shown under the name "Host".
-        if (data.playerOnHost < GlobalVariables.Instance.Players.Count)
-            name = GlobalVariables.Instance.Players[(int)data.playerOnHost].Entity.playerName.CurrentValueDisplay;
+        if (receivedRequest.playerOnHost < GlobalVariables.Instance.Players.Count)
+            name = GlobalVariables.Instance.Players[(int)receivedRequest.playerOnHost].Entity.playerName.CurrentValueDisplay;
         else
             name = "Host";
 
@@ -52,7 +52,7 @@ public class MultiplayerSongSelect : OnlineSettingsBase {
             return;
         }
 
-        FindObjectOfType<SetlistMenu>().AddSong(songEntry, data.SongSpeed, name);
+        FindObjectOfType<SetlistMenu>().AddSong(songEntry, receivedRequest.SongSpeed, name);
     }
 
     public override void OnPlayerQuit(int playerIndex) {
@@ -89,7 +89,7 @@ public class MultiplayerSongSelect : OnlineSettingsBase {
 	OnlineLobby.Instance.Send(songRequest, DeliveryMode.ReliableOrdered, 0);
     }
 
-    private void RecvReady() {
+    private void OnReadyMessage() {
         GetPacket().RetrieveData<PlayerReadyMessage>(ready);
         SetlistMenu setlist = FindObjectOfType<SetlistMenu>();
         // A ready message clears the setlist (passing false); a not-ready message only removes the
@@ -101,7 +101,7 @@ public class MultiplayerSongSelect : OnlineSettingsBase {
         setlist.RemoveLastSongPercent();
     }
 
-    private SongRequestMessage data = new SongRequestMessage();
+    private SongRequestMessage receivedRequest = new SongRequestMessage();
     private PlayerReadyMessage ready = new PlayerReadyMessage();
     private SongSelectRequest songRequest = new SongSelectRequest();
 }
