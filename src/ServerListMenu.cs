@@ -192,14 +192,14 @@ internal class ServerListMenu : BaseMenu {
             // The number of the row on screen plus the scroll offset gives the list index. Rows
             // whose index reaches serverCount are hidden, so an empty or short list never indexes
             // past its end.
-            int num = ʻʳˀʼʿʽʹʲʼʾʷ + i;
-            if (num >= serverCount) {
+            int entryIndex = ʻʳˀʼʿʽʹʲʼʾʷ + i;
+            if (entryIndex >= serverCount) {
                 itemObjects[i].SetActive(false);
                 continue;
             }
 
             itemObjects[i].SetActive(true);
-            ServerEntry entry = serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ()[num];
+            ServerEntry entry = serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ()[entryIndex];
             Transform child = itemObjects[i].transform;
             // The highlighted row is drawn in black and every other row in white. The same color
             // is applied to all six children below.
@@ -382,7 +382,7 @@ internal class ServerListMenu : BaseMenu {
 
     private IEnumerator SearchForServers() {
         isSearching = true;
-        int num = 0;
+        int tries = 0;
         // The list is cleared before the first broadcast, so the count drops to 0 and Update
         // rebuilds the rows from empty.
         serverBrowser.ʳʼʴʼʸʳʼʾʲʴʵ().Clear();
@@ -390,10 +390,10 @@ internal class ServerListMenu : BaseMenu {
         statusText.text = "";
         // A broadcast is sent maxBroadcastTries times, with a wait of broadcastRetryTime after
         // each. With the defaults of 3 and 2 s, that is 6 s before the load icon hides.
-        while (num < maxBroadcastTries) {
+        while (tries < maxBroadcastTries) {
             serverBrowser.ʿʻʸʹʵʸʼʷʲʵʲ();
             yield return new WaitForSeconds(broadcastRetryTime);
-            num++;
+            tries++;
         }
 
         loadIcon.SetActive(false);

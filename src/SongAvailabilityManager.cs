@@ -7,19 +7,19 @@ public class SongAvailabilityManager
 	public void UpdateAvailability()
 	{
 		this.settingsStore.ʿˀʸʵʾʻʺʵʳʵʺ<AvailabilityChecker>(this.availabilityChecker);
-		int num = 0;
+		int scanned = 0;
 		this.availabilityChecker.ʶˁʲʺˀˀʻʾʾʾʵ();
 		// Scans resume at scanOffset and stop early once the checker's per-call limit is reached,
 		// so a large library is covered over several calls.
 		for (int i = this.scanOffset; i < SongLibrary.ʶʺʻʺʴʵˀˁʲʵʲ; i++)
 		{
 			SongLibrary.ʽˀʼʿʺʿˀʴʼʿʻ[i].isAvailableOnline = this.availabilityChecker.ʳʺˀʼʸʽˁʶˀʹʿ();
-			if (++num == this.availabilityChecker.ʶʳˁʼʷʺʿʽʶʶʾ)
+			if (++scanned == this.availabilityChecker.ʶʳˁʼʷʺʿʽʶʶʾ)
 			{
 				break;
 			}
 		}
-		this.scanOffset += num;
+		this.scanOffset += scanned;
 		SongAvailabilityManager.LastScanOffset = this.scanOffset;
 		// Recounted over the whole library, not just this slice, so songs marked in earlier calls
 		// still count.
@@ -75,10 +75,10 @@ public class SongAvailabilityManager
 		{
 			// Caps each batch at 50, e.g. 120 songs are sent as 50, 50, 20; the count must fit the
 			// byte field below.
-			int num = ((SongLibrary.ʶʺʻʺʴʵˀˁʲʵʲ - this.sentOffset > 50) ? 50 : (SongLibrary.ʶʺʻʺʴʵˀˁʲʵʲ - this.sentOffset));
-			this.pageBatch.ʳˁʸʴʹʾʺʸʴʸʹ = (byte) num;
-			this.pageBatch.ʷʲʶʶˁˁˀʳʸʺʺ = SongLibrary.ʵʴʵʻˀʵʶˁʲˁʶ(this.sentOffset, num);
-			this.sentOffset += num;
+			int batchSize = ((SongLibrary.ʶʺʻʺʴʵˀˁʲʵʲ - this.sentOffset > 50) ? 50 : (SongLibrary.ʶʺʻʺʴʵˀˁʲʵʲ - this.sentOffset));
+			this.pageBatch.ʳˁʸʴʹʾʺʸʴʸʹ = (byte) batchSize;
+			this.pageBatch.ʷʲʶʶˁˁˀʳʸʺʺ = SongLibrary.ʵʴʵʻˀʵʶˁʲˁʶ(this.sentOffset, batchSize);
+			this.sentOffset += batchSize;
 			OnlineLobby.Instance.ˀˁʲʼʽʽʸʺʾʹʺ(this.pageBatch, DeliveryMode.ReliableOrdered, 1);
 		}
 		// Also true for an empty library, so syncing ends without sending anything.
