@@ -109,8 +109,8 @@ public class GameplayController : OnlineSettingsBase
 	private double nextUpdateTime;
 
 	/// <summary>
-	/// Matches the 2.0 literals in Initialize and OnUpdate; changing one without the others splits
-	/// the timing.
+	/// Seconds of song time between periodic state updates; Initialize and OnUpdate both time the
+	/// sends by it.
 	/// </summary>
 	private const double UpdateInterval = 2.0;
 
@@ -155,7 +155,7 @@ public class GameplayController : OnlineSettingsBase
 		localPlayer = null;
 		endHandled = false;
 		// First periodic update fires once song time reaches 2 seconds.
-		nextUpdateTime = 2.0;
+		nextUpdateTime = UpdateInterval;
 		GlobalVariables.Instance.Profile.IsLoaded = false;
 	}
 
@@ -228,7 +228,7 @@ public class GameplayController : OnlineSettingsBase
 			{
 				// Spacing is measured from this send, so an early send caused by an important
 				// change also pushes back the next periodic one.
-				nextUpdateTime = gameManager.songTime + 2.0;
+				nextUpdateTime = gameManager.songTime + UpdateInterval;
 				OnlineLobby.Instance.Send(songStartPacket, DeliveryMode.Sequenced, 0);
 			}
 		}
