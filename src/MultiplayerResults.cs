@@ -22,7 +22,7 @@ internal class MultiplayerResults : OnlineSettingsBase {
         }
         // Spectators send the menu event once per visit; the flag is reset in OnExit so the
         // next visit sends it again.
-        if (OnlineLobby.Instance.IsSpectator == true && readySent == false) {
+        if (OnlineLobby.Instance.IsSpectator && !readySent) {
             readySent = true;
             OnlineLobby.Instance.SendMenuEvent();
         }
