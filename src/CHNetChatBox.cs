@@ -33,7 +33,7 @@ public class CHNetChatBox : MonoBehaviour
         chatInput.ActivateInputField();
     }
 
-    public static void AppendChatMessage(string text, string color = "8EDC4F", bool readFromConstants = true)
+    public static void AppendChatMessage(string text, string color = "8EDC4F", bool isLocalizationKey = true)
     {
         if (string.IsNullOrEmpty(text))
         {
@@ -47,8 +47,8 @@ public class CHNetChatBox : MonoBehaviour
         }
         else
         {
-            // When readFromConstants is set, text is a localization key, not literal text.
-            consoleBuilder.AppendLine("<font=LatoHeavy><color=#" + color + ">" + (readFromConstants ? LocalizationManager.Instance.GetLanguageText(text) : text) + "</color></font>");
+            // When isLocalizationKey is set, text is a localization key, not literal text.
+            consoleBuilder.AppendLine("<font=LatoHeavy><color=#" + color + ">" + (isLocalizationKey ? LocalizationManager.Instance.GetLanguageText(text) : text) + "</color></font>");
         }
         sbChanged = true;
     }
