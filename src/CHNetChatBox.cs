@@ -21,19 +21,19 @@ public class CHNetChatBox : MonoBehaviour
 
     private static StringBuilder consoleBuilder = new StringBuilder();
 
-    public void SubmitChatMessage(string val)
+    public void SubmitChatMessage(string message)
     {
         chatInput.text = "";
-        if (!CHNetManager.Instance.IsConnected || val.Length <= 0)
+        if (!CHNetManager.Instance.IsConnected || message.Length <= 0)
         {
             return;
         }
-        val = StringUtils.StripTags(val, false);
-        OnlineLobby.Instance.SetPlayerName(val);
+        message = StringUtils.StripTags(message, false);
+        OnlineLobby.Instance.SendChatMessage(message);
         chatInput.ActivateInputField();
     }
 
-    public static void AppendChatMessage(string text, string color = "8EDC4F", bool readFromConstants = true)
+    public static void AppendChatMessage(string text, string color = "8EDC4F", bool isLocalizationKey = true)
     {
         if (string.IsNullOrEmpty(text))
         {
@@ -47,8 +47,8 @@ public class CHNetChatBox : MonoBehaviour
         }
         else
         {
-            // When readFromConstants is set, text is a localization key, not literal text.
-            consoleBuilder.AppendLine("<font=LatoHeavy><color=#" + color + ">" + (readFromConstants ? LocalizationManager.Instance.GetLanguageText(text) : text) + "</color></font>");
+            // When isLocalizationKey is set, text is a localization key, not literal text.
+            consoleBuilder.AppendLine("<font=LatoHeavy><color=#" + color + ">" + (isLocalizationKey ? LocalizationManager.Instance.GetLanguageText(text) : text) + "</color></font>");
         }
         sbChanged = true;
     }

@@ -21,20 +21,20 @@ public class CHNetManager : MonoBehaviour
     {
         // An active socket counts as success here, while TryConnectFallback returns false in the
         // same case.
-        if (_currentSocket != null && ((IConnectionClient)_currentSocket).IsActive())
+        if (_currentSocket != null && _currentSocket.IsActive())
         {
             return true;
         }
 
         IRequestBuilder connectionRequest = RequestBuilderFactory.Create();
         connectionRequest.SetRelativeCode(3);
-        connectionRequest.SetVersion(ServerAddress);
+        connectionRequest.SetVersion(VersionHash);
         connectionRequest.SetIP(connectOptions.GetServerAddress());
         connectionRequest.SetPort(connectOptions.GetServerPort());
 
         // Each new client gets its own FileCache over the temporary cache path.
-        FileCache unityStorage = new FileCache(Application.temporaryCachePath);
-        _currentSocket = new SessionClient(connectionRequest, connectOptions, unityStorage);
+        FileCache cache = new FileCache(Application.temporaryCachePath);
+        _currentSocket = new SessionClient(connectionRequest, connectOptions, cache);
 
         return _currentSocket.Connect();
     }
@@ -51,19 +51,19 @@ public class CHNetManager : MonoBehaviour
 
     public bool TryConnectFallback(ConnectionSettings connectOptions)
     {
-        if (_currentSocket != null && ((IConnectionClient)_currentSocket).IsActive())
+        if (_currentSocket != null && _currentSocket.IsActive())
         {
             return false;
         }
 
         IRequestBuilder connectionRequest = RequestBuilderFactory.Create();
         connectionRequest.SetRelativeCode(4);
-        connectionRequest.SetVersion(ServerAddress);
+        connectionRequest.SetVersion(VersionHash);
         connectionRequest.SetIP(connectOptions.GetServerAddress());
         connectionRequest.SetPort(connectOptions.GetServerPort());
 
-        FileCache unityStorage = new FileCache(Application.temporaryCachePath);
-        _currentSocket = new SessionClient(connectionRequest, connectOptions, unityStorage);
+        FileCache cache = new FileCache(Application.temporaryCachePath);
+        _currentSocket = new SessionClient(connectionRequest, connectOptions, cache);
 
         return _currentSocket.Connect();
     }
@@ -122,10 +122,10 @@ public class CHNetManager : MonoBehaviour
     /// Sets the hosting state rather than connected, so IsConnected and IsReady stay false on this
     /// path.
     /// </summary>
-    public void HandleLinkEstablished(RateConfig connectOptions)
+    public void HandleLinkEstablished(RateConfig rateConfig)
     {
         _connectionState = ConnectionState.hosting;
-        _frameDelay = 1f / connectOptions.tickRate;
+        _frameDelay = 1f / rateConfig.TickRate;
         DiscordController.Instance.UpdateActivity();
     }
 
@@ -134,7 +134,7 @@ public class CHNetManager : MonoBehaviour
         return _connectionState == ConnectionState.in_state;
     }
 
-    public string ServerAddress
+    public string VersionHash
     {
         get
         {
@@ -146,7 +146,7 @@ public class CHNetManager : MonoBehaviour
     {
         get
         {
-            return _currentSocket != null && ((IConnectionClient)_currentSocket).IsActive();
+            return _currentSocket != null && _currentSocket.IsActive();
         }
     }
 
@@ -187,7 +187,7 @@ public class CHNetManager : MonoBehaviour
     {
         if (_currentSocket != null)
         {
-            ((IConnectionClient)_currentSocket).Terminate();
+            _currentSocket.Terminate();
             _currentSocket = null;
         }
 
@@ -200,12 +200,12 @@ public class CHNetManager : MonoBehaviour
         _connectionState = ConnectionState.terminated;
     }
 
-    public void HandleConnected(RateConfig connectOptions)
+    public void HandleConnected(RateConfig rateConfig)
     {
         _connectionState = ConnectionState.connected;
         // The delay is in seconds per tick, so a tickRate of 30 gives 1/30, about 0.0333 s. A
         // tickRate of 0 gives float infinity and no cycle ever runs.
-        _frameDelay = 1f / connectOptions.tickRate;
+        _frameDelay = 1f / rateConfig.TickRate;
         DiscordController.Instance.UpdateActivity();
     }
 
@@ -227,7 +227,7 @@ public class CHNetManager : MonoBehaviour
         return GlobalVariables.Instance.VersionHash;
     }
 
-    public bool TryStop(ConnectionSettings connectOptions)
+    public bool TryConnectWithPrimary(ConnectionSettings connectOptions)
     {
         if (TryConnectPrimary(connectOptions) && SendRequest(connectOptions))
         {
@@ -282,7 +282,7 @@ public class CHNetManager : MonoBehaviour
         {
             if (_currentSocket != null)
             {
-                ((IConnectionClient)_currentSocket).PerformNetworkCycle();
+                _currentSocket.PerformNetworkCycle();
             }
             if (_currentRoom != null)
             {

@@ -100,7 +100,7 @@ public class GameplayController : OnlineSettingsBase
 
 	private bool songStarted;
 
-	private bool notificationSent;
+	private bool readySent;
 
 	private bool endHandled;
 
@@ -109,8 +109,8 @@ public class GameplayController : OnlineSettingsBase
 	private double nextUpdateTime;
 
 	/// <summary>
-	/// Matches the 2.0 literals in Initialize and OnUpdate; changing one without the others splits
-	/// the timing.
+	/// Seconds of song time between periodic state updates; Initialize and OnUpdate both time the
+	/// sends by it.
 	/// </summary>
 	private const double UpdateInterval = 2.0;
 
@@ -150,12 +150,12 @@ public class GameplayController : OnlineSettingsBase
 	public override void Initialize()
 	{
 		songStarted = false;
-		notificationSent = false;
+		readySent = false;
 		gameManager = null;
 		localPlayer = null;
 		endHandled = false;
 		// First periodic update fires once song time reaches 2 seconds.
-		nextUpdateTime = 2.0;
+		nextUpdateTime = UpdateInterval;
 		GlobalVariables.Instance.Profile.IsLoaded = false;
 	}
 
@@ -193,25 +193,25 @@ public class GameplayController : OnlineSettingsBase
 			{
 				localPlayer = gameManager.players[OnlineLobby.Instance.LocalPeerIndex];
 			}
-			if ((bool)gameManager && ((bool)localPlayer || OnlineLobby.Instance.IsSpectator) && !notificationSent)
+			if ((bool)gameManager && ((bool)localPlayer || OnlineLobby.Instance.IsSpectator) && !readySent)
 			{
 				// Set first so the signal goes out once per scene, even though OnUpdate runs every
 				// frame.
-				notificationSent = true;
-				OnlineLobby.Instance.SendDisconnect();
+				readySent = true;
+				OnlineLobby.Instance.SendMenuEvent();
 			}
 		}
 		else if (gameManager.isEnding)
 		{
 			if (!endHandled)
 			{
-				// The end is handled once; spectators only disconnect, while players send their
-				// final stats.
+				// The end is handled once; spectators only send the menu event, while players send
+				// their final stats.
 				endHandled = true;
 				stopSendingUpdates = true;
 				if (OnlineLobby.Instance.IsSpectator)
 				{
-					OnlineLobby.Instance.SendDisconnect();
+					OnlineLobby.Instance.SendMenuEvent();
 					return;
 				}
 				playerUpdate.Stats = ScoreTracker.Players[OnlineLobby.Instance.LocalPeerIndex];
@@ -228,7 +228,7 @@ public class GameplayController : OnlineSettingsBase
 			{
 				// Spacing is measured from this send, so an early send caused by an important
 				// change also pushes back the next periodic one.
-				nextUpdateTime = gameManager.songTime + 2.0;
+				nextUpdateTime = gameManager.songTime + UpdateInterval;
 				OnlineLobby.Instance.Send(songStartPacket, DeliveryMode.Sequenced, 0);
 			}
 		}
