@@ -140,23 +140,23 @@ public class MIDIInputManager : MonoBehaviour
 		listener.Dispose();
 	}
 
-	public string GetDeviceLabel(PlayerSlot player, int deviceVal)
+	public string GetDeviceLabel(PlayerSlot player, int deviceIndex)
 	{
-		string text = LocalizationManager.Instance.GetLanguageText("Device not available.");
-		string text2 = m_MidiInputListener.GetDeviceName(deviceVal);
-		if (text2 != "")
+		string notAvailableText = LocalizationManager.Instance.GetLanguageText("Device not available.");
+		string deviceName = m_MidiInputListener.GetDeviceName(deviceIndex);
+		if (deviceName != "")
 		{
-			PlayerSlot player2 = FindPlayerByDevice(text2);
-			if (player2 != null && player2 != player)
+			PlayerSlot owner = FindPlayerByDevice(deviceName);
+			if (owner != null && owner != player)
 			{
-				return GetInUsePrefix() + player2.Entity.playerName;
+				return GetInUsePrefix() + owner.Entity.playerName;
 			}
-			return text2;
+			return deviceName;
 		}
-		return text;
+		return notAvailableText;
 	}
 
-	public void AssignDevice(PlayerSlot player, int channel)
+	public void AssignDevice(PlayerSlot player, int deviceIndex)
 	{
 		if (player.Entity.isRemotePlayer)
 		{
@@ -165,20 +165,20 @@ public class MIDIInputManager : MonoBehaviour
 		if (player.Entity.IsAnyDrumsController)
 		{
 			// Any existing binding for this player is dropped first, so each player holds at most
-			// one kit. A channel of -1 then just leaves the player unbound.
+			// one kit. A device index of -1 then just leaves the player unbound.
 			RemovePlayer(player);
-			if (channel == -1)
+			if (deviceIndex == -1)
 			{
 				return;
 			}
 			try
 			{
-				if (channel > CountDevices() - 1)
+				if (deviceIndex > CountDevices() - 1)
 				{
 					player.Entity.MIDIInputDeviceIndex.Reset();
 					return;
 				}
-				string deviceName = m_MidiInputListener.GetDeviceName(channel);
+				string deviceName = m_MidiInputListener.GetDeviceName(deviceIndex);
 				// A kit that is already bound to another player is refused, and the player's
 				// device index is reset.
 				if (FindPlayerByDevice(deviceName) != null)
@@ -186,7 +186,7 @@ public class MIDIInputManager : MonoBehaviour
 					player.Entity.MIDIInputDeviceIndex.Reset();
 					return;
 				}
-				NoteListener listener = new NoteListener(channel)
+				NoteListener listener = new NoteListener(deviceIndex)
 				{
 					OnNote = QueueHit
 				};
