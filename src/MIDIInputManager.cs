@@ -280,25 +280,25 @@ public class MIDIInputManager : MonoBehaviour
 		{
 			return;
 		}
-		int mIDIDeviceCount = CountDevices();
+		int deviceCount = CountDevices();
 		// The device list is only rescanned when the connected count changes. A swap that keeps
 		// the count the same is not noticed here.
-		if (m_KnownConnectedDeviceCount != mIDIDeviceCount)
+		if (m_KnownConnectedDeviceCount != deviceCount)
 		{
-			List<string> list = new List<string>();
-			for (int i = 0; i < mIDIDeviceCount; i++)
+			List<string> deviceNames = new List<string>();
+			for (int i = 0; i < deviceCount; i++)
 			{
-				list.Add(m_MidiInputListener.GetDeviceName(i));
+				deviceNames.Add(m_MidiInputListener.GetDeviceName(i));
 			}
-			List<PlayerSlot> list2 = new List<PlayerSlot>();
+			List<PlayerSlot> disconnectedPlayers = new List<PlayerSlot>();
 			for (int j = 0; j < m_MIDIDevices.Count; j++)
 			{
-				bool flag = false;
-				for (int k = 0; k < list.Count; k++)
+				bool isConnected = false;
+				for (int k = 0; k < deviceNames.Count; k++)
 				{
-					if (m_MIDIDevices[j].Listener.DeviceName == list[k])
+					if (m_MIDIDevices[j].Listener.DeviceName == deviceNames[k])
 					{
-						flag = true;
+						isConnected = true;
 						// When a kit keeps its name but moves to a different index, the player's
 						// stored index is updated and the kit is rebound through AssignDevice.
 						// Rebinding removes entry j and appends the new binding, so j steps back to
@@ -312,21 +312,21 @@ public class MIDIInputManager : MonoBehaviour
 						break;
 					}
 				}
-				if (!flag)
+				if (!isConnected)
 				{
 					Debug.Log(m_MIDIDevices[j].Listener.DeviceName + " was disconnected");
-					list2.Add(m_MIDIDevices[j].Player);
+					disconnectedPlayers.Add(m_MIDIDevices[j].Player);
 				}
 			}
 			// Disconnected players are collected first and removed afterwards, so RemovePlayer
 			// does not change m_MIDIDevices while the scan loop is iterating over it.
-			for (int l = 0; l < list2.Count; l++)
+			for (int l = 0; l < disconnectedPlayers.Count; l++)
 			{
-				list2[l].Entity.MIDIInputDeviceIndex.Reset();
-				RemovePlayer(list2[l]);
+				disconnectedPlayers[l].Entity.MIDIInputDeviceIndex.Reset();
+				RemovePlayer(disconnectedPlayers[l]);
 			}
 		}
-		m_KnownConnectedDeviceCount = mIDIDeviceCount;
+		m_KnownConnectedDeviceCount = deviceCount;
 	}
 
 	public PlayerSlot FindPlayerByDevice(string deviceName)
