@@ -399,51 +399,51 @@ public class MIDIInputManager : MonoBehaviour
 				continue;
 			}
 			PollListener(rewiredMIDIDevice);
-			foreach (PendingHit latestHit in rewiredMIDIDevice.PendingHits)
+			foreach (PendingHit hit in rewiredMIDIDevice.PendingHits)
 			{
 				// Maps MIDI velocity 0..127 onto an axis range of 0.5..1.0, so any registered hit
 				// reads at least half pressed. Velocity 127 gives 1.0, 64 gives about 0.75, and 0
 				// gives 0.5.
-				float axisValue = (float)(int)latestHit.Velocity / 127f / 2f + 0.5f;
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Red Pad", latestHit))
+				float axisValue = (float)(int)hit.Velocity / 127f / 2f + 0.5f;
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Red Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Snare", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Tom1", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Tom2", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Tom3", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Cymbal", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Cymbal", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Cymbal1", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Cymbal", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Cymbal", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Cymbal2", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Cymbal", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Cymbal", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Cymbal3", axisValue);
 				}
 				// Kick, Start and Select always report a full 1.0 value and ignore velocity,
 				// unlike the pads and cymbals.
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Kick Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Kick Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Kick", 1f);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Start", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Start", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("StartPad", 1f);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Select", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Select", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("SelectPad", 1f);
 				}
@@ -473,31 +473,31 @@ public class MIDIInputManager : MonoBehaviour
 			Debug.LogError("Wrong midi device detected skipping check");
 			return false;
 		}
-		if (!rewiredMIDIDevice.Profile.Mappings.TryGetValue(rewiredName, out var value))
+		if (!rewiredMIDIDevice.Profile.Mappings.TryGetValue(rewiredName, out var mappings))
 		{
 			return false;
 		}
-		for (int i = 0; i < value.Count; i++)
+		for (int i = 0; i < mappings.Count; i++)
 		{
-			NoteMapping mIDINoteMapping = value[i];
+			NoteMapping mapping = mappings[i];
 			// Only the first mapping whose note matches is consulted. A later entry with the same
 			// note number for this button is never reached, because every path out of this branch
 			// either breaks or returns.
-			if (mIDINoteMapping.NoteNumber == midiInput.NoteNumber)
+			if (mapping.NoteNumber == midiInput.NoteNumber)
 			{
 				// A repeat of the same note is ignored until OverHitThreshold seconds have passed
 				// since the last accepted strike of this mapping. The hit time is only refreshed
 				// after this check passes, so hits that arrive inside the window never extend it.
-				if (!(mIDINoteMapping.ExpiryTime < midiInput.Time))
+				if (!(mapping.ExpiryTime < midiInput.Time))
 				{
 					break;
 				}
 				// The timestamp is recorded before the velocity check, so a strike below the
 				// velocity floor still starts a new suppression window for this note.
-				mIDINoteMapping.hitTime = midiInput.Time;
+				mapping.hitTime = midiInput.Time;
 				// A hit whose velocity is below the mapping's Velocity is rejected. With the
 				// default floor of 10, a velocity of 9 is dropped and 10 is accepted.
-				if (midiInput.Velocity < mIDINoteMapping.Velocity)
+				if (midiInput.Velocity < mapping.Velocity)
 				{
 					break;
 				}
@@ -546,14 +546,14 @@ public class MIDIInputManager : MonoBehaviour
 		}
 	}
 
-	public List<NoteMapping> GetPlayerMapping(PlayerSlot player, string replyForm)
+	public List<NoteMapping> GetPlayerMapping(PlayerSlot player, string rewiredButton)
 	{
 		for (int i = 0; i < m_MIDIDevices.Count; i++)
 		{
 			if (m_MIDIDevices[i].Player == player)
 			{
 				List<NoteMapping> value = new List<NoteMapping>();
-				if (m_MIDIDevices[i].Profile.Mappings.TryGetValue(replyForm, out value))
+				if (m_MIDIDevices[i].Profile.Mappings.TryGetValue(rewiredButton, out value))
 				{
 					return value;
 				}
