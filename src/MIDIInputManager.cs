@@ -28,7 +28,7 @@ public class MIDIInputManager : MonoBehaviour
 		/// ExpiryTime is the moment after which the same note may trigger again. For example, a
 		/// hitTime of 2.0 with an OverHitThreshold of 0.05 gives 2.05.
 		/// </summary>
-		internal double ExpiryTime => hitTime + (double)OverHitThreshold;
+		internal double ExpiryTime => hitTime + OverHitThreshold;
 
 		public byte GetVelocity()
 		{
@@ -404,7 +404,7 @@ public class MIDIInputManager : MonoBehaviour
 				// Maps MIDI velocity 0..127 onto an axis range of 0.5..1.0, so any registered hit
 				// reads at least half pressed. Velocity 127 gives 1.0, 64 gives about 0.75, and 0
 				// gives 0.5.
-				float axisValue = (float)(int)hit.Velocity / 127f / 2f + 0.5f;
+				float axisValue = hit.Velocity / 127f / 2f + 0.5f;
 				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Red Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Snare", axisValue);
