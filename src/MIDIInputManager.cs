@@ -73,7 +73,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	public static MIDIInputManager Instance;
 
-	private MidiDeviceList m_MidiInputListener;
+	private MidiDeviceList m_DeviceList;
 
 	private bool m_IsEventChecking;
 
@@ -105,12 +105,12 @@ public class MIDIInputManager : MonoBehaviour
 
 	public int GetDeviceCount()
 	{
-		return m_MidiInputListener.GetDeviceCount();
+		return m_DeviceList.GetDeviceCount();
 	}
 
 	public int CountDevices()
 	{
-		return m_MidiInputListener.GetDeviceCount();
+		return m_DeviceList.GetDeviceCount();
 	}
 
 	public void RemovePlayer(PlayerSlot player)
@@ -143,7 +143,7 @@ public class MIDIInputManager : MonoBehaviour
 	public string GetDeviceLabel(PlayerSlot player, int deviceIndex)
 	{
 		string notAvailableText = LocalizationManager.Instance.GetLanguageText("Device not available.");
-		string deviceName = m_MidiInputListener.GetDeviceName(deviceIndex);
+		string deviceName = m_DeviceList.GetDeviceName(deviceIndex);
 		if (deviceName != "")
 		{
 			PlayerSlot owner = FindPlayerByDevice(deviceName);
@@ -178,7 +178,7 @@ public class MIDIInputManager : MonoBehaviour
 					player.Entity.MIDIInputDeviceIndex.Reset();
 					return;
 				}
-				string deviceName = m_MidiInputListener.GetDeviceName(deviceIndex);
+				string deviceName = m_DeviceList.GetDeviceName(deviceIndex);
 				// A kit that is already bound to another player is refused, and the player's
 				// device index is reset.
 				if (FindPlayerByDevice(deviceName) != null)
@@ -220,7 +220,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	private void Start()
 	{
-		m_MidiInputListener = new MidiDeviceList(MidiDeviceList.DeviceKind.Input);
+		m_DeviceList = new MidiDeviceList(MidiDeviceList.DeviceKind.Input);
 		m_ProfileDirectory = Path.Combine(Application.persistentDataPath, "MIDI Profiles");
 	}
 
@@ -288,7 +288,7 @@ public class MIDIInputManager : MonoBehaviour
 			List<string> deviceNames = new List<string>();
 			for (int i = 0; i < deviceCount; i++)
 			{
-				deviceNames.Add(m_MidiInputListener.GetDeviceName(i));
+				deviceNames.Add(m_DeviceList.GetDeviceName(i));
 			}
 			List<PlayerSlot> disconnectedPlayers = new List<PlayerSlot>();
 			for (int j = 0; j < m_MIDIDevices.Count; j++)
@@ -456,7 +456,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	private void CloseMIDIInput()
 	{
-		m_MidiInputListener.Dispose();
+		m_DeviceList.Dispose();
 		// The loop runs backwards because RemovePlayer takes entries out of m_MIDIDevices.
 		for (int i = m_MIDIDevices.Count - 1; i >= 0; i--)
 		{
