@@ -552,8 +552,7 @@ public class MIDIInputManager : MonoBehaviour
 		{
 			if (m_MIDIDevices[i].Player == player)
 			{
-				List<NoteMapping> value = new List<NoteMapping>();
-				if (m_MIDIDevices[i].Profile.Mappings.TryGetValue(rewiredButton, out value))
+				if (m_MIDIDevices[i].Profile.Mappings.TryGetValue(rewiredButton, out var value))
 				{
 					return value;
 				}
