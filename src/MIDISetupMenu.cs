@@ -110,7 +110,7 @@ public class MIDISetupMenu : BaseMenu
 
     void InitializeMainMenuAlternate()
     {
-        if ((int)(IntGameSetting)player.Entity.InputDevice != -1)
+        if ((int)player.Entity.InputDevice != -1)
         {
             string[] options = new string[7];
             options[0] = "";
@@ -140,14 +140,14 @@ public class MIDISetupMenu : BaseMenu
         // shrinks to the single Input Device option.
         if (lockedSetting == INPUT_DEVICE_OPTION)
         {
-            if (((NumericGameSetting<int>)editedSetting).CurrentValue == -1)
+            if (editedSetting.CurrentValue == -1)
             {
                 deviceText += LocalizationManager.Instance.GetLanguageText("None");
                 InitializeMainMenu();
             }
             else
             {
-                string controllerName = MIDIInputManager.Instance.GetDeviceLabel(player, ((NumericGameSetting<int>)player.Entity.InputDevice).CurrentValue);
+                string controllerName = MIDIInputManager.Instance.GetDeviceLabel(player, player.Entity.InputDevice.CurrentValue);
                 deviceText += controllerName;
                 // The main menu is rebuilt when the label lacks the manager's in-use prefix.
                 if (!controllerName.Contains(MIDIInputManager.Instance.GetInUsePrefix()))
@@ -196,7 +196,7 @@ public class MIDISetupMenu : BaseMenu
                         inHitDynamicsThreshold = true;
                         // The threshold is edited in the byte field and shown through
                         // IncrementHitThreshold(0), which only redraws the value.
-                        threshold = (byte)((NumericGameSetting<int>)player.Entity.HitDynamicsThreshold).CurrentValue;
+                        threshold = (byte)player.Entity.HitDynamicsThreshold.CurrentValue;
                         lockedSetting = THRESHOLD_OPTION;
                         editedSetting = player.Entity.HitDynamicsThreshold;
                         IncrementHitThreshold(0);
@@ -304,7 +304,7 @@ public class MIDISetupMenu : BaseMenu
 
     void InitializeMainMenu()
     {
-        if ((int)(IntGameSetting)player.Entity.InputDevice != -1)
+        if ((int)player.Entity.InputDevice != -1)
         {
             menuStrings = new string[] {
             INPUT_DEVICE_OPTION, QUICK_SETUP_OPTION, MAPPINGS_OPTION,
@@ -335,10 +335,10 @@ public class MIDISetupMenu : BaseMenu
             if (inHitDynamicsThreshold)
             {
                 IncrementHitThreshold(1);
-                ((NumericGameSetting<int>)editedSetting).Increment();
+                editedSetting.Increment();
                 return;
             }
-            ((NumericGameSetting<int>)editedSetting).Increment();
+            editedSetting.Increment();
             UpdateInputDeviceText();
             return;
         }
@@ -549,7 +549,7 @@ public class MIDISetupMenu : BaseMenu
         RefreshMenuText();
         if ((object)player.Entity.InputDevice == (object)editedSetting)
         {
-            MIDIInputManager.Instance.AssignDevice(player, ((NumericGameSetting<int>)editedSetting).CurrentValue);
+            MIDIInputManager.Instance.AssignDevice(player, editedSetting.CurrentValue);
         }
         editedSetting = null;
         lockedSetting = null;
@@ -613,10 +613,10 @@ public class MIDISetupMenu : BaseMenu
             if (inHitDynamicsThreshold)
             {
                 IncrementHitThreshold(-1);
-                ((NumericGameSetting<int>)editedSetting).Decrement();
+                editedSetting.Decrement();
                 return;
             }
-            ((NumericGameSetting<int>)editedSetting).Decrement();
+            editedSetting.Decrement();
             UpdateInputDeviceText();
             return;
         }
@@ -659,10 +659,10 @@ public class MIDISetupMenu : BaseMenu
             if (inHitDynamicsThreshold)
             {
                 IncrementHitThreshold(-1);
-                ((NumericGameSetting<int>)editedSetting).Decrement();
+                editedSetting.Decrement();
                 return;
             }
-            ((NumericGameSetting<int>)editedSetting).Decrement();
+            editedSetting.Decrement();
             UpdateInputDeviceText();
             return;
         }
@@ -703,11 +703,11 @@ public class MIDISetupMenu : BaseMenu
             int controllerCount = MIDIInputManager.Instance.CountDevices();
             if (controllerCount == 0)
             {
-                ((NumericGameSetting<int>)editedSetting).MaxValue = -1;
+                editedSetting.MaxValue = -1;
             }
             else
             {
-                ((NumericGameSetting<int>)editedSetting).MaxValue = controllerCount - 1;
+                editedSetting.MaxValue = controllerCount - 1;
             }
         }
         lockedSetting = selectedOption;
