@@ -730,24 +730,24 @@ public class MIDISetupMenu : BaseMenu
     {
         if (testDuration > 0f)
         {
-            MIDIInputManager.PendingHit data = MIDIInputManager.Instance.GetLastMIDIInput(player);
-            if (data.Velocity != 0)
+            MIDIInputManager.PendingHit hit = MIDIInputManager.Instance.GetLastMIDIInput(player);
+            if (hit.Velocity != 0)
             {
                 if (testMode)
                 {
-                    byte value = data.Velocity;
-                    if (value != notePreview)
+                    byte velocity = hit.Velocity;
+                    if (velocity != notePreview)
                     {
-                        menuStrings[1] = LocalizationManager.Instance.GetLanguageText("Velocity") + ": " + value.ToString();
-                        notePreview = value;
+                        menuStrings[1] = LocalizationManager.Instance.GetLanguageText("Velocity") + ": " + velocity.ToString();
+                        notePreview = velocity;
                         RefreshMenuText();
                     }
                 }
-                else if (previousHit.NoteNumber != data.NoteNumber)
+                else if (previousHit.NoteNumber != hit.NoteNumber)
                 {
-                    previousHit = data;
+                    previousHit = hit;
                     testDuration = 5f;
-                    ShowDetectedNote(data.NoteNumber);
+                    ShowDetectedNote(hit.NoteNumber);
                 }
                 else
                 {
@@ -759,12 +759,12 @@ public class MIDISetupMenu : BaseMenu
                     {
                         activeInputDeviceMappings = new List<MIDIInputManager.NoteMapping>();
                     }
-                    MIDIInputManager.NoteMapping item = new MIDIInputManager.NoteMapping
+                    MIDIInputManager.NoteMapping mapping = new MIDIInputManager.NoteMapping
                     {
-                        NoteNumber = data.NoteNumber,
+                        NoteNumber = hit.NoteNumber,
                         Velocity = 10
                     };
-                    activeInputDeviceMappings.Add(item);
+                    activeInputDeviceMappings.Add(mapping);
                     MIDIInputManager.Instance.StorePlayerMapping(player, (quickMapMode ? quickmapStrings[quickMapIndex] : currentMapping), activeInputDeviceMappings);
                     if (quickMapMode)
                     {
