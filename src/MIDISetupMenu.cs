@@ -41,8 +41,8 @@ public class MIDISetupMenu : BaseMenu
     byte threshold;
     int quickMapIndex;
     bool testMode;
-    byte notePreview;
-    int remainingSwitchTime;
+    byte shownVelocity;
+    int shownSeconds;
     bool inOverHitThreshold;
     float overHitThreshold;
     string desiredNoteString;
@@ -406,7 +406,7 @@ public class MIDISetupMenu : BaseMenu
         RefreshMenuText();
         testMode = true;
         testDuration = 10f;
-        remainingSwitchTime = 10;
+        shownSeconds = 10;
         // Player input is off during the test so pad hits only update the readout.
         // UpdateNoteDetection turns it back on when the test ends.
         MIDIInputManager.Instance.SetPlayerEnabled(player, false);
@@ -536,7 +536,7 @@ public class MIDISetupMenu : BaseMenu
         }
         if (selectedMenuOption == 3)
         {
-            DeletedSelectMenu();
+            RemoveSelectedMapping();
         }
     }
 
@@ -571,7 +571,7 @@ public class MIDISetupMenu : BaseMenu
     /// Only the in-memory list changes here. OnBack then redraws the mapping list with keepMappings
     /// = true, and the change reaches the input manager when the player leaves that list.
     /// </summary>
-    void DeletedSelectMenu()
+    void RemoveSelectedMapping()
     {
         activeInputDeviceMappings.RemoveAt(selectedMappingIndex);
         OnBack();
@@ -736,10 +736,10 @@ public class MIDISetupMenu : BaseMenu
                 if (testMode)
                 {
                     byte velocity = hit.Velocity;
-                    if (velocity != notePreview)
+                    if (velocity != shownVelocity)
                     {
                         menuStrings[1] = LocalizationManager.Instance.GetLanguageText("Velocity") + ": " + velocity.ToString();
-                        notePreview = velocity;
+                        shownVelocity = velocity;
                         RefreshMenuText();
                     }
                 }
@@ -784,12 +784,12 @@ public class MIDISetupMenu : BaseMenu
             if (testMode)
             {
                 // Counts the label down once per whole second. With testDuration starting at 10
-                // and remainingSwitchTime at 10, the label changes to "(9)" when testDuration
+                // and shownSeconds at 10, the label changes to "(9)" when testDuration
                 // falls to 9 or below.
-                if (testDuration <= remainingSwitchTime - 1)
+                if (testDuration <= shownSeconds - 1)
                 {
-                    remainingSwitchTime--;
-                    menuStrings[2] = "(" + remainingSwitchTime.ToString() + ")";
+                    shownSeconds--;
+                    menuStrings[2] = "(" + shownSeconds.ToString() + ")";
                     RefreshMenuText();
                     return;
                 }
