@@ -28,7 +28,7 @@ public class MIDIInputManager : MonoBehaviour
 		/// ExpiryTime is the moment after which the same note may trigger again. For example, a
 		/// hitTime of 2.0 with an OverHitThreshold of 0.05 gives 2.05.
 		/// </summary>
-		internal double ExpiryTime => hitTime + (double)OverHitThreshold;
+		internal double ExpiryTime => hitTime + OverHitThreshold;
 
 		public byte GetVelocity()
 		{
@@ -73,7 +73,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	public static MIDIInputManager Instance;
 
-	private MidiDeviceList m_MidiInputListener;
+	private MidiDeviceList m_DeviceList;
 
 	private bool m_IsEventChecking;
 
@@ -105,12 +105,12 @@ public class MIDIInputManager : MonoBehaviour
 
 	public int GetDeviceCount()
 	{
-		return m_MidiInputListener.GetDeviceCount();
+		return m_DeviceList.GetDeviceCount();
 	}
 
 	public int CountDevices()
 	{
-		return m_MidiInputListener.GetDeviceCount();
+		return m_DeviceList.GetDeviceCount();
 	}
 
 	public void RemovePlayer(PlayerSlot player)
@@ -140,23 +140,23 @@ public class MIDIInputManager : MonoBehaviour
 		listener.Dispose();
 	}
 
-	public string GetDeviceLabel(PlayerSlot player, int deviceVal)
+	public string GetDeviceLabel(PlayerSlot player, int deviceIndex)
 	{
-		string text = LocalizationManager.Instance.GetLanguageText("Device not available.");
-		string text2 = m_MidiInputListener.GetDeviceName(deviceVal);
-		if (text2 != "")
+		string notAvailableText = LocalizationManager.Instance.GetLanguageText("Device not available.");
+		string deviceName = m_DeviceList.GetDeviceName(deviceIndex);
+		if (deviceName != "")
 		{
-			PlayerSlot player2 = FindPlayerByDevice(text2);
-			if (player2 != null && player2 != player)
+			PlayerSlot owner = FindPlayerByDevice(deviceName);
+			if (owner != null && owner != player)
 			{
-				return GetInUsePrefix() + player2.Entity.playerName;
+				return GetInUsePrefix() + owner.Entity.playerName;
 			}
-			return text2;
+			return deviceName;
 		}
-		return text;
+		return notAvailableText;
 	}
 
-	public void AssignDevice(PlayerSlot player, int channel)
+	public void AssignDevice(PlayerSlot player, int deviceIndex)
 	{
 		if (player.Entity.isRemotePlayer)
 		{
@@ -165,20 +165,20 @@ public class MIDIInputManager : MonoBehaviour
 		if (player.Entity.IsAnyDrumsController)
 		{
 			// Any existing binding for this player is dropped first, so each player holds at most
-			// one kit. A channel of -1 then just leaves the player unbound.
+			// one kit. A device index of -1 then just leaves the player unbound.
 			RemovePlayer(player);
-			if (channel == -1)
+			if (deviceIndex == -1)
 			{
 				return;
 			}
 			try
 			{
-				if (channel > CountDevices() - 1)
+				if (deviceIndex > CountDevices() - 1)
 				{
 					player.Entity.MIDIInputDeviceIndex.Reset();
 					return;
 				}
-				string deviceName = m_MidiInputListener.GetDeviceName(channel);
+				string deviceName = m_DeviceList.GetDeviceName(deviceIndex);
 				// A kit that is already bound to another player is refused, and the player's
 				// device index is reset.
 				if (FindPlayerByDevice(deviceName) != null)
@@ -186,7 +186,7 @@ public class MIDIInputManager : MonoBehaviour
 					player.Entity.MIDIInputDeviceIndex.Reset();
 					return;
 				}
-				NoteListener listener = new NoteListener(channel)
+				NoteListener listener = new NoteListener(deviceIndex)
 				{
 					OnNote = QueueHit
 				};
@@ -220,7 +220,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	private void Start()
 	{
-		m_MidiInputListener = new MidiDeviceList(MidiDeviceList.DeviceKind.Input);
+		m_DeviceList = new MidiDeviceList(MidiDeviceList.DeviceKind.Input);
 		m_ProfileDirectory = Path.Combine(Application.persistentDataPath, "MIDI Profiles");
 	}
 
@@ -280,25 +280,25 @@ public class MIDIInputManager : MonoBehaviour
 		{
 			return;
 		}
-		int mIDIDeviceCount = CountDevices();
+		int deviceCount = CountDevices();
 		// The device list is only rescanned when the connected count changes. A swap that keeps
 		// the count the same is not noticed here.
-		if (m_KnownConnectedDeviceCount != mIDIDeviceCount)
+		if (m_KnownConnectedDeviceCount != deviceCount)
 		{
-			List<string> list = new List<string>();
-			for (int i = 0; i < mIDIDeviceCount; i++)
+			List<string> deviceNames = new List<string>();
+			for (int i = 0; i < deviceCount; i++)
 			{
-				list.Add(m_MidiInputListener.GetDeviceName(i));
+				deviceNames.Add(m_DeviceList.GetDeviceName(i));
 			}
-			List<PlayerSlot> list2 = new List<PlayerSlot>();
+			List<PlayerSlot> disconnectedPlayers = new List<PlayerSlot>();
 			for (int j = 0; j < m_MIDIDevices.Count; j++)
 			{
-				bool flag = false;
-				for (int k = 0; k < list.Count; k++)
+				bool isConnected = false;
+				for (int k = 0; k < deviceNames.Count; k++)
 				{
-					if (m_MIDIDevices[j].Listener.DeviceName == list[k])
+					if (m_MIDIDevices[j].Listener.DeviceName == deviceNames[k])
 					{
-						flag = true;
+						isConnected = true;
 						// When a kit keeps its name but moves to a different index, the player's
 						// stored index is updated and the kit is rebound through AssignDevice.
 						// Rebinding removes entry j and appends the new binding, so j steps back to
@@ -312,21 +312,21 @@ public class MIDIInputManager : MonoBehaviour
 						break;
 					}
 				}
-				if (!flag)
+				if (!isConnected)
 				{
 					Debug.Log(m_MIDIDevices[j].Listener.DeviceName + " was disconnected");
-					list2.Add(m_MIDIDevices[j].Player);
+					disconnectedPlayers.Add(m_MIDIDevices[j].Player);
 				}
 			}
 			// Disconnected players are collected first and removed afterwards, so RemovePlayer
 			// does not change m_MIDIDevices while the scan loop is iterating over it.
-			for (int l = 0; l < list2.Count; l++)
+			for (int l = 0; l < disconnectedPlayers.Count; l++)
 			{
-				list2[l].Entity.MIDIInputDeviceIndex.Reset();
-				RemovePlayer(list2[l]);
+				disconnectedPlayers[l].Entity.MIDIInputDeviceIndex.Reset();
+				RemovePlayer(disconnectedPlayers[l]);
 			}
 		}
-		m_KnownConnectedDeviceCount = mIDIDeviceCount;
+		m_KnownConnectedDeviceCount = deviceCount;
 	}
 
 	public PlayerSlot FindPlayerByDevice(string deviceName)
@@ -399,51 +399,51 @@ public class MIDIInputManager : MonoBehaviour
 				continue;
 			}
 			PollListener(rewiredMIDIDevice);
-			foreach (PendingHit latestHit in rewiredMIDIDevice.PendingHits)
+			foreach (PendingHit hit in rewiredMIDIDevice.PendingHits)
 			{
 				// Maps MIDI velocity 0..127 onto an axis range of 0.5..1.0, so any registered hit
 				// reads at least half pressed. Velocity 127 gives 1.0, 64 gives about 0.75, and 0
 				// gives 0.5.
-				float axisValue = (float)(int)latestHit.Velocity / 127f / 2f + 0.5f;
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Red Pad", latestHit))
+				float axisValue = hit.Velocity / 127f / 2f + 0.5f;
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Red Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Snare", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Tom1", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Tom2", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Tom3", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Cymbal", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Yellow Cymbal", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Cymbal1", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Cymbal", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Blue Cymbal", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Cymbal2", axisValue);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Cymbal", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Green Cymbal", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Cymbal3", axisValue);
 				}
 				// Kick, Start and Select always report a full 1.0 value and ignore velocity,
 				// unlike the pads and cymbals.
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Kick Pad", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Kick Pad", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("Kick", 1f);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Start", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Start", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("StartPad", 1f);
 				}
-				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Select", latestHit))
+				if (ContainsMatchingMIDINote(rewiredMIDIDevice, "Select", hit))
 				{
 					rewiredMIDIDevice.Controller.SetAxisValue("SelectPad", 1f);
 				}
@@ -456,7 +456,7 @@ public class MIDIInputManager : MonoBehaviour
 
 	private void CloseMIDIInput()
 	{
-		m_MidiInputListener.Dispose();
+		m_DeviceList.Dispose();
 		// The loop runs backwards because RemovePlayer takes entries out of m_MIDIDevices.
 		for (int i = m_MIDIDevices.Count - 1; i >= 0; i--)
 		{
@@ -473,31 +473,31 @@ public class MIDIInputManager : MonoBehaviour
 			Debug.LogError("Wrong midi device detected skipping check");
 			return false;
 		}
-		if (!rewiredMIDIDevice.Profile.Mappings.TryGetValue(rewiredName, out var value))
+		if (!rewiredMIDIDevice.Profile.Mappings.TryGetValue(rewiredName, out var mappings))
 		{
 			return false;
 		}
-		for (int i = 0; i < value.Count; i++)
+		for (int i = 0; i < mappings.Count; i++)
 		{
-			NoteMapping mIDINoteMapping = value[i];
+			NoteMapping mapping = mappings[i];
 			// Only the first mapping whose note matches is consulted. A later entry with the same
 			// note number for this button is never reached, because every path out of this branch
 			// either breaks or returns.
-			if (mIDINoteMapping.NoteNumber == midiInput.NoteNumber)
+			if (mapping.NoteNumber == midiInput.NoteNumber)
 			{
 				// A repeat of the same note is ignored until OverHitThreshold seconds have passed
 				// since the last accepted strike of this mapping. The hit time is only refreshed
 				// after this check passes, so hits that arrive inside the window never extend it.
-				if (!(mIDINoteMapping.ExpiryTime < midiInput.Time))
+				if (!(mapping.ExpiryTime < midiInput.Time))
 				{
 					break;
 				}
 				// The timestamp is recorded before the velocity check, so a strike below the
 				// velocity floor still starts a new suppression window for this note.
-				mIDINoteMapping.hitTime = midiInput.Time;
+				mapping.hitTime = midiInput.Time;
 				// A hit whose velocity is below the mapping's Velocity is rejected. With the
 				// default floor of 10, a velocity of 9 is dropped and 10 is accepted.
-				if (midiInput.Velocity < mIDINoteMapping.Velocity)
+				if (midiInput.Velocity < mapping.Velocity)
 				{
 					break;
 				}
@@ -546,14 +546,13 @@ public class MIDIInputManager : MonoBehaviour
 		}
 	}
 
-	public List<NoteMapping> GetPlayerMapping(PlayerSlot player, string replyForm)
+	public List<NoteMapping> GetPlayerMapping(PlayerSlot player, string rewiredButton)
 	{
 		for (int i = 0; i < m_MIDIDevices.Count; i++)
 		{
 			if (m_MIDIDevices[i].Player == player)
 			{
-				List<NoteMapping> value = new List<NoteMapping>();
-				if (m_MIDIDevices[i].Profile.Mappings.TryGetValue(replyForm, out value))
+				if (m_MIDIDevices[i].Profile.Mappings.TryGetValue(rewiredButton, out var value))
 				{
 					return value;
 				}

@@ -41,8 +41,8 @@ public class MIDISetupMenu : BaseMenu
     byte threshold;
     int quickMapIndex;
     bool testMode;
-    byte notePreview;
-    int remainingSwitchTime;
+    byte shownVelocity;
+    int shownSeconds;
     bool inOverHitThreshold;
     float overHitThreshold;
     string desiredNoteString;
@@ -110,7 +110,7 @@ public class MIDISetupMenu : BaseMenu
 
     void InitializeMainMenuAlternate()
     {
-        if ((int)(IntGameSetting)player.Entity.InputDevice != -1)
+        if ((int)player.Entity.InputDevice != -1)
         {
             string[] options = new string[7];
             options[0] = "";
@@ -140,14 +140,14 @@ public class MIDISetupMenu : BaseMenu
         // shrinks to the single Input Device option.
         if (lockedSetting == INPUT_DEVICE_OPTION)
         {
-            if (((NumericGameSetting<int>)editedSetting).CurrentValue == -1)
+            if (editedSetting.CurrentValue == -1)
             {
                 deviceText += LocalizationManager.Instance.GetLanguageText("None");
                 InitializeMainMenu();
             }
             else
             {
-                string controllerName = MIDIInputManager.Instance.GetDeviceLabel(player, ((NumericGameSetting<int>)player.Entity.InputDevice).CurrentValue);
+                string controllerName = MIDIInputManager.Instance.GetDeviceLabel(player, player.Entity.InputDevice.CurrentValue);
                 deviceText += controllerName;
                 // The main menu is rebuilt when the label lacks the manager's in-use prefix.
                 if (!controllerName.Contains(MIDIInputManager.Instance.GetInUsePrefix()))
@@ -196,7 +196,7 @@ public class MIDISetupMenu : BaseMenu
                         inHitDynamicsThreshold = true;
                         // The threshold is edited in the byte field and shown through
                         // IncrementHitThreshold(0), which only redraws the value.
-                        threshold = (byte)((NumericGameSetting<int>)player.Entity.HitDynamicsThreshold).CurrentValue;
+                        threshold = (byte)player.Entity.HitDynamicsThreshold.CurrentValue;
                         lockedSetting = THRESHOLD_OPTION;
                         editedSetting = player.Entity.HitDynamicsThreshold;
                         IncrementHitThreshold(0);
@@ -304,7 +304,7 @@ public class MIDISetupMenu : BaseMenu
 
     void InitializeMainMenu()
     {
-        if ((int)(IntGameSetting)player.Entity.InputDevice != -1)
+        if ((int)player.Entity.InputDevice != -1)
         {
             menuStrings = new string[] {
             INPUT_DEVICE_OPTION, QUICK_SETUP_OPTION, MAPPINGS_OPTION,
@@ -335,10 +335,10 @@ public class MIDISetupMenu : BaseMenu
             if (inHitDynamicsThreshold)
             {
                 IncrementHitThreshold(1);
-                ((NumericGameSetting<int>)editedSetting).Increment();
+                editedSetting.Increment();
                 return;
             }
-            ((NumericGameSetting<int>)editedSetting).Increment();
+            editedSetting.Increment();
             UpdateInputDeviceText();
             return;
         }
@@ -406,7 +406,7 @@ public class MIDISetupMenu : BaseMenu
         RefreshMenuText();
         testMode = true;
         testDuration = 10f;
-        remainingSwitchTime = 10;
+        shownSeconds = 10;
         // Player input is off during the test so pad hits only update the readout.
         // UpdateNoteDetection turns it back on when the test ends.
         MIDIInputManager.Instance.SetPlayerEnabled(player, false);
@@ -536,7 +536,7 @@ public class MIDISetupMenu : BaseMenu
         }
         if (selectedMenuOption == 3)
         {
-            DeletedSelectMenu();
+            RemoveSelectedMapping();
         }
     }
 
@@ -549,7 +549,7 @@ public class MIDISetupMenu : BaseMenu
         RefreshMenuText();
         if ((object)player.Entity.InputDevice == (object)editedSetting)
         {
-            MIDIInputManager.Instance.AssignDevice(player, ((NumericGameSetting<int>)editedSetting).CurrentValue);
+            MIDIInputManager.Instance.AssignDevice(player, editedSetting.CurrentValue);
         }
         editedSetting = null;
         lockedSetting = null;
@@ -571,7 +571,7 @@ public class MIDISetupMenu : BaseMenu
     /// Only the in-memory list changes here. OnBack then redraws the mapping list with keepMappings
     /// = true, and the change reaches the input manager when the player leaves that list.
     /// </summary>
-    void DeletedSelectMenu()
+    void RemoveSelectedMapping()
     {
         activeInputDeviceMappings.RemoveAt(selectedMappingIndex);
         OnBack();
@@ -613,10 +613,10 @@ public class MIDISetupMenu : BaseMenu
             if (inHitDynamicsThreshold)
             {
                 IncrementHitThreshold(-1);
-                ((NumericGameSetting<int>)editedSetting).Decrement();
+                editedSetting.Decrement();
                 return;
             }
-            ((NumericGameSetting<int>)editedSetting).Decrement();
+            editedSetting.Decrement();
             UpdateInputDeviceText();
             return;
         }
@@ -659,10 +659,10 @@ public class MIDISetupMenu : BaseMenu
             if (inHitDynamicsThreshold)
             {
                 IncrementHitThreshold(-1);
-                ((NumericGameSetting<int>)editedSetting).Decrement();
+                editedSetting.Decrement();
                 return;
             }
-            ((NumericGameSetting<int>)editedSetting).Decrement();
+            editedSetting.Decrement();
             UpdateInputDeviceText();
             return;
         }
@@ -703,11 +703,11 @@ public class MIDISetupMenu : BaseMenu
             int controllerCount = MIDIInputManager.Instance.CountDevices();
             if (controllerCount == 0)
             {
-                ((NumericGameSetting<int>)editedSetting).MaxValue = -1;
+                editedSetting.MaxValue = -1;
             }
             else
             {
-                ((NumericGameSetting<int>)editedSetting).MaxValue = controllerCount - 1;
+                editedSetting.MaxValue = controllerCount - 1;
             }
         }
         lockedSetting = selectedOption;
@@ -730,24 +730,24 @@ public class MIDISetupMenu : BaseMenu
     {
         if (testDuration > 0f)
         {
-            MIDIInputManager.PendingHit data = MIDIInputManager.Instance.GetLastMIDIInput(player);
-            if (data.Velocity != 0)
+            MIDIInputManager.PendingHit hit = MIDIInputManager.Instance.GetLastMIDIInput(player);
+            if (hit.Velocity != 0)
             {
                 if (testMode)
                 {
-                    byte value = data.Velocity;
-                    if (value != notePreview)
+                    byte velocity = hit.Velocity;
+                    if (velocity != shownVelocity)
                     {
-                        menuStrings[1] = LocalizationManager.Instance.GetLanguageText("Velocity") + ": " + value.ToString();
-                        notePreview = value;
+                        menuStrings[1] = LocalizationManager.Instance.GetLanguageText("Velocity") + ": " + velocity.ToString();
+                        shownVelocity = velocity;
                         RefreshMenuText();
                     }
                 }
-                else if (previousHit.NoteNumber != data.NoteNumber)
+                else if (previousHit.NoteNumber != hit.NoteNumber)
                 {
-                    previousHit = data;
+                    previousHit = hit;
                     testDuration = 5f;
-                    ShowDetectedNote(data.NoteNumber);
+                    ShowDetectedNote(hit.NoteNumber);
                 }
                 else
                 {
@@ -759,12 +759,12 @@ public class MIDISetupMenu : BaseMenu
                     {
                         activeInputDeviceMappings = new List<MIDIInputManager.NoteMapping>();
                     }
-                    MIDIInputManager.NoteMapping item = new MIDIInputManager.NoteMapping
+                    MIDIInputManager.NoteMapping mapping = new MIDIInputManager.NoteMapping
                     {
-                        NoteNumber = data.NoteNumber,
+                        NoteNumber = hit.NoteNumber,
                         Velocity = 10
                     };
-                    activeInputDeviceMappings.Add(item);
+                    activeInputDeviceMappings.Add(mapping);
                     MIDIInputManager.Instance.StorePlayerMapping(player, (quickMapMode ? quickmapStrings[quickMapIndex] : currentMapping), activeInputDeviceMappings);
                     if (quickMapMode)
                     {
@@ -784,12 +784,12 @@ public class MIDISetupMenu : BaseMenu
             if (testMode)
             {
                 // Counts the label down once per whole second. With testDuration starting at 10
-                // and remainingSwitchTime at 10, the label changes to "(9)" when testDuration
+                // and shownSeconds at 10, the label changes to "(9)" when testDuration
                 // falls to 9 or below.
-                if (testDuration <= remainingSwitchTime - 1)
+                if (testDuration <= shownSeconds - 1)
                 {
-                    remainingSwitchTime--;
-                    menuStrings[2] = "(" + remainingSwitchTime.ToString() + ")";
+                    shownSeconds--;
+                    menuStrings[2] = "(" + shownSeconds.ToString() + ")";
                     RefreshMenuText();
                     return;
                 }
