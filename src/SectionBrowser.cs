@@ -22,12 +22,12 @@ public class SectionBrowser : BaseMenu
     private bool openFromSortSelect;
     private bool openFromOptions;
 
-    public void ShowSectionMenu(bool direction)
+    public void ShowSectionMenu(bool fromOptions)
     {
         openFromSortSelect = true;
         openFromSeasonFiltering = true;
         openFromSongsFiltering = false;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         // SectionNames are translated, so multi-language display stays on. Filter lists turn it
         // off and translate their names in ApplyArtistAlbumLabels.
         menuStrings = SongLibrary.SectionNames;
@@ -100,12 +100,12 @@ public class SectionBrowser : BaseMenu
         gameObject.SetActive(false);
     }
 
-    public void ShowSongListMenu(bool direction)
+    public void ShowSongListMenu(bool fromOptions)
     {
         openFromSortSelect = true;
         openFromSeasonFiltering = true;
         openFromSongsFiltering = true;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         BuildMenuStrings();
         allowMultiLanguage = false;
 
@@ -121,12 +121,12 @@ public class SectionBrowser : BaseMenu
         gameObject.SetActive(false);
     }
 
-    public void ShowFilterMenu(bool direction)
+    public void ShowFilterMenu(bool fromOptions)
     {
         openFromSortSelect = false;
         openFromSeasonFiltering = false;
         openFromSongsFiltering = true;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         BuildMenuStrings();
         allowMultiLanguage = false;
 
@@ -148,15 +148,15 @@ public class SectionBrowser : BaseMenu
         {
             return;
         }
-        ClosePauseFromSongSelection();
+        CloseToSelectedFolder();
     }
 
-    public void ShowSongListMenuAtTop(bool direction)
+    public void ShowSongListMenuAtTop(bool fromOptions)
     {
         openFromSortSelect = false;
         openFromSeasonFiltering = false;
         openFromSongsFiltering = true;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         BuildMenuStrings();
         allowMultiLanguage = false;
 
@@ -170,30 +170,30 @@ public class SectionBrowser : BaseMenu
         gameObject.SetActive(true);
     }
 
-    private void ClosePauseFromSongSelection()
+    private void CloseToSelectedFolder()
     {
         if (SongLibrary.HasFolders)
         {
             // selectedIndex points into Folders directly, so this depends on the folder list mode
             // keeping its paging in line with SongLibrary.Folders.
-            SongFolder songInfo = SongLibrary.Folders[selectedIndex];
+            SongFolder folder = SongLibrary.Folders[selectedIndex];
             // Descending folders start the song cursor at startIndex, others at one past it.
-            songSelect.StartHighlight(songInfo.isDescending ? songInfo.startIndex : songInfo.startIndex + 1, true);
+            songSelect.StartHighlight(folder.isDescending ? folder.startIndex : folder.startIndex + 1, true);
         }
         gameObject.SetActive(false);
     }
 
-    public void ShowEntryAt(int category, bool direction)
+    public void ShowEntryAt(int folderIndex, bool fromOptions)
     {
         openFromSortSelect = false;
         openFromSeasonFiltering = false;
         openFromSongsFiltering = false;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         allowMultiLanguage = false;
 
         PreparePaging();
 
-        StartHighlight(category, true);
+        StartHighlight(folderIndex, true);
 
         UpdateSelectables();
         Canvas.ForceUpdateCanvases();
@@ -236,7 +236,7 @@ public class SectionBrowser : BaseMenu
         }
         else
         {
-            ClosePauseFromSongSelection();
+            CloseToSelectedFolder();
         }
     }
 
@@ -264,12 +264,12 @@ public class SectionBrowser : BaseMenu
         }
     }
 
-    public void ReopenSectionMenu(bool direction)
+    public void ReopenSectionMenu(bool fromOptions)
     {
         openFromSortSelect = true;
         openFromSeasonFiltering = true;
         openFromSongsFiltering = false;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         menuStrings = SongLibrary.SectionNames;
         allowMultiLanguage = true;
 
@@ -283,12 +283,12 @@ public class SectionBrowser : BaseMenu
         gameObject.SetActive(false);
     }
 
-    public void ShowStandardMenu(bool direction)
+    public void ShowStandardMenu(bool fromOptions)
     {
         openFromSortSelect = false;
         openFromSeasonFiltering = true;
         openFromSongsFiltering = false;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         menuStrings = SongLibrary.SectionNames;
         allowMultiLanguage = true;
 
@@ -374,7 +374,7 @@ public class SectionBrowser : BaseMenu
         }
         else
         {
-            ClosePauseFromSongSelection();
+            CloseToSelectedFolder();
         }
     }
 
@@ -398,12 +398,12 @@ public class SectionBrowser : BaseMenu
         }
     }
 
-    public void ShowOptionsMenu(bool direction)
+    public void ShowOptionsMenu(bool fromOptions)
     {
         openFromSortSelect = true;
         openFromSeasonFiltering = false;
         openFromSongsFiltering = false;
-        openFromOptions = direction;
+        openFromOptions = fromOptions;
         menuStrings = optionsMenuStrings;
         allowMultiLanguage = true;
 
