@@ -37,7 +37,7 @@ public class InGameSettingsMenu : BaseMenu
 	private void OnEnable()
 	{
 		base.OnEnable();
-		((TMP_Text)pausedText).text = LocalizationManager.Instance.GetLanguageText("OPTIONS");
+		pausedText.text = LocalizationManager.Instance.GetLanguageText("OPTIONS");
 	}
 
 	/// <summary>

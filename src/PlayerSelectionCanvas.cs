@@ -23,7 +23,7 @@ public class PlayerSelectionCanvas : MonoBehaviour
 	public void SongMenu()
 	{
 		SongLibrary.SetSetting(SongLibrary.ShowSetlist, newValue: false);
-		((Component)this).gameObject.SetActive(false);
+		gameObject.SetActive(false);
 		songSelect.SetActive(true);
 	}
 
@@ -32,7 +32,7 @@ public class PlayerSelectionCanvas : MonoBehaviour
 		// The song is released before the fade so the Gameplay scene begins without it held.
 		BassAudioManager.Instance.ReleaseSong();
 		FadeBehaviour.Instance.FadeToScene("Gameplay", 0f);
-		((Behaviour)this).enabled = false;
+		enabled = false;
 	}
 
 	private void Update()
@@ -53,13 +53,13 @@ public class PlayerSelectionCanvas : MonoBehaviour
 		// four entries.
 		for (int i = 0; i < 4; i++)
 		{
-			if (!((Component)players[i]).gameObject.activeInHierarchy)
+			if (!players[i].gameObject.activeInHierarchy)
 			{
 				// A hidden seat is shown once its player has a profile, but it is counted only
 				// from the next frame.
 				if (GlobalVariables.Instance.Players[i].Entity != null)
 				{
-					((Component)players[i]).gameObject.SetActive(true);
+					players[i].gameObject.SetActive(true);
 				}
 				continue;
 			}
@@ -75,12 +75,11 @@ public class PlayerSelectionCanvas : MonoBehaviour
 		{
 			return;
 		}
-		PlayerProfileMenu[] array = playerMenus;
 		// Any profile menu still open and unfinished holds back the start even when all seats are
 		// ready.
-		foreach (PlayerProfileMenu val in array)
+		foreach (PlayerProfileMenu profileMenu in playerMenus)
 		{
-			if (val.IsOpen && !val.IsFinished)
+			if (profileMenu.IsOpen && !profileMenu.IsFinished)
 			{
 				return;
 			}
@@ -95,18 +94,18 @@ public class PlayerSelectionCanvas : MonoBehaviour
 		allowChangingControls = CHNetManager.Instance.IsConnected;
 		for (int i = 0; i < 4; i++)
 		{
-			if (!((Component)players[i]).gameObject.activeInHierarchy && GlobalVariables.Instance.Players[i].IsActive)
+			if (!players[i].gameObject.activeInHierarchy && GlobalVariables.Instance.Players[i].IsActive)
 			{
-				((Component)players[i]).gameObject.SetActive(true);
+				players[i].gameObject.SetActive(true);
 			}
 		}
-		((Component)((Component)this).transform.Find("SpectatorHost")).gameObject.SetActive(false);
+		transform.Find("SpectatorHost").gameObject.SetActive(false);
 		if (CHNetManager.Instance.IsConnected && OnlineLobby.Instance.IsSpectator)
 		{
 			OnlineLobby.Instance.SendDisconnect();
 			if (CHNetManager.Instance.IsReady)
 			{
-				((Component)((Component)this).transform.Find("SpectatorHost")).gameObject.SetActive(true);
+				transform.Find("SpectatorHost").gameObject.SetActive(true);
 			}
 		}
 	}

@@ -24,8 +24,7 @@ internal class PlayerSelectionScreen : OnlineSettingsBase
 		// Every menu whose PlayerIndex equals the sender's index gets the selection; if none
 		// match, the packet has no effect.
 		GetReader().Read<PlayerSelectionPacket>(selectionPacket);
-		PlayerSelectionMenu[] array = selectionMenus;
-		foreach (PlayerSelectionMenu playerSelectionMenu in array)
+		foreach (PlayerSelectionMenu playerSelectionMenu in selectionMenus)
 		{
 			if (playerSelectionMenu.PlayerIndex == selectionPacket.PeerIndex)
 			{
@@ -57,8 +56,7 @@ internal class PlayerSelectionScreen : OnlineSettingsBase
 
 	public override void OnMenuEvent(MenuEventArgs args)
 	{
-		PlayerSelectionMenu[] array = selectionMenus;
-		foreach (PlayerSelectionMenu playerSelectionMenu in array)
+		foreach (PlayerSelectionMenu playerSelectionMenu in selectionMenus)
 		{
 			if (playerSelectionMenu.PlayerIndex == args.PlayerIndex)
 			{

@@ -82,8 +82,7 @@ public class Transition : MonoBehaviour
 				rectTransform.anchoredPosition3D = originalPosition + Vector3.Lerp(HiddenOffset, ShownOffset, PositionCurve.Evaluate(time));
 				foreach (CanvasRenderer canvasRenderer2 in array)
 				{
-					float alpha = AlphaCurve.Evaluate(time);
-					canvasRenderer2.SetAlpha(alpha);
+					canvasRenderer2.SetAlpha(AlphaCurve.Evaluate(time));
 				}
 				yield return new WaitForEndOfFrame();
 				// Duration is used as a rate, not a length: time rises by unscaledDeltaTime times
@@ -120,8 +119,7 @@ public class Transition : MonoBehaviour
 				rectTransform.anchoredPosition3D = originalPosition + Vector3.Lerp(HiddenOffset, ShownOffset, PositionCurve.Evaluate(time));
 				foreach (CanvasRenderer canvasRenderer2 in array)
 				{
-					float alpha = AlphaCurve.Evaluate(time);
-					canvasRenderer2.SetAlpha(alpha);
+					canvasRenderer2.SetAlpha(AlphaCurve.Evaluate(time));
 				}
 				yield return new WaitForEndOfFrame();
 				time -= Time.unscaledDeltaTime * _speed;

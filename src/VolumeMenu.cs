@@ -135,8 +135,7 @@ public class VolumeMenu : BaseSettingMenu
 
 	protected override void UpdateSettingText()
 	{
-		string text = this.selectedSetting.GetPercentString;
-		this.textObjects[this.selectedIndex].text = text;
+		this.textObjects[this.selectedIndex].text = this.selectedSetting.GetPercentString;
 	}
 
 	public override void OnValueDecreased(string input = "")
