@@ -18,7 +18,7 @@ public class PlayerSelectionCanvas : MonoBehaviour
 	[SerializeField]
 	private PlayerProfileMenu[] playerMenus;
 
-	private bool allowChangingControls;
+	private bool isOnline;
 
 	public void SongMenu()
 	{
@@ -39,7 +39,7 @@ public class PlayerSelectionCanvas : MonoBehaviour
 	{
 		// While connected online, this screen never counts ready players or starts the song here;
 		// only a spectator's primary button press sends a packet.
-		if (allowChangingControls)
+		if (isOnline)
 		{
 			if (OnlineLobby.Instance.IsSpectator && GlobalVariables.Instance.PrimaryPlayer.RewiredPlayer.GetButtonDown(0))
 			{
@@ -47,8 +47,8 @@ public class PlayerSelectionCanvas : MonoBehaviour
 			}
 			return;
 		}
-		int num = 0;
-		int num2 = 0;
+		int shownSeats = 0;
+		int readySeats = 0;
 		// Assumes four seats: players and GlobalVariables.Instance.Players must each hold at least
 		// four entries.
 		for (int i = 0; i < 4; i++)
@@ -63,15 +63,15 @@ public class PlayerSelectionCanvas : MonoBehaviour
 				}
 				continue;
 			}
-			num++;
+			shownSeats++;
 			if (players[i].IsReady)
 			{
-				num2++;
+				readySeats++;
 			}
 		}
 		// Start only when at least one seat is visible and every visible seat is ready; the zero
 		// checks stop an empty lobby from starting at once.
-		if (num != num2 || num == 0 || num2 == 0)
+		if (shownSeats != readySeats || shownSeats == 0 || readySeats == 0)
 		{
 			return;
 		}
@@ -91,7 +91,7 @@ public class PlayerSelectionCanvas : MonoBehaviour
 	{
 		headerText.text = GlobalVariables.Instance.CurrentSong.Name.Value;
 		subtitleText.text = GlobalVariables.Instance.CurrentSong.GetSubtitle();
-		allowChangingControls = CHNetManager.Instance.IsConnected;
+		isOnline = CHNetManager.Instance.IsConnected;
 		for (int i = 0; i < 4; i++)
 		{
 			if (!players[i].gameObject.activeInHierarchy && GlobalVariables.Instance.Players[i].IsActive)
