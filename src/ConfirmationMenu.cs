@@ -67,7 +67,7 @@ public class ConfirmationMenu : BaseMenu
 	public override void OnConfirmClosed()
 	{
 		// The title is kept so a callback that reopens this menu with new content can be detected.
-		string text = this.messageTitleText.text;
+		string shownTitle = this.messageTitleText.text;
 		if (this.selectedResult == 0)
 		{
 			this.ConfirmCallback();
@@ -78,7 +78,7 @@ public class ConfirmationMenu : BaseMenu
 		}
 		// The menu exits only when the callback left the title unchanged; a reused dialog stays
 		// open.
-		if (text == this.messageTitleText.text)
+		if (shownTitle == this.messageTitleText.text)
 		{
 			this.ExitMenu(true, true);
 		}
@@ -115,7 +115,7 @@ public class ConfirmationMenu : BaseMenu
 
 	public override void OnDefaultClosed()
 	{
-		string text = this.messageTitleText.text;
+		string shownTitle = this.messageTitleText.text;
 		if (this.selectedResult == 0)
 		{
 			this.ConfirmCallback();
@@ -125,7 +125,7 @@ public class ConfirmationMenu : BaseMenu
 			this.CancelCallback();
 		}
 		// Same check as above: the menu closes only if the callback did not show new content.
-		if (text == this.messageTitleText.text)
+		if (shownTitle == this.messageTitleText.text)
 		{
 			this.CloseMenu(true, false);
 		}
@@ -169,7 +169,7 @@ public class ConfirmationMenu : BaseMenu
 
 	public override void OnPrimaryClosed()
 	{
-		string text = this.messageTitleText.text;
+		string shownTitle = this.messageTitleText.text;
 		if (this.selectedResult == 0)
 		{
 			this.ConfirmCallback();
@@ -178,7 +178,7 @@ public class ConfirmationMenu : BaseMenu
 		{
 			this.CancelCallback();
 		}
-		if (text == this.messageTitleText.text)
+		if (shownTitle == this.messageTitleText.text)
 		{
 			this.ExitMenu(true, false);
 		}

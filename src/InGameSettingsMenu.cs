@@ -16,10 +16,10 @@ public class InGameSettingsMenu : BaseMenu
 	{
 		// Any value other than "Volume" or "Calibration" leaves every panel as it is, so this menu
 		// stays open.
-		string a = ʲʿʿʾʽʸʾˀʳʳˀ;
-		if (!(a == "Volume"))
+		string option = ʲʿʿʾʽʸʾˀʳʳˀ;
+		if (!(option == "Volume"))
 		{
-			if (!(a == "Calibration"))
+			if (!(option == "Calibration"))
 			{
 				return;
 			}

@@ -30,9 +30,9 @@ public class ScrollBar : MonoBehaviour
 		// leave the handle where it is.
 		if (handleHalfHeight != 0f)
 		{
-			Vector3 vector = handleRect.anchoredPosition;
-			vector.y = topPosition - (handleHalfHeight + stepSize * (float)index);
-			handleRect.anchoredPosition = vector;
+			Vector3 position = handleRect.anchoredPosition;
+			position.y = topPosition - (handleHalfHeight + stepSize * (float)index);
+			handleRect.anchoredPosition = position;
 		}
 	}
 
@@ -52,16 +52,16 @@ public class ScrollBar : MonoBehaviour
 			topPosition = initialY + initialScaleY / 2f;
 			bottomPosition = topPosition - initialScaleY;
 			// With a starting scale of 1, ScalePerStep 0.05 and 10 items, this gives 0.5.
-			float num = initialScaleY - (float)itemCount * ScalePerStep;
-			if (num < MinScale)
+			float handleHeight = initialScaleY - (float)itemCount * ScalePerStep;
+			if (handleHeight < MinScale)
 			{
-				num = MinScale;
+				handleHeight = MinScale;
 			}
-			handleTransform.localScale = new Vector3(handleTransform.localScale.x, num, handleTransform.localScale.z);
+			handleTransform.localScale = new Vector3(handleTransform.localScale.x, handleHeight, handleTransform.localScale.z);
 			handleHalfHeight = handleTransform.localScale.y / 2f;
 			trackLength = topPosition - bottomPosition;
 			// The free track left beside the handle is split evenly across the items.
-			stepSize = (trackLength - num) / (float)itemCount;
+			stepSize = (trackLength - handleHeight) / (float)itemCount;
 			PositionHandleFromZero(index);
 		}
 	}

@@ -60,8 +60,8 @@ public class SetlistMenu : BaseMenu
 
     protected override void RefreshView()
     {
-        int num = ʻʳˀʼʿʽʹʲʼʾʷ;
-        bool flag = false;
+        int songIndex = ʻʳˀʼʿʽʹʲʼʾʷ;
+        bool anyShown = false;
         for (int i = 0; i < textObjects.Length; i++)
         {
             // Rows past the visible count are blanked so leftovers from a longer list never
@@ -75,13 +75,13 @@ public class SetlistMenu : BaseMenu
             {
                 // The speed tag appears only when it differs from 100, and the note only when it
                 // is non-empty, joined with " - ".
-                textObjects[i].text = SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ[num].Name.ˁʴʿˁʾʹʶʷʵʷʵ + ((SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ[num] != 100) ? (" (" + SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ[num] + "%)") : "") + ((SongLibrary.ʵʵʿʹʽʹʼʵʶʸʳ[num] != "") ? (" - " + SongLibrary.ʵʵʿʹʽʹʼʵʶʸʳ[num]) : "");
-                placeTexts[i].text = (num + 1).ToString() + ".";
-                num++;
-                flag = true;
+                textObjects[i].text = SongLibrary.ʴʾʵʶʻʴʶʹʵʷʽ[songIndex].Name.ˁʴʿˁʾʹʶʷʵʷʵ + ((SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ[songIndex] != 100) ? (" (" + SongLibrary.ʲʵʵʼʸʶʹʹʷʺʼ[songIndex] + "%)") : "") + ((SongLibrary.ʵʵʿʹʽʹʼʵʶʸʳ[songIndex] != "") ? (" - " + SongLibrary.ʵʵʿʹʽʹʼʵʶʸʳ[songIndex]) : "");
+                placeTexts[i].text = (songIndex + 1).ToString() + ".";
+                songIndex++;
+                anyShown = true;
             }
         }
-        if (flag)
+        if (anyShown)
         {
             ShowPanel();
         }
