@@ -28,16 +28,16 @@ public class DesaturateSprite : MonoBehaviour
         // The ID is looked up once here rather than per call.
         _OutputSaturation = Shader.PropertyToID("_OutputSaturation");
     }
-    public void SetSaturationLevel( float newAlpha)
+    public void SetSaturationLevel( float newSaturation)
     {
         sr.GetPropertyBlock(pb);
-        pb.SetFloat(_OutputSaturation, newAlpha);
+        pb.SetFloat(_OutputSaturation, newSaturation);
         sr.SetPropertyBlock(pb);
     }
-    public void SetSaturationAmount(float newAlpha)
+    public void SetSaturationAmount(float newSaturation)
     {
         sr.GetPropertyBlock(pb);
-        pb.SetFloat(_OutputSaturation, newAlpha);
+        pb.SetFloat(_OutputSaturation, newSaturation);
         sr.SetPropertyBlock(pb);
     }
     public void InitEmptyProperty() {
@@ -67,10 +67,10 @@ public class DesaturateSprite : MonoBehaviour
         sr = GetComponent<SpriteRenderer>();
         _OutputSaturation = Shader.PropertyToID("_uElectricityEffect");
     }
- public void SetSaturationValue(float newYScale)
+ public void SetSaturationValue(float newSaturation)
         {
         sr.GetPropertyBlock(pb);
-        pb.SetFloat(_OutputSaturation, newYScale);
+        pb.SetFloat(_OutputSaturation, newSaturation);
         sr.SetPropertyBlock(pb);
     }
     public void InitBandProperty() {
@@ -83,10 +83,10 @@ public class DesaturateSprite : MonoBehaviour
         sr = GetComponent<SpriteRenderer>();
         _OutputSaturation = Shader.PropertyToID(")");
     }
-        public void SetSaturationStrength(float newYScale)
+        public void SetSaturationStrength(float newSaturation)
         {
         sr.GetPropertyBlock(pb);
-        pb.SetFloat(_OutputSaturation, newYScale);
+        pb.SetFloat(_OutputSaturation, newSaturation);
         sr.SetPropertyBlock(pb);
     }
         public void InitAllTapsProperty() {

@@ -15,33 +15,32 @@ public class ScaleWorldSpaceCanvas : UIBehaviour
 	protected virtual void FitCanvasToCamera()
 	{
 		Camera main = Camera.main;
-		Vector2 vector = new Vector2(Screen.width, Screen.height);
+		Vector2 outputSize = new Vector2(Screen.width, Screen.height);
 		// A render texture, when set, defines the output size instead of the screen.
 		if (main.targetTexture != null)
 		{
-			vector = new Vector2(main.targetTexture.width, main.targetTexture.height);
+			outputSize = new Vector2(main.targetTexture.width, main.targetTexture.height);
 		}
 		// Uniform scale that fits the reference resolution inside the screen; e.g. 2560x1080 gives
 		// min(1.333, 1) = 1.
-		float num = Mathf.Min(vector.x / ReferenceResolution.x, vector.y / ReferenceResolution.y);
-		SetScaleFactor(num);
+		SetScaleFactor(Mathf.Min(outputSize.x / ReferenceResolution.x, outputSize.y / ReferenceResolution.y));
 		SetPixelsPerUnitDirect(DefaultPixelsPerUnit);
-		float num2 = vector.x / vector.y;
-		float num3 = ReferenceResolution.x / ReferenceResolution.y;
+		float outputAspect = outputSize.x / outputSize.y;
+		float referenceAspect = ReferenceResolution.x / ReferenceResolution.y;
 		// Keeps the reference size on the shorter-fitting axis and stretches the other to the
 		// screen aspect ratio.
-		if (num2 > num3)
+		if (outputAspect > referenceAspect)
 		{
-			rectTransform.sizeDelta = new Vector2(ReferenceResolution.y * num2, ReferenceResolution.y);
+			rectTransform.sizeDelta = new Vector2(ReferenceResolution.y * outputAspect, ReferenceResolution.y);
 		}
 		else
 		{
-			rectTransform.sizeDelta = new Vector2(ReferenceResolution.x, ReferenceResolution.x * (1f / num2));
+			rectTransform.sizeDelta = new Vector2(ReferenceResolution.x, ReferenceResolution.x * (1f / outputAspect));
 		}
 		// Height in world units of the camera frustum at PlaneDistance; scaling by it over
 		// sizeDelta.y makes the panel exactly fill the view vertically.
-		float num4 = 2f * PlaneDistance * Mathf.Tan(WorldCamera.fieldOfView * 0.5f * Mathf.Deg2Rad);
-		rectTransform.localScale = Vector3.one * (num4 / rectTransform.sizeDelta.y);
+		float viewHeight = 2f * PlaneDistance * Mathf.Tan(WorldCamera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+		rectTransform.localScale = Vector3.one * (viewHeight / rectTransform.sizeDelta.y);
 		rectTransform.pivot = new Vector2(0.5f, 0.5f);
 		rectTransform.localPosition = Vector3.forward * PlaneDistance;
 	}

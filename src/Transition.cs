@@ -65,8 +65,8 @@ public class Transition : MonoBehaviour
 
 	private IEnumerator AnimateShow(float _offset, Transform animatedComponent, Vector3 originalPosition, float _speed)
 	{
-		CanvasRenderer[] array = animatedComponent.GetComponentsInChildren<CanvasRenderer>();
-		foreach (CanvasRenderer canvasRenderer in array)
+		CanvasRenderer[] renderers = animatedComponent.GetComponentsInChildren<CanvasRenderer>();
+		foreach (CanvasRenderer canvasRenderer in renderers)
 		{
 			// Alpha is cleared before the stagger wait so the element stays invisible while it
 			// waits its turn.
@@ -80,9 +80,9 @@ public class Transition : MonoBehaviour
 			while (time <= 1f)
 			{
 				rectTransform.anchoredPosition3D = originalPosition + Vector3.Lerp(HiddenOffset, ShownOffset, PositionCurve.Evaluate(time));
-				foreach (CanvasRenderer canvasRenderer2 in array)
+				foreach (CanvasRenderer canvasRenderer in renderers)
 				{
-					canvasRenderer2.SetAlpha(AlphaCurve.Evaluate(time));
+					canvasRenderer.SetAlpha(AlphaCurve.Evaluate(time));
 				}
 				yield return new WaitForEndOfFrame();
 				// Duration is used as a rate, not a length: time rises by unscaledDeltaTime times
@@ -94,17 +94,17 @@ public class Transition : MonoBehaviour
 		// The loop can stop with time past 1, so the end state is set exactly here. A Duration of
 		// zero or less skips straight to this point.
 		rectTransform.anchoredPosition3D = originalPosition + ShownOffset;
-		foreach (CanvasRenderer canvasRenderer3 in array)
+		foreach (CanvasRenderer canvasRenderer in renderers)
 		{
-			canvasRenderer3.SetAlpha(1f);
+			canvasRenderer.SetAlpha(1f);
 		}
 		yield break;
 	}
 
 	private IEnumerator AnimateHide(float _offset, Transform animatedComponent, Vector3 originalPosition, float _speed)
 	{
-		CanvasRenderer[] array = animatedComponent.GetComponentsInChildren<CanvasRenderer>();
-		foreach (CanvasRenderer canvasRenderer in array)
+		CanvasRenderer[] renderers = animatedComponent.GetComponentsInChildren<CanvasRenderer>();
+		foreach (CanvasRenderer canvasRenderer in renderers)
 		{
 			canvasRenderer.SetAlpha(1f);
 		}
@@ -117,18 +117,18 @@ public class Transition : MonoBehaviour
 			while (time >= 0f)
 			{
 				rectTransform.anchoredPosition3D = originalPosition + Vector3.Lerp(HiddenOffset, ShownOffset, PositionCurve.Evaluate(time));
-				foreach (CanvasRenderer canvasRenderer2 in array)
+				foreach (CanvasRenderer canvasRenderer in renderers)
 				{
-					canvasRenderer2.SetAlpha(AlphaCurve.Evaluate(time));
+					canvasRenderer.SetAlpha(AlphaCurve.Evaluate(time));
 				}
 				yield return new WaitForEndOfFrame();
 				time -= Time.unscaledDeltaTime * _speed;
 			}
 		}
 		rectTransform.anchoredPosition3D = originalPosition + HiddenOffset;
-		foreach (CanvasRenderer canvasRenderer3 in array)
+		foreach (CanvasRenderer canvasRenderer in renderers)
 		{
-			canvasRenderer3.SetAlpha(0f);
+			canvasRenderer.SetAlpha(0f);
 		}
 		yield break;
 	}

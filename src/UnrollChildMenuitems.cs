@@ -11,12 +11,12 @@ public class UnrollChildMenuitems : MonoBehaviour
 {
     void Start()
     {
-        List<Transform> list = new List<Transform>();
+        List<Transform> menuItems = new List<Transform>();
         foreach (Transform elem in transform)
         {
             if (elem.parent == transform && elem.gameObject.tag == "MenuItem")
             {
-                list.Add(elem);
+                menuItems.Add(elem);
             }
         }
         // Layout groups are switched off before reparenting so they do not rearrange the entries
@@ -32,9 +32,9 @@ public class UnrollChildMenuitems : MonoBehaviour
         int childlessCount = 0;
         // childlessCount resets whenever a child moves, so the loop ends only after more
         // consecutive childless checks than there are items.
-        while (list.Count > 0 && childlessCount <= list.Count)
+        while (menuItems.Count > 0 && childlessCount <= menuItems.Count)
         {
-            foreach (Transform menuItem in list)
+            foreach (Transform menuItem in menuItems)
             {
                 if (menuItem.childCount == 0)
                 {
