@@ -154,10 +154,6 @@ public class VolumeMenu : BaseSettingMenu
 		this.UpdateSettingText();
 	}
 
-	public VolumeMenu()
-	{
-	}
-
 	[SerializeField]
 	private TextMeshProUGUI pausedText;
 }
