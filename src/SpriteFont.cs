@@ -55,11 +55,11 @@ public class SpriteFont : MonoBehaviour
             return;
         }
         this.currentValue = value;
-        int num = value;
+        int remaining = value;
         for (int i = 0; i < this.Renderers.Length; i++)
         {
             // Slot 0 always draws, so a value of 0 shows "0" instead of nothing.
-            if (num == 0 && i != 0)
+            if (remaining == 0 && i != 0)
             {
                 if (this.currentSpriteIDApplied[i] != -1)
                 {
@@ -84,14 +84,14 @@ public class SpriteFont : MonoBehaviour
                         continue;
                     }
                 }
-                // In VFX mode each drawn slot shows a random digit, but num is still divided so
+                // In VFX mode each drawn slot shows a random digit, but remaining is still divided so
                 // the count of shown places still follows the value.
-                int num2 = this.VFXMode ? UnityEngine.Random.Range(0, 10) : (num % 10);
-                num /= 10;
-                if (this.currentSpriteIDApplied[i] != num2)
+                int digit = this.VFXMode ? UnityEngine.Random.Range(0, 10) : (remaining % 10);
+                remaining /= 10;
+                if (this.currentSpriteIDApplied[i] != digit)
                 {
-                    this.Renderers[i].sprite = this.Sprites[num2];
-                    this.currentSpriteIDApplied[i] = num2;
+                    this.Renderers[i].sprite = this.Sprites[digit];
+                    this.currentSpriteIDApplied[i] = digit;
                 }
             }
         }
