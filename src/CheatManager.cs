@@ -38,43 +38,43 @@ public class CheatManager : MonoBehaviour {
     /// enable and remove methods.
     /// </summary>
     public int AddCheat(string name, int[] sequence, CheatActivatedHandler onActivated, PlayerSlot player = null, bool enabled = true) {
-        int num = cheats.IndexOf(null);
-        CheatEntry item = new CheatEntry {
+        int index = cheats.IndexOf(null);
+        CheatEntry entry = new CheatEntry {
             Name = name,
             OnActivated = onActivated,
             Sequence = sequence,
             Enabled = enabled,
             Player = player
         };
-        if (num == -1) {
-            num = cheats.Count;
-            item.Index = num;
-            cheats.Add(item);
+        if (index == -1) {
+            index = cheats.Count;
+            entry.Index = index;
+            cheats.Add(entry);
         } else {
-            item.Index = num;
-            cheats[num] = item;
+            entry.Index = index;
+            cheats[index] = entry;
         }
-        return num;
+        return index;
     }
 
     public int RegisterCheat(string name, int[] sequence, CheatActivatedHandler onActivated, PlayerSlot player = null, bool enabled = true) {
-        int num = cheats.IndexOf(null);
-        CheatEntry item = new CheatEntry {
+        int index = cheats.IndexOf(null);
+        CheatEntry entry = new CheatEntry {
             Name = name,
             OnActivated = onActivated,
             Sequence = sequence,
             Enabled = enabled,
             Player = player
         };
-        if (num == -1) {
-            num = cheats.Count;
-            item.Index = num;
-            cheats.Add(item);
+        if (index == -1) {
+            index = cheats.Count;
+            entry.Index = index;
+            cheats.Add(entry);
         } else {
-            item.Index = num;
-            cheats[num] = item;
+            entry.Index = index;
+            cheats[index] = entry;
         }
-        return num;
+        return index;
     }
 
     /// <summary>
@@ -194,18 +194,18 @@ public class CheatManager : MonoBehaviour {
     private void Update() {
         // Only slots flagged IsRemoteControlled, whose Entity is null or not isRemotePlayer, are
         // watched.
-        foreach (PlayerSlot item in GlobalVariables.Instance.Players) {
-            if (!item.IsRemoteControlled) {
+        foreach (PlayerSlot slot in GlobalVariables.Instance.Players) {
+            if (!slot.IsRemoteControlled) {
                 continue;
             }
-            if (item.Entity != null && item.Entity.isRemotePlayer) {
+            if (slot.Entity != null && slot.Entity.isRemotePlayer) {
                 continue;
             }
             foreach (CheatEntry cheat in cheats) {
                 // A null Player lets any watched slot enter the code. Because Running is shared,
                 // only one run per code exists at a time, so a second player cannot start it while
                 // another is mid-sequence.
-                if (cheat == null || (cheat.Player != null && item.SlotIndex != cheat.Player.SlotIndex) || !cheat.Enabled || cheat.Running || !item.RewiredPlayer.GetButtonDown(cheat.Sequence[0])) {
+                if (cheat == null || (cheat.Player != null && slot.SlotIndex != cheat.Player.SlotIndex) || !cheat.Enabled || cheat.Running || !slot.RewiredPlayer.GetButtonDown(cheat.Sequence[0])) {
                     continue;
                 }
                 cheat.Running = true;
@@ -216,7 +216,7 @@ public class CheatManager : MonoBehaviour {
                 // StartCoroutine runs the routine up to its first yield in this frame, where
                 // Sequence[0] is still down, so step 0 is consumed now and the next frame waits
                 // for Sequence[1].
-                Coroutine item2 = StartCoroutine(CheatSequenceRoutine(item, cheat, count));
+                Coroutine item2 = StartCoroutine(CheatSequenceRoutine(slot, cheat, count));
                 obj.Add(item2);
             }
         }
