@@ -212,12 +212,10 @@ public class CheatManager : MonoBehaviour {
                 // Captured before the Add so it equals the list slot the new coroutine takes; the
                 // routine nulls that slot when it ends.
                 int count = cheat.Coroutines.Count;
-                List<Coroutine> obj = cheat.Coroutines;
                 // StartCoroutine runs the routine up to its first yield in this frame, where
                 // Sequence[0] is still down, so step 0 is consumed now and the next frame waits
                 // for Sequence[1].
-                Coroutine item2 = StartCoroutine(CheatSequenceRoutine(slot, cheat, count));
-                obj.Add(item2);
+                cheat.Coroutines.Add(StartCoroutine(CheatSequenceRoutine(slot, cheat, count)));
             }
         }
     }
