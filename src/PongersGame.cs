@@ -45,18 +45,18 @@ public class PongersGame : MonoBehaviour
 			rightScore = Mathf.Clamp(rightScore + 1, 0, PointsToWin);
 			RightScoreText.text = rightScore.ToString();
 		}
-		bool flag = false;
+		bool matchOver = false;
 		if (leftScore >= PointsToWin)
 		{
-			flag = true;
+			matchOver = true;
 			StatusText.text = "You're\nWinner !";
 		}
 		else if (rightScore >= PointsToWin)
 		{
-			flag = true;
+			matchOver = true;
 			StatusText.text = "You're\nLoser !";
 		}
-		if (flag)
+		if (matchOver)
 		{
 			StartCoroutine(ExitToMenuRoutine());
 		}
