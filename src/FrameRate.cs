@@ -10,7 +10,7 @@ public class FrameRate : MonoBehaviour
 	private int frameCount = 60;
 	private void Start()
 	{
-		label = ((Component)this).GetComponent<TextMeshProUGUI>();
+		label = GetComponent<TextMeshProUGUI>();
 		timeLeft = RefreshInterval;
 	}
 	private void Update()
@@ -25,20 +25,20 @@ public class FrameRate : MonoBehaviour
 		}
 		// Mean of per-frame rates, not frames over elapsed time. For example, frames at 100 and 50
 		// FPS average to 75.
-		float num = frameRateSum / (float)frameCount;
+		float num = frameRateSum / frameCount;
 		string text = $"{num:N0} FPS";
-		((TMP_Text)label).text = text;
+		label.text = text;
 		if (num < 10f)
 		{
-			((Graphic)label).color = Color.red;
+			label.color = Color.red;
 		}
 		else if (num < 30f)
 		{
-			((Graphic)label).color = Color.yellow;
+			label.color = Color.yellow;
 		}
 		else
 		{
-			((Graphic)label).color = Color.green;
+			label.color = Color.green;
 		}
 		// Resetting all three starts the next interval's average fresh.
 		timeLeft = RefreshInterval;
