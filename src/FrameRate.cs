@@ -25,14 +25,14 @@ public class FrameRate : MonoBehaviour
 		}
 		// Mean of per-frame rates, not frames over elapsed time. For example, frames at 100 and 50
 		// FPS average to 75.
-		float num = frameRateSum / frameCount;
-		string text = $"{num:N0} FPS";
+		float averageRate = frameRateSum / frameCount;
+		string text = $"{averageRate:N0} FPS";
 		label.text = text;
-		if (num < 10f)
+		if (averageRate < 10f)
 		{
 			label.color = Color.red;
 		}
-		else if (num < 30f)
+		else if (averageRate < 30f)
 		{
 			label.color = Color.yellow;
 		}
