@@ -16,28 +16,28 @@ public class LocalizeCredits : UnityEngine.MonoBehaviour
     private void LocalizeLines()
     {
         LanguageTable languageTable = LanguageLoader.Load();
-        string text;
-        if (!languageTable.LanguageCodes.TryGetValue(LocalizationManager.Instance.CurrentLanguage, out text))
+        string languageCode;
+        if (!languageTable.LanguageCodes.TryGetValue(LocalizationManager.Instance.CurrentLanguage, out languageCode))
         {
-            text = "en";
+            languageCode = "en";
         }
-        string languageFilePath = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, text + ".yaml");
-        languageTable.LoadResource<IniSettingsLoader>(languageFilePath, text, text, RoutePath.FromSegments(new Pattern[] { Pattern.FromString("CREDITS") }), false);
-        var t2 = new System.Text.StringBuilder();
-        using (var str = new System.IO.StringReader(creditsText.text))
+        string languageFilePath = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, languageCode + ".yaml");
+        languageTable.LoadResource<IniSettingsLoader>(languageFilePath, languageCode, languageCode, RoutePath.FromSegments(new Pattern[] { Pattern.FromString("CREDITS") }), false);
+        var localizedText = new System.Text.StringBuilder();
+        using (var reader = new System.IO.StringReader(creditsText.text))
         {
             string line;
             do
             {
-                line = str.ReadLine();
+                line = reader.ReadLine();
                 if (!string.IsNullOrEmpty(line) && line[0] == '%')
                 {
                     line = languageTable.Translate(line.Substring(1), null);
                 }
-                t2.AppendLine(line);
+                localizedText.AppendLine(line);
             }
             while (line != null);
         }
-        creditsText.text = t2.ToString();
+        creditsText.text = localizedText.ToString();
     }
 }
