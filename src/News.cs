@@ -34,20 +34,20 @@ public class News : MonoBehaviour
 
     public void SetItemHighlight(bool selected, int id)
     {
-        levelOneNumHighlights[id].color = selected ? Color.black : Color.white;
-        levelOneNameHighlights[id].color = selected ? Color.black : Color.white;
+        dateLabels[id].color = selected ? Color.black : Color.white;
+        titleLabels[id].color = selected ? Color.black : Color.white;
         itemImages[id].color = selected ? HighlightColor : NormalColor;
     }
 
     public void ApplyItemHighlight(bool selected, int id)
     {
-        levelOneNumHighlights[id].color = selected ? Color.black : Color.white;
-        levelOneNameHighlights[id].color = selected ? Color.black : Color.white;
+        dateLabels[id].color = selected ? Color.black : Color.white;
+        titleLabels[id].color = selected ? Color.black : Color.white;
         itemImages[id].color = selected ? HighlightColor : NormalColor;
     }
     private List<GameObject> itemList = new List<GameObject>();
-    private List<TextMeshProUGUI> levelOneNumHighlights = new List<TextMeshProUGUI>();
-    private List<TextMeshProUGUI> levelOneNameHighlights = new List<TextMeshProUGUI>();
+    private List<TextMeshProUGUI> dateLabels = new List<TextMeshProUGUI>();
+    private List<TextMeshProUGUI> titleLabels = new List<TextMeshProUGUI>();
     private List<Image> itemImages = new List<Image>();
 
     public IEnumerator LoadNews() {
@@ -58,8 +58,8 @@ public class News : MonoBehaviour
             Destroy(itemList[i]);
         }
         itemList.Clear();
-        levelOneNumHighlights.Clear();
-        levelOneNameHighlights.Clear();
+        dateLabels.Clear();
+        titleLabels.Clear();
         itemImages.Clear();
         UnityWebRequest www = UnityWebRequest.Get(NewsUrl);
         yield return www.SendWebRequest();
@@ -110,8 +110,8 @@ public class News : MonoBehaviour
             texts[0].text = $"{dates[2]} {month}, {dates[0]}";
             texts[1].text = news.news[i].name;
             texts[1].ForceMeshUpdate();
-            levelOneNumHighlights.Add(texts[0]);
-            levelOneNameHighlights.Add(texts[1]);
+            dateLabels.Add(texts[0]);
+            titleLabels.Add(texts[1]);
             Image image = itemList[i].GetComponentInChildren<Image>();
             itemImages.Add(image);
 
@@ -171,8 +171,8 @@ public class News : MonoBehaviour
 
     public void RefreshItemColors(bool selected, int id)
     {
-        levelOneNumHighlights[id].color = selected ? Color.black : Color.white;
-        levelOneNameHighlights[id].color = selected ? Color.black : Color.white;
+        dateLabels[id].color = selected ? Color.black : Color.white;
+        titleLabels[id].color = selected ? Color.black : Color.white;
         itemImages[id].color = selected ? HighlightColor : NormalColor;
     }
 
