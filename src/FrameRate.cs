@@ -26,8 +26,7 @@ public class FrameRate : MonoBehaviour
 		// Mean of per-frame rates, not frames over elapsed time. For example, frames at 100 and 50
 		// FPS average to 75.
 		float averageRate = frameRateSum / frameCount;
-		string text = $"{averageRate:N0} FPS";
-		label.text = text;
+		label.text = $"{averageRate:N0} FPS";
 		if (averageRate < 10f)
 		{
 			label.color = Color.red;

@@ -9,9 +9,8 @@ public class HexValidator : TMP_InputValidator
     public override char Validate(ref string text, ref int pos, char ch)
 	{
 		Match match = Regex.Match((text.Insert(pos, ch.ToString())).ToUpperInvariant(), "^[0123456789ABCDEF]{0,6}$");
-		string value = match.Value;
 		string newText = text.Insert(pos, ch.ToString());
-		if (match.Success && value.Length == newText.Length)
+		if (match.Success && match.Value.Length == newText.Length)
 		{
 			text = text.Insert(pos, ch.ToString());
 			pos += 1;

@@ -90,8 +90,7 @@ public class News : MonoBehaviour
         {
             for (int i = 1; i < news.news.Length; i++)
             {
-                GameObject t = Instantiate(ItemTemplate, ItemTemplate.transform.parent);
-                itemList.Add(t);
+                itemList.Add(Instantiate(ItemTemplate, ItemTemplate.transform.parent));
             }
         }
 
