@@ -1,4 +1,3 @@
-using static LocalizationManager;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,7 +18,7 @@ public class EOSScreenshotNotification : MonoBehaviour
 	public void ShowScreenshotSaved(Texture2D texture)
 	{
 		base.gameObject.SetActive(true);
-		title.text = Translator.GetLanguageText("Screenshot Saved");
+		title.text = LocalizationManager.Instance.GetLanguageText("Screenshot Saved");
 		image.texture = texture;
 	}
 }
