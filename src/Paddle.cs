@@ -25,8 +25,6 @@ public class Paddle : MonoBehaviour
 
     public Camera SceneCamera;
 
-    public Paddle() { }
-
     /// <summary>
     /// These five methods do the same thing and rely on Start having cached the transform and start
     /// position.
