@@ -67,13 +67,18 @@ public class PlayerProfileMenu : BaseMenu
 
 	/// <summary>
 	/// The keyboard player (Rewired player 0) takes the first seat with a new profile when no seat
-	/// has a player yet, and becomes the primary player.
+	/// has a player yet, and becomes the primary player; a seated one becomes it again where there
+	/// is none, as after spectating.
 	/// </summary>
 	public static void JoinKeyboardPlayer()
 	{
 		GlobalVariables globals = GlobalVariables.Instance;
 		if (globals == null || globals.Players.Exists(slot => slot.RewiredPlayer != null))
 		{
+			if (globals != null)
+			{
+				globals.PrimaryPlayer ??= globals.Players.Find(slot => slot.RewiredPlayer != null);
+			}
 			return;
 		}
 		for (int i = 0; i < globals.Players.Count; i++)

@@ -54,6 +54,25 @@ public class OnlineTests : IDisposable
 		TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Gameplay");
 	}
 
+	/// <summary>
+	/// Leaving after spectating gives the seat back as the primary player, so an offline song pauses.
+	/// </summary>
+	[Fact]
+	public void AfterSpectatingAndLeavingAnOfflineSongPauses()
+	{
+		LobbyServer server = StartWithServer("");
+		raw = new RawClient(server.Port, GlobalVariables.Instance.VersionHash, "", "Raw");
+		Until(() => raw.Net.ConnectedPeersCount == 1 && Texts().Any(t => t.name == "Name" && t.text == server.Name));
+		TestGame.Printed("tap D");
+		Until(() => CHNetManager.Instance.IsConnected);
+		ScreenPrinter.Click("Leave");
+		Until(() => CHNetManager.Instance.IsIdle && !FadeBehaviour.Instance.IsFading && SceneManager.GetActiveScene().name == "Main Menu");
+		TestGame.Printed("click Play", "frames 2", "tap A", "frames 2", "tap A");
+		TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<GameManager>()?.songTime > 1);
+		TestGame.Printed("tap Return");
+		Assert.True(UnityEngine.Object.FindObjectOfType<GameManager>().isPaused);
+	}
+
 	[Fact]
 	public void ASongRequestedByTheOtherClientIsAddedToTheSetlist()
 	{
