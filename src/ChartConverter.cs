@@ -916,16 +916,25 @@ public static class ChartConverter
     /// </summary>
     private static bool TryMergeDisjointLane(ushort buttonMask, Note note)
     {
-        Note.LaneFlags lanes = ToLaneMask(buttonMask);
+        int lanes = ToDrumLaneMask(buttonMask);
         for (Note current = note; current != null; current = current.NextNote)
         {
-            if ((ToLaneMask(current.ButtonMask) & lanes) != 0)
+            if ((ToDrumLaneMask(current.ButtonMask) & lanes) != 0)
             {
                 current.ButtonMask |= (byte)buttonMask;
                 return true;
             }
         }
         return false;
+    }
+
+    /// <summary>
+    /// The four toms (bits 0-3) are the drum lanes; the yellow, blue and green cymbals (bits 4-6)
+    /// share the lanes of their toms, and the kicks share none.
+    /// </summary>
+    private static int ToDrumLaneMask(ushort buttonMask)
+    {
+        return (buttonMask & 0xF) | ((buttonMask >> 3) & 0xE);
     }
 
     internal static Note.LaneFlags ToLaneMask(ushort buttonMask)

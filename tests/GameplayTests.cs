@@ -239,6 +239,19 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void ARedAndGreenTomChordIsTwoNotes()
+	{
+		string root = TestGame.NewRoot();
+		string chart = Path.Combine(TestSongs.Make(Path.Combine(root, "Songs"), "Alpha", notes: 4, seconds: 5), "notes.chart");
+		File.WriteAllText(chart, File.ReadAllText(chart).Replace("}\n[ExpertGHLGuitar]", "  1536 = N 1 0\n  1536 = N 4 0\n}\n[ExpertGHLGuitar]"));
+		TestGame.Start(root);
+		TestGame.RunUntil(() => SongLibrary.TotalSongCount == 1);
+		Program.Play("1 drums bot");
+		TestGame.RunUntil(() => Object.FindObjectOfType<BasePlayer>() != null);
+		Assert.Equal(6, Object.FindObjectOfType<BasePlayer>().Notes.Count);
+	}
+
+	[Fact]
 	public void ShuffledDrumChordsGoOnPastAChordOnEveryPad()
 	{
 		TestGame.Start(TestGame.NewRoot());
